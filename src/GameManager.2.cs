@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using _2dxFX;
-using InplayerUniverse;
 
 public partial class GameManager : MonoBehaviour
 {

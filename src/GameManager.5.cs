@@ -3,17 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using QuavaRel;
-using BridgeLib;
 
 using DG.Tweening;
 using Spine.Unity;
-using PaperPlaneTools;
 
 #pragma warning disable 618, 649, 0169
 
 public partial class GameManager : MonoBehaviour {
-    private ArrayList mThunderBlocks;
 #region Show popup in game
     void ShowEventPopup(ToC_stageresult _resStageResult)
     {

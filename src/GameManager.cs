@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Spine.Unity;
-using Altelio.Packages.Common.Scripts;
 using DG.Tweening;
 
 public partial class GameManager : MonoBehaviour

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using System.Collections.Generic;
 
 public class NGUIClickListener

@@ -7,11 +7,6 @@ using System.Collections.Generic;
 using JsonFx.Json;
 
 
-public class FBFriendData
-{
-    public List < FBUserFriend > data = new List<FBUserFriend>();
-
-}
 public class FBUserFriend {
     public string id;
     public string name;

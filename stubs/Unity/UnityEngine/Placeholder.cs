@@ -1,0 +1,2 @@
+// Stand-in for UnityEngine: placeholder until the runtime lands.
+namespace UnityEngine { }
