@@ -357,7 +357,7 @@ public class DataLoader
 
 					if(svFileName.EndsWith(".db"))
 					{
-						bytes = AES.AESEncrypt256(bytes, bytes.Length, "YOUR_AES_256_KEY_PLACEHOLDER_32B");
+						bytes = AES.AESEncrypt256(bytes, bytes.Length, Const.pk);
 					}
 					File.WriteAllBytes(savePath, bytes);
 					PlayerPrefs.SetString(prefsKey, svFileHash);

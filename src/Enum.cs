@@ -50,6 +50,7 @@ public enum IN_STAT
     BLOCK = 0,
     READY,
     TOUCH,
+    IDLE,
 }
 
 public enum EN_CNST
@@ -199,6 +200,7 @@ public enum EN_CNST
 
     HAMMER,//해머
     COLOR_BOMB,//컬러 폭탄
+    CNST_MAX,
 }
 /// <summary>
 /// NA is -1, so default(EN_DSTAT) is NONE, not NA.
@@ -209,6 +211,7 @@ public enum EN_DSTAT
     NONE = 0,
     FALL,
     FIRM,
+    NORMAL = FALL,          // 확정되지 않은 블록
 }
 
 public enum EN_SUB
@@ -297,6 +300,7 @@ public enum EN_CND
     LEGACY,
     NEBULIUM,
     CHALLENGE,
+    NORMAL = DOLS,
 }
 
 public enum EN_ROUTE
@@ -430,6 +434,13 @@ public enum EN_DOL
     /// Fixed at 64, so it does not follow FAIL and LINK.
     /// </summary>
     EXTRA = 64,             // 임시방편
+
+    EFFECT_MAX = FAIL,      // 실제 블록 종류의 끝
+    NORMAL = -1,            // 색 없음
+    DOLSTART = NORMAL_MAX,  // 이 아래는 일반 블록
+    BOMB_128 = NORMAL_MAX,  // BOMB_128 < 폭탄 < NORMAL3_000
+    NORMAL3_000 = BOMB_MAX,
+    ROW_V = BOMB_MAX,
 }
 /// <summary>
 /// Five entries per row, so the value / 5 selects the group and the value % 5 the position, with
@@ -440,6 +451,7 @@ public enum EN_SUPPLY
     FILL_TOP = 0, FILL_FALL, FILL_BTM, FILL_ANY, FILL_MAX,      // 채움
     ITEM_TOP, ITEM_FALL, ITEM_BTM, ITEM_ANY, ITEM_MAX,          // 아이템
     TIME_TOP, TIME_FALL, TIME_BTM, TIME_ANY, TIME_MAX,          // 타임 아이템
+    LINE = FILL_MAX, NONE = FILL_MAX,                           // 채움 종류의 끝
 }
 
 /// <summary>
@@ -482,6 +494,8 @@ public enum GachaAnimationType
     COIN,   // 코인 줍는 1.5초
     END,    // 끝, 무한, 3초
     BREAKCOIN,// 코인 획득 애니메이션이 break 이후에 나옴
+    GAT_S_U3 = GETGOLD, UNIQUE = GETGOLD,    // 높은 등급
+    GAT_GIFTBOX = GETGRAY, FRIEND = GETGRAY,
 }
 
 public enum GoodsTableType
@@ -597,6 +611,8 @@ public enum MAIL_TYPE
     MT_BT_BOX_RWD,
     MT_EP_QUEST_RWD,
     MT_STAGE_RWD,
+    MT_FREIND_REQUEST_HEART = MT_REQ_HEART,
+    MT_BEST_MESSAGE = MT_GIFT_HEART,
 }
 
 public enum MAILSTRINGKEY_TYPE
@@ -627,6 +643,7 @@ public enum LoadingStatus
     readyForRead,
     timeOut,
     done,
+    readyForLoad = notStart,
 }
 
 public enum LOGINTYPE
@@ -726,7 +743,19 @@ public enum BlockType
     ElecMonGray,
     ElecMonCyan,
     ElecMonVaria,
-    BlockTypeMax
+    BlockTypeMax,
+
+    None = nOrmalBlock,
+    Block9 = Normal7,
+    MusicNote = MusicNoteBlock,
+    IronPlate = IronBlock,
+    GrowHarmoroCDE = normAlHarmoro,
+    GrowHarmoroABCDE = freezingHarmoroArmor,
+    BossHarmoro = bossHarmoro,
+    Transparent = TransparentBlock,
+    Nebulium = BonusBlock,
+    Elecmon_A = ElecMonWhite,
+    Elecmon_F_BOMB = ElecMonVaria,
 }
 
 public enum LevelShapeType
@@ -804,7 +833,9 @@ public enum CheckClearResult
 {
     NotClear = 0,
     GameEnd = 1,
-    Clear = 2
+    Clear = 2,
+    CHECK_AGAIN = NotClear,
+    NOT_YET = NotClear,
 }
 
 public enum BlockAnimationState
@@ -835,5 +866,119 @@ public enum GameState
     GS_POCKET_USE,
     GS_CHANGE_BLOCK,
     GS_COLORBOMB,
-    GS_THUNDER
+    GS_THUNDER,
+    GS_INIT = GS_READY,     // 블록을 읽은 뒤
+}
+
+public enum SYSTEMPOPUP_TYPE
+{
+    SYSTEM_OK = 0,
+    SYSTEM_OK_CLOSE,
+    SYSTEM_CONFIRM_CANCEL,
+    SERVER_MAINTAINANCE,
+    WARNING,
+    EQUIP_CHARACTER,
+    CHARACTERBREAK,
+    GACHA_REWARD_COIN,
+    SYSTEM_GACHA_OK,
+    SYSTEM_GACHA_A_OK,
+    INGAME_BUY_ITEM,
+    INGAME_BUY_CASH,
+}
+
+/// <summary>
+/// Tile codes as stored in the level file; 0 is a plain tile, which the code never names.
+/// </summary>
+public enum TileType
+{
+    EmptyTile = 1,
+    PassingDown,
+    Layer2Tile,
+    Layer3Tile,
+    CrystalTile,
+    BreakableJellyTile,
+    BlackHole,
+    GasTile,
+    ConveyUpTile,
+    ConveyDownTile,
+    ConveyLeftTile,
+    ConveyRightTile,
+    StopTile,
+    TriggerBurst,
+    TriggerAlways,
+    IceBlock0,
+    IceBlock1,
+    IceBlock2,
+}
+
+/// <summary>
+/// Option codes of the level file: lamps (A hit once, B twice; the digit is the mission count)
+/// and time-limit intervals (F fast, S slow; the number is the interval).
+/// </summary>
+public enum OptionType
+{
+    A1 = 0, A2, A3, A4,
+    B1, B2, B3, B4,
+    F5, F7, F10, F15, F20, F30, F45, F60, F80,
+    S5, S7, S10, S15, S20, S30, S45, S60, S80,
+}
+
+/// <summary>
+/// Names equal the skillcode text of the character master data (parsed by name).
+/// </summary>
+public enum SKILL_TYPE
+{
+    NONE_SKILL = 0,
+    START_ADD_TURN,
+    START_ADD_BLOCK_VERTICAL,
+    START_ADD_BLOCK_HORIZON,
+    PLAY_LINECLEAR_PER_CTPWR,
+    PLAY_LINECLEAR_PER_CTPWR_BLOCK,
+    PLAY_LINECLEAR_PER_COINBOX,
+    PLAY_LINECLEAR_PER_RANDOMBOX,
+    PLAY_LINECLEAR_COUNT_CTPWR,
+    PLAY_LINECLEAR_COUNT_CTPWR_BLOCK,
+    PLAY_LINECLEAR_COUNT_COINBOX,
+    PLAY_LINECLEAR_COUNT_RANDOMBOX,
+    PLAY_LINECLEAR_PTBONUS,
+    PLAY_2LINECLEAR_PTBONUS,
+    PLAY_3LINECLEAR_PTBONUS,
+    PLAY_TURN_COUNT_CASCADE,
+    PLAY_TURN_BLOCK_VERTICAL,
+    PLAY_TURN_BLOCK_HORIZON,
+    PLAY_3COMBO_PER_CTPWR,
+    PLAY_3COMBO_PER_CTPWR_BLOCK,
+    PLAY_3COMBO_PER_RANDOMBOX,
+    PLAY_3COMBO_PER_COINBOX,
+    CLEAR_GET_COIN,
+}
+
+public enum SKILL_OPERATION_TYPE
+{
+    GAMESTART = 0,      // 게임 시작
+    CONSUMETURN,        // 턴 소모
+    LINECLEAR,          // 줄 삭제
+    GAMECLEAR,          // 게임 클리어
+}
+
+public enum PanelTopType
+{
+    NORMAL = 0,
+    GACHA,
+}
+
+/// <summary>
+/// Spine track of the character's own animations.
+/// </summary>
+public enum CharEmoTrack
+{
+    AnimationTrack = 0,
+}
+
+/// <summary>
+/// Character tiers; tiers above TT_U2 play the gold ball.
+/// </summary>
+public enum TIER_TYPE
+{
+    TT_U2 = 4,
 }

@@ -105,8 +105,7 @@ public class MasterData
             AssetBundleData.instance.loadDataFromAssetBundle(AssetBundleData.instance.dic_AssetBundle);
             instance.loadDataFromSqlite(instance.dic_Sqlite);
             // The decrypted database copies are deleted right after their tables are copied into
-            // memory. After this, dic_Sqlite is null, so ReadSqlite or loadDataFromSqlite cannot
-            // be called again in this session without failing.
+            // memory. dic_Sqlite is emptied, not dropped, so a retry can fill it again.
             instance.DestroySqlite();
 
             gameDataVersion = loader.serverFileList.gamedata_version;
@@ -222,7 +221,7 @@ public class MasterData
                         }
                     }
 
-                    byte[] outputByte = AES.AESDecrypt256(data, fileLength, "YOUR-32-CHARACTER-AES-KEY-HERE!!");
+                    byte[] outputByte = AES.AESDecrypt256(data, fileLength, Const.pk);
 					// The path is recorded before the file is written, so a failure during the
 					// write still leaves the path listed for deletion.
 					hashNames.Add(dbPath);
@@ -247,8 +246,8 @@ public class MasterData
     }
 
     /// <summary>
-    /// Closes every open database, then deletes the decrypted files. After this, dic_Sqlite stays
-    /// null and hashNames is emptied, so a second call does nothing.
+    /// Closes every open database, then deletes the decrypted files. After this, dic_Sqlite and
+    /// hashNames are empty, so a second call does nothing.
     /// </summary>
     public void DestroySqlite()
     {
@@ -258,7 +257,7 @@ public class MasterData
             {
                 kvPair.Value.CloseSqlite();
             }
-            dic_Sqlite = null;
+            dic_Sqlite.Clear();
         }
 
         if(hashNames != null)

@@ -936,7 +936,7 @@ public class PanelCharacterList : MonoBehaviour
 	public void RequestGuestLogin(System.Action callback = null)
 	{
 		string key = PlayerPrefs.GetString("UserKey", string.Empty);
-		key = string.IsNullOrEmpty(key) == true ? string.Empty : AES.AESDecrypt256(key, "<USER_KEY_AES_SECRET>");
+		key = string.IsNullOrEmpty(key) == true ? string.Empty : AES.AESDecrypt256(key, Const.pk);
 
 		ToS_guestlogin tos = new ToS_guestlogin();
 		tos.mid = key;
@@ -955,7 +955,7 @@ public class PanelCharacterList : MonoBehaviour
 			GlobalDataManager.UserData.mid = toc.mid;
 			GlobalDataManager.UserData.gameId = toc.gameId;
 
-			PlayerPrefs.SetString("UserKey", AES.AESEncrypt256(toc.mid, "<USER_KEY_AES_SECRET>"));
+			PlayerPrefs.SetString("UserKey", AES.AESEncrypt256(toc.mid, Const.pk));
 			PlayerPrefs.DeleteKey("UserSnsID");
 
 			if(callback != null)
@@ -991,7 +991,7 @@ public class PanelCharacterList : MonoBehaviour
 
 			Singleton<UIManager>.instance.isFlistExpired = toc.isFlistExpired;
 
-			PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(SocialFacebook.UserFB_Id, "<USER_KEY_AES_SECRET>"));
+			PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(SocialFacebook.UserFB_Id, Const.pk));
 			PlayerPrefs.DeleteKey("UserKey");
 
 			ToS_friendlist tos2 = new ToS_friendlist();

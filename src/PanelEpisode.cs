@@ -67,7 +67,7 @@ public class PanelEpisode : MonoBehaviour
 			GlobalDataManager.UserData.accessToken = tc.accessToken;
 			GlobalDataManager.UserData.mid = tc.mid;
 			GlobalDataManager.UserData.gameId = tc.gameId;
-			PlayerPrefs.SetString("UserKey", AES.AESEncrypt256(tc.mid, "YOUR_32_CHARACTER_AES_KEY_HERE__"));
+			PlayerPrefs.SetString("UserKey", AES.AESEncrypt256(tc.mid, Const.pk));
 			PlayerPrefs.DeleteKey("UserSnsID");
 			if (callback != null)
 				callback();
@@ -96,7 +96,7 @@ public class PanelEpisode : MonoBehaviour
 
 			Singleton<UIManager>.instance.isFlistExpired = tc.isFlistExpired;
 
-			PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(SocialFacebook.UserFB_Id, "YOUR_32_CHARACTER_AES_KEY_HERE__"));
+			PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(SocialFacebook.UserFB_Id, Const.pk));
 			PlayerPrefs.DeleteKey("UserKey");
 	
 			ToS_friendlist friend_ = new ToS_friendlist();

@@ -110,7 +110,7 @@ public class PanelUIBottom : MonoBehaviour
 
             // The SNS id is saved encrypted and "UserKey" is removed before the scene change to
             // "Episode".
-            PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(GlobalDataManager.UserData.userSnsID, "AES_KEY_PLACEHOLDER_0123456789AB"));
+            PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(GlobalDataManager.UserData.userSnsID, Const.pk));
             PlayerPrefs.DeleteKey("UserKey");
 
             Singleton<SceneManager>.instance.ChangeScene("Episode");

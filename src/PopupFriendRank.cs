@@ -332,8 +332,8 @@ public class PopupFriendRank : MonoBehaviour
 			Singleton<NetworkManager>.instance.hmac = StringHelper.Base64DecodingToBytes(toC_login.hmacKey);
 			Singleton<UIManager>.instance.isFlistExpired = toC_login.isFlistExpired;
 			GlobalDataManager.UserData.userSnsID = SocialFacebook.UserFB_Id;
-			PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(SocialFacebook.UserFB_Id, "REPLACE_WITH_32_CHAR_AES_KEY_000"));
-			PlayerPrefs.SetString("UserSnsToken", AES.AESEncrypt256(SocialFacebook.UserFB_AccessToken, "REPLACE_WITH_32_CHAR_AES_KEY_000"));
+			PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(SocialFacebook.UserFB_Id, Const.pk));
+			PlayerPrefs.SetString("UserSnsToken", AES.AESEncrypt256(SocialFacebook.UserFB_AccessToken, Const.pk));
 			// The guest key is deleted so the next start logs in with the stored social ID
 			// instead.
 			PlayerPrefs.DeleteKey("UserKey");
@@ -375,7 +375,7 @@ public class PopupFriendRank : MonoBehaviour
 			GlobalDataManager.UserData.accessToken = toC_guestlogin.accessToken;
 			GlobalDataManager.UserData.mid = toC_guestlogin.mid;
 			GlobalDataManager.UserData.gameId = toC_guestlogin.gameId;
-			PlayerPrefs.SetString("UserKey", AES.AESEncrypt256(toC_guestlogin.mid, "REPLACE_WITH_32_CHAR_AES_KEY_000"));
+			PlayerPrefs.SetString("UserKey", AES.AESEncrypt256(toC_guestlogin.mid, Const.pk));
 			PlayerPrefs.DeleteKey("UserSnsID");
 			Singleton<SocialFacebook>.instance.FBLogout();
 			Singleton<UIManager>.instance.list_SNSFriendInfo.Clear();

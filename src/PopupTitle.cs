@@ -367,8 +367,8 @@ public class PopupTitle : MonoBehaviour
 	public void onFacebookSuccess()
 	{
 		GlobalDataManager.UserData.userSnsID = SocialFacebook.UserFB_Id;
-		PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(SocialFacebook.UserFB_Id, "AES_KEY_PLACEHOLDER_32_BYTES_XXX"));
-		PlayerPrefs.SetString("UserSnsToken", AES.AESEncrypt256(SocialFacebook.UserFB_AccessToken, "AES_KEY_PLACEHOLDER_32_BYTES_XXX"));
+		PlayerPrefs.SetString("UserSnsID", AES.AESEncrypt256(SocialFacebook.UserFB_Id, Const.pk));
+		PlayerPrefs.SetString("UserSnsToken", AES.AESEncrypt256(SocialFacebook.UserFB_AccessToken, Const.pk));
 		PlayerPrefs.DeleteKey("UserKey");
 		
 		StartCoroutine(Cor_Start());
@@ -399,13 +399,13 @@ public class PopupTitle : MonoBehaviour
 			if (Singleton<UIManager>.instance.loginType == LOGINTYPE.GUEST)
 			{
 				string mid = PlayerPrefs.GetString("UserKey");
-				mid = string.IsNullOrEmpty (mid) ? string.Empty : AES.AESDecrypt256 (mid, string.Empty);
+				mid = string.IsNullOrEmpty (mid) ? string.Empty : AES.AESDecrypt256 (mid, Const.pk);
 				uiInput_ID.value = mid;
 			}
 			else
 			{
 				string snsid = PlayerPrefs.GetString("UserSnsID");
-				snsid = string.IsNullOrEmpty(snsid) ? string.Empty : AES.AESDecrypt256 (snsid, string.Empty);
+				snsid = string.IsNullOrEmpty(snsid) ? string.Empty : AES.AESDecrypt256 (snsid, Const.pk);
 				uiInput_ID.value = snsid;
 			}
 
@@ -699,7 +699,7 @@ public class PopupTitle : MonoBehaviour
 
 			Singleton<UIManager>.instance.isFlistExpired = resPacket.isFlistExpired;
 
-			PlayerPrefs.SetString("UserSnsID",  AES.AESEncrypt256(uiInput_ID.value, "AES_KEY_PLACEHOLDER_32_BYTES_XXX"));
+			PlayerPrefs.SetString("UserSnsID",  AES.AESEncrypt256(uiInput_ID.value, Const.pk));
 			PlayerPrefs.DeleteKey("UserKey");
 
 			if(resPacket.skillReward != null)
@@ -758,7 +758,7 @@ public class PopupTitle : MonoBehaviour
 			
 			Singleton<NetworkManager>.instance.hmac		= StringHelper.Base64DecodingToBytes(resPacket.hmacKey);
 			
-			PlayerPrefs.SetString("UserKey", AES.AESEncrypt256(resPacket.mid, "AES_KEY_PLACEHOLDER_32_BYTES_XXX"));
+			PlayerPrefs.SetString("UserKey", AES.AESEncrypt256(resPacket.mid, Const.pk));
 			PlayerPrefs.DeleteKey("UserSnsID");
 
 			if (callback != null)

@@ -98,8 +98,8 @@ public class SocialFacebook : Singleton<SocialFacebook>
             string userId = PlayerPrefs.GetString("UserSnsID", string.Empty);
             string userToken = PlayerPrefs.GetString("UserSnsToken", string.Empty);
 
-            userId = string.IsNullOrEmpty(userId) ? string.Empty : AES.AESDecrypt256(userId, string.Empty);
-            userToken = string.IsNullOrEmpty(userToken) ? string.Empty : AES.AESDecrypt256(userToken, string.Empty);
+            userId = string.IsNullOrEmpty(userId) ? string.Empty : AES.AESDecrypt256(userId, Const.pk);
+            userToken = string.IsNullOrEmpty(userToken) ? string.Empty : AES.AESDecrypt256(userToken, Const.pk);
 
             if (string.IsNullOrEmpty(userId) || string.IsNullOrEmpty(userToken))
             {

@@ -1,0 +1,74 @@
+// Scene builders: for each scene the scripts load, only the objects they find in it by name or type,
+// with their components (no layout, no art). Roots are built inactive, then switched on in order.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+    public static string TestSceneName = Environment.GetEnvironmentVariable("PLAYER_TEST_SCENE") ?? "TestScroll";
+
+    public static void Register()
+    {
+        UnityHost.RegisterScene("Title", Title);
+    }
+
+    static readonly List<GameObject> roots = new List<GameObject>();
+
+    // Blank objects along PATH (made on first use, the root inactive until Activate), with the game's components named.
+    public static GameObject Obj(string path, params string[] components)
+    {
+        string[] parts = path.Split('/');
+        GameObject go = roots.Find(r => r != null && r.name == parts[0]);
+        if (go == null)
+        {
+            go = UnityHost.Blank(parts[0]);
+            go.SetActive(false);
+            roots.Add(go);
+        }
+        for (int i = 1; i < parts.Length; i++)
+        {
+            Transform c = null;
+            for (int k = 0; k < go.transform.childCount; k++)
+                if (go.transform.GetChild(k).name == parts[i]) c = go.transform.GetChild(k);
+            go = c != null ? c.gameObject : UnityHost.Blank(parts[i], go.transform);
+        }
+        foreach (string name in components) Add(go, name);
+        return go;
+    }
+
+    public static Component Add(GameObject go, string typeName)
+    {
+        Type t = GameType(typeName);
+        if (t == null) return null;
+        return go.GetComponent(t) ?? go.AddComponent(t);
+    }
+
+    public static Type GameType(string name) =>
+        Type.GetType(name + ", Game") ?? Type.GetType(name + ", UnityStandIn") ?? Type.GetType("UnityEngine." + name + ", UnityStandIn");
+
+    public static void Set(Component c, string field, object value)
+    {
+        if (c == null) return;
+        var f = c.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+        f?.SetValue(c, value);
+    }
+
+    static void Activate()
+    {
+        foreach (var r in roots) if (r != null) r.SetActive(true);
+        roots.Clear();
+    }
+
+    static void Title()
+    {
+        Obj("UI Root/Intro/Skip");
+        Obj("UI Root/Camera", "Camera");
+        Obj("PopupManager", "PopupManager");
+        var title = Obj("TitleManager", "PopupTitle");
+        var logo = Add(Obj("TitleManager/logoPanel"), "Logo");
+        Set(logo, "popupTitle", title.GetComponent(GameType("PopupTitle") ?? typeof(Transform)));
+        Activate();
+    }
+}

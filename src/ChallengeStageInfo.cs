@@ -1,0 +1,6 @@
+public class ChallengeStageInfo
+{
+	public int eventTplId;
+	public int stage;
+	public int score;
+}

@@ -1,0 +1,5 @@
+public class EventSpecialGacha
+{
+	public int rmnTime;
+	public long packetTime;
+}

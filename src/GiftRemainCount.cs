@@ -1,0 +1,5 @@
+public class GiftRemainCount
+{
+	public long mailId;
+	public int rmnCount;
+}

@@ -1,0 +1,5 @@
+public class GuestInfo
+{
+	public long userId;
+	public int trType;
+}

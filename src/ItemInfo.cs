@@ -1,0 +1,5 @@
+public class ItemInfo
+{
+	public string itemCode;
+	public int itemAmount;
+}

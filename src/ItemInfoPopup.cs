@@ -1,0 +1,6 @@
+public class ItemInfoPopup
+{
+	public string itemCode;
+	public int itemAmount;
+	public int useFlag;
+}

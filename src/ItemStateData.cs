@@ -1,0 +1,5 @@
+public class ItemStateData
+{
+	public string itemCode;
+	public int itemAmount;
+}

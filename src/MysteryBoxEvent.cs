@@ -1,0 +1,6 @@
+public class MysteryBoxEvent
+{
+	public int boxGrade;
+	public int key;
+	public long rmnTime;
+}

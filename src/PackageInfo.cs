@@ -1,0 +1,6 @@
+public class PackageInfo
+{
+	public string packageType;
+	public string[] characters;
+	public long rmnTime;
+}

@@ -1,0 +1,5 @@
+public class SNSFriendInfo
+{
+	public string snsId;
+	public int userType;
+}

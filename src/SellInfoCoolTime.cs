@@ -1,0 +1,6 @@
+public class SellInfoCoolTime
+{
+	public string productCode;
+	public int limitCooltime;
+	public long packetTime;
+}

@@ -1,0 +1,5 @@
+public class SkillReward
+{
+	public string itemCode;
+	public int itemCount;
+}

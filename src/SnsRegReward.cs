@@ -1,0 +1,6 @@
+public class SnsRegReward
+{
+	public string rewardType;
+	public string rewardCode;
+	public int rewardCount;
+}

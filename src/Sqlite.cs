@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using Microsoft.Data.Sqlite;
+
+/// <summary>
+/// One open SQLite database file. OpenSqlite takes a "URI=file:path" string. Queries are plain SQL
+/// text; ExecuteQuery hands the rows back as a QueryResult.
+/// </summary>
+public class Sqlite
+{
+	private SqliteConnection connection;
+
+	public void OpenSqlite(string path)
+	{
+		// No pooling, so CloseSqlite really releases the file and it can be deleted.
+		connection = new SqliteConnection("Data Source=" + path.Replace("URI=file:", "") + ";Pooling=False");
+		connection.Open();
+	}
+
+	public void CloseSqlite()
+	{
+		connection.Close();
+	}
+
+	public QueryResult ExecuteQuery(string query)
+	{
+		SqliteCommand command = connection.CreateCommand();
+		command.CommandText = query;
+		return new QueryResult(command.ExecuteReader());
+	}
+
+	public void ExecuteNonQuery(string query)
+	{
+		using (SqliteCommand command = connection.CreateCommand())
+		{
+			command.CommandText = query;
+			command.ExecuteNonQuery();
+		}
+	}
+
+}

@@ -1,0 +1,7 @@
+public class StageFriendData
+{
+	public long userId;
+	public int userType;
+	public string snsId;
+	public string curCharCode;
+}

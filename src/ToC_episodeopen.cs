@@ -1,0 +1,9 @@
+public class ToS_episodeopen : ToS_UBase
+{
+}
+
+public class ToC_episodeopen : ToC_UBase
+{
+	public int maxEpisode;
+	public int maxStage;
+}

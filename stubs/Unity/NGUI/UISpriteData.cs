@@ -1,0 +1,6 @@
+// Stand-in for NGUI's UISpriteData: one sprite entry of an atlas.
+public class UISpriteData
+{
+	public string name;
+	public int x, y, width, height;
+}

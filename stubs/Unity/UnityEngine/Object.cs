@@ -1,0 +1,295 @@
+// Stand-in for Unity's object model: Object, Component, GameObject, Transform, RectTransform (hierarchy kept in memory).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+
+	public class Object
+	{
+		static int nextId;
+		internal int m_id = ++nextId;
+		internal static int NewId() => ++nextId;
+		internal string m_name = "";
+		internal bool m_destroyed, m_dying;
+		public virtual string name { get => m_name; set => m_name = value; }
+		public HideFlags hideFlags { get; set; }
+		public int GetInstanceID() => m_id;
+		public override string ToString() => name + " (" + GetType().Name + ")";
+		public override int GetHashCode() => m_id;
+		public override bool Equals(object o) => o is Object x ? this == x : o == null && !Alive(this);
+		static bool Alive(Object o) => o is not null && !o.m_destroyed;
+		public static bool operator ==(Object a, Object b) { bool x = Alive(a), y = Alive(b); return x && y ? ReferenceEquals(a, b) : x == y; }
+		public static bool operator !=(Object a, Object b) => !(a == b);
+		public static implicit operator bool(Object o) => Alive(o);
+
+		public static void Destroy(Object obj) => UnityHost.DestroyLater(obj, 0);
+		public static void Destroy(Object obj, float t) => UnityHost.DestroyLater(obj, t);
+		public static void DestroyImmediate(Object obj) => UnityHost.DestroyNow(obj);
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => UnityHost.DestroyNow(obj);
+		public static void DontDestroyOnLoad(Object target) { var go = target as GameObject ?? (target as Component)?.gameObject; if (go != null) go.m_keep = true; }
+		public static T Instantiate<T>(T original) where T : Object => (T)UnityHost.Clone(original, null, false, null, null);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)UnityHost.Clone(original, parent, false, null, null);
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)UnityHost.Clone(original, parent, worldPositionStays, null, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)UnityHost.Clone(original, null, false, position, rotation);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)UnityHost.Clone(original, parent, false, position, rotation);
+		public static Object Instantiate(Object original) => UnityHost.Clone(original, null, false, null, null);
+		public static Object Instantiate(Object original, Transform parent) => UnityHost.Clone(original, parent, false, null, null);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => UnityHost.Clone(original, null, false, position, rotation);
+		public static Object FindObjectOfType(Type type) { foreach (var o in UnityHost.FindAll(type, false)) return o; return null; }
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static Object[] FindObjectsOfType(Type type) => UnityHost.FindAll(type, false).ToArray();
+		public static T[] FindObjectsOfType<T>() where T : Object => UnityHost.FindAll(typeof(T), false).ConvertAll(o => (T)o).ToArray();
+	}
+
+	public class Component : Object
+	{
+		internal GameObject m_go;
+		public GameObject gameObject => m_go;
+		public Transform transform => m_go?.m_transform;
+		public override string name { get => m_go?.m_name; set { if (m_go != null) m_go.m_name = value; } }
+		public string tag { get => m_go.tag; set => m_go.tag = value; }
+		public bool CompareTag(string tag) => m_go.CompareTag(tag);
+		public T GetComponent<T>() => m_go.GetComponent<T>();
+		public Component GetComponent(Type type) => m_go.GetComponent(type);
+		public Component GetComponent(string type) => m_go.GetComponent(type);
+		public bool TryGetComponent<T>(out T component) => m_go.TryGetComponent(out component);
+		public T[] GetComponents<T>() => m_go.GetComponents<T>();
+		public Component[] GetComponents(Type type) => m_go.GetComponents(type);
+		public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
+		public T GetComponentInChildren<T>(bool includeInactive) => m_go.GetComponentInChildren<T>(includeInactive);
+		public Component GetComponentInChildren(Type type) => m_go.GetComponentInChildren(type);
+		public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>();
+		public T[] GetComponentsInChildren<T>(bool includeInactive) => m_go.GetComponentsInChildren<T>(includeInactive);
+		public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
+		public T[] GetComponentsInParent<T>() => m_go.GetComponentsInParent<T>();
+		public T[] GetComponentsInParent<T>(bool includeInactive) => m_go.GetComponentsInParent<T>(includeInactive);
+		public void SendMessage(string methodName) => m_go.SendMessage(methodName);
+		public void SendMessage(string methodName, object value) => m_go.SendMessage(methodName, value);
+		public void SendMessage(string methodName, SendMessageOptions options) => m_go.SendMessage(methodName, options);
+		public void SendMessage(string methodName, object value, SendMessageOptions options) => m_go.SendMessage(methodName, value, options);
+		public void BroadcastMessage(string methodName) => m_go.BroadcastMessage(methodName);
+		public void BroadcastMessage(string methodName, object parameter) => m_go.BroadcastMessage(methodName, parameter);
+		public void BroadcastMessage(string methodName, SendMessageOptions options) => m_go.BroadcastMessage(methodName, options);
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => m_go.BroadcastMessage(methodName, parameter, options);
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_go.SendMessageUpwards(methodName, value, options);
+	}
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_comps = new List<Component>();
+		internal Transform m_transform;
+		internal bool m_active = true, m_inScene, m_keep, m_blank;
+		internal int m_blankDepth;
+		string m_tag = "Untagged";
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, true) { }
+		public GameObject(string name, params Type[] components) : this(name, true) { foreach (var t in components) AddComponent(t); }
+		internal GameObject(string name, bool inScene, bool rect = false)
+		{
+			m_name = name;
+			m_inScene = inScene;
+			m_transform = rect ? new RectTransform() : new Transform();
+			m_transform.m_go = this;
+			m_comps.Add(m_transform);
+			UnityHost.Register(this);
+		}
+
+		public GameObject gameObject => this;
+		public Transform transform => m_transform;
+		public bool activeSelf => m_active;
+		public bool activeInHierarchy => !m_destroyed && m_active && (m_transform.m_parent != null ? m_transform.m_parent.m_go.activeInHierarchy : m_inScene);
+		public bool active { get => activeInHierarchy; set => SetActive(value); }
+		public int layer { get; set; }
+		public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
+		public bool isStatic { get; set; }
+		public UnityEngine.SceneManagement.Scene scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene();
+		public bool CompareTag(string tag) => m_tag == tag;
+		public void SetActive(bool value)
+		{
+			if (m_active == value) return;
+			m_active = value;
+			UnityHost.RefreshTree(this);
+		}
+
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+		public Component AddComponent(Type componentType) => UnityHost.AddComponent(this, componentType);
+		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+		public Component GetComponent(string type)
+		{
+			foreach (var c in m_comps) if (c.GetType().Name == type) return c;
+			return null;
+		}
+		public Component GetComponent(Type type)
+		{
+			foreach (var c in m_comps) if (type.IsInstanceOfType(c)) return c;
+			return m_blank ? UnityHost.BlankAdd(this, type) : null;
+		}
+		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+		public T[] GetComponents<T>() => m_comps.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
+		public Component[] GetComponents(Type type) => m_comps.FindAll(type.IsInstanceOfType).ToArray();
+		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+		public Component GetComponentInChildren(Type type, bool includeInactive = false)
+		{
+			var l = new List<Component>();
+			Collect(type, includeInactive, l, true);
+			if (l.Count > 0) return l[0];
+			return m_blank && (includeInactive || activeInHierarchy || !m_inScene) ? UnityHost.BlankAdd(this, type) : null;
+		}
+		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			var l = new List<Component>();
+			Collect(typeof(T), includeInactive, l, false);
+			return l.ConvertAll(c => (T)(object)c).ToArray();
+		}
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			var l = new List<Component>();
+			Collect(type, includeInactive, l, false);
+			return l.ToArray();
+		}
+		void Collect(Type type, bool includeInactive, List<Component> into, bool first)
+		{
+			if (!includeInactive && !activeInHierarchy && m_inScene) return;
+			foreach (var c in m_comps) if (type.IsInstanceOfType(c)) { into.Add(c); if (first) return; }
+			foreach (var t in m_transform.m_children.ToArray()) { t.m_go.Collect(type, includeInactive, into, first); if (first && into.Count > 0) return; }
+		}
+		public T GetComponentInParent<T>()
+		{
+			for (var t = m_transform; t != null; t = t.m_parent)
+				foreach (var c in t.m_go.m_comps) if (c is T x) return x;
+			return default;
+		}
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			var l = new List<T>();
+			for (var t = m_transform; t != null; t = t.m_parent)
+				if (includeInactive || t.m_go.activeInHierarchy || !m_inScene)
+					foreach (var c in t.m_go.m_comps) if (c is T x) l.Add(x);
+			return l.ToArray();
+		}
+
+		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			if (!UnityHost.SendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+		bool Broadcast(string m, object p)
+		{
+			if (!activeInHierarchy) return false;
+			bool any = UnityHost.SendMessage(this, m, p);
+			foreach (var t in m_transform.m_children.ToArray()) any |= t.m_go.Broadcast(m, p);
+			return any;
+		}
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			bool any = false;
+			for (var t = m_transform; t != null; t = t.m_parent) any |= UnityHost.SendMessage(t.m_go, methodName, value);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		public static GameObject Find(string name) => UnityHost.FindByPath(name);
+		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+		public static GameObject FindGameObjectWithTag(string tag) { foreach (var g in UnityHost.LiveObjects()) if (g.activeInHierarchy && g.m_tag == tag) return g; return null; }
+		public static GameObject[] FindGameObjectsWithTag(string tag) { var l = new List<GameObject>(); foreach (var g in UnityHost.LiveObjects()) if (g.activeInHierarchy && g.m_tag == tag) l.Add(g); return l.ToArray(); }
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform m_parent;
+		internal readonly List<Transform> m_children = new List<Transform>();
+		internal Vector3 m_pos, m_scale = Vector3.one;
+		internal Quaternion m_rot = Quaternion.identity;
+
+		public Vector3 localPosition { get => m_pos; set => m_pos = value; }
+		public Quaternion localRotation { get => m_rot; set => m_rot = value; }
+		public Vector3 localScale { get => m_scale; set => m_scale = value; }
+		public Vector3 localEulerAngles { get => m_rot.eulerAngles; set => m_rot = Quaternion.Euler(value); }
+		public Vector3 position { get => m_parent == null ? m_pos : m_parent.TransformPoint(m_pos); set => m_pos = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+		public Quaternion rotation { get => m_parent == null ? m_rot : m_parent.rotation * m_rot; set => m_rot = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+		public Vector3 lossyScale => m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
+		public Vector3 right => rotation * Vector3.right;
+		public Vector3 up => rotation * Vector3.up;
+		public Vector3 forward => rotation * Vector3.forward;
+		public Vector3 TransformPoint(Vector3 p) { var v = m_pos + m_rot * Vector3.Scale(m_scale, p); return m_parent == null ? v : m_parent.TransformPoint(v); }
+		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			if (m_parent != null) p = m_parent.InverseTransformPoint(p);
+			var v = Quaternion.Inverse(m_rot) * (p - m_pos);
+			return new Vector3(Div(v.x, m_scale.x), Div(v.y, m_scale.y), Div(v.z, m_scale.z));
+		}
+		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
+		public Vector3 TransformDirection(Vector3 d) => rotation * d;
+		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+		static float Div(float a, float b) => b == 0 ? 0 : a / b;
+		public void Rotate(Vector3 eulers) => m_rot = m_rot * Quaternion.Euler(eulers);
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+		public void Rotate(Vector3 axis, float angle) => m_rot = m_rot * Quaternion.AngleAxis(angle, axis);
+		public void Translate(Vector3 t) => position += rotation * t;
+		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
+
+		public Transform parent { get => m_parent; set => SetParent(value, true); }
+		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+		public int childCount => m_children.Count;
+		public Transform GetChild(int index) => m_children[index];
+		public void SetParent(Transform parent) => SetParent(parent, true);
+		public void SetParent(Transform parent, bool worldPositionStays) => UnityHost.Reparent(this, parent, worldPositionStays);
+		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
+		public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null, true); }
+		public Transform Find(string n)
+		{
+			var t = this;
+			foreach (var seg in n.Split('/'))
+			{
+				if (seg.Length == 0) continue;
+				var next = t.m_children.Find(c => c.m_go.m_name == seg);
+				if (next == null)
+				{
+					if (!t.m_go.m_blank) return null;
+					next = UnityHost.Blank(seg, t).transform;
+				}
+				t = next;
+			}
+			return t;
+		}
+		public Transform FindChild(string n) => Find(n);
+		public int GetSiblingIndex() => m_parent != null ? m_parent.m_children.IndexOf(this) : 0;
+		public void SetSiblingIndex(int index)
+		{
+			if (m_parent == null) return;
+			var l = m_parent.m_children;
+			l.Remove(this);
+			l.Insert(Math.Max(0, Math.Min(index, l.Count)), this);
+		}
+		public void SetAsFirstSibling() => SetSiblingIndex(0);
+		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+		public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
+	}
+
+	public class RectTransform : Transform
+	{
+		public Vector2 anchoredPosition, sizeDelta, anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f);
+		public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+	}
+}
