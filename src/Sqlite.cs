@@ -12,7 +12,10 @@ public class Sqlite
 	public void OpenSqlite(string path)
 	{
 		// No pooling, so CloseSqlite really releases the file and it can be deleted.
-		connection = new SqliteConnection("Data Source=" + path.Replace("URI=file:", "") + ";Pooling=False");
+		SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
+		builder.DataSource = path.Replace("URI=file:", "");
+		builder.Pooling = false;
+		connection = new SqliteConnection(builder.ToString());
 		connection.Open();
 	}
 

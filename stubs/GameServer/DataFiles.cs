@@ -17,11 +17,15 @@ namespace GameServer
 		readonly Dictionary<string, DateTime> built = new Dictionary<string, DateTime>();
 		Dictionary<string, string> files = new Dictionary<string, string>(); // served path -> file on disk
 		readonly object gate = new object();
+		readonly string serverDb;   // the server's own tables (ServerData.sql), not served
 
 		public DataFiles(string dir)
 		{
 			Dir = Path.GetFullPath(dir);
 			Directory.CreateDirectory(dbDir);
+			serverDb = Path.Combine(dbDir, "Server.db");
+			using (var r = new StreamReader(typeof(DataFiles).Assembly.GetManifestResourceStream("ServerData.sql")))
+				Exec(serverDb, r.ReadToEnd());
 			Scan();
 		}
 
@@ -71,16 +75,19 @@ namespace GameServer
 			DateTime t = File.GetLastWriteTimeUtc(sqlFile);
 			if (built.TryGetValue(db, out var old) && old == t && File.Exists(db)) return db;
 			Directory.CreateDirectory(Path.GetDirectoryName(db));
-			if (File.Exists(db)) File.Delete(db);
-			using (var c = new SqliteConnection("Data Source=" + db + ";Pooling=False"))
-			{
-				c.Open();
-				using var cmd = c.CreateCommand();
-				cmd.CommandText = File.ReadAllText(sqlFile);
-				cmd.ExecuteNonQuery();
-			}
+			Exec(db, File.ReadAllText(sqlFile));
 			built[db] = t;
 			return db;
+		}
+
+		static void Exec(string db, string sql)
+		{
+			if (File.Exists(db)) File.Delete(db);
+			using var c = new SqliteConnection("Data Source=" + db + ";Pooling=False");
+			c.Open();
+			using var cmd = c.CreateCommand();
+			cmd.CommandText = sql;
+			cmd.ExecuteNonQuery();
 		}
 
 		public static string GitSha(byte[] bytes)
@@ -119,7 +126,7 @@ namespace GameServer
 		public List<Dictionary<string, object>> Rows(string dbSuffix, string sql, params object[] args)
 		{
 			var rows = new List<Dictionary<string, object>>();
-			string db = Db(dbSuffix);
+			string db = dbSuffix == "Server.db" ? serverDb : Db(dbSuffix);
 			if (db == null) return rows;
 			using var c = new SqliteConnection("Data Source=" + db + ";Mode=ReadOnly;Pooling=False");
 			c.Open();

@@ -11,6 +11,7 @@ namespace JsonFx.Json
 			MissingMemberHandling = MissingMemberHandling.Ignore,
 			NullValueHandling = NullValueHandling.Include,
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+			DateParseHandling = DateParseHandling.None,
 		};
 
 		public static T Deserialize<T>(string value)

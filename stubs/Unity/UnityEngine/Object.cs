@@ -104,7 +104,7 @@ namespace UnityEngine
 		public Transform transform => m_transform;
 		public bool activeSelf => m_active;
 		public bool activeInHierarchy => !m_destroyed && m_active && (m_transform.m_parent != null ? m_transform.m_parent.m_go.activeInHierarchy : m_inScene);
-		public bool active { get => activeInHierarchy; set => SetActive(value); }
+		internal bool activeLocal => m_active && (m_transform.m_parent == null || m_transform.m_parent.m_go.activeLocal);
 		public int layer { get; set; }
 		public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
 		public bool isStatic { get; set; }
@@ -140,7 +140,7 @@ namespace UnityEngine
 			var l = new List<Component>();
 			Collect(type, includeInactive, l, true);
 			if (l.Count > 0) return l[0];
-			return m_blank && (includeInactive || activeInHierarchy || !m_inScene) ? UnityHost.BlankAdd(this, type) : null;
+			return m_blank && (includeInactive || activeLocal) ? UnityHost.BlankAdd(this, type) : null;
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -157,7 +157,7 @@ namespace UnityEngine
 		}
 		void Collect(Type type, bool includeInactive, List<Component> into, bool first)
 		{
-			if (!includeInactive && !activeInHierarchy && m_inScene) return;
+			if (!includeInactive && !activeLocal) return;
 			foreach (var c in m_comps) if (type.IsInstanceOfType(c)) { into.Add(c); if (first) return; }
 			foreach (var t in m_transform.m_children.ToArray()) { t.m_go.Collect(type, includeInactive, into, first); if (first && into.Count > 0) return; }
 		}
@@ -171,7 +171,7 @@ namespace UnityEngine
 		{
 			var l = new List<T>();
 			for (var t = m_transform; t != null; t = t.m_parent)
-				if (includeInactive || t.m_go.activeInHierarchy || !m_inScene)
+				if (includeInactive || t.m_go.activeLocal)
 					foreach (var c in t.m_go.m_comps) if (c is T x) l.Add(x);
 			return l.ToArray();
 		}

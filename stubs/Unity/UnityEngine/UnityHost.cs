@@ -34,7 +34,7 @@ namespace UnityEngine
 		static string pendingScene;
 		static AsyncOperation pendingOp;
 		static int suspend;
-		class Inv { public MonoBehaviour mb; public string method; public double at; public float rate; public bool dead; }
+		class Inv { public MonoBehaviour mb; public string method; public double at; public float rate; public int frame; public bool dead; }
 
 		// ---- input ----
 		static readonly Queue<(Vector3 pos, bool down)> mouseQueue = new Queue<(Vector3, bool)>();
@@ -65,12 +65,44 @@ namespace UnityEngine
 			foreach (var mb in behaviours.ToArray()) if (Live(mb)) CallMethod(mb, "OnApplicationQuit", null, out _);
 			Application.RaiseQuitting();
 		}
+		public static bool IsBlank(GameObject g) => g != null && g.m_blank;
 		/// <summary>A placeholder object standing for part of a scene or prefab: its missing parts appear on first use.</summary>
 		public static GameObject Blank(string name, Transform parent = null)
 		{
 			var g = new GameObject(name, true) { m_blank = true };
 			if (parent != null) Reparent(g.m_transform, parent, false);
 			return g;
+		}
+
+		/// <summary>Runs after a blank prefab placeholder of this name (a path's last part) is made by Resources.Load or AssetBundle.LoadAsset, so the host can give it what its jobs read.</summary>
+		public static void RegisterPrefab(string name, Action<GameObject> setup) => prefabSetups[name] = setup;
+		static readonly Dictionary<string, Action<GameObject>> prefabSetups = new Dictionary<string, Action<GameObject>>();
+
+		/// <summary>Gives an array or List field of a component this length; missing object elements are blank children named field+index.</summary>
+		public static void SetLength(Component c, string field, int length)
+		{
+			FieldInfo f = null;
+			for (var t = c.GetType(); f == null && t != null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f == null) throw new ArgumentException(c.GetType().Name + " has no field " + field);
+			var ft = f.FieldType;
+			var et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+			var old = f.GetValue(c) as IList;
+			IList l = ft.IsArray ? Array.CreateInstance(et, length) : (IList)Activator.CreateInstance(ft);
+			for (int i = 0; i < length; i++)
+			{
+				object v = old != null && i < old.Count ? old[i] : null;
+				if (v == null || v is Object o && !o)
+				{
+					if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
+					{
+						var g = Blank(field + i, c.transform);
+						v = et == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(et) ? g.m_transform : (object)g.GetComponent(et);
+					}
+					else v = et == typeof(string) ? "" : et.IsValueType || et.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(et) : null;
+				}
+				if (ft.IsArray) l[i] = v; else l.Add(v);
+			}
+			f.SetValue(c, l);
 		}
 
 		public static void Frame()
@@ -105,8 +137,8 @@ namespace UnityEngine
 			foreach (var co in coroutines.ToArray())
 				if (!co.m_done && co.m_endOfFrame) Step(co);
 			coroutines.RemoveAll(c => c.m_done);
-			var due = destroyQueue.FindAll(d => d.at <= Time.m_time);
-			destroyQueue.RemoveAll(d => d.at <= Time.m_time);
+			var due = destroyQueue.FindAll(d => d.at <= Time.m_time + 1e-6);
+			destroyQueue.RemoveAll(d => d.at <= Time.m_time + 1e-6);
 			foreach (var d in due) DestroyNow(d.obj);
 		}
 
@@ -211,7 +243,7 @@ namespace UnityEngine
 			var l = new List<Object>();
 			foreach (var g in objects.ToArray())
 			{
-				if (g.m_destroyed || !(includeInactive ? g.m_inScene || Root(g).m_inScene : g.activeInHierarchy)) continue;
+				if (g.m_destroyed || !(includeInactive ? Root(g).m_inScene : g.activeInHierarchy)) continue;
 				if (type.IsInstanceOfType(g)) l.Add(g);
 				foreach (var c in g.m_comps) if (type.IsInstanceOfType(c)) l.Add(c);
 			}
@@ -441,7 +473,7 @@ namespace UnityEngine
 				int frame = Time.m_frame;
 				switch (top.Current)
 				{
-					case WaitForSeconds w: { double until = Time.m_time + w.m_seconds; co.m_wait = () => Time.m_time >= until; return; }
+					case WaitForSeconds w: { double until = Time.m_time + w.m_seconds; co.m_wait = () => Time.m_time + 1e-6 >= until; return; }
 					case WaitForEndOfFrame _: co.m_endOfFrame = true; return;
 					case Coroutine c: if (c.m_done) continue; co.m_wait = () => c.m_done; return;
 					case AsyncOperation op: co.m_wait = () => op.isDone; return;
@@ -453,7 +485,7 @@ namespace UnityEngine
 
 		// ---- Invoke ----
 		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate) =>
-			invokes.Add(new Inv { mb = mb, method = method, at = Time.m_time + time, rate = rate });
+			invokes.Add(new Inv { mb = mb, method = method, at = Time.m_time + time, rate = rate, frame = Time.m_frame });
 		internal static void CancelInvoke(MonoBehaviour mb, string method)
 		{
 			foreach (var i in invokes) if (i.mb == mb && (method == null || i.method == method)) i.dead = true;
@@ -464,7 +496,7 @@ namespace UnityEngine
 		{
 			foreach (var i in invokes.ToArray())
 			{
-				if (i.dead || i.at > Time.m_time) continue;
+				if (i.dead || i.at > Time.m_time + 1e-6 || i.frame >= Time.m_frame) continue;
 				if (!Live(i.mb)) { i.dead = true; continue; }
 				if (i.rate < 0) i.dead = true; else i.at = Math.Max(i.at + i.rate, Time.m_time + (i.rate > 0 ? 0 : 1e-9));
 				CallMethod(i.mb, i.method, null, out bool found);
@@ -634,7 +666,7 @@ namespace UnityEngine
 				{
 					// A reference to a type its own parents carry points back at them (as a child's link to its owner does), which also ends cycles.
 					Component up = null;
-					for (var t = go.m_transform; t != null && up == null; t = t.m_parent) up = t.m_go.m_comps.Find(ft.IsInstanceOfType);
+					for (var t = go.m_transform; t != null && up == null; t = t.m_parent) up = t.m_go.m_comps.Find(x => x != c && ft.IsInstanceOfType(x));
 					if (up != null) { f.SetValue(c, up); continue; }
 				}
 				var child = new GameObject(f.Name, true, rect) { m_blank = true, m_blankDepth = go.m_blankDepth + 1 };
@@ -684,7 +716,13 @@ namespace UnityEngine
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				var g = new GameObject(name, false) { m_blank = true };
-				if (type == typeof(GameObject)) { var t = GameType(name); if (t != null) AddComponent(g, t); return g; }
+				if (type == typeof(GameObject))
+				{
+					var t = GameType(name);
+					if (t != null) AddComponent(g, t);
+					if (prefabSetups.TryGetValue(name, out var setup)) setup(g);
+					return g;
+				}
 				return type == typeof(Transform) ? g.m_transform : g.GetComponent(type);
 			}
 			if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(256, 256) { name = name };
