@@ -26,6 +26,7 @@ INSERT INTO messagekey VALUES ('COIN_01_NM', '[KR] 1000 Coin', '1000 Coin', '[JP
 INSERT INTO messagekey VALUES ('COIN_02_NM', '[KR] 5500 Coin', '5500 Coin', '[JP] 5500 Coin', '[TW] 5500 Coin');
 INSERT INTO messagekey VALUES ('COIN_03_NM', '[KR] 12000 Coin', '12000 Coin', '[JP] 12000 Coin', '[TW] 12000 Coin');
 INSERT INTO messagekey VALUES ('COIN_DESC', '[KR] Coins.', 'Coins.', '[JP] Coins.', '[TW] Coins.');
+INSERT INTO messagekey VALUES ('COIN_NM', '[KR] Coins', 'Coins', '[JP] Coins', '[TW] Coins');
 INSERT INTO messagekey VALUES ('COM_CHIMMY', '[KR] Chimmy', 'Chimmy', '[JP] Chimmy', '[TW] Chimmy');
 INSERT INTO messagekey VALUES ('COM_COIN', '[KR] Coins', 'Coins', '[JP] Coins', '[TW] Coins');
 INSERT INTO messagekey VALUES ('COM_COOKY', '[KR] Cooky', 'Cooky', '[JP] Cooky', '[TW] Cooky');
@@ -176,6 +177,7 @@ INSERT INTO messagekey VALUES ('RUBY_02_NM', '[KR] 55 Ruby', '55 Ruby', '[JP] 55
 INSERT INTO messagekey VALUES ('RUBY_03_NM', '[KR] 120 Ruby', '120 Ruby', '[JP] 120 Ruby', '[TW] 120 Ruby');
 INSERT INTO messagekey VALUES ('RUBY_04_NM', '[KR] 260 Ruby', '260 Ruby', '[JP] 260 Ruby', '[TW] 260 Ruby');
 INSERT INTO messagekey VALUES ('RUBY_DESC', '[KR] Rubies.', 'Rubies.', '[JP] Rubies.', '[TW] Rubies.');
+INSERT INTO messagekey VALUES ('RUBY_NM', '[KR] Rubies', 'Rubies', '[JP] Rubies', '[TW] Rubies');
 INSERT INTO messagekey VALUES ('SCE_FRRANK_STR_01', '[KR] Friend ranking', 'Friend ranking', '[JP] Friend ranking', '[TW] Friend ranking');
 INSERT INTO messagekey VALUES ('SCE_FRRANK_STR_02', '[KR] Invite friends', 'Invite friends', '[JP] Invite friends', '[TW] Invite friends');
 INSERT INTO messagekey VALUES ('SCE_GACHACONF_STR_01', '[KR] Use a {0} for the {1}?', 'Use a {0} for the {1}?', '[JP] Use a {0} for the {1}?', '[TW] Use a {0} for the {1}?');
@@ -201,6 +203,8 @@ INSERT INTO messagekey VALUES ('SHOP_TWICE', '[KR] x2', 'x2', '[JP] x2', '[TW] x
 INSERT INTO messagekey VALUES ('START_ADD_BLOCK_HORIZON_DESC', '[KR] Horizontal bomb: {0} / {1}', 'Horizontal bomb: {0} / {1}', '[JP] Horizontal bomb: {0} / {1}', '[TW] Horizontal bomb: {0} / {1}');
 INSERT INTO messagekey VALUES ('START_ADD_BLOCK_VERTICAL_DESC', '[KR] Vertical bomb: {0} / {1}', 'Vertical bomb: {0} / {1}', '[JP] Vertical bomb: {0} / {1}', '[TW] Vertical bomb: {0} / {1}');
 INSERT INTO messagekey VALUES ('START_ADD_TURN_DESC', '[KR] Extra turns: {0} / {1}', 'Extra turns: {0} / {1}', '[JP] Extra turns: {0} / {1}', '[TW] Extra turns: {0} / {1}');
+INSERT INTO messagekey VALUES ('TICKET_CG_NM', '[KR] Coin gacha ticket', 'Coin gacha ticket', '[JP] Coin gacha ticket', '[TW] Coin gacha ticket');
+INSERT INTO messagekey VALUES ('TICKET_RG_NM', '[KR] Ruby gacha ticket', 'Ruby gacha ticket', '[JP] Ruby gacha ticket', '[TW] Ruby gacha ticket');
 INSERT INTO messagekey VALUES ('TIP_01', '[KR] Fill a whole line to clear it.', 'Fill a whole line to clear it.', '[JP] Fill a whole line to clear it.', '[TW] Fill a whole line to clear it.');
 INSERT INTO messagekey VALUES ('TIP_02', '[KR] Boosters help on hard stages.', 'Boosters help on hard stages.', '[JP] Boosters help on hard stages.', '[TW] Boosters help on hard stages.');
 INSERT INTO messagekey VALUES ('TIP_03', '[KR] Your buddy skill grows with each level.', 'Your buddy skill grows with each level.', '[JP] Your buddy skill grows with each level.', '[TW] Your buddy skill grows with each level.');

@@ -27,7 +27,7 @@ public class BottomRankItem : MonoBehaviour
     /// <summary>
     /// index is written first because the scroll handlers read it to find the next record.
     /// </summary>
-    public void Set_Rank( StageRankData data, int _index )
+    public void Set_Rank( StageRankData data, int _index = 0 )
     {
         index   = _index;
 

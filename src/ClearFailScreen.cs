@@ -152,7 +152,7 @@ public class ClearFailScreen : MonoBehaviour {
 
 		for(int i = 0; i< IngameDefines.ySize; i++) {
 			for(int j = 0; j < IngameDefines.xSize; j++) {
-				if (gm.board.cells[j,i].dolStat == OBJECT_TYPE.EMPTY) {
+				if (gm.board.cells[j,i].dolStat == EN_DSTAT.NONE) {
 					gm.board.cells[j,i].tile.showSpaceLayer(true);
 					gm.setFrontLayer(gm.board.cells[j,i].tile.transform.Find("spaceLayer").gameObject, true);
 				}
@@ -169,7 +169,7 @@ public class ClearFailScreen : MonoBehaviour {
 		GameManager gm = GameManager.instance;
 		for(int i = 0; i< IngameDefines.ySize; i++) {
 			for(int j = 0; j < IngameDefines.xSize; j++) {
-				if (gm.board.cells[j,i].dolStat == OBJECT_TYPE.EMPTY) {
+				if (gm.board.cells[j,i].dolStat == EN_DSTAT.NONE) {
 					gm.board.cells[j,i].tile.showSpaceLayer(false);
 					gm.setFrontLayer(gm.board.cells[j,i].tile.gameObject, false);
 				}

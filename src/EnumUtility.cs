@@ -1,8 +1,8 @@
 using UnityEngine;
 
-class EnumUtility
+static class EnumUtility
 {
-    public static bool isBombDol(EN_DOL dol)
+    public static bool isBombDol(this EN_DOL dol)
     {
         // Depends on enum order: bombs are the values strictly between NONE and ROW_V.
         return (EN_DOL.NONE < dol && dol < EN_DOL.ROW_V);
@@ -12,7 +12,7 @@ class EnumUtility
     /// Shapes in the same group count as the same colour, for example SG with DB, or O4 with O6 and
     /// U5. Any kind outside these groups never matches.
     /// </summary>
-    public static bool isEqualDolColor(EN_DOL _Dol, EN_DOL _selectDol)
+    public static bool isEqualDolColor(this EN_DOL _Dol, EN_DOL _selectDol)
     {
         switch (_selectDol)
         {

@@ -201,7 +201,7 @@ public class GOHelper
 
 	public static Spine.Unity.SkeletonAnimation InstantiateCharacter (
 		string character, Transform parent, Vector3 localPos, Vector3 localScale,
-		int sortingOrder, Spine.AnimationState.TrackEntryDelegate animCompleteDel) {
+		int sortingOrder, Spine.AnimationState.TrackEntryDelegate animCompleteDel = null) {
 		if(string.IsNullOrEmpty(character)) {
 			// An empty code falls back to the default character, and a failed load further down
 			// falls back to it as well.
@@ -247,7 +247,7 @@ public class GOHelper
 	// 로딩팝업에서 사용되는 캐릭터(OnDemand, Dependency 에 없는 에셋) 소환
 	public static Spine.Unity.SkeletonAnimation InstantiateCharacterForLoadingPopup (
 		string character, Transform parent, Vector3 localPos, Vector3 localScale,
-		int sortingOrder, Spine.AnimationState.TrackEntryDelegate animCompleteDel) 
+		int sortingOrder, Spine.AnimationState.TrackEntryDelegate animCompleteDel = null) 
 	{
 		if(string.IsNullOrEmpty(character)) {
 			character = "C_CH01_001";

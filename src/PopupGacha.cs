@@ -321,7 +321,7 @@ public class PopupGacha : MonoBehaviour
 			// A newFlag of 1 lights the character badge, the same check used after a purchase.
 			if (_data.newFlag == 1)
 			{
-				EpisodeManager.SetCharacterBadge(active: true);
+				EpisodeManager.SetCharacterBadge(true);
 			}
 			closeCallBack = _closeCallBack;
 			b_goIdleShow = false;
@@ -399,7 +399,7 @@ public class PopupGacha : MonoBehaviour
 		// The previous result character is destroyed before a new one is made, so only one result
 		// spine exists at a time.
 		spine_ResultChar = GOHelper.InstantiateCharacter(_data.charCode, obj_ResultUI.transform.parent, new Vector3(0f, -192f, 0f), new Vector3(1f, 1f, 1f), 3002, null);
-		currentVoice = GOHelper.setCharacterAnimation(spine_ResultChar, "CLEAR", loop: true, useCommonFirstAni: true);
+		currentVoice = GOHelper.setCharacterAnimation(spine_ResultChar, "CLEAR", loop: true, applySound: true);
 		txt_ResultScore.text = $"{PopupGameStart.computeSkillScoreBonus(_data):F1}%";
 		MasterData.instance.setSkillData(txt_ResultSkill, _data.charCode, _data.breakCount);
 		obj_ResultBtn.SetActive(false);
@@ -506,7 +506,7 @@ public class PopupGacha : MonoBehaviour
 		}
 		aniType = _type;
 		// The previous character voice is stopped before every stage change.
-		Singleton<SoundManager>.instance.StopSound(currentVoice, fadeOut: false);
+		Singleton<SoundManager>.instance.StopSound(currentVoice);
 		switch (aniType)
 		{
 		case GachaAnimationType.IDLE:
@@ -848,7 +848,7 @@ public class PopupGacha : MonoBehaviour
 		yield return new WaitForSeconds(0.5f);
 		aniType = GachaAnimationType.COIN;
 		PopupSystem popup_coin = Singleton<PopupManager>.instance.Open<PopupSystem>();
-		popup_coin.Init(SYSTEMPOPUP_TYPE.GACHA_REWARD_COIN, e_Act1: false, 0f, null, delegate
+		popup_coin.Init(SYSTEMPOPUP_TYPE.GACHA_REWARD_COIN, false, 0f, null, delegate
 		{
 			aniType = GachaAnimationType.END;
 		});
@@ -868,7 +868,7 @@ public class PopupGacha : MonoBehaviour
 		}
 		obj_ExpCha = GOHelper.InstantiateCharacter(data.charCode, obj_ChaMax.transform, obj_ChaPos.transform.localPosition, new Vector3(0.7f, 0.7f, 1f), 3010).gameObject;
 		SkeletonAnimation component = obj_ExpCha.GetComponent<SkeletonAnimation>();
-		currentVoice = GOHelper.setCharacterAnimation(component, "IDLE", loop: true, useCommonFirstAni: true);
+		currentVoice = GOHelper.setCharacterAnimation(component, "IDLE", loop: true, applySound: true);
 		obj_ChaMax.SetActive(true);
 		obj_Exp.SetActive(false);
 		obj_Break.SetActive(true);
@@ -913,7 +913,7 @@ public class PopupGacha : MonoBehaviour
 		}
 		obj_ExpCha = GOHelper.InstantiateCharacter(data.charCode, obj_ChaMax.transform, obj_ChaPos.transform.localPosition, new Vector3(0.7f, 0.7f, 1f), 3011).gameObject;
 		SkeletonAnimation component = obj_ExpCha.GetComponent<SkeletonAnimation>();
-		currentVoice = GOHelper.setCharacterAnimation(component, "IDLE", loop: true, useCommonFirstAni: true);
+		currentVoice = GOHelper.setCharacterAnimation(component, "IDLE", loop: true, applySound: true);
 		txt_GainExp.text = "+" + (data.exp - data.prevExp);
 		obj_LvUpScore.SetActive(false);
 		obj_ChaMax.SetActive(true);
@@ -938,7 +938,7 @@ public class PopupGacha : MonoBehaviour
 		txt_Lv.Format("COM_LV", prevLv + "/" + MasterData.instance.getMaxLv(data.tierNo, data.breakCount));
 		txt_Exp.text = $"{curVal:P0}";
 		pb_ExpGauge.value = MasterData.instance.getCurrentExpRatio(data.prevExp, data.tierNo);
-		Singleton<SoundManager>.instance.PlaySound("game_EXP", loopEnable: true);
+		Singleton<SoundManager>.instance.PlaySound("game_EXP", repeat: true);
 		// Each pass of this loop fills the gauge from curTime/targetTime toward 1. When it reaches
 		// 1, prevLv goes up by one and the gauge, value and time reset to 0. The loop repeats once
 		// per level gained; the level-up sounds and score labels update at each step.
@@ -1005,7 +1005,7 @@ public class PopupGacha : MonoBehaviour
 			}
 			yield return null;
 		}
-		Singleton<SoundManager>.instance.StopSound("game_EXP", fadeOut: false);
+		Singleton<SoundManager>.instance.StopSound("game_EXP");
 		obj_ExpGaugeMoveEffect.SetActive(false);
 		btn_ExpOk.gameObject.SetActive(true);
 		btn_ExpOKDisable.gameObject.SetActive(false);
@@ -1148,7 +1148,7 @@ public class PopupGacha : MonoBehaviour
 		if (GlobalDataManager.UserData.userCoinGachaTicket > 0)
 		{
 			PopupSystem popupOK = Singleton<PopupManager>.instance.Open<PopupSystem>();
-			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, e_Act1: false, 0f, null, delegate
+			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, false, 0f, null, delegate
 			{
 				RequestGettingGacha(4);
 			});
@@ -1162,7 +1162,7 @@ public class PopupGacha : MonoBehaviour
 		if (GlobalDataManager.UserData.userCoin < gachaPriceData.sellcount)
 		{
 			PopupSystem popup = Singleton<PopupManager>.instance.Open<PopupSystem>();
-			popup.Init(SYSTEMPOPUP_TYPE.INGAME_BUY_CASH, e_Act1: false, 0f, null, delegate
+			popup.Init(SYSTEMPOPUP_TYPE.INGAME_BUY_CASH, false, 0f, null, delegate
 			{
 				Singleton<PopupManager>.instance.panelUITop.GetComponent<PanelUITop>().SetPanelDepth(10100);
 				MasterData.instance.GetListSellData("COIN");
@@ -1186,7 +1186,7 @@ public class PopupGacha : MonoBehaviour
 			string arg = string.Format(MasterData.instance.getString("COM_PRODUCTNM_21"), gachaPriceData.sellcount);
 			string arg2 = MasterData.instance.getString("COM_GACHA_NG");
 			PopupSystem popupOK = Singleton<PopupManager>.instance.Open<PopupSystem>();
-			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, e_Act1: false, 0f, null, delegate
+			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, false, 0f, null, delegate
 			{
 				RequestGettingGacha(3);
 			});
@@ -1205,7 +1205,7 @@ public class PopupGacha : MonoBehaviour
 		if (GlobalDataManager.UserData.userGachaTicket > 0)
 		{
 			PopupSystem popupOK = Singleton<PopupManager>.instance.Open<PopupSystem>();
-			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, e_Act1: false, 0f, null, delegate
+			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, false, 0f, null, delegate
 			{
 				RequestGettingGacha(2);
 			});
@@ -1216,7 +1216,7 @@ public class PopupGacha : MonoBehaviour
 		if (GlobalDataManager.UserData.userRuby < gachaPriceData.sellcount)
 		{
 			PopupSystem popup = Singleton<PopupManager>.instance.Open<PopupSystem>();
-			popup.Init(SYSTEMPOPUP_TYPE.INGAME_BUY_CASH, e_Act1: false, 0f, null, delegate
+			popup.Init(SYSTEMPOPUP_TYPE.INGAME_BUY_CASH, false, 0f, null, delegate
 			{
 				Singleton<PopupManager>.instance.panelUITop.GetComponent<PanelUITop>().SetPanelDepth(10100);
 				MasterData.instance.GetListSellData("RUBY");
@@ -1240,7 +1240,7 @@ public class PopupGacha : MonoBehaviour
 			string arg = string.Format(MasterData.instance.getString("COM_PRODUCTNM_11"), gachaPriceData.sellcount);
 			string arg2 = MasterData.instance.getString("COM_GACHA_RG");
 			PopupSystem popupOK = Singleton<PopupManager>.instance.Open<PopupSystem>();
-			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, e_Act1: false, 0f, null, delegate
+			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, false, 0f, null, delegate
 			{
 				RequestGettingGacha(0);
 			});
@@ -1258,7 +1258,7 @@ public class PopupGacha : MonoBehaviour
 		if (GlobalDataManager.UserData.userRuby < gachaPriceData.sellcount)
 		{
 			PopupSystem popup = Singleton<PopupManager>.instance.Open<PopupSystem>();
-			popup.Init(SYSTEMPOPUP_TYPE.INGAME_BUY_CASH, e_Act1: false, 0f, null, delegate
+			popup.Init(SYSTEMPOPUP_TYPE.INGAME_BUY_CASH, false, 0f, null, delegate
 			{
 				Singleton<PopupManager>.instance.panelUITop.GetComponent<PanelUITop>().SetPanelDepth(10100);
 				MasterData.instance.GetListSellData("RUBY");
@@ -1282,7 +1282,7 @@ public class PopupGacha : MonoBehaviour
 			string arg = string.Format(MasterData.instance.getString("COM_PRODUCTNM_11"), gachaPriceData.sellcount);
 			string arg2 = MasterData.instance.getString("COM_GHCHA_SG");
 			PopupSystem popupOK = Singleton<PopupManager>.instance.Open<PopupSystem>();
-			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, e_Act1: false, 0f, null, delegate
+			popupOK.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK_CLOSE, false, 0f, null, delegate
 			{
 				RequestGettingGacha(1);
 			});
@@ -1409,7 +1409,7 @@ public class PopupGacha : MonoBehaviour
 
 	public void Clicked_BreakOk()
 	{
-		Singleton<SoundManager>.instance.StopSound(currentVoice, fadeOut: false);
+		Singleton<SoundManager>.instance.StopSound(currentVoice);
 		// During a coin-break view, OK closes the popup. Otherwise the experience animation plays
 		// next for the character just shown.
 		if (aniType == GachaAnimationType.BREAKCOIN)
@@ -1428,7 +1428,7 @@ public class PopupGacha : MonoBehaviour
 	/// </summary>
 	public void Clicked_ExpOk()
 	{
-		Singleton<SoundManager>.instance.StopSound(currentVoice, fadeOut: false);
+		Singleton<SoundManager>.instance.StopSound(currentVoice);
 		StartCoroutine(Cor_ClickedExpOk());
 	}
 
@@ -1485,7 +1485,7 @@ public class PopupGacha : MonoBehaviour
 				}
 				if (toC_gettinggacha.myBuddy[i].newFlag == 1)
 				{
-					EpisodeManager.SetCharacterBadge(active: true);
+					EpisodeManager.SetCharacterBadge(true);
 					break;
 				}
 			}

@@ -13,7 +13,7 @@ public class PopupGiftBox : MonoBehaviour {
 
 
 
-	public void initGiftBoxPopup(string type, int rewardCount, System.Action _onOkay, System.Action _onGiftBox) {
+	public void initGiftBoxPopup(string type, int rewardCount, System.Action _onOkay = null, System.Action _onGiftBox = null) {
 		this.onOkay   = _onOkay;
 		this.onGiftBox = _onGiftBox;
 

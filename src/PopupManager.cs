@@ -148,15 +148,15 @@ public class PopupManager : Singleton< PopupManager >
 				case SYSTEMPOPUP_TYPE.SYSTEM_OK:
 				case SYSTEMPOPUP_TYPE.GACHA_REWARD_COIN:
 					if( popupSystem.onClickedOk != null )
-						popupSystem.onClickedOk(topPopup);					
+						popupSystem.onClickedOk.Invoke(topPopup);					
 					break;
 				default:
 					if( popupSystem.onClickedClose != null )
-						popupSystem.onClickedClose(topPopup);
+						popupSystem.onClickedClose.Invoke(topPopup);
 					else
 					{
 						if( popupSystem.onClickedOk != null )
-							popupSystem.onClickedOk(topPopup);
+							popupSystem.onClickedOk.Invoke(topPopup);
 					}
 					break;
 				}
@@ -604,20 +604,20 @@ public class PopupManager : Singleton< PopupManager >
 	{
 	}
 		
-	public void showTopPanel(bool show)
+	public void showTopPanel(bool active = true)
 	{
-		panelUITop.gameObject.SetActive(show);
+		panelUITop.gameObject.SetActive(active);
 		panelUITop.showCoin(true);
 		panelUITop.showHeart(true);
 		panelUITop.showRuby(true);
-		if(show)
+		if(active)
 			panelUITop.SetTopUI();
 	}
 
 
 
 	//=====================================================================================
-	public void	enableFrontGuard( bool enable )
+	public void	enableFrontGuard( bool enable = true )
 	{
 		if( enable == true )		
 			++frontGuardCount ;	

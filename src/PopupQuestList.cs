@@ -33,9 +33,9 @@ public class PopupQuestList : MonoBehaviour {
 	System.Action closeCallBack;
 
 	/// <summary>
-	/// Opens a fresh popup once the server answers; paging calls this with no close action.
+	/// Opens the popup once the server answers; paging passes the current close action on.
 	/// </summary>
-	public static void sendEpisodeQuest (int episodeNum, System.Action closeAction)
+	public static void sendEpisodeQuest (int episodeNum, System.Action closeAction = null)
 	{
 		ToS_episodequest req = new ToS_episodequest();
 		req.episode = episodeNum;
@@ -200,7 +200,7 @@ public class PopupQuestList : MonoBehaviour {
 		}
 
 		--currentEpisodeIdx;
-		sendEpisodeQuest (currentEpisodeIdx, null);
+		sendEpisodeQuest (currentEpisodeIdx, closeCallBack);
 	}
 
 	public void Clicked_Right() {
@@ -209,7 +209,7 @@ public class PopupQuestList : MonoBehaviour {
 		}
 		
 		++currentEpisodeIdx;
-		sendEpisodeQuest (currentEpisodeIdx, null);
+		sendEpisodeQuest (currentEpisodeIdx, closeCallBack);
 	}
 	
 	public void onReceiveBtn()

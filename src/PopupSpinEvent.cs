@@ -270,7 +270,7 @@ public class PopupSpinEvent : MonoBehaviour
 
 	public void playRoulette()
 	{
-		Singleton<SoundManager>.instance.PlaySound("event_spin_roulette_start", loop: false, 0.3f);
+		Singleton<SoundManager>.instance.PlaySound("event_spin_roulette_start", repeat: false, 0.3f);
 		spinAnimator.Play("Spinevent_anima_start", 0, 0f);
 	}
 
@@ -278,7 +278,7 @@ public class PopupSpinEvent : MonoBehaviour
 	{
 		disableAction = false;
 		Singleton<PopupManager>.instance.disableEscapeKey--;
-		PopupGiftBox popupGiftBox = Singleton<PopupManager>.instance.Open<PopupGiftBox>(baseCanvas: false);
+		PopupGiftBox popupGiftBox = Singleton<PopupManager>.instance.Open<PopupGiftBox>();
 		// Both callbacks refresh progress, restart the countdown and update the side button; only
 		// the second also closes this popup.
 		popupGiftBox.initGiftBoxPopup(result.resultCode, result.resultCount, delegate
@@ -376,7 +376,7 @@ public class PopupSpinEvent : MonoBehaviour
 				ToC_logineventreward tOC_logineventreward = _res as ToC_logineventreward;
 				refreshPanels(tOC_logineventreward.cooltime, tOC_logineventreward.rmnTime);
 				setupEventReward(tOC_logineventreward.eventProc);
-				PopupSystem popupSystem = Singleton<PopupManager>.instance.Open<PopupSystem>(baseCanvas: false);
+				PopupSystem popupSystem = Singleton<PopupManager>.instance.Open<PopupSystem>();
 				popupSystem.Init(SYSTEMPOPUP_TYPE.SYSTEM_OK);
 				string str = MasterData.instance.getString("COM_TICKET_RG");
 				// The alert always names the roulette ticket as the bonus reward.

@@ -162,7 +162,7 @@ public class ResourceManager : Singleton<ResourceManager>
 		return result;
 	}
 
-	public void LoadAsyncAB(string bundleName, string assetName, bool piece, System.Action<UnityEngine.Object> onLoadComplete, System.Action onLoadError)
+	public void LoadAsyncAB(string bundleName, string assetName, bool piece, System.Action<UnityEngine.Object> onLoadComplete, System.Action onLoadError = null)
 	{
 		// The extension follows the high flag; callbacks come from AssetBundleData, and this
 		// method returns before loading finishes.
@@ -250,7 +250,7 @@ public class ResourceManager : Singleton<ResourceManager>
 	/// <summary>
 	/// Resources paths here are prefixed with "AssetBundle/", unlike LoadOnlyHighAsset.
 	/// </summary>
-	public T Load<T>(string bundleName, string assetName, bool piece) where T : UnityEngine.Object
+	public T Load<T>(string bundleName, string assetName, bool piece = false) where T : UnityEngine.Object
 	{
 		T result = null;
 		if (BTBuildHelper.b_UsingLocalAsset)

@@ -80,7 +80,7 @@ public class SelectBuyItemUI : MonoBehaviour
 				PopupSystem popup_coinbuy = Singleton<PopupManager>.instance.Open<PopupSystem>(false);
 				popup_coinbuy.Init(SYSTEMPOPUP_TYPE.INGAME_BUY_CASH, false, 0.0f, null, (obj) =>
 				{
-					List<SellData> list_sellData = MasterData.instance.GetListSellData("COIN");
+					MasterData.instance.GetListSellData("COIN");
 
 					Singleton<PopupManager>.instance.panelUITop.SetPanelDepth(10001);
 					PopupGoods popup_Goods = Singleton<PopupManager>.instance.Open<PopupGoods>(false);
@@ -98,7 +98,7 @@ public class SelectBuyItemUI : MonoBehaviour
 				PopupSystem popup_coinbuy = Singleton<PopupManager>.instance.Open<PopupSystem>(false);
 				popup_coinbuy.Init(SYSTEMPOPUP_TYPE.INGAME_BUY_CASH, false, 0.0f, null, (obj) =>
 				{
-					List<SellData> list_sellData = MasterData.instance.GetListSellData("RUBY");
+					MasterData.instance.GetListSellData("RUBY");
 
 					Singleton<PopupManager>.instance.panelUITop.SetPanelDepth(10001);
 					PopupGoods popup_Goods = Singleton<PopupManager>.instance.Open<PopupGoods>(false);

@@ -40,4 +40,14 @@ public class Sqlite
 		}
 	}
 
+	// MasterData reads its tables through these instance calls; SqliteHelper does the work.
+	public List<T> GetTableToList<T>(string tablename) where T : new()
+	{
+		return SqliteHelper.GetTableToList<T>(this, tablename);
+	}
+
+	public Dictionary<T1, T2> GetTableToDictionary<T1, T2>(string tablename, string keyColumnName) where T2 : new()
+	{
+		return SqliteHelper.GetTableToDictionary<T1, T2>(this, tablename, keyColumnName);
+	}
 }

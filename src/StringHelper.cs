@@ -6,7 +6,7 @@ using System;
 /// <summary>
 /// String helper.
 /// </summary>
-public class StringHelper
+public static class StringHelper
 {
 
 	/// <summary>
@@ -14,7 +14,7 @@ public class StringHelper
 	/// </summary>
 	/// <returns>The monetary string.</returns>
 	/// <param name="targetNumber">Target number.</param>
-	public static string toMonetaryString(int targetNumber)
+	public static string toMonetaryString(this int targetNumber)
 	{
 		// Culture-dependent grouping, e.g. 1234567 gives "1,234,567" under en-US.
 		return string.Format("{0:N0}", targetNumber);

@@ -282,7 +282,7 @@ public class UIManager : Singleton<UIManager>
 		return sb.ToString();
 	}
 
-	public string StringArrayAdder(string[] strArray)
+	public string StringArrayAdder(params string[] strArray)
 	{
 		sb.Length = 0;
 		for (int i = 0; i < strArray.Length; i++)

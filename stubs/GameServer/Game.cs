@@ -80,7 +80,9 @@ namespace GameServer
 		string Start(string key, string dflt)
 		{
 			var r = data.Rows("PlayData.db", "SELECT startvalue FROM start_data WHERE startkey = $1", key);
-			return r.Count > 0 && r[0]["startvalue"] != null ? Convert.ToString(r[0]["startvalue"]) : dflt;
+			if (r.Count > 0 && r[0]["startvalue"] != null) return Convert.ToString(r[0]["startvalue"]);
+			r = data.Rows("Server.db", "SELECT value FROM settings WHERE key = $1", key);
+			return r.Count > 0 && r[0]["value"] != null ? Convert.ToString(r[0]["value"]) : dflt;
 		}
 		int StartInt(string key, int dflt) => int.TryParse(Start(key, null), out int v) ? v : dflt;
 		int HeartMax => StartInt("heart_max", 5);

@@ -14,13 +14,11 @@ namespace GameServer
 			var u = new User { userId = ++nextId, gameId = nextId + 100000, mid = Guid.NewGuid().ToString("N"), createdAt = Now, heartAt = Now };
 			u.name = "Guest" + u.userId;
 			u.hearts = HeartMax;
-			u.freeCoin = StartInt("start_coin", 1000); u.freeRuby = StartInt("start_ruby", 10);
-			foreach (var it in ItemCodes()) u.items[it] = StartInt("start_item", 3);
+			u.freeCoin = StartInt("start_coin", 0); u.freeRuby = StartInt("start_ruby", 0);
+			foreach (var it in ItemCodes()) u.items[it] = StartInt("start_item", 0);
 			users.Add(u);
-			Mail(u, 1, 1, "RUBY", 10, "MAIL_WELCOME"); Mail(u, 1, 3, "COIN", 500, "MAIL_WELCOME");
-			Mail(u, 1, 2, "HEART", 1, "MAIL_WELCOME"); Mail(u, 1, 4, "TICKET_RG", 1, "MAIL_WELCOME");
-			var item = ItemCodes().FirstOrDefault(c => c.StartsWith("IT_"));
-			if (item != null) Mail(u, 1, 5, item, 1, "MAIL_WELCOME");
+			foreach (var m in data.Rows("Server.db", "SELECT * FROM welcome_mail"))
+				Mail(u, 1, Int(m, "attachtype"), S(m, "attachcode"), Int(m, "attachcount"), S(m, "messagekey"));
 			return u;
 		}
 
@@ -82,7 +80,7 @@ namespace GameServer
 			return new ToC_snsusercheck { existFlag = o != null ? 1 : 0, maxEpisode = o?.maxEpisode ?? u.maxEpisode, maxStage = o?.maxStage ?? u.maxStage };
 		}
 
-		object h_heartbeat(User u, JObject d) => new { };
+		object h_heartbeat(User u, JObject d) => new ToC_heartbeat();
 
 		object h_prologend(User u, JObject d)
 		{
@@ -93,7 +91,7 @@ namespace GameServer
 				var first = Chars().Where(c => Int(c, "active") == 1).OrderBy(c => Int(c, "tier")).Select(c => (string)c["charcode"]).FirstOrDefault();
 				if (first != null) got = GiveChar(u, first);
 			}
-			return new { myBuddy = got ?? (u.curChar != null ? CharData(u, u.chars[u.curChar]) : null) };
+			return new ToC_prologend { myBuddy = got ?? MyBuddy(u) };
 		}
 
 		// ---- lobby ----
@@ -167,8 +165,9 @@ namespace GameServer
 
 		List<ItemInfoPopup> ItemsPopup(User u)
 		{
-			int shown = 0;
-			return ItemCodes().Select(c => new ItemInfoPopup { itemCode = c, itemAmount = u.items.TryGetValue(c, out int n) ? n : 0, useFlag = c.StartsWith("BS") || shown++ < 4 ? 1 : 0 }).ToList();
+			var open = data.Rows("Server.db", "SELECT itemcode FROM item_unlock WHERE stage <= $1 ORDER BY rowid", u.maxStage).Select(r => S(r, "itemcode")).ToList();
+			open = open.Where(c => !c.StartsWith("IT")).Concat(open.Where(c => c.StartsWith("IT")).Take(4)).ToList();
+			return ItemCodes().Select(c => new ItemInfoPopup { itemCode = c, itemAmount = u.items.TryGetValue(c, out int n) ? n : 0, useFlag = open.Contains(c) ? 1 : 0 }).ToList();
 		}
 
 		object h_stageinfo(User u, JObject d)
@@ -233,7 +232,10 @@ namespace GameServer
 		{
 			var q = d.ToObject<ToS_stageresult>();
 			var r = new ToC_stageresult { score = q.score };
-			foreach (var t in q.tutorial ?? new List<int>()) u.tutorialsDone.Add(t);
+			foreach (var t in q.tutorial ?? new List<int>())
+				if (u.tutorialsDone.Add(t))
+					foreach (var tr in data.Rows("TutorialData.db", "SELECT * FROM tutorials WHERE tutornumber = $1 AND rewardcount > 0", t))
+						Grant(u, S(tr, "rewardtype"), S(tr, "rewardcode"), Int(tr, "rewardcount"));
 			if (q.acqCoin > 0) u.freeCoin += q.acqCoin;
 			if (q.acqHeart > 0) AddHearts(u, q.acqHeart);
 			if (q.missionFlag == 1 && q.stopFlag != 1 && q.stage >= 1 && q.stage <= u.maxStage)
@@ -268,25 +270,33 @@ namespace GameServer
 			return r;
 		}
 
+		object h_openallstage(User u, JObject d)
+		{
+			int star = Math.Clamp(d.ToObject<ToS_openallstage>().star, 1, 3), last = EpisodeCount * StagesPerEpisode;
+			for (int s = 1; s <= last; s++) { var v = u.stages.TryGetValue(s, out var o) ? o : (u.stages[s] = new int[2]); v[1] = Math.Max(v[1], star); }
+			u.maxEpisode = EpisodeCount; u.maxStage = last;
+			return new ToC_openallstage();
+		}
+
 		// ---- quests ----
+		/// <summary>The episode's quests: goals and rewards from the server's quest table, the stage from episode_quest.value2.</summary>
 		List<QuestData> Quests(User u, int ep)
 		{
 			var list = new List<QuestData>();
-			foreach (var row in data.Rows("QuestData.db", "SELECT * FROM episode_quest WHERE episode = $1 ORDER BY questid", ep))
+			foreach (var row in data.Rows("Server.db", "SELECT * FROM quest WHERE questid / 100 = $1 ORDER BY questid", ep))
 			{
-				int id = Int(row, "questid");
-				string type = Convert.ToString(row.GetValueOrDefault("questtype"));
-				int max = Math.Max(1, Int(row, "value1"));
-				int v2 = Int(row, "value2");
-				int first = (ep - 1) * StagesPerEpisode + 1, last = ep * StagesPerEpisode;
-				int cur = type == "CLEARSTAGE_NUM" ? (Stars(u, first + Math.Max(0, v2 - 1) % StagesPerEpisode) > 0 || Stars(u, v2) > 0 ? max : 0)
-					: type != null && type.Contains("STAR") ? Enumerable.Range(first, StagesPerEpisode).Sum(s => Stars(u, s))
-					: Enumerable.Range(first, StagesPerEpisode).Count(s => Stars(u, s) > 0);
+				int id = Int(row, "questid"), max = Math.Max(1, Int(row, "maxvalue"));
+				string type = S(row, "questtype");
+				int v2 = data.Rows("QuestData.db", "SELECT value2 FROM episode_quest WHERE questid = $1", id).Select(r => Int(r, "value2")).FirstOrDefault();
+				int first = (ep - 1) * StagesPerEpisode + 1;
+				var range = Enumerable.Range(first, StagesPerEpisode);
+				int cur = type == "CLEARSTAGE_NUM" ? (Stars(u, v2) > 0 ? max : 0)
+					: type != null && type.Contains("STAR") ? range.Sum(s => Stars(u, s)) : range.Count(s => Stars(u, s) > 0);
 				list.Add(new QuestData
 				{
 					questId = id, questType = type, curValue = Math.Min(cur, max), maxValue = max,
 					completeFlag = u.questsDone.Contains(id) ? 3 : cur >= max ? 1 : 0,
-					rewardType = Convert.ToString(row.GetValueOrDefault("rewardtype")), rewardCode = Convert.ToString(row.GetValueOrDefault("rewardcode")), rewardCount = Int(row, "rewardcount"),
+					rewardType = S(row, "rewardtype"), rewardCode = S(row, "rewardcode"), rewardCount = Int(row, "rewardcount"),
 				});
 			}
 			return list;

@@ -103,7 +103,7 @@ namespace GameServer
 
 		Mail Mail(User to, int mailType, int attachType, string code, int count, string key, User from = null)
 		{
-			var m = new Mail { id = ++nextId, mailType = mailType, attachType = attachType, attachCode = code, attachCount = count, messageKey = key, message = "", snsId = from?.snsId, userName = from?.name, expires = Now + 7 * 86400 };
+			var m = new Mail { id = ++nextId, mailType = mailType, attachType = attachType, attachCode = code, attachCount = count, messageKey = key, message = "", from = from?.userId ?? 0, snsId = from?.snsId, userName = from?.name, expires = Now + StartInt("mail_days", 7) * 86400 };
 			to.mail.Add(m);
 			return m;
 		}
@@ -130,7 +130,7 @@ namespace GameServer
 			got = null;
 			if (m.mailType == 6)
 			{
-				var asker = users.FirstOrDefault(x => x.snsId == m.snsId && m.snsId != null || x.name == m.userName);
+				var asker = users.FirstOrDefault(x => x.userId == m.from);
 				if (asker != null) Mail(asker, 5, 2, "HEART", 1, "MAIL_FRIEND_HEART", u);
 				u.mail.Remove(m); return 0;
 			}
@@ -171,18 +171,18 @@ namespace GameServer
 
 		object h_getordertoken(User u, JObject d)
 		{
-			string code = (string)d["productCode"];
+			string code = d.ToObject<ToS_getordertoken>().productCode;
 			if (Sell(code) == null) throw new Refuse(30016, "no such product");
 			string p = Guid.NewGuid().ToString("N"); u.payloads.Add(p);
-			return new { productCode = code, devPayload = p };
+			return new ToC_getordertoken { productCode = code, devPayload = p };
 		}
 
 		object h_getpackageordertoken(User u, JObject d)
 		{
-			string code = (string)d["productCode"];
+			string code = d.ToObject<ToS_getpackageordertoken>().productCode;
 			if (Package(code) == null) throw new Refuse(30016, "no such package");
 			string p = Guid.NewGuid().ToString("N"); u.payloads.Add(p);
-			return new { productCode = code, devPayload = p };
+			return new ToC_getpackageordertoken { productCode = code, devPayload = p };
 		}
 
 		void CheckReceipt(User u, JObject d)
@@ -210,7 +210,7 @@ namespace GameServer
 			else Grant(u, type, type, count);
 			if (Is(type, "HEART") && Is(priceType, "coin")) { cool = StartInt("heart_coin_cooltime", 3600); u.sellCoolUntil[q.productCode] = Now + cool; }
 			int shown = u.items.TryGetValue(type ?? "", out int have) ? have : count;
-			return new { product = new { productCode = q.productCode, productType = type, count = shown, limitCooltime = cool } };
+			return new ToC_buyinggoods { product = new BT21Product { productCode = q.productCode, productType = type, count = shown, limitCooltime = cool } };
 		}
 
 		List<SellInfoCoolTime> SellCool(User u) => data.Rows("PlayData.db", "SELECT productcode FROM sell_data WHERE lower(producttype) = 'heart' AND lower(pricetype) = 'coin'")
@@ -218,53 +218,54 @@ namespace GameServer
 
 		// ---- packages ----
 		Dictionary<string, object> Package(string code) => data.Rows("PlayData.db", "SELECT * FROM package_data WHERE pg_code = $1", code).FirstOrDefault();
-		List<Dictionary<string, object>> OpenPackages(User u, string group) =>
-			data.Rows("PlayData.db", "SELECT * FROM package_data WHERE active = 1").Where(p => (group == null || Is(S(p, "pg_group"), group)) && !u.packagesBought.Contains(S(p, "pg_code"))).ToList();
-		long PackageLeft(User u) => Math.Max(0, u.createdAt + 7 * 86400 - Now);
+		static bool First(Dictionary<string, object> p) => (S(p, "pg_group") ?? "").Contains("FIRST");
+		List<Dictionary<string, object>> OpenPackages(User u) =>
+			data.Rows("PlayData.db", "SELECT * FROM package_data WHERE active = 1").Where(p => !u.packagesBought.Contains(S(p, "pg_code"))).ToList();
+		long PackageLeft(User u) => Math.Max(0, u.createdAt + StartInt("package_days", 7) * 86400 - Now);
 
 		List<PackageInfo> Packages(User u)
 		{
 			var list = new List<PackageInfo>();
-			if (OpenPackages(u, "FIRST").Count > 0) list.Add(new PackageInfo { packageType = "FIRST", rmnTime = PackageLeft(u) });
-			var chars = OpenPackages(u, null).Where(p => !Is(S(p, "pg_group"), "FIRST")).ToList();
+			if (OpenPackages(u).Any(First)) list.Add(new PackageInfo { packageType = "FIRST", rmnTime = PackageLeft(u) });
+			var chars = OpenPackages(u).Where(p => !First(p)).ToList();
 			if (chars.Count > 0) list.Add(new PackageInfo { packageType = "CHAR", characters = chars.Select(p => S(p, "producttype1")).ToArray(), rmnTime = PackageLeft(u) });
 			return list;
 		}
 
-		List<object> PackageScene(User u, string type) => OpenPackages(u, null).Where(p => Is(type, "FIRST") == Is(S(p, "pg_group"), "FIRST"))
-			.Select(p => (object)new { code = S(p, "pg_code"), group = S(p, "pg_group"), imgUrl = "", rmnTime = PackageLeft(u) }).ToList();
+		List<PackageSceneInfo> PackageScene(User u, bool first) => OpenPackages(u).Where(p => first == First(p))
+			.Select(p => new PackageSceneInfo { code = S(p, "pg_code"), group = S(p, "pg_group"), imgUrl = "", rmnTime = PackageLeft(u) }).ToList();
 
-		object h_packagescene(User u, JObject d) => new { packageInfo = PackageScene(u, (string)d["packageType"]) };
+		object h_packagescene(User u, JObject d) => new ToC_packagescene { packageInfo = PackageScene(u, Is(d.ToObject<ToS_packagescene>().packageType, "FIRST")) };
 
 		object h_buyingpackage(User u, JObject d)
 		{
-			string code = (string)d["productCode"];
+			string code = d.ToObject<ToS_buyingpackage>().productCode;
 			var p = Package(code) ?? throw new Refuse(30016, "no such package");
 			if (u.packagesBought.Contains(code)) throw new Refuse(30019, "package already bought");
 			CheckReceipt(u, d);
 			u.packagesBought.Add(code);
-			var parts = new List<object>();
+			var parts = new List<BT21Product>();
 			for (int i = 1; i <= 3; i++)
 			{
 				string t = S(p, "producttype" + i); int n = Int(p, "chargecount" + i);
 				if (string.IsNullOrEmpty(t)) continue;
 				if (Is(t, "RUBY")) u.chargedRuby += n; else Grant(u, t, t, n);
-				parts.Add(new { productCode = code, productType = t, count = n, limitCooltime = 0 });
+				parts.Add(new BT21Product { productCode = code, productType = t, count = n });
 			}
-			return new { components = parts, packageInfo = PackageScene(u, S(p, "pg_group")) };
+			return new ToC_buyingpackage { components = parts, packageInfo = PackageScene(u, First(p)) };
 		}
 
 		// ---- gacha ----
 		object h_gettinggacha(User u, JObject d)
 		{
-			int type = (int)(d["purchaseType"] ?? 0);
+			int type = d.ToObject<ToS_gettinggacha>().purchaseType;
 			string code = type == 1 ? "G_RUBY_02" : type >= 3 ? "G_COIN_01" : "G_RUBY_01";
 			if (type == 2) { if (u.gachaTicket <= 0) throw new Refuse(30020, "no gacha ticket"); u.gachaTicket--; }
 			else if (type == 4) { if (u.coinGachaTicket <= 0) throw new Refuse(30020, "no gacha ticket"); u.coinGachaTicket--; }
 			else Pay(u, GachaSellType(code) ?? (type == 3 ? "coin" : "ruby"), GachaPrice(code));
 			string got = DrawChar(code);
 			if (got == null) throw new Refuse(30021, "the gacha has no characters");
-			return new { myBuddy = new List<CharacterData> { GiveChar(u, got) } };
+			return new ToC_gettinggacha { myBuddy = new List<CharacterData> { GiveChar(u, got) } };
 		}
 
 		/// <summary>Weighted pick of the result type among the gacha's gacha_info_data rows, then a character of that type.</summary>
@@ -294,7 +295,7 @@ namespace GameServer
 				long last = u.setRewardAt.TryGetValue(id, out long t) ? t : 0;
 				list.Add(new CollectionData
 				{
-					setId = id, tierNo = Int(s, "tier"), characters = members, rwdState = full ? 1 : 0, rwdInterval = interval, rwdCount = Math.Max(1, Int(s, "seteffectvalue_2")),
+					setId = id, tierNo = Int(s, "tier"), characters = members, rwdState = full ? 1 : 0, rwdInterval = interval, rwdCount = Math.Max(1, Math.Max(Int(s, "seteffectvalue_1"), Int(s, "seteffectvalue_2"))),
 					skillCode = S(s, "skillcode"), rmnTime = full ? (int)Math.Max(0, last + interval - Now) : 0, updTime = Now,
 				});
 			}
@@ -334,7 +335,7 @@ namespace GameServer
 			{
 				if (s.rwdState != 1 || s.rmnTime > 0) throw new Refuse(30023, "set reward not ready");
 				string sc = s.skillCode ?? "";
-				Grant(u, null, sc.Length > 8 ? sc.Substring(8) : sc, s.rwdCount);
+				Grant(u, null, sc.Substring(sc.LastIndexOf('_') + 1), s.rwdCount);
 				u.setRewardAt[s.setId] = Now;
 				s.rmnTime = s.rwdInterval;
 				r.sets.Add(s);
@@ -383,15 +384,13 @@ namespace GameServer
 		}
 
 		// ---- roulette ----
-		string RouletteCode => data.Rows("GachaData.db", "SELECT DISTINCT gachacode FROM random_box_data").Select(r => S(r, "gachacode"))
-			.FirstOrDefault(c => c != null && (c.Contains("ROUL") || c.Contains("LOGIN") || c.Contains("SPIN")));
-		List<Dictionary<string, object>> Roulette() => RouletteCode == null ? new List<Dictionary<string, object>>() : data.Rows("GachaData.db", "SELECT * FROM random_box_data WHERE gachacode = $1", RouletteCode);
-		List<object> RouletteList() => Roulette().Select(r => (object)new { resultCode = S(r, "resultcode"), resultCount = Int(r, "resultcount"), icon = S(r, "resultcode") }).ToList();
+		List<Dictionary<string, object>> Roulette() => data.Rows("Server.db", "SELECT * FROM reward_box WHERE gachacode = 'ROULETTE' ORDER BY rowid");
+		List<Roulette> RouletteList() => Roulette().Select(r => new Roulette { resultCode = S(r, "resultcode"), resultCount = Int(r, "resultcount"), icon = S(r, "icon") }).ToList();
 		int RouletteMax => StartInt("roulette_max", 5);
-		object RouletteProc(User u) => new { procCount = Math.Min(u.rouletteCount, RouletteMax), max = RouletteMax, rewardType = "TICKET_RG", rewardCount = 1, completeFlag = u.rouletteRewarded };
+		EventProc RouletteProc(User u) => new EventProc { procCount = Math.Min(u.rouletteCount, RouletteMax), max = RouletteMax, rewardType = "TICKET_RG", rewardCount = 1, completeFlag = u.rouletteRewarded };
 		long RouletteCool(User u) => Math.Max(0, u.rouletteNext - Now);
 
-		object h_logineventscene(User u, JObject d) => new { cooltime = RouletteCool(u), rmnTime = DayLeft, roulette = RouletteList(), eventProc = RouletteProc(u) };
+		object h_logineventscene(User u, JObject d) => new ToC_logineventscene { cooltime = RouletteCool(u), rmnTime = DayLeft, roulette = RouletteList(), eventProc = RouletteProc(u) };
 
 		object h_logineventproc(User u, JObject d)
 		{
@@ -401,7 +400,7 @@ namespace GameServer
 			var hit = Pick(rows, r => Int(r, "constant"));
 			Grant(u, S(hit, "resulttype"), S(hit, "resultcode"), Int(hit, "resultcount"));
 			u.rouletteCount++; u.rouletteNext = Now + StartInt("roulette_cooltime", 3600);
-			return new { cooltime = RouletteCool(u), rmnTime = DayLeft, resultOfRoulette = rows.IndexOf(hit), eventProc = RouletteProc(u) };
+			return new ToC_logineventproc { cooltime = RouletteCool(u), rmnTime = DayLeft, resultOfRoulette = rows.IndexOf(hit), eventProc = RouletteProc(u) };
 		}
 
 		object h_logineventreward(User u, JObject d)
@@ -409,7 +408,7 @@ namespace GameServer
 			if (u.rouletteCount < RouletteMax || u.rouletteRewarded == 1) throw new Refuse(30026, "roulette reward not ready");
 			u.rouletteRewarded = 1;
 			Grant(u, "TICKET", "TICKET_RG", 1);
-			return new { cooltime = RouletteCool(u), rmnTime = DayLeft, eventProc = RouletteProc(u) };
+			return new ToC_logineventreward { cooltime = RouletteCool(u), rmnTime = DayLeft, eventProc = RouletteProc(u) };
 		}
 
 		// ---- mystery box ----
@@ -428,21 +427,22 @@ namespace GameServer
 			int need = GachaPrice(code);
 			if (u.boxKeys < need) throw new Refuse(30028, "not enough keys");
 			var rows = data.Rows("GachaData.db", "SELECT * FROM random_box_data WHERE gachacode = $1", code);
+			if (rows.Count == 0) rows = data.Rows("Server.db", "SELECT * FROM reward_box WHERE gachacode = $1", code);
 			var hit = Pick(rows, r => Int(r, "constant"));
 			u.boxKeys -= need; u.boxGrade++;
-			object reward = null;
+			BTBoxReward reward = null;
 			if (hit != null)
 			{
 				Grant(u, S(hit, "resulttype"), S(hit, "resultcode"), Int(hit, "resultcount"));
-				reward = new { gachaCode = code, resultType = S(hit, "resulttype"), resultCode = S(hit, "resultcode"), resultCount = Int(hit, "resultcount") };
+				reward = new BTBoxReward { gachaCode = code, resultType = S(hit, "resulttype"), resultCode = S(hit, "resultcode"), resultCount = Int(hit, "resultcount") };
 			}
-			return new { box = Box(u), reward };
+			return new ToC_btboxreward { box = Box(u), reward = reward };
 		}
 
 		// ---- stage-clear events ----
 		List<EventStageClearData> ClearEvents(User u)
 		{
-			var rows = data.Rows("PlayData.db", "SELECT * FROM stage_clear_event ORDER BY stage");
+			var rows = data.Rows("Server.db", "SELECT * FROM stage_clear_event ORDER BY stage");
 			return rows.Select(r => new EventStageClearData { stage = Int(r, "stage"), clearFlag = u.clearEventsDone.Contains(Int(r, "stage")) ? 1 : 0, rewardType = S(r, "rewardtype"), rewardCode = S(r, "rewardcode"), rewardCount = Int(r, "rewardcount") }).ToList();
 		}
 

@@ -11,7 +11,7 @@ namespace GameServer
 
 	public sealed class Mail
 	{
-		public long id; public int mailType, attachType, attachCount; public string attachCode, message, messageKey, snsId, userName; public long expires;
+		public long id, from; public int mailType, attachType, attachCount; public string attachCode, message, messageKey, snsId, userName; public long expires;
 	}
 
 	public sealed class User

@@ -5,7 +5,6 @@ public class UICamera : MonoBehaviour
 {
 	public class MouseOrTouch
 	{
-		public Vector2 pos;
 		public Vector2 delta;
 		public Vector2 totalDelta;
 		public GameObject pressed;
@@ -66,7 +65,7 @@ public class UICamera : MonoBehaviour
 		currentTouch = null;
 	}
 
-	// A press on go, a drag by delta (in screen pixels) and the release; a scroll view above go follows the drag.
+	// A press on go, a drag by delta (UI units) and the release; a scroll view above go follows the drag.
 	public static void Drag(GameObject go, Vector2 delta)
 	{
 		MouseOrTouch t = Begin(go);

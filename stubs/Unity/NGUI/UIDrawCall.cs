@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UIDrawCall: carries the material a widget would be drawn with; nothing is drawn.
 using UnityEngine;
 
+[System.Serializable]
 public class UIDrawCall
 {
 	Material mMaterial;

@@ -5,14 +5,12 @@ using UnityEngine;
 public class UILabel : UIWidget
 {
 	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
-	public enum Effect { None, Shadow, Outline, Outline8 }
 
 	public Font trueTypeFont;
 	public UIFont bitmapFont;
 	public int fontSize = 16;
 	public int spacingX, spacingY;
 	public float floatSpacingX, floatSpacingY;
-	public Effect effectStyle;
 	public Color effectColor = Color.black;
 	public Vector2 effectDistance = Vector2.one;
 	public Overflow overflowMethod = Overflow.ShrinkContent;

@@ -3,10 +3,9 @@ using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
 {
-	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+	public enum Movement { Horizontal, Vertical, Unrestricted }
 
 	public Movement movement = Movement.Horizontal;
-	public Vector2 customMovement = Vector2.right;
 	public bool restrictWithinPanel = true;
 	bool mPressed, mDragged, mStartKept;
 	Vector3 mStartPos;
@@ -54,7 +53,6 @@ public class UIScrollView : MonoBehaviour
 		Vector3 d = delta;
 		if (movement == Movement.Horizontal) d.y = 0f;
 		else if (movement == Movement.Vertical) d.x = 0f;
-		else if (movement == Movement.Custom) d = new Vector3(d.x * customMovement.x, d.y * customMovement.y, 0f);
 		MoveRelative(d);
 	}
 }

@@ -1,4 +1,5 @@
 // Stand-in for NGUI's UISpriteData: one sprite entry of an atlas.
+[System.Serializable]
 public class UISpriteData
 {
 	public string name;

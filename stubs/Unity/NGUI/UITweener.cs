@@ -4,12 +4,10 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
 	public enum Style { Once, Loop, PingPong }
 
 	public static UITweener current;
 
-	public Method method = Method.Linear;
 	public Style style = Style.Once;
 	public bool ignoreTimeScale = true;
 	public float delay;
@@ -65,11 +63,7 @@ public abstract class UITweener : MonoBehaviour
 
 	public void Sample(float factor, bool isFinished)
 	{
-		float v = Mathf.Clamp01(factor);
-		if (method == Method.EaseIn) v = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - v));
-		else if (method == Method.EaseOut) v = Mathf.Sin(0.5f * Mathf.PI * v);
-		else if (method == Method.EaseInOut) v = v - Mathf.Sin(2f * Mathf.PI * v) / (2f * Mathf.PI);
-		OnUpdate(v, isFinished);
+		OnUpdate(Mathf.Clamp01(factor), isFinished);
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);

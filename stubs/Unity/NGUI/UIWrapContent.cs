@@ -12,12 +12,12 @@ public class UIWrapContent : MonoBehaviour
 	public int maxIndex;
 	public OnInitializeItem onInitializeItem;
 
-	protected Transform mTrans;
-	protected UIPanel mPanel;
-	protected UIScrollView mScroll;
-	protected bool mHorizontal;
-	protected bool mFirstTime = true;
-	protected List<Transform> mChildren = new List<Transform>();
+	[System.NonSerialized] protected Transform mTrans;
+	[System.NonSerialized] protected UIPanel mPanel;
+	[System.NonSerialized] protected UIScrollView mScroll;
+	[System.NonSerialized] protected bool mHorizontal;
+	[System.NonSerialized] protected bool mFirstTime = true;
+	[System.NonSerialized] protected List<Transform> mChildren = new List<Transform>();
 
 	protected virtual void Start()
 	{

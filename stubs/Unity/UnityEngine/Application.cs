@@ -10,7 +10,6 @@ namespace UnityEngine
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Spanish = 34, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public enum KeyCode
 	{
@@ -25,9 +24,6 @@ namespace UnityEngine
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
-		public static event Action quitting;
-		internal static void RaiseQuitting() => quitting?.Invoke();
 		public static string persistentDataPath => Dir(UnityHost.DataPath);
 		public static string temporaryCachePath => Dir(Path.Combine(UnityHost.DataPath, "cache"));
 		public static string streamingAssetsPath => Path.Combine(UnityHost.DataPath, "StreamingAssets");
@@ -35,15 +31,9 @@ namespace UnityEngine
 		static string Dir(string p) { Directory.CreateDirectory(p); return p; }
 		public static bool isPlaying => true;
 		public static bool isEditor => false;
-		public static bool isMobilePlatform => true;
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static string version => Environment.GetEnvironmentVariable("UNITY_APP_VERSION") ?? "1.0.0";
-		public static string identifier => "com.game.puzzle";
-		public static string productName => "Puzzle";
-		public static string companyName => "Company";
-		public static string unityVersion => "2018.4.0f1";
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage => Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_LANGUAGE"), out SystemLanguage l) ? l : SystemLanguage.Korean;
 		public static void OpenURL(string url) { UnityHost.LastOpenedURL = url; Console.Out.WriteLine("[OpenURL] " + url); }
@@ -51,14 +41,12 @@ namespace UnityEngine
 		internal static void RaiseLog(string condition, string stack, LogType type)
 		{
 			logMessageReceived?.Invoke(condition, stack, type);
-			logMessageReceivedThreaded?.Invoke(condition, stack, type);
 		}
 	}
 
 	public static class Debug
 	{
 		[ThreadStatic] static bool inLog;
-		public static bool isDebugBuild => true;
 		static void Write(LogType type, object message, string stack)
 		{
 			string text = message?.ToString() ?? "Null";
@@ -88,9 +76,6 @@ namespace UnityEngine
 		public static void LogAssertion(object message) => Write(LogType.Assert, message, null);
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", Environment.StackTrace); }
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, Environment.StackTrace); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void Break() { }
 	}
 
 	public static class StackTraceUtility
@@ -105,14 +90,9 @@ namespace UnityEngine
 		internal static int m_frame;
 		public static float time => (float)m_time;
 		public static float deltaTime => m_delta;
-		public static float smoothDeltaTime => m_delta;
 		public static float unscaledTime => (float)m_unscaledTime;
 		public static float unscaledDeltaTime => m_unscaledDelta;
 		public static float realtimeSinceStartup => (float)m_real;
-		public static float timeSinceLevelLoad => (float)(m_time - UnityHost.LevelLoadTime);
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => (float)m_time;
-		public static float maximumDeltaTime { get; set; } = 0.333f;
 		public static int frameCount => m_frame;
 		public static float timeScale { get; set; } = 1;
 	}
@@ -121,25 +101,13 @@ namespace UnityEngine
 	{
 		public static int width => UnityHost.ScreenWidth;
 		public static int height => UnityHost.ScreenHeight;
-		public static float dpi => 320;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool fullScreen { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static void SetResolution(int width, int height, bool fullscreen) { UnityHost.ScreenWidth = width; UnityHost.ScreenHeight = height; }
 	}
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
 	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
 	public static class SystemInfo
 	{
 		public static int systemMemorySize => int.TryParse(Environment.GetEnvironmentVariable("UNITY_MEMORY_MB"), out int m) ? m : 3000;
-		public static int graphicsMemorySize => 512;
-		public static string deviceUniqueIdentifier => Environment.GetEnvironmentVariable("UNITY_DEVICE_ID") ?? "0123456789abcdef0123456789abcdef";
-		public static string deviceModel => "StandIn Phone";
-		public static string deviceName => "StandIn";
-		public static DeviceType deviceType => DeviceType.Handheld;
-		public static string operatingSystem => "Android OS 10 / API-29";
-		public static int processorCount => Environment.ProcessorCount;
 	}
 
 	public static class PlayerPrefs
@@ -197,27 +165,15 @@ namespace UnityEngine
 			if (index != 0 || !UnityHost.TouchActive) throw new ArgumentException("Index out of bounds.");
 			return UnityHost.CurrentTouch;
 		}
-		public static Touch[] touches => UnityHost.TouchActive ? new[] { UnityHost.CurrentTouch } : new Touch[0];
-		public static bool touchSupported => true;
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool GetKey(KeyCode key) => UnityHost.KeysHeld.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => UnityHost.KeysDown.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => UnityHost.KeysUp.Contains(key);
-		public static bool anyKey => UnityHost.KeysHeld.Count > 0 || UnityHost.MouseHeld;
-		public static bool anyKeyDown => UnityHost.KeysDown.Count > 0 || UnityHost.MouseDown;
-		public static float GetAxis(string axisName) => 0;
-		public static Vector3 acceleration => Vector3.zero;
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	public abstract class PropertyAttribute : Attribute { }
 	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	public class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-	public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-	public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
@@ -226,10 +182,4 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }

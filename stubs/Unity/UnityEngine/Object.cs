@@ -5,9 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public class Object
 	{
@@ -17,8 +15,6 @@ namespace UnityEngine
 		internal string m_name = "";
 		internal bool m_destroyed, m_dying;
 		public virtual string name { get => m_name; set => m_name = value; }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => m_id;
 		public override string ToString() => name + " (" + GetType().Name + ")";
 		public override int GetHashCode() => m_id;
 		public override bool Equals(object o) => o is Object x ? this == x : o == null && !Alive(this);
@@ -56,10 +52,7 @@ namespace UnityEngine
 		public bool CompareTag(string tag) => m_go.CompareTag(tag);
 		public T GetComponent<T>() => m_go.GetComponent<T>();
 		public Component GetComponent(Type type) => m_go.GetComponent(type);
-		public Component GetComponent(string type) => m_go.GetComponent(type);
-		public bool TryGetComponent<T>(out T component) => m_go.TryGetComponent(out component);
 		public T[] GetComponents<T>() => m_go.GetComponents<T>();
-		public Component[] GetComponents(Type type) => m_go.GetComponents(type);
 		public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
 		public T GetComponentInChildren<T>(bool includeInactive) => m_go.GetComponentInChildren<T>(includeInactive);
 		public Component GetComponentInChildren(Type type) => m_go.GetComponentInChildren(type);
@@ -76,7 +69,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object parameter) => m_go.BroadcastMessage(methodName, parameter);
 		public void BroadcastMessage(string methodName, SendMessageOptions options) => m_go.BroadcastMessage(methodName, options);
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => m_go.BroadcastMessage(methodName, parameter, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_go.SendMessageUpwards(methodName, value, options);
 	}
 
 	public sealed class GameObject : Object
@@ -89,7 +81,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) { foreach (var t in components) AddComponent(t); }
 		internal GameObject(string name, bool inScene, bool rect = false)
 		{
 			m_name = name;
@@ -107,8 +98,6 @@ namespace UnityEngine
 		internal bool activeLocal => m_active && (m_transform.m_parent == null || m_transform.m_parent.m_go.activeLocal);
 		public int layer { get; set; }
 		public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
-		public bool isStatic { get; set; }
-		public UnityEngine.SceneManagement.Scene scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene();
 		public bool CompareTag(string tag) => m_tag == tag;
 		public void SetActive(bool value)
 		{
@@ -120,19 +109,12 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type componentType) => UnityHost.AddComponent(this, componentType);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type)
-		{
-			foreach (var c in m_comps) if (c.GetType().Name == type) return c;
-			return null;
-		}
 		public Component GetComponent(Type type)
 		{
 			foreach (var c in m_comps) if (type.IsInstanceOfType(c)) return c;
 			return m_blank ? UnityHost.BlankAdd(this, type) : null;
 		}
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() => m_comps.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
-		public Component[] GetComponents(Type type) => m_comps.FindAll(type.IsInstanceOfType).ToArray();
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		public Component GetComponentInChildren(Type type, bool includeInactive = false)
@@ -199,17 +181,8 @@ namespace UnityEngine
 			foreach (var t in m_transform.m_children.ToArray()) any |= t.m_go.Broadcast(m, p);
 			return any;
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (var t = m_transform; t != null; t = t.m_parent) any |= UnityHost.SendMessage(t.m_go, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
 
 		public static GameObject Find(string name) => UnityHost.FindByPath(name);
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag) { foreach (var g in UnityHost.LiveObjects()) if (g.activeInHierarchy && g.m_tag == tag) return g; return null; }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { var l = new List<GameObject>(); foreach (var g in UnityHost.LiveObjects()) if (g.activeInHierarchy && g.m_tag == tag) l.Add(g); return l.ToArray(); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -222,32 +195,19 @@ namespace UnityEngine
 		public Vector3 localPosition { get => m_pos; set => m_pos = value; }
 		public Quaternion localRotation { get => m_rot; set => m_rot = value; }
 		public Vector3 localScale { get => m_scale; set => m_scale = value; }
-		public Vector3 localEulerAngles { get => m_rot.eulerAngles; set => m_rot = Quaternion.Euler(value); }
 		public Vector3 position { get => m_parent == null ? m_pos : m_parent.TransformPoint(m_pos); set => m_pos = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
 		public Quaternion rotation { get => m_parent == null ? m_rot : m_parent.rotation * m_rot; set => m_rot = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 TransformPoint(Vector3 p) { var v = m_pos + m_rot * Vector3.Scale(m_scale, p); return m_parent == null ? v : m_parent.TransformPoint(v); }
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (m_parent != null) p = m_parent.InverseTransformPoint(p);
 			var v = Quaternion.Inverse(m_rot) * (p - m_pos);
 			return new Vector3(Div(v.x, m_scale.x), Div(v.y, m_scale.y), Div(v.z, m_scale.z));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 		public void Rotate(Vector3 eulers) => m_rot = m_rot * Quaternion.Euler(eulers);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void Rotate(Vector3 axis, float angle) => m_rot = m_rot * Quaternion.AngleAxis(angle, axis);
-		public void Translate(Vector3 t) => position += rotation * t;
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
 		public Transform parent { get => m_parent; set => SetParent(value, true); }
 		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
@@ -273,23 +233,9 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string n) => Find(n);
-		public int GetSiblingIndex() => m_parent != null ? m_parent.m_children.IndexOf(this) : 0;
-		public void SetSiblingIndex(int index)
-		{
-			if (m_parent == null) return;
-			var l = m_parent.m_children;
-			l.Remove(this);
-			l.Insert(Math.Max(0, Math.Min(index, l.Count)), this);
-		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+		public void SetAsLastSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Add(this); } }
 		public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 	}
 
-	public class RectTransform : Transform
-	{
-		public Vector2 anchoredPosition, sizeDelta, anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f);
-		public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
-	}
+	public class RectTransform : Transform { }
 }

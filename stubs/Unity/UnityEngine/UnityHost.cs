@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static bool QuitRequested;
 		public static string LastOpenedURL;
 		public static string ActiveScene { get; private set; }
-		internal static double LevelLoadTime;
 		static int Env(string n, int d) => int.TryParse(Environment.GetEnvironmentVariable(n), out int v) ? v : d;
 
 		// ---- state ----
@@ -34,6 +33,7 @@ namespace UnityEngine
 		static string pendingScene;
 		static AsyncOperation pendingOp;
 		static int suspend;
+		static readonly List<Component> pendingFill = new List<Component>();
 		class Inv { public MonoBehaviour mb; public string method; public double at; public float rate; public int frame; public bool dead; }
 
 		// ---- input ----
@@ -59,11 +59,10 @@ namespace UnityEngine
 			foreach (var mb in behaviours.ToArray()) if (Live(mb)) CallMethod(mb, "OnApplicationFocus", !paused, out _);
 			foreach (var mb in behaviours.ToArray()) if (Live(mb)) CallMethod(mb, "OnApplicationPause", paused, out _);
 		}
-		/// <summary>Sends OnApplicationQuit to every MonoBehaviour (as the player does when it closes).</summary>
+		/// <summary>Sends OnApplicationQuit to every MonoBehaviour, as Unity does when the application closes.</summary>
 		public static void ApplicationQuit()
 		{
 			foreach (var mb in behaviours.ToArray()) if (Live(mb)) CallMethod(mb, "OnApplicationQuit", null, out _);
-			Application.RaiseQuitting();
 		}
 		public static bool IsBlank(GameObject g) => g != null && g.m_blank;
 		/// <summary>A placeholder object standing for part of a scene or prefab: its missing parts appear on first use.</summary>
@@ -105,8 +104,21 @@ namespace UnityEngine
 			f.SetValue(c, l);
 		}
 
+		/// <summary>Whether Frame waits for HTTP/file requests in flight (so a local server's answer comes within a frame when frames are not paced to the real clock).</summary>
+		public static bool WaitForRequests = true;
+		static readonly List<System.Threading.Tasks.Task> requests = new List<System.Threading.Tasks.Task>();
+		static bool realtime;
+		internal static void TrackRequest(System.Threading.Tasks.Task t) { lock (requests) requests.Add(t); }
+		static void AwaitRequests()
+		{
+			System.Threading.Tasks.Task[] l;
+			lock (requests) { requests.RemoveAll(t => t.IsCompleted); l = requests.ToArray(); }
+			if (l.Length > 0 && WaitForRequests && !realtime) System.Threading.Tasks.Task.WaitAll(l, TimeSpan.FromSeconds(30));
+		}
+
 		public static void Frame()
 		{
+			AwaitRequests();
 			float step = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 			Time.m_frame++;
 			Time.m_unscaledDelta = step;
@@ -122,7 +134,7 @@ namespace UnityEngine
 			}
 			var ops = nextFrameOps.ToArray();
 			nextFrameOps.Clear();
-			foreach (var op in ops) op.Finish();
+			foreach (var op in ops) Guard(op.Finish);
 
 			var snap = behaviours.ToArray();
 			foreach (var mb in snap)
@@ -153,13 +165,18 @@ namespace UnityEngine
 		public static void RunRealtime(float seconds)
 		{
 			double end = Time.m_unscaledTime + seconds - 1e-6;
-			do
+			realtime = true;
+			try
 			{
-				Frame();
-				double ahead = (Time.m_unscaledTime - anchorSim) - (clock.Elapsed.TotalSeconds - anchorReal);
-				if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
-				else if (ahead < -0.25) { anchorSim = Time.m_unscaledTime; anchorReal = clock.Elapsed.TotalSeconds; }
-			} while (Time.m_unscaledTime < end);
+				do
+				{
+					Frame();
+					double ahead = (Time.m_unscaledTime - anchorSim) - (clock.Elapsed.TotalSeconds - anchorReal);
+					if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
+					else if (ahead < -0.25) { anchorSim = Time.m_unscaledTime; anchorReal = clock.Elapsed.TotalSeconds; }
+				} while (Time.m_unscaledTime < end);
+			}
+			finally { realtime = false; }
 		}
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 		static double anchorSim, anchorReal;
@@ -167,9 +184,13 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears the clock, input, loads and caches; registered scenes stay.</summary>
 		public static void Reset()
 		{
-			foreach (var g in objects.ToArray()) if (!g.m_destroyed && g.m_transform.m_parent == null) DestroyGameObject(g);
-			objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrameOps.Clear(); resources.Clear();
-			pendingScene = null; pendingOp = null; ActiveScene = null; suspend = 0; LevelLoadTime = 0; anchorSim = 0; anchorReal = clock.Elapsed.TotalSeconds;
+			suspend = 0;
+			// OnDestroy handlers may make new objects (lazy singletons): sweep a few times, then drop the rest silently.
+			for (int pass = 0; pass < 4 && objects.Count > 0; pass++)
+				foreach (var g in objects.ToArray()) if (!g.m_destroyed && g.m_transform.m_parent == null) DestroyGameObject(g);
+			foreach (var g in objects) { g.m_destroyed = true; foreach (var c in g.m_comps) c.m_destroyed = true; }
+			objects.Clear(); pendingFill.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrameOps.Clear(); resources.Clear();
+			pendingScene = null; pendingOp = null; ActiveScene = null; suspend = 0; anchorSim = 0; anchorReal = clock.Elapsed.TotalSeconds;
 			Time.m_time = Time.m_unscaledTime = Time.m_real = 0; Time.m_delta = Time.m_unscaledDelta = 0; Time.m_frame = 0; Time.timeScale = 1;
 			Application.targetFrameRate = -1;
 			mouseQueue.Clear(); pendingKeys.Clear(); KeysHeld.Clear(); KeysDown.Clear(); KeysUp.Clear();
@@ -218,20 +239,31 @@ namespace UnityEngine
 			foreach (var g in objects.ToArray())
 				if (!g.m_destroyed && g.m_inScene && !g.m_keep && g.m_transform.m_parent == null) DestroyGameObject(g);
 			ActiveScene = name;
-			LevelLoadTime = Time.m_time;
 			if (!scenes.TryGetValue(name, out var build))
 				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
 			else
 			{
 				suspend++;
-				try { build(); }
+				try
+				{
+					build();
+					// Serialized references are filled once the whole scene exists, so they can point at what the builder made.
+					while (pendingFill.Count > 0)
+					{
+						var l = pendingFill.ToArray();
+						pendingFill.Clear();
+						foreach (var c in l) if (!c.m_destroyed) FillBlank(c);
+					}
+				}
 				catch (Exception e) { Debug.LogException(e); }
-				finally { suspend--; }
+				finally { suspend--; pendingFill.Clear(); }
 				foreach (var g in RootObjects) RefreshTree(g);
 			}
-			op?.Finish();
-			SceneManager.RaiseLoaded(old, SceneManager.GetActiveScene());
+			if (op != null) Guard(op.Finish);
+			Guard(() => SceneManager.RaiseLoaded(old, SceneManager.GetActiveScene()));
 		}
+
+		static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
 
 		// ---- objects ----
 		internal static void Register(GameObject g) => objects.Add(g);
@@ -297,7 +329,7 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { throw e.InnerException ?? e; }
 			c.m_go = go;
 			go.m_comps.Add(c);
-			if (go.m_blank) FillBlank(c);
+			if (go.m_blank) { if (suspend > 0) pendingFill.Add(c); else FillBlank(c); }
 			RefreshComponent(c);
 			return c;
 		}
@@ -565,12 +597,11 @@ namespace UnityEngine
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
 		{
 			var g = new GameObject(src.m_name, false, src.m_transform is RectTransform)
-			{ m_active = src.m_active, layer = src.layer, tag = src.tag, m_blank = src.m_blank, m_blankDepth = src.m_blankDepth, hideFlags = src.hideFlags };
+			{ m_active = src.m_active, layer = src.layer, tag = src.tag, m_blank = src.m_blank, m_blankDepth = src.m_blankDepth };
 			map[src] = g;
 			Transform st = src.m_transform, gt = g.m_transform;
 			map[st] = gt;
 			gt.m_pos = st.m_pos; gt.m_rot = st.m_rot; gt.m_scale = st.m_scale;
-			if (st is RectTransform sr && gt is RectTransform gr) { gr.anchoredPosition = sr.anchoredPosition; gr.sizeDelta = sr.sizeDelta; gr.anchorMin = sr.anchorMin; gr.anchorMax = sr.anchorMax; gr.pivot = sr.pivot; }
 			foreach (var c in src.m_comps)
 			{
 				if (c is Transform || c.m_destroyed) continue;
@@ -662,11 +693,15 @@ namespace UnityEngine
 				if (go.m_blankDepth >= MaxFillDepth || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) continue;
 				bool rect = ft == typeof(RectTransform);
 				if (ft.IsAbstract || typeof(Transform).IsAssignableFrom(ft) && ft != typeof(Transform) && !rect) continue;
-				if (typeof(MonoBehaviour).IsAssignableFrom(ft))
+				if (typeof(MonoBehaviour).IsAssignableFrom(ft) && !StandIn(ft))
 				{
-					// A reference to a type its own parents carry points back at them (as a child's link to its owner does), which also ends cycles.
+					// A game component the scene or prefab already holds is the one referred to: first up the parents (a child's link
+					// to its owner), then anywhere in the same tree, then anywhere in the scene. This also ends cycles.
 					Component up = null;
 					for (var t = go.m_transform; t != null && up == null; t = t.m_parent) up = t.m_go.m_comps.Find(x => x != c && ft.IsInstanceOfType(x));
+					var root = Root(go);
+					if (up == null) up = Array.Find(root.GetComponentsInChildren(ft, true), x => x != c);
+					if (up == null && root.m_inScene) up = (Component)FindAll(ft, true).Find(x => x != c);
 					if (up != null) { f.SetValue(c, up); continue; }
 				}
 				var child = new GameObject(f.Name, true, rect) { m_blank = true, m_blankDepth = go.m_blankDepth + 1 };

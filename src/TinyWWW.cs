@@ -1,0 +1,57 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Coroutines
+{
+	/// <summary>
+	/// One GET (http:// or file://) yielded from a coroutine; the callback gets a status (0 done, 1 timed out, 2 failed)
+	/// and the body. The reply is waited for frame by frame, so the callback runs on the frame loop.
+	/// </summary>
+	public static class TinyWWW
+	{
+		static readonly HttpClient http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+
+		public static IEnumerator getText(string url, int timeout, Action<int, string> callback)
+		{
+			return get(url, timeout, true, (status, bytes) => callback(status, bytes == null ? null : Encoding.UTF8.GetString(bytes)));
+		}
+
+		public static IEnumerator getBytes(string url, int timeout, Action<int, byte[]> callback)
+		{
+			return get(url, timeout, true, callback);
+		}
+
+		/// <summary>
+		/// With checkTime false the download is given as long as it takes.
+		/// </summary>
+		public static IEnumerator getBytes(string url, int timeout, bool checkTime, Action<int, byte[]> callback)
+		{
+			return get(url, timeout, checkTime, callback);
+		}
+
+		static IEnumerator get(string url, int timeout, bool checkTime, Action<int, byte[]> callback)
+		{
+			Task<byte[]> task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath)) : http.GetByteArrayAsync(url);
+			float until = Time.realtimeSinceStartup + timeout;
+			while (!task.IsCompleted)
+			{
+				if (checkTime && Time.realtimeSinceStartup > until)
+				{
+					callback(1, null);
+					yield break;
+				}
+				yield return null;
+			}
+			if (task.Status == TaskStatus.RanToCompletion)
+				callback(0, task.Result);
+			else
+				callback(2, null);
+		}
+	}
+}

@@ -1,0 +1,214 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Requests through NetworkManager: to the server stand-in (run as a process), and to small local sockets that
+/// never answer or answer garbage, for each ErrorReason.
+/// </summary>
+public class NetworkManagerTests : IDisposable
+{
+	static readonly object serverGate = new object();
+	static string serverUrl;
+	readonly string savedUrl = BTBuildHelper.gameServerUrl;
+
+	public NetworkManagerTests()
+	{
+		UnityHost.Reset();
+		GlobalDataManager.ClearUserData();
+	}
+
+	public void Dispose()
+	{
+		BTBuildHelper.gameServerUrl = savedUrl;
+		GlobalDataManager.ClearUserData();
+	}
+
+	static int FreePort()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	/// <summary>Starts stubs/GameServer once for these tests (its built dll, or dotnet run when it is not built).</summary>
+	static string Server()
+	{
+		lock (serverGate)
+		{
+			if (serverUrl != null)
+				return serverUrl;
+			string root = Path.GetDirectoryName(DataFolder.Path);
+			string config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
+			string dll = Path.Combine(root, "stubs", "GameServer", "bin", config, "net10.0", "GameServer.dll");
+			int port = FreePort();
+			var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = root };
+			if (File.Exists(dll))
+				psi.ArgumentList.Add(dll);
+			else
+				foreach (string a in new[] { "run", "--project", Path.Combine(root, "stubs", "GameServer"), "--" })
+					psi.ArgumentList.Add(a);
+			psi.ArgumentList.Add(port.ToString());
+			var process = Process.Start(psi);
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { process.Kill(); } catch (Exception) { } };
+			var ready = new ManualResetEventSlim();
+			process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening")) ready.Set(); };
+			process.BeginOutputReadLine();
+			Assert.True(ready.Wait(TimeSpan.FromSeconds(120)), "game server stand-in did not start");
+			serverUrl = "http://127.0.0.1:" + port + "/";
+			return serverUrl;
+		}
+	}
+
+	/// <summary>Runs frames paced to the real clock until done() or the limit.</summary>
+	static void RunUntil(Func<bool> done, float seconds = 20f)
+	{
+		var watch = Stopwatch.StartNew();
+		while (!done() && watch.Elapsed.TotalSeconds < seconds)
+			UnityHost.RunRealtime(0.02f);
+	}
+
+	/// <summary>Sends one packet and runs frames until its reply or its error arrives.</summary>
+	static (ToC_Base reply, NetworkManager.ErrorReason? reason, object errorData) Send(ToS_Base packet)
+	{
+		ToC_Base reply = null;
+		NetworkManager.ErrorReason? reason = null;
+		object errorData = null;
+		bool done = false;
+		NetworkManager.instance.onRequestError += (req, r, data, cb) => { if (req == packet) { reason = r; errorData = data; done = true; } };
+		NetworkManager.instance.sendPacket(packet, res => { reply = res; done = true; });
+		RunUntil(() => done);
+		Assert.True(done, "no reply and no error");
+		return (reply, reason, errorData);
+	}
+
+	[Fact]
+	public void GuestLoginThenLoungeFillsUserData()
+	{
+		BTBuildHelper.gameServerUrl = Server();
+		var login = Send(new ToS_guestlogin { mid = "", osType = 3, region = "KR", language = "EN" });
+		Assert.Null(login.reason);
+		var res = Assert.IsType<ToC_guestlogin>(login.reply);
+		Assert.False(string.IsNullOrEmpty(res.accessToken));
+		GlobalDataManager.UserData.userID = res.userId;
+		GlobalDataManager.UserData.accessToken = res.accessToken;
+		NetworkManager.instance.hmac = Convert.FromBase64String(res.hmacKey);
+
+		var lounge = new ToS_lounge { episode = 1 };
+		var reply = Send(lounge);
+		Assert.Null(reply.reason);
+		var l = Assert.IsType<ToC_lounge>(reply.reply);
+		Assert.Equal(res.accessToken, lounge.accessToken);
+		Assert.True(l.maxEpisode >= 1 && l.maxStage >= 1);
+		Assert.NotEmpty(l.stages);
+		Assert.True(GlobalDataManager.UserData.userHeart > 0);
+		Assert.Equal(l.chargedCoin + l.freeCoin, GlobalDataManager.UserData.userCoin);
+		Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - GlobalDataManager.UserData.packetUpdTime, 0, 30);
+	}
+
+	[Fact]
+	public void ErrorReplyIsServerErrorWithToCError()
+	{
+		BTBuildHelper.gameServerUrl = Server();
+		GlobalDataManager.UserData.accessToken = "not a token";
+		var r = Send(new ToS_lounge { episode = 1 });
+		Assert.Null(r.reply);
+		Assert.Equal(NetworkManager.ErrorReason.serverError, r.reason);
+		var error = (ToC_Error)JsonFx.Json.JsonReader.Deserialize(r.errorData.ToString(), typeof(ToC_Error));
+		Assert.Equal(20001, error.errCode);
+	}
+
+	/// <summary>A socket that accepts and reads, then writes answer (or nothing) and keeps the connection open.</summary>
+	static string FakeServer(string answer, CancellationToken stop)
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Task.Run(async () =>
+		{
+			using (stop.Register(() => l.Stop()))
+				try
+				{
+					while (true)
+					{
+						var c = await l.AcceptTcpClientAsync();
+						var s = c.GetStream();
+						int read = await s.ReadAsync(new byte[65536], 0, 65536);
+						if (answer != null)
+						{
+							byte[] b = Encoding.ASCII.GetBytes(answer);
+							await s.WriteAsync(b, 0, b.Length);
+						}
+					}
+				}
+				catch (Exception) { }
+		});
+		return "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
+	}
+
+	[Fact]
+	public void NoReplyIsTimeout()
+	{
+		using (var stop = new CancellationTokenSource())
+		{
+			BTBuildHelper.gameServerUrl = FakeServer(null, stop.Token);
+			NetworkManager.instance.timeout = 1f;
+			var packet = new ToS_heartbeat();
+			var r = Send(packet);
+			Assert.Equal(NetworkManager.ErrorReason.timeout, r.reason);
+			Assert.Null(r.reply);
+		}
+	}
+
+	[Fact]
+	public void UnreadableReplyIsPacketParsingError()
+	{
+		using (var stop = new CancellationTokenSource())
+		{
+			BTBuildHelper.gameServerUrl = FakeServer("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: 9\r\nConnection: close\r\n\r\n<html>no!", stop.Token);
+			var r = Send(new ToS_heartbeat());
+			Assert.Equal(NetworkManager.ErrorReason.packetParsingError, r.reason);
+			Assert.Equal("<html>no!", r.errorData);
+		}
+	}
+
+	[Fact]
+	public void RefusedConnectionIsWwwError()
+	{
+		BTBuildHelper.gameServerUrl = "http://127.0.0.1:" + FreePort() + "/";
+		var r = Send(new ToS_heartbeat());
+		Assert.Equal(NetworkManager.ErrorReason.wwwError, r.reason);
+	}
+
+	class Runner : MonoBehaviour { }
+
+	[Fact]
+	public void TinyWWWReportsStatus()
+	{
+		using (var stop = new CancellationTokenSource())
+		{
+			string silent = FakeServer(null, stop.Token);
+			string ok = FakeServer("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nhi", stop.Token);
+			string missing = FakeServer("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n", stop.Token);
+			var got = new System.Collections.Generic.Dictionary<string, (int, string)>();
+			var runner = new GameObject("runner").AddComponent<Runner>();
+			runner.StartCoroutine(Coroutines.TinyWWW.getText(ok + "info.json", 5, (s, t) => got["ok"] = (s, t)));
+			runner.StartCoroutine(Coroutines.TinyWWW.getText(missing + "x", 5, (s, t) => got["missing"] = (s, t)));
+			runner.StartCoroutine(Coroutines.TinyWWW.getBytes(silent + "x", 1, (s, b) => got["silent"] = (s, null)));
+			runner.StartCoroutine(Coroutines.TinyWWW.getBytes(silent + "y", 1, false, (s, b) => got["unchecked"] = (s, null)));
+			RunUntil(() => got.Count == 3, 10f);
+			Assert.Equal((0, "hi"), got["ok"]);
+			Assert.Equal(2, got["missing"].Item1);
+			Assert.Equal(1, got["silent"].Item1);
+			Assert.False(got.ContainsKey("unchecked"));
+		}
+	}
+}
