@@ -99,6 +99,14 @@ public static class Commands
     {
         if (!t.gameObject.activeSelf) return;
         string what = NGUIShow.Describe(t.gameObject);
+        var sprite = t.GetComponent<tk2dBaseSprite>();
+        if (sprite != null && sprite.CurrentSprite != null) what += " sprite=" + sprite.CurrentSprite.name;
+        var anim = t.GetComponent<tk2dSpriteAnimator>();
+        if (anim != null && anim.CurrentClip != null) what += " clip=" + anim.CurrentClip.name;
+        var skel = t.GetComponent<Spine.Unity.SkeletonAnimation>();
+        var track = skel != null && skel.state != null ? skel.state.GetCurrent(0) : null;
+        if (track != null) what += " animation=" + track.Animation.Name;
+        what = what.Trim();
         sb.Append(' ', depth * 2).Append(t.name);
         if (what.Length > 0) sb.Append("  ").Append(what);
         sb.Append('\n');

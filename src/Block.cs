@@ -521,7 +521,7 @@ public class Block : MonoBehaviour
         return vitalStat;
     }
 
-    public bool dealDamage(int dm)
+    public bool dealDamage(int dm = 1)
     {
         // Damage can push vitalStat below zero; the return value only tells whether it is still
         // above zero.
@@ -680,7 +680,7 @@ public class Block : MonoBehaviour
         tweener.OnComplete(Burst);
     }
 
-    public void PlayMove(Vector3 toPos, float tm, bool scaleDown, bool moveAnim)
+    public void PlayMove(Vector3 toPos, float tm, bool scaleDown = false, bool moveAnim = false)
     {
 
         isBlockMoving = true;

@@ -960,7 +960,7 @@ public class Board
 	/// random-position entries are only parked in currentSupply[x] and NONE is returned. The random
 	/// checks run before any other test, so each call rolls again.
 	/// </summary>
-	public EN_DOL GenCompoundBlock(int x, int y, GenInfo genInfo, bool firm, bool postRandPos)
+	public EN_DOL GenCompoundBlock(int x, int y, GenInfo genInfo, bool firm, bool postRandPos = false)
 	{
 		EN_CNST cnst = genInfo.cnst;
 		BlockOpt opt = genInfo.opt;
@@ -2004,6 +2004,37 @@ public class Board
 		}
 		int index = UnityEngine.Random.Range(0, list.Count);
 		pos = list[index];
+		return true;
+	}
+
+	/// <summary>
+	/// Like findRandomNormalBlock, for firm blocks only; exceptBurst leaves out the cells of lines
+	/// about to clear (GameManager.list_PreLoadBurstBlock). pos is unchanged when none is found.
+	/// </summary>
+	public bool FineRandomFirmNormalBlockPosition(ref Vector2 pos, bool exceptBurst = false)
+	{
+		List<Vector2> list = new List<Vector2>();
+		for (int i = 0; i < IngameDefines.ySize; i++)
+		{
+			for (int j = 0; j < IngameDefines.xSize; j++)
+			{
+				Block block = this.cells[j, i].block;
+				if (block == null || block.dolKind <= EN_DOL.NONE || (int)block.dolKind >= 18 || block.isFirm != FirmType.firm)
+				{
+					continue;
+				}
+				if (exceptBurst && GameManager.instance.list_PreLoadBurstBlock.Contains(new Vector2((float)j, (float)i)))
+				{
+					continue;
+				}
+				list.Add(new Vector2((float)j, (float)i));
+			}
+		}
+		if (list.Count == 0)
+		{
+			return false;
+		}
+		pos = list[UnityEngine.Random.Range(0, list.Count)];
 		return true;
 	}
 

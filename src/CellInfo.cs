@@ -126,7 +126,7 @@ public class CellInfo
 
         if (block != null)
         {
-            gm.BurstGem(x, y);
+            gm.BurstGem(x, y, EN_BSTSQ.NONE);
 
             makeEmptyBlock();
         }
@@ -149,7 +149,7 @@ public class CellInfo
         dolStat = EN_DSTAT.NONE;
         stuck = false;
     }
-    public void setBlockType(EN_DOL dol, int grade, bool b_GenSound)
+    public void setBlockType(EN_DOL dol, int grade = 0, bool b_GenSound = true)
     {
         if (block == null)
             return;

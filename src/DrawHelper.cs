@@ -83,7 +83,7 @@ public class DrawHelper
 
         shapeManager.RecommendPosition();
 
-        foreach (var pos in shapeManager.bestRcdPosition)
+        foreach (Vector2 pos in shapeManager.bestRcdPosition)
         {
             var tile = board.getCellInfo(pos).tile;
             tile.showHitLayer(true);
@@ -119,7 +119,7 @@ public class DrawHelper
             Singleton<SoundManager>.instance.PlaySound("game_character_out");
         }
 
-        foreach (var pos in shapeManager.bestRcdPosition)
+        foreach (Vector2 pos in shapeManager.bestRcdPosition)
         {
             var tile = board.getCellInfo(pos).tile;
             tile.showHitLayer(false);

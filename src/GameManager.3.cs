@@ -418,7 +418,7 @@ public partial class GameManager : MonoBehaviour
         }
     }
 
-    IEnumerator BurstRoutine(short drawPos, float waitTime)
+    IEnumerator BurstRoutine(short drawPos = -1, float waitTime = 0f)
     {
         // **** 중요 - 블럭 터지는 사운드가 검색되기 직전 한 프레임에 대한 딜레이가 필요하다.
         yield return new WaitForSeconds(waitTime);
@@ -790,6 +790,15 @@ public partial class GameManager : MonoBehaviour
         return isFirm;
     }
 
+    /// <summary>
+    /// Restarts the wait before the next fall step once blocks have landed or new falling blocks
+    /// appeared. flushTime (0, lowered by COOLDOWN hurdles) moves the next step earlier.
+    /// </summary>
+    void CheckCoolDown()
+    {
+        moveDownTime = Time.time + flushTime;
+    }
+
     //하강 가능한 위치 검색
     int FindBlankDown(int x, int y)
     {
@@ -811,7 +820,7 @@ public partial class GameManager : MonoBehaviour
     /// <param name="y"></param>
     /// <param name="id"></param>
     /// <param name="depth"></param>
-    void MakeDolFirm(int x, int y, int id, int depth)
+    void MakeDolFirm(int x, int y, int id, int depth = 0)
     {
         // Flood-fills through the four neighbours that share the same dolID and are still falling.
         // Each cell becomes FIRM before the recursion, so a cell is never visited twice.

@@ -279,7 +279,7 @@ public partial class GameManager : MonoBehaviour
             return false;
 
         CellInfo info = board.getCellInfo(x, y);
-        if (info.dolStat != EN_DOLST.IDLE)
+        if (info.dolStat != EN_DSTAT.NONE)
         {
             if (info.dolKind == EN_DOL.NEUTRON && mBurstNeutronHash.Contains(pos))
             {

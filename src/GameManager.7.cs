@@ -202,7 +202,7 @@ public partial class GameManager : MonoBehaviour {
 			lightning.transform.localPosition = Board.idxToPosition(pos);
 			setFrontUILayer(lightning,true);
 
-			singleton<SoundManager>.instance.PlaySound("game_block_electric");
+			Singleton<SoundManager>.instance.PlaySound("game_block_electric");
 		}
 		yield return new WaitForSeconds(0.1f);
 		for(int i = 0; i < mThunderBlocks.Count; i++) {
@@ -262,7 +262,7 @@ public partial class GameManager : MonoBehaviour {
 					board.BreakCell(j, y, board.tempDolId--);
 				}
 			}
-            singleton<SoundManager>.instance.PlaySound("game_block_down_electric");
+            Singleton<SoundManager>.instance.PlaySound("game_block_down_electric");
 		}
 		setDimmedMode(false,true,false);
 	}
@@ -276,9 +276,9 @@ public partial class GameManager : MonoBehaviour {
     {
         int prevMyRank = UIManager.instance.stageMyRank;
         int currMyRank = -1;
-        singleton<SoundManager>.instance.PlaySound("vc_ui_mission_clear");
-        singleton<SoundManager>.instance.PlaySound("game_mission_clear_firework");
-        singleton<SoundManager>.instance.StopSound("game_bomb_spark");
+        Singleton<SoundManager>.instance.PlaySound("vc_ui_mission_clear");
+        Singleton<SoundManager>.instance.PlaySound("game_mission_clear_firework");
+        Singleton<SoundManager>.instance.StopSound("game_bomb_spark");
 
 
         setDimmedMode(true, false, true);//어둠
@@ -291,9 +291,9 @@ public partial class GameManager : MonoBehaviour {
         CFScreen.setLevelExp(_resStageResult.myBuddy.level, _resStageResult.myBuddy.tierNo, _resStageResult.myBuddy.prevExp, _resStageResult.myBuddy.exp);
         CFScreen.showClearScreen(() =>
                                  {
-                                     singleton<SoundManager>.instance.StopSound(stopVoice);
-                                     singleton<SoundManager>.instance.StopSound("game_EXP");
-                                     if (!singleton<SoundManager>.instance.IsPlayingSound("bgm_clear"))
+                                     Singleton<SoundManager>.instance.StopSound(stopVoice);
+                                     Singleton<SoundManager>.instance.StopSound("game_EXP");
+                                     if (!Singleton<SoundManager>.instance.IsPlayingSound("bgm_clear"))
                                          PlayClearBGM();
                                      CFScreen.gameObject.SetActive(false);
                                      blurUICam.enabled = false;
@@ -331,7 +331,7 @@ public partial class GameManager : MonoBehaviour {
 
     public void playBonusBGM()
 	{
-        singleton<SoundManager>.instance.PlayBGM ("bgm_bonus", true);
+        Singleton<SoundManager>.instance.PlayBGM ("bgm_bonus", true);
 	}
 
     /// <summary>
@@ -372,7 +372,7 @@ public partial class GameManager : MonoBehaviour {
 
         shapeManager.inputStatus = IN_STAT.BLOCK;
         ChangeGameStatus(GameState.GS_LVLUP);
-        singleton<SoundManager>.instance.StopBGM();
+        Singleton<SoundManager>.instance.StopBGM();
         drawHelper.showOffHelper();
         Invoke("playBonusBGM", 1.9f);
 
@@ -380,15 +380,15 @@ public partial class GameManager : MonoBehaviour {
         blockUI.setBlockLastBonus();
 
         GameObject lastBouns = EffectHelper.getEffectPreset("LastBonus_txt_pivot");
-        singleton<SoundManager>.instance.PlaySound("vc_ui_last_bounus");
-        singleton<SoundManager>.instance.PlaySound("fanfare_lastbounus");
+        Singleton<SoundManager>.instance.PlaySound("vc_ui_last_bounus");
+        Singleton<SoundManager>.instance.PlaySound("fanfare_lastbounus");
 
        
         yield return new WaitForSeconds(1.5f);
 
         GameObject prefab = ResourceManager.instance.Load<GameObject>("ingameeffect", "LastBonus_SideEffect");
-        GameObject leftSideEffect = ResourceManager.instance.Instantiate<GameObject>(prefab, uiRoot.Find("LeftAnchor"));
-        GameObject rightSideEffect = ResourceManager.instance.Instantiate<GameObject>(prefab, uiRoot.Find("RightAnchor"));
+        GameObject leftSideEffect = ResourceManager.instance.Instantiate(prefab, uiRoot.Find("LeftAnchor"));
+        GameObject rightSideEffect = ResourceManager.instance.Instantiate(prefab, uiRoot.Find("RightAnchor"));
 
         yield return new WaitForSeconds(0.5f);
 
@@ -443,7 +443,7 @@ public partial class GameManager : MonoBehaviour {
 				PathMode.Full3D, 10);
 				tween.SetEase (Ease.InCirc);
 				tween.onComplete = () => {
-			         singleton<SoundManager>.instance.PlaySound("game_lastbonus_bomb");
+			         Singleton<SoundManager>.instance.PlaySound("game_lastbonus_bomb");
 					ProcessLastBonusBomb(randomIdx);
 					scoreUI.particle_lastBonusScore.SetActive (false); 
 					scoreUI.particle_lastBonusScore.SetActive (true); 
@@ -476,8 +476,8 @@ public partial class GameManager : MonoBehaviour {
         }
         yield return new WaitForSeconds(0.5f);
 
-        singleton<SoundManager>.instance.PlaySound("fanfare_characterbounus");
-        singleton<SoundManager>.instance.PlaySound("vc_ui_character_bounus");
+        Singleton<SoundManager>.instance.PlaySound("fanfare_characterbounus");
+        Singleton<SoundManager>.instance.PlaySound("vc_ui_character_bounus");
 
         GameObject scoreBouns = EffectHelper.getEffectPreset("CharacterBonus_txt_pivot");
         float chaBonusScore = PopupGameStart.computeSkillScoreBonus(GlobalDataManager.UserData.playChaData);
@@ -499,7 +499,7 @@ public partial class GameManager : MonoBehaviour {
         SkillManager.CheckSkill(SKILL_OPERATION_TYPE.GAMECLEAR);
         sendStageEnd(0, (res) =>
         {
-            singleton<SoundManager>.instance.StopBGM();
+            Singleton<SoundManager>.instance.StopBGM();
 
             leftSideEffect.SetActive(false);
             rightSideEffect.SetActive(false);
@@ -711,10 +711,10 @@ public partial class GameManager : MonoBehaviour {
         }));
         yield return new WaitForSeconds(0.5f);
         
-		singleton<SoundManager>.instance.PlaySound("vc_ui_good_job");
+		Singleton<SoundManager>.instance.PlaySound("vc_ui_good_job");
         GameObject flyGoodJob = EffectHelper.instantiateEffect("Particle_goodjob_bullet_char_to_score");
         statistics.addScoreBySweep(1000);
-		singleton<SoundManager>.instance.PlaySound("game_ct_run_goodjob",false,0.2f,true);
+		Singleton<SoundManager>.instance.PlaySound("game_ct_run_goodjob",false,0.2f,true);
         StartCoroutine(GoodJobLightingScoreRefresh());
         yield return null;
 	}
@@ -760,7 +760,7 @@ public partial class GameManager : MonoBehaviour {
 					continue;
 				}
 				if(board.cells[x, posY - 1].dolKind == EN_DOL.DRYICE && board.cells[x, posY - 1].dolStat == EN_DSTAT.FIRM) {
-					BurstGem(x, posY - 1);
+					BurstGem(x, posY - 1, EN_BSTSQ.DELAY);
 				}
 			}
 		}
@@ -816,11 +816,11 @@ public partial class GameManager : MonoBehaviour {
 			// block is generated on top of it. The index guards keep tY + 1 and tY - 1 on the
 			// board.
 			if(tY < board.yMax && board.cells[tX, tY].dolKind == EN_DOL.DRYICE && board.cells[tX, tY + 1].block != null) {
-				BurstGem(tX, tY);
+				BurstGem(tX, tY, EN_BSTSQ.DELAY);
 			}
 			if(tY > 0 && board.cells[tX, tY - 1].dolKind == EN_DOL.DRYICE && board.cells[tX, tY - 1].dolStat == EN_DSTAT.FIRM) {
 				// bottom supply에서 초코얼음 폭발 처리
-				BurstGem(tX, tY - 1);
+				BurstGem(tX, tY - 1, EN_BSTSQ.DELAY);
 			}
 			return new Vector2(tX, tY);
 		}
@@ -868,7 +868,7 @@ public partial class GameManager : MonoBehaviour {
 			}
 			// Supplied dry ice bursts when the cell above it is occupied.
 			if(board.cells[x, posY].dolKind == EN_DOL.DRYICE && board.cells[x, posY + 1].block != null) {
-				BurstGem(x, posY);
+				BurstGem(x, posY, EN_BSTSQ.DELAY);
 			}
 		}
 		idxSupply--;

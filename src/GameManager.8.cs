@@ -312,7 +312,7 @@ public partial class GameManager : MonoBehaviour
     /// Thunder blocks are cleared only on the first pass, so they carry over into later chain
     /// passes of the same burst.
     /// </summary>
-    private void PrepareBurst(bool first)
+    private void PrepareBurst(bool first = true)
     {
         if (first)
         {
@@ -573,17 +573,17 @@ public partial class GameManager : MonoBehaviour
                     return;
                 }
 
-                b_usingColorBomb = true;
                 this.colorBombType = ci.block.dolKind;
 
-                // The color bomb starts only if some cell matches the color; if none does,
-                // b_usingColorBomb stays set.
+                // The color bomb starts only if some cell matches the color; if none does, the
+                // tap is ignored.
                 for (int x = IngameDefines.xSize - 1; x >= 0; x--)
                 {
                     for (int y = IngameDefines.ySize - 1; y >= 0; y--)
                     {
                         if (board.cells[x, y].dolKind.isEqualDolColor(colorBombType))
                         {
+                            b_usingColorBomb = true;
                             StartCoroutine(processColorBomb(idx));
                             return;
                         }
@@ -984,7 +984,7 @@ public partial class GameManager : MonoBehaviour
 
     // 인자로 넘긴 obj 레이어를 설정
     // isDimmed : true = 전면 레이어로 설정
-    public void setFrontUILayer(GameObject obj, bool isDimmed)
+    public void setFrontUILayer(GameObject obj, bool isDimmed = true)
     {
         if (isDimmed)
         {

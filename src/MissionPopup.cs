@@ -12,7 +12,7 @@ public class MissionPopup : MonoBehaviour
 
 	public GameObject panel;
 	
-	public void show (bool show)
+	public void show (bool show = true)
 	{
 		gameObject.SetActive(show);
 	}

@@ -730,7 +730,7 @@ public class ShapeManager
 		// and for the same layer as the start.
 		EN_DSTAT DolStat = gm.board.GetDolStat(pos);
 
-		if (DolStat != EN_DSTAT.NA)
+		if (DolStat != EN_DSTAT.NONE)
 			return false;
 
 		if (gm.routeLayer != gm.board.cells[(int)pos.x, (int)pos.y].layer)
@@ -762,7 +762,7 @@ public class ShapeManager
 	{
 		EN_DSTAT DolStat = GameManager.instance.board.GetDolStat(x, y);
 
-		if (DolStat != EN_DSTAT.NA)
+		if (DolStat != EN_DSTAT.NONE)
 			return false;
 		
 		switch (cnst) {
@@ -2143,10 +2143,10 @@ public class ShapeManager
 				return EN_ROUTE.FAIL;
 			
 			if (uxAutoComplete) {
-				Vector2 pos5 = pos4-vector12;
-				if( !AddDrawPos( pos5, true ) ) 
+				Vector2 pos5_ = pos4-vector12;
+				if( !AddDrawPos( pos5_, true ) ) 
 					return EN_ROUTE.FAIL;
-				if( !AddDrawPos( pos5-vector12, true ) ) 
+				if( !AddDrawPos( pos5_-vector12, true ) ) 
 					return EN_ROUTE.FAIL;
 
 				return EN_ROUTE.TRUE;
@@ -3253,7 +3253,7 @@ public class ShapeManager
 		// because the first visit may have been from a side rather than from above.
 		if(rcdPosSideHash.Contains(mPos)) {
 			if(isdown) {
-				if( !board.ValidIndex(x, y) || board.cells[x,y].dolStat != EN_DSTAT.NA )
+				if( !board.ValidIndex(x, y) || board.cells[x,y].dolStat != EN_DSTAT.NONE )
 					rcdFloating = false;
 			}
 			return 0;
@@ -3265,7 +3265,7 @@ public class ShapeManager
 			return 0;
 		}
 		
-		if (board.cells[x, y].dolStat != EN_DSTAT.NA) {
+		if (board.cells[x, y].dolStat != EN_DSTAT.NONE) {
 			if(isdown) rcdFloating = false;
 			return 0;
 		}
@@ -3291,7 +3291,7 @@ public class ShapeManager
 		if (board.ValidIndex(x, y) == false)
 			return 1;
 		
-		if (board.cells[x, y].dolStat != EN_DSTAT.NA)
+		if (board.cells[x, y].dolStat != EN_DSTAT.NONE)
 			return 1;
 		
 		Vector2 mPos = new Vector2 (x, y);
@@ -3312,7 +3312,7 @@ public class ShapeManager
 	void CheckRcdSpace (int x, int y) {
 		EN_DSTAT DolStat = GameManager.instance.board.GetDolStat(x, y);
 
-		if (DolStat != EN_DSTAT.NA)
+		if (DolStat != EN_DSTAT.NONE)
 			return;
 		
 		switch (cnst0) {

@@ -13,7 +13,7 @@ namespace GameServer
 	public sealed class DataFiles
 	{
 		public string Dir { get; }
-		readonly string dbDir = Path.Combine(Path.GetTempPath(), "GameServer-db-" + Guid.NewGuid().ToString("N"));
+		readonly string dbDir = Path.Combine(Path.GetTempPath(), "GameServer-db-" + Environment.ProcessId + "-" + Guid.NewGuid().ToString("N"));
 		readonly Dictionary<string, DateTime> built = new Dictionary<string, DateTime>();
 		Dictionary<string, string> files = new Dictionary<string, string>(); // served path -> file on disk
 		readonly object gate = new object();
@@ -22,11 +22,25 @@ namespace GameServer
 		public DataFiles(string dir)
 		{
 			Dir = Path.GetFullPath(dir);
+			foreach (var old in Directory.GetDirectories(Path.GetTempPath(), "GameServer-db-*"))   // left by servers that were killed
+				if (int.TryParse(Path.GetFileName(old).Split('-')[2], out int pid) && !Running(pid))
+					try { Directory.Delete(old, true); } catch (Exception) { }
 			Directory.CreateDirectory(dbDir);
 			serverDb = Path.Combine(dbDir, "Server.db");
 			using (var r = new StreamReader(typeof(DataFiles).Assembly.GetManifestResourceStream("ServerData.sql")))
 				Exec(serverDb, r.ReadToEnd());
 			Scan();
+		}
+
+		/// <summary>Removes the built databases.</summary>
+		public void Delete()
+		{
+			try { Directory.Delete(dbDir, true); } catch (IOException) { }
+		}
+
+		static bool Running(int pid)
+		{
+			try { return !System.Diagnostics.Process.GetProcessById(pid).HasExited; } catch (ArgumentException) { return false; }
 		}
 
 		public static string FindDataDir()

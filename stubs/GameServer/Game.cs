@@ -1,9 +1,9 @@
 // Stand-in for the game's server: reads RequestPacketFrame {code, data}, answers ToC_<code> from user state and master data.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -30,15 +30,15 @@ namespace GameServer
 
 		public User FindByToken(string token) { lock (gate) return users.FirstOrDefault(u => u.token == token); }
 
-		public (int status, string json, string code, int error) Handle(string body, NameValueCollection headers)
+		public (int status, string json, string code, int error) Handle(byte[] body)
 		{
 			string code = "?";
 			try
 			{
-				var frame = JObject.Parse(body);
+				var frame = JObject.Parse(Encoding.UTF8.GetString(body));
 				code = (string)frame["code"] ?? "";
 				var d = frame["data"] as JObject ?? new JObject();
-				string token = Str(d, "accessToken") ?? headers?["accessToken"] ?? headers?["Authorization"]?.Replace("Bearer ", "");
+				string token = d["accessToken"]?.Type == JTokenType.String ? (string)d["accessToken"] : null;
 				var m = typeof(Game).GetMethod("h_" + code, BindingFlags.NonPublic | BindingFlags.Instance);
 				if (m == null) throw new Refuse(10001, "unknown packet code " + code);
 				object reply;
@@ -58,10 +58,6 @@ namespace GameServer
 			catch (Refuse r) { return Fail(code, r.code, r.Message); }
 			catch (JsonException e) { return Fail(code, 10002, "bad request: " + e.Message); }
 		}
-
-		static string Str(JObject d, string name) => d.GetValue(name, StringComparison.OrdinalIgnoreCase)?.Type is JTokenType.String ? (string)d.GetValue(name, StringComparison.OrdinalIgnoreCase) : null;
-		static int Int(JObject d, string name) { var t = d.GetValue(name, StringComparison.OrdinalIgnoreCase); return t == null || t.Type == JTokenType.Null ? 0 : (int)t; }
-		static long Long(JObject d, string name) { var t = d.GetValue(name, StringComparison.OrdinalIgnoreCase); return t == null || t.Type == JTokenType.Null ? 0 : (long)t; }
 
 		/// <summary>Adds the user's common state (ToC_UBase: coins, rubies, hearts, heart times, tickets) to the reply.</summary>
 		void FillUserState(JObject j, User u)

@@ -25,7 +25,7 @@ namespace GameServer
 		void Issue(User u)
 		{
 			u.token = Guid.NewGuid().ToString("N");
-			var key = new byte[32]; rnd.NextBytes(key); u.hmacKey = Convert.ToBase64String(key);
+			if (u.hmacKey == null) { var key = new byte[32]; rnd.NextBytes(key); u.hmacKey = Convert.ToBase64String(key); }
 		}
 
 		object h_guestlogin(User _, JObject d)
@@ -95,7 +95,6 @@ namespace GameServer
 		}
 
 		// ---- lobby ----
-		int EpisodeOf(int stage) => (stage - 1) / StagesPerEpisode + 1;
 		int Stars(User u, int stage) => u.stages.TryGetValue(stage, out var s) ? s[1] : 0;
 
 		List<StageFriendData> FriendsAt(User u, Func<User, bool> where) =>
@@ -105,7 +104,6 @@ namespace GameServer
 		{
 			var q = d.ToObject<ToS_lounge>();
 			int ep = q.episode <= 0 ? u.maxEpisode : Math.Min(q.episode, u.maxEpisode);
-			u.curEpisode = ep;
 			int first = (ep - 1) * StagesPerEpisode + 1;
 			var r = new ToC_lounge
 			{
@@ -117,7 +115,7 @@ namespace GameServer
 				sysBannerEvents = new List<int>(), bannerEvents = new List<int>(), eventList = Events(u),
 				epQuestRwdCount = Enumerable.Range(1, u.maxEpisode).Sum(e => Quests(u, e).Count(x => x.completeFlag == 1)),
 				newCharCount = u.chars.Values.Count(c => c.newFlag == 1),
-				setCompRwdConut = Sets(u).Count(s => s.rwdState == 1 && s.rmnTime <= 0),
+				setCompRwdConut = Sets(u).Count(s => s.rwdState == 1),
 				loginEvent = Roulette().Count > 0 ? new LoginEvent { rmnTime = DayLeft, cooltime = Math.Max(0, u.rouletteNext - Now), completeFlag = u.rouletteRewarded } : null,
 				stageClearEvent = ClearEvents(u),
 				challengeEvent = ChallengeIds().Count > 0 ? new ChallengeEvent { rank = ChallengeRank(u).rank, rmnTime = WeekLeft } : null,
@@ -128,7 +126,7 @@ namespace GameServer
 				massMessage = new List<MassMessage>(),
 				packageInfo = Packages(u),
 			};
-			var next = Sets(u).Where(s => s.rwdState == 1).OrderBy(s => s.rmnTime).FirstOrDefault();
+			var next = Sets(u).Where(s => s.rwdState == 2).OrderBy(s => s.rmnTime).FirstOrDefault();
 			if (next != null) { r.setId = next.setId; r.setRmnTime = next.rmnTime; }
 			return r;
 		}
@@ -147,7 +145,7 @@ namespace GameServer
 			int last = u.maxEpisode * StagesPerEpisode;
 			if (Stars(u, last) <= 0) throw new Refuse(30006, "the episode's last stage is not cleared");
 			if (u.maxEpisode >= EpisodeCount) throw new Refuse(30007, "no further episode");
-			u.maxEpisode++; u.maxStage = last + 1; u.curEpisode = u.maxEpisode; u.curStage = u.maxStage;
+			u.maxEpisode++; u.maxStage = last + 1;
 			return new ToC_episodeopen { maxEpisode = u.maxEpisode, maxStage = u.maxStage };
 		}
 
@@ -200,7 +198,6 @@ namespace GameServer
 			if (q.stage < 1 || q.stage > u.maxStage) throw new Refuse(30008, "stage not open");
 			UseHeart(u);
 			var left = UseBoosters(u, q.boosters);
-			u.curEpisode = q.episode; u.curStage = q.stage; u.continues = 0;
 			return new ToC_stagestart { skillFailCount = 0, inMysteryBoxEvent = Box(u) != null ? 1 : 0, chargedCoin = u.chargedCoin, freeCoin = u.freeCoin, boosters = left };
 		}
 
@@ -218,7 +215,6 @@ namespace GameServer
 		{
 			int price = StartInt("continue_ruby", 5);
 			if (!u.SpendRuby(price)) throw new Refuse(30010, "not enough rubies");
-			u.continues++;
 			return new ToC_stagecontinue();
 		}
 

@@ -103,7 +103,7 @@ namespace GameServer
 
 		Mail Mail(User to, int mailType, int attachType, string code, int count, string key, User from = null)
 		{
-			var m = new Mail { id = ++nextId, mailType = mailType, attachType = attachType, attachCode = code, attachCount = count, messageKey = key, message = "", from = from?.userId ?? 0, snsId = from?.snsId, userName = from?.name, expires = Now + StartInt("mail_days", 7) * 86400 };
+			var m = new Mail { id = ++nextId, mailType = mailType, attachType = attachType, attachCode = code, attachCount = count, messageKey = key, message = from?.name ?? "", from = from?.userId ?? 0, snsId = from?.snsId, userName = from?.name, expires = Now + StartInt("mail_days", 7) * 86400 };
 			to.mail.Add(m);
 			return m;
 		}
@@ -131,7 +131,7 @@ namespace GameServer
 			if (m.mailType == 6)
 			{
 				var asker = users.FirstOrDefault(x => x.userId == m.from);
-				if (asker != null) Mail(asker, 5, 2, "HEART", 1, "MAIL_FRIEND_HEART", u);
+				if (asker != null) Mail(asker, 5, 2, "HEART", 1, "SCE_GIFTBOX_TL_05", u);
 				u.mail.Remove(m); return 0;
 			}
 			if (m.attachType == 2 && !all && u.hearts >= HeartMax) throw new Refuse(30013, "hearts are full");
@@ -198,15 +198,16 @@ namespace GameServer
 			string type = S(s, "producttype"), priceType = S(s, "pricetype");
 			int count = Int(s, "chargecount") + Int(s, "freecount");
 			int cool = 0;
-			if (!Is(priceType, "ruby") && !Is(priceType, "coin")) CheckReceipt(u, d);
+			bool cash = !Is(priceType, "ruby") && !Is(priceType, "coin");
+			if (cash) CheckReceipt(u, d);
 			if (Is(type, "HEART"))
 			{
 				if (u.infHeartUntil > Now || u.hearts + count > HeartMax) throw new Refuse(30013, "hearts are full");
 				if (u.sellCoolUntil.TryGetValue(q.productCode, out long until) && until > Now) throw new Refuse(30018, "cool-down running");
 			}
 			Pay(u, priceType, Int(s, "price"));
-			if (!Is(priceType, "ruby") && !Is(priceType, "coin") && Is(type, "RUBY")) { u.chargedRuby += Int(s, "chargecount"); u.freeRuby += Int(s, "freecount"); }
-			else if (!Is(priceType, "ruby") && !Is(priceType, "coin") && Is(type, "COIN")) { u.chargedCoin += Int(s, "chargecount"); u.freeCoin += Int(s, "freecount"); }
+			if (cash && Is(type, "RUBY")) { u.chargedRuby += Int(s, "chargecount"); u.freeRuby += Int(s, "freecount"); }
+			else if (cash && Is(type, "COIN")) { u.chargedCoin += Int(s, "chargecount"); u.freeCoin += Int(s, "freecount"); }
 			else Grant(u, type, type, count);
 			if (Is(type, "HEART") && Is(priceType, "coin")) { cool = StartInt("heart_coin_cooltime", 3600); u.sellCoolUntil[q.productCode] = Now + cool; }
 			int shown = u.items.TryGetValue(type ?? "", out int have) ? have : count;
@@ -292,11 +293,11 @@ namespace GameServer
 				var members = Chars().Where(c => S(c, "setid") == id).Select(c => S(c, "charcode")).ToList();
 				bool full = members.Count > 0 && members.All(u.chars.ContainsKey);
 				int interval = StartInt("set_reward_interval", 86400);
-				long last = u.setRewardAt.TryGetValue(id, out long t) ? t : 0;
-				list.Add(new CollectionData
+				long left = u.setRewardAt.TryGetValue(id, out long t) ? Math.Max(0, t + interval - Now) : 0;
+				list.Add(new CollectionData   // rwdState: 0 set not complete, 1 reward ready, 2 claimed, next one in rmnTime
 				{
-					setId = id, tierNo = Int(s, "tier"), characters = members, rwdState = full ? 1 : 0, rwdInterval = interval, rwdCount = Math.Max(1, Math.Max(Int(s, "seteffectvalue_1"), Int(s, "seteffectvalue_2"))),
-					skillCode = S(s, "skillcode"), rmnTime = full ? (int)Math.Max(0, last + interval - Now) : 0, updTime = Now,
+					setId = id, tierNo = Int(s, "tier"), characters = members, rwdState = !full ? 0 : left > 0 ? 2 : 1, rwdInterval = interval, rwdCount = Math.Max(1, Math.Max(Int(s, "seteffectvalue_1"), Int(s, "seteffectvalue_2"))),
+					skillCode = S(s, "skillcode"), rmnTime = (int)left, updTime = Now,
 				});
 			}
 			return list;
@@ -333,11 +334,11 @@ namespace GameServer
 			var r = new ToC_buddysetreward { sets = new List<CollectionData>() };
 			foreach (var s in Sets(u).Where(s => want.Contains(s.setId)))
 			{
-				if (s.rwdState != 1 || s.rmnTime > 0) throw new Refuse(30023, "set reward not ready");
+				if (s.rwdState != 1) throw new Refuse(30023, "set reward not ready");
 				string sc = s.skillCode ?? "";
 				Grant(u, null, sc.Substring(sc.LastIndexOf('_') + 1), s.rwdCount);
 				u.setRewardAt[s.setId] = Now;
-				s.rmnTime = s.rwdInterval;
+				s.rwdState = 2; s.rmnTime = s.rwdInterval;
 				r.sets.Add(s);
 			}
 			return r;
@@ -370,7 +371,7 @@ namespace GameServer
 			var f = Friend(u, d.ToObject<ToS_sendingheart>().friendId);
 			if (Rank(u, f).cooltime > 0) throw new Refuse(30018, "cool-down running");
 			u.heartSent[f.userId] = Now;
-			Mail(f, 5, 2, "HEART", 1, "MAIL_FRIEND_HEART", u);
+			Mail(f, 5, 2, "HEART", 1, "SCE_GIFTBOX_TL_05", u);
 			return new ToC_sendingheart { friend = Rank(u, f) };
 		}
 
@@ -379,7 +380,7 @@ namespace GameServer
 			var f = Friend(u, d.ToObject<ToS_requestingheart>().friendId);
 			if (Rank(u, f).reqCooltime > 0) throw new Refuse(30018, "cool-down running");
 			u.heartAsked[f.userId] = Now;
-			Mail(f, 6, 0, "", 0, "MAIL_FRIEND_REQUEST", u);
+			Mail(f, 6, 0, "", 0, "SCE_GIFTBOX_TL_06", u);
 			return new ToC_requestingheart { friend = Rank(u, f) };
 		}
 
@@ -478,8 +479,8 @@ namespace GameServer
 		{
 			var stages = new List<ChallengeStageInfo>();
 			foreach (int id in ChallengeIds())
-				for (int s = 1; s <= Math.Max(1, LevelCount("Challenge" + id + ".ep")); s++)
-					stages.Add(new ChallengeStageInfo { eventTplId = id, stage = s, score = u.challengeBest.TryGetValue(id * 1000 + s, out int b) ? b : 0 });
+				foreach (var l in Levels("Challenge" + id + ".ep"))
+					stages.Add(new ChallengeStageInfo { eventTplId = id, stage = l.number, score = u.challengeBest.TryGetValue(id * 1000 + l.number, out int b) ? b : 0 });
 			var ranking = Ranking(u, ChallengeScore).Where(r => r.score > 0).ToList();
 			return new ToC_challengescene { challenge = new ChallengeInfo { stages = stages, myRank = ChallengeRank(u), ranking = ranking }, rmnTime = WeekLeft };
 		}
@@ -509,7 +510,7 @@ namespace GameServer
 		{
 			var q = d.ToObject<ToS_challengeend>();
 			int key = q.eventTplId * 1000 + q.stage;
-			if (q.stopFlag != 1) u.challengeBest[key] = Math.Max(u.challengeBest.TryGetValue(key, out int b) ? b : 0, q.score);
+			u.challengeBest[key] = Math.Max(u.challengeBest.TryGetValue(key, out int b) ? b : 0, q.score);
 			return new ToC_challengeend();
 		}
 	}

@@ -1,5 +1,6 @@
 // Stand-in for the game's server and data server: console entry point (port from GAME_SERVER_PORT or the first argument, default 18080).
 using System;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace GameServer
@@ -12,7 +13,8 @@ namespace GameServer
 			int port = int.TryParse(p, out int n) ? n : 18080;
 			var server = Server.Start(port, null);
 			var done = new ManualResetEvent(false);
-			Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
+			using var term = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; done.Set(); });
+			using var stop = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; done.Set(); });
 			done.WaitOne();
 			server.Stop();
 		}

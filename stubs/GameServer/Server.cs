@@ -32,7 +32,9 @@ namespace GameServer
 
 		public void Stop()
 		{
+			if (!listener.IsListening) return;
 			try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { }
+			Data.Delete();
 		}
 
 		async Task Loop()
@@ -61,8 +63,9 @@ namespace GameServer
 				}
 				else
 				{
-					string text = new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd();
-					var r = Game.Handle(text, req.Headers);
+					var ms = new MemoryStream();
+					req.InputStream.CopyTo(ms);
+					var r = Game.Handle(ms.ToArray());
 					status = r.status; body = Encoding.UTF8.GetBytes(r.json);
 					note = req.HttpMethod + " " + path + " " + r.code + " -> " + status + (r.error != 0 ? " errCode " + r.error : "");
 				}

@@ -5,8 +5,8 @@ INSERT INTO settings VALUES ('start_coin', '1000'), ('start_ruby', '10'), ('star
  ('challenge_timelimit', '120'), ('set_reward_interval', '86400'), ('episode_quest_ruby', '10'), ('mail_days', '7'), ('package_days', '7');
 -- what a new user finds in the mailbox (attachtype: 1 ruby, 2 heart, 3 coin, 4 ticket RG, 5 item, 6 character, 7 free hearts, 8 ticket CG)
 CREATE TABLE welcome_mail (attachtype INTEGER, attachcode TEXT, attachcount INTEGER, messagekey TEXT);
-INSERT INTO welcome_mail VALUES (1, 'RUBY', 10, 'MAIL_WELCOME'), (3, 'COIN', 500, 'MAIL_WELCOME'), (2, 'HEART', 1, 'MAIL_WELCOME'),
- (4, 'TICKET_RG', 1, 'MAIL_WELCOME'), (5, 'IT_MINIHAM', 1, 'MAIL_WELCOME');
+INSERT INTO welcome_mail VALUES (1, 'RUBY', 10, 'SCE_GIFTBOX_TL_01'), (3, 'COIN', 500, 'SCE_GIFTBOX_TL_01'), (2, 'HEART', 1, 'SCE_GIFTBOX_TL_01'),
+ (4, 'TICKET_RG', 1, 'SCE_GIFTBOX_TL_01'), (5, 'IT_MINIHAM', 1, 'SCE_GIFTBOX_TL_01');
 -- items a stage may use, from the user's max stage on (useFlag); at most four IT_ items fill the in-game slots
 CREATE TABLE item_unlock (itemcode TEXT, stage INTEGER);
 INSERT INTO item_unlock VALUES ('BS_ADDTURN', 1), ('BS_CTBOMB', 1), ('BS_DBLBLOCK', 1), ('BS_SWAP', 1),

@@ -24,7 +24,6 @@ namespace GameServer
 		public string curChar;
 		public int maxEpisode = 1, maxStage = 1;                   // 1-based; maxStage counts across episodes
 		public Dictionary<int, int[]> stages = new Dictionary<int, int[]>(); // global stage -> {score, star}
-		public int curEpisode = 1, curStage = 1, continues;
 		public List<Mail> mail = new List<Mail>();
 		public HashSet<long> friends = new HashSet<long>();
 		public Dictionary<long, long> heartSent = new Dictionary<long, long>(), heartAsked = new Dictionary<long, long>();
@@ -34,7 +33,6 @@ namespace GameServer
 		public int boxGrade, boxKeys; public long boxUntil;
 		public HashSet<int> clearEventsDone = new HashSet<int>();
 		public Dictionary<int, int> challengeBest = new Dictionary<int, int>();
-		public int challengeStage;
 		public Dictionary<string, long> setRewardAt = new Dictionary<string, long>();
 		public Dictionary<string, long> sellCoolUntil = new Dictionary<string, long>();
 		public HashSet<string> packagesBought = new HashSet<string>();

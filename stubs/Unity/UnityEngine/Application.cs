@@ -6,36 +6,20 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
 	public enum LogType { Error, Assert, Warning, Log, Exception }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Spanish = 34, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Home = 278, End, PageUp, PageDown,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
-	}
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
 		public static string persistentDataPath => Dir(UnityHost.DataPath);
-		public static string temporaryCachePath => Dir(Path.Combine(UnityHost.DataPath, "cache"));
 		public static string streamingAssetsPath => Path.Combine(UnityHost.DataPath, "StreamingAssets");
-		public static string dataPath => UnityHost.DataPath;
 		static string Dir(string p) { Directory.CreateDirectory(p); return p; }
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
 		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static string version => Environment.GetEnvironmentVariable("UNITY_APP_VERSION") ?? "1.0.0";
 		public static int targetFrameRate { get; set; } = -1;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static SystemLanguage systemLanguage => Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_LANGUAGE"), out SystemLanguage l) ? l : SystemLanguage.Korean;
 		public static void OpenURL(string url) { UnityHost.LastOpenedURL = url; Console.Out.WriteLine("[OpenURL] " + url); }
 		public static void Quit() { UnityHost.QuitRequested = true; Console.Out.WriteLine("[Quit]"); }
 		internal static void RaiseLog(string condition, string stack, LogType type)
@@ -47,10 +31,10 @@ namespace UnityEngine
 	public static class Debug
 	{
 		[ThreadStatic] static bool inLog;
-		static void Write(LogType type, object message, string stack)
+		static void Write(LogType type, object message, string stack, string extra = "")
 		{
 			string text = message?.ToString() ?? "Null";
-			Console.Out.WriteLine(type == LogType.Log ? text : "[" + type + "] " + text);
+			Console.Out.WriteLine((type == LogType.Log ? text : "[" + type + "] " + text) + extra);
 			if (inLog) return;
 			inLog = true;
 			try { Application.RaiseLog(text, stack ?? "", type); }
@@ -70,12 +54,10 @@ namespace UnityEngine
 		{
 			string stack = exception.StackTrace ?? "";
 			var top = stack.Split('\n');
-			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (top.Length > 0 && top[0].Length > 0 ? "\n" + string.Join("\n", top, 0, Math.Min(4, top.Length)).TrimEnd() : ""), stack);
+			// The console gets the first frames of the stack too.
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, stack, stack.Length == 0 ? "" : "\n" + string.Join("\n", top, 0, Math.Min(4, top.Length)).TrimEnd());
 		}
 		public static void LogException(Exception exception, Object context) => LogException(exception);
-		public static void LogAssertion(object message) => Write(LogType.Assert, message, null);
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", Environment.StackTrace); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, Environment.StackTrace); }
 	}
 
 	public static class StackTraceUtility
@@ -93,7 +75,6 @@ namespace UnityEngine
 		public static float unscaledTime => (float)m_unscaledTime;
 		public static float unscaledDeltaTime => m_unscaledDelta;
 		public static float realtimeSinceStartup => (float)m_real;
-		public static int frameCount => m_frame;
 		public static float timeScale { get; set; } = 1;
 	}
 
@@ -101,9 +82,9 @@ namespace UnityEngine
 	{
 		public static int width => UnityHost.ScreenWidth;
 		public static int height => UnityHost.ScreenHeight;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static int sleepTimeout { get; set; } = -2;
 	}
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+	public static class SleepTimeout { public const int NeverSleep = -1; }
 
 	public static class SystemInfo
 	{
@@ -129,44 +110,20 @@ namespace UnityEngine
 		internal static void Unload() => data = null;
 		static void Set(string key, JToken v) { Data[key] = v; Save(); }
 		public static void SetInt(string key, int value) => Set(key, new JValue(value));
-		public static void SetFloat(string key, float value) => Set(key, new JValue((double)value));
 		public static void SetString(string key, string value) => Set(key, new JValue(value ?? ""));
-		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => Data[key] is JValue v && v.Type == JTokenType.Integer ? (int)v : defaultValue;
-		public static float GetFloat(string key) => GetFloat(key, 0);
-		public static float GetFloat(string key, float defaultValue) => Data[key] is JValue v && v.Type == JTokenType.Float ? (float)v : defaultValue;
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Data[key] is JValue v && v.Type == JTokenType.String ? (string)v : defaultValue;
-		public static bool HasKey(string key) => Data.ContainsKey(key);
 		public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-		public static void DeleteAll() { Data.RemoveAll(); Save(); }
-		public static void Save() => System.IO.File.WriteAllText(File, Data.ToString());
-	}
-
-	public struct Touch
-	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
+		static void Save() => System.IO.File.WriteAllText(File, Data.ToString());
 	}
 
 	public static class Input
 	{
 		public static Vector3 mousePosition => UnityHost.MousePos;
-		public static bool GetMouseButton(int button) => button == 0 && UnityHost.MouseHeld;
 		public static bool GetMouseButtonDown(int button) => button == 0 && UnityHost.MouseDown;
 		public static bool GetMouseButtonUp(int button) => button == 0 && UnityHost.MouseUp;
 		public static int touchCount => UnityHost.TouchActive ? 1 : 0;
-		public static Touch GetTouch(int index)
-		{
-			if (index != 0 || !UnityHost.TouchActive) throw new ArgumentException("Index out of bounds.");
-			return UnityHost.CurrentTouch;
-		}
-		public static bool GetKey(KeyCode key) => UnityHost.KeysHeld.Contains(key);
-		public static bool GetKeyDown(KeyCode key) => UnityHost.KeysDown.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => UnityHost.KeysUp.Contains(key);
 	}
 
@@ -177,9 +134,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for Unity's built-in components (Animator, AudioSource, Camera, renderers, colliders, ParticleSystem): they hold what the scripts set; nothing is drawn, simulated or played.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public class Animator : Behaviour
@@ -8,12 +6,8 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1;
 		public string currentState { get; private set; }
-		public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-		public readonly HashSet<string> triggers = new HashSet<string>();
 		public void Play(string stateName) => Play(stateName, -1, 0);
 		public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
-		public void SetTrigger(string name) => triggers.Add(name);
-		public void SetBool(string name, bool value) => bools[name] = value;
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -22,9 +16,8 @@ namespace UnityEngine
 		public float volume { get; set; } = 1;
 		public int priority { get; set; } = 128;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool isPlaying { get; private set; }
-		public bool paused { get; private set; }
+		bool paused;
 		public void Play() { isPlaying = true; paused = false; }
 		public void Stop() { isPlaying = false; paused = false; }
 		public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
@@ -47,7 +40,7 @@ namespace UnityEngine
 				return any;
 			}
 		}
-		public static Camera[] allCameras => UnityHost.FindAll(typeof(Camera), false).FindAll(o => ((Camera)o).isActiveAndEnabled).ConvertAll(o => (Camera)o).ToArray();
+		public static Camera[] allCameras => UnityHost.FindAll(typeof(Camera), false).FindAll(o => ((Camera)o).enabled).ConvertAll(o => (Camera)o).ToArray();
 		static float W => Screen.width;
 		static float H => Screen.height;
 		float Unit => orthographicSize / (H / 2f);

@@ -25,21 +25,13 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) => UnityHost.DestroyLater(obj, 0);
 		public static void Destroy(Object obj, float t) => UnityHost.DestroyLater(obj, t);
-		public static void DestroyImmediate(Object obj) => UnityHost.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => UnityHost.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) { var go = target as GameObject ?? (target as Component)?.gameObject; if (go != null) go.m_keep = true; }
 		public static T Instantiate<T>(T original) where T : Object => (T)UnityHost.Clone(original, null, false, null, null);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)UnityHost.Clone(original, parent, false, null, null);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)UnityHost.Clone(original, parent, worldPositionStays, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)UnityHost.Clone(original, null, false, position, rotation);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)UnityHost.Clone(original, parent, false, position, rotation);
-		public static Object Instantiate(Object original) => UnityHost.Clone(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent) => UnityHost.Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => UnityHost.Clone(original, null, false, position, rotation);
 		public static Object FindObjectOfType(Type type) { foreach (var o in UnityHost.FindAll(type, false)) return o; return null; }
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object[] FindObjectsOfType(Type type) => UnityHost.FindAll(type, false).ToArray();
-		public static T[] FindObjectsOfType<T>() where T : Object => UnityHost.FindAll(typeof(T), false).ConvertAll(o => (T)o).ToArray();
 	}
 
 	public class Component : Object
@@ -48,27 +40,14 @@ namespace UnityEngine
 		public GameObject gameObject => m_go;
 		public Transform transform => m_go?.m_transform;
 		public override string name { get => m_go?.m_name; set { if (m_go != null) m_go.m_name = value; } }
-		public string tag { get => m_go.tag; set => m_go.tag = value; }
 		public bool CompareTag(string tag) => m_go.CompareTag(tag);
 		public T GetComponent<T>() => m_go.GetComponent<T>();
 		public Component GetComponent(Type type) => m_go.GetComponent(type);
 		public T[] GetComponents<T>() => m_go.GetComponents<T>();
-		public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
-		public T GetComponentInChildren<T>(bool includeInactive) => m_go.GetComponentInChildren<T>(includeInactive);
-		public Component GetComponentInChildren(Type type) => m_go.GetComponentInChildren(type);
 		public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => m_go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>() => m_go.GetComponentsInParent<T>();
 		public T[] GetComponentsInParent<T>(bool includeInactive) => m_go.GetComponentsInParent<T>(includeInactive);
-		public void SendMessage(string methodName) => m_go.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => m_go.SendMessage(methodName, value);
-		public void SendMessage(string methodName, SendMessageOptions options) => m_go.SendMessage(methodName, options);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => m_go.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName) => m_go.BroadcastMessage(methodName);
-		public void BroadcastMessage(string methodName, object parameter) => m_go.BroadcastMessage(methodName, parameter);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => m_go.BroadcastMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => m_go.BroadcastMessage(methodName, parameter, options);
 	}
 
 	public sealed class GameObject : Object
@@ -115,33 +94,18 @@ namespace UnityEngine
 			return m_blank ? UnityHost.BlankAdd(this, type) : null;
 		}
 		public T[] GetComponents<T>() => m_comps.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
-		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-		{
-			var l = new List<Component>();
-			Collect(type, includeInactive, l, true);
-			if (l.Count > 0) return l[0];
-			return m_blank && (includeInactive || activeLocal) ? UnityHost.BlankAdd(this, type) : null;
-		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			var l = new List<Component>();
-			Collect(typeof(T), includeInactive, l, false);
+			Collect(typeof(T), includeInactive, l);
 			return l.ConvertAll(c => (T)(object)c).ToArray();
 		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			var l = new List<Component>();
-			Collect(type, includeInactive, l, false);
-			return l.ToArray();
-		}
-		void Collect(Type type, bool includeInactive, List<Component> into, bool first)
+		internal void Collect(Type type, bool includeInactive, List<Component> into)
 		{
 			if (!includeInactive && !activeLocal) return;
-			foreach (var c in m_comps) if (type.IsInstanceOfType(c)) { into.Add(c); if (first) return; }
-			foreach (var t in m_transform.m_children.ToArray()) { t.m_go.Collect(type, includeInactive, into, first); if (first && into.Count > 0) return; }
+			foreach (var c in m_comps) if (type.IsInstanceOfType(c)) into.Add(c);
+			foreach (var t in m_transform.m_children.ToArray()) t.m_go.Collect(type, includeInactive, into);
 		}
 		public T GetComponentInParent<T>()
 		{
@@ -158,28 +122,11 @@ namespace UnityEngine
 			return l.ToArray();
 		}
 
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!UnityHost.SendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		bool Broadcast(string m, object p)
-		{
-			if (!activeInHierarchy) return false;
-			bool any = UnityHost.SendMessage(this, m, p);
-			foreach (var t in m_transform.m_children.ToArray()) any |= t.m_go.Broadcast(m, p);
-			return any;
 		}
 
 		public static GameObject Find(string name) => UnityHost.FindByPath(name);
@@ -197,8 +144,7 @@ namespace UnityEngine
 		public Vector3 localScale { get => m_scale; set => m_scale = value; }
 		public Vector3 position { get => m_parent == null ? m_pos : m_parent.TransformPoint(m_pos); set => m_pos = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
 		public Quaternion rotation { get => m_parent == null ? m_rot : m_parent.rotation * m_rot; set => m_rot = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 lossyScale => m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
+		internal Vector3 lossyScale => m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
 		public Vector3 TransformPoint(Vector3 p) { var v = m_pos + m_rot * Vector3.Scale(m_scale, p); return m_parent == null ? v : m_parent.TransformPoint(v); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
@@ -210,12 +156,12 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulers) => m_rot = m_rot * Quaternion.Euler(eulers);
 
 		public Transform parent { get => m_parent; set => SetParent(value, true); }
-		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+		internal Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
 		public void SetParent(Transform parent) => SetParent(parent, true);
 		public void SetParent(Transform parent, bool worldPositionStays) => UnityHost.Reparent(this, parent, worldPositionStays);
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
+		internal bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 		public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null, true); }
 		public Transform Find(string n)
 		{

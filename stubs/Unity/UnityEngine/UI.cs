@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI (uGUI): the scripts only import the namespace; one placeholder type makes it exist.
 namespace UnityEngine.UI
 {
-	public abstract class Graphic : MonoBehaviour { public Color color { get; set; } = Color.white; }
+	public abstract class Graphic : MonoBehaviour { }
 }

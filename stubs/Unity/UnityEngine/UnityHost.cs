@@ -7,6 +7,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -34,15 +35,14 @@ namespace UnityEngine
 		static AsyncOperation pendingOp;
 		static int suspend;
 		static readonly List<Component> pendingFill = new List<Component>();
-		class Inv { public MonoBehaviour mb; public string method; public double at; public float rate; public int frame; public bool dead; }
+		class Inv { public MonoBehaviour mb; public string method; public double at; public int frame; public bool dead; }
 
 		// ---- input ----
 		static readonly Queue<(Vector3 pos, bool down)> mouseQueue = new Queue<(Vector3, bool)>();
 		static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
 		internal static Vector3 MousePos;
 		internal static bool MouseHeld, MouseDown, MouseUp, TouchActive;
-		internal static Touch CurrentTouch;
-		internal static HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>(), KeysDown = new HashSet<KeyCode>(), KeysUp = new HashSet<KeyCode>();
+		internal static HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>(), KeysUp = new HashSet<KeyCode>();
 
 		// ---- driver ----
 		public static void RegisterScene(string name, Action build) => scenes[name] = build;
@@ -50,21 +50,20 @@ namespace UnityEngine
 		{
 			get { foreach (var g in objects.ToArray()) if (!g.m_destroyed && g.m_inScene && g.m_transform.m_parent == null) yield return g; }
 		}
-		/// <summary>Feeds the mouse / single touch: each call is one state, consumed one per frame.</summary>
+		/// <summary>Feeds the mouse (and touchCount): each call is one state, consumed one per frame.</summary>
 		public static void SetMouse(Vector3 screenPos, bool down) => mouseQueue.Enqueue((screenPos, down));
-		/// <summary>The key is down (GetKeyDown/GetKey) next frame and up (GetKeyUp) the frame after.</summary>
+		/// <summary>The key goes down next frame and up (GetKeyUp) the frame after.</summary>
 		public static void PressKey(KeyCode key) => pendingKeys.Add(key);
+		/// <summary>Sends OnApplicationPause(paused) to every MonoBehaviour.</summary>
 		public static void Pause(bool paused)
 		{
-			foreach (var mb in behaviours.ToArray()) if (Live(mb)) CallMethod(mb, "OnApplicationFocus", !paused, out _);
 			foreach (var mb in behaviours.ToArray()) if (Live(mb)) CallMethod(mb, "OnApplicationPause", paused, out _);
 		}
-		/// <summary>Sends OnApplicationQuit to every MonoBehaviour, as Unity does when the application closes.</summary>
+		/// <summary>Sends OnApplicationQuit to every MonoBehaviour, as Unity does when the application closes (Frame does it after Application.Quit).</summary>
 		public static void ApplicationQuit()
 		{
 			foreach (var mb in behaviours.ToArray()) if (Live(mb)) CallMethod(mb, "OnApplicationQuit", null, out _);
 		}
-		public static bool IsBlank(GameObject g) => g != null && g.m_blank;
 		/// <summary>A placeholder object standing for part of a scene or prefab: its missing parts appear on first use.</summary>
 		public static GameObject Blank(string name, Transform parent = null)
 		{
@@ -73,49 +72,19 @@ namespace UnityEngine
 			return g;
 		}
 
-		/// <summary>Runs after a blank prefab placeholder of this name (a path's last part) is made by Resources.Load or AssetBundle.LoadAsset, so the host can give it what its jobs read.</summary>
-		public static void RegisterPrefab(string name, Action<GameObject> setup) => prefabSetups[name] = setup;
-		static readonly Dictionary<string, Action<GameObject>> prefabSetups = new Dictionary<string, Action<GameObject>>();
-
-		/// <summary>Gives an array or List field of a component this length; missing object elements are blank children named field+index.</summary>
-		public static void SetLength(Component c, string field, int length)
-		{
-			FieldInfo f = null;
-			for (var t = c.GetType(); f == null && t != null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f == null) throw new ArgumentException(c.GetType().Name + " has no field " + field);
-			var ft = f.FieldType;
-			var et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
-			var old = f.GetValue(c) as IList;
-			IList l = ft.IsArray ? Array.CreateInstance(et, length) : (IList)Activator.CreateInstance(ft);
-			for (int i = 0; i < length; i++)
-			{
-				object v = old != null && i < old.Count ? old[i] : null;
-				if (v == null || v is Object o && !o)
-				{
-					if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
-					{
-						var g = Blank(field + i, c.transform);
-						v = et == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(et) ? g.m_transform : (object)g.GetComponent(et);
-					}
-					else v = et == typeof(string) ? "" : et.IsValueType || et.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(et) : null;
-				}
-				if (ft.IsArray) l[i] = v; else l.Add(v);
-			}
-			f.SetValue(c, l);
-		}
-
-		/// <summary>Whether Frame waits for HTTP/file requests in flight (so a local server's answer comes within a frame when frames are not paced to the real clock).</summary>
-		public static bool WaitForRequests = true;
-		static readonly List<System.Threading.Tasks.Task> requests = new List<System.Threading.Tasks.Task>();
+		static readonly List<Task> requests = new List<Task>();
 		static bool realtime;
-		internal static void TrackRequest(System.Threading.Tasks.Task t) { lock (requests) requests.Add(t); }
+		/// <summary>Frames not paced to the real clock wait for this task first (WWW registers its requests here).</summary>
+		public static void TrackRequest(Task t) { lock (requests) requests.Add(t); }
 		static void AwaitRequests()
 		{
-			System.Threading.Tasks.Task[] l;
+			Task[] l;
 			lock (requests) { requests.RemoveAll(t => t.IsCompleted); l = requests.ToArray(); }
-			if (l.Length > 0 && WaitForRequests && !realtime) System.Threading.Tasks.Task.WaitAll(l, TimeSpan.FromSeconds(30));
+			// Unpaced frames (tests) wait for requests in flight, so a local server's answer comes within a frame.
+			if (l.Length > 0 && !realtime) Task.WaitAll(l, TimeSpan.FromSeconds(30));
 		}
 
+		/// <summary>Runs one frame: clock, input, scene load, Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, destroys.</summary>
 		public static void Frame()
 		{
 			AwaitRequests();
@@ -127,14 +96,10 @@ namespace UnityEngine
 			Time.m_delta = step * Time.timeScale;
 			Time.m_time += Time.m_delta;
 			AdvanceInput();
-			if (pendingScene != null)
-			{
-				if (pendingOp == null || pendingOp.allowSceneActivation) LoadPendingScene();
-				else pendingOp.m_progress = 0.9f;
-			}
+			if (pendingScene != null) LoadPendingScene();
 			var ops = nextFrameOps.ToArray();
 			nextFrameOps.Clear();
-			foreach (var op in ops) Guard(op.Finish);
+			foreach (var op in ops) op.Finish();
 
 			var snap = behaviours.ToArray();
 			foreach (var mb in snap)
@@ -152,9 +117,11 @@ namespace UnityEngine
 			var due = destroyQueue.FindAll(d => d.at <= Time.m_time + 1e-6);
 			destroyQueue.RemoveAll(d => d.at <= Time.m_time + 1e-6);
 			foreach (var d in due) DestroyNow(d.obj);
+			if (QuitRequested && !quitSent) { quitSent = true; ApplicationQuit(); }
 		}
+		static bool quitSent;
 
-		/// <summary>Runs frames until this much unscaled simulated time has passed, without waiting.</summary>
+		/// <summary>Runs frames until this much unscaled simulated time has passed, not paced to the real clock (for tests).</summary>
 		public static void Run(float seconds)
 		{
 			double end = Time.m_unscaledTime + seconds - 1e-6;
@@ -193,32 +160,24 @@ namespace UnityEngine
 			pendingScene = null; pendingOp = null; ActiveScene = null; suspend = 0; anchorSim = 0; anchorReal = clock.Elapsed.TotalSeconds;
 			Time.m_time = Time.m_unscaledTime = Time.m_real = 0; Time.m_delta = Time.m_unscaledDelta = 0; Time.m_frame = 0; Time.timeScale = 1;
 			Application.targetFrameRate = -1;
-			mouseQueue.Clear(); pendingKeys.Clear(); KeysHeld.Clear(); KeysDown.Clear(); KeysUp.Clear();
-			MousePos = Vector3.zero; MouseHeld = MouseDown = MouseUp = TouchActive = false; CurrentTouch = default;
-			QuitRequested = false; LastOpenedURL = null;
+			mouseQueue.Clear(); pendingKeys.Clear(); KeysHeld.Clear(); KeysUp.Clear();
+			MousePos = Vector3.zero; MouseHeld = MouseDown = MouseUp = TouchActive = false;
+			QuitRequested = quitSent = false; LastOpenedURL = null;
 			PlayerPrefs.Unload();
 			AssetBundle.ResetAll();
 		}
 
 		static void AdvanceInput()
 		{
-			var prev = MousePos;
 			bool want = MouseHeld;
 			if (mouseQueue.Count > 0) { var s = mouseQueue.Dequeue(); MousePos = s.pos; want = s.down; }
 			MouseDown = want && !MouseHeld;
 			MouseUp = !want && MouseHeld;
 			MouseHeld = want;
 			TouchActive = MouseHeld || MouseUp;
-			var delta = MouseDown ? Vector2.zero : (Vector2)(MousePos - prev);
-			CurrentTouch = new Touch
-			{
-				fingerId = 0, position = MousePos, deltaPosition = delta, deltaTime = Time.m_unscaledDelta, tapCount = 1,
-				phase = MouseDown ? TouchPhase.Began : MouseUp ? TouchPhase.Ended : delta != Vector2.zero ? TouchPhase.Moved : TouchPhase.Stationary
-			};
 			var held = new HashSet<KeyCode>(pendingKeys);
 			pendingKeys.Clear();
 			KeysUp = new HashSet<KeyCode>(KeysHeld); KeysUp.ExceptWith(held);
-			KeysDown = new HashSet<KeyCode>(held); KeysDown.ExceptWith(KeysHeld);
 			KeysHeld = held;
 		}
 
@@ -235,7 +194,6 @@ namespace UnityEngine
 			string name = pendingScene;
 			var op = pendingOp;
 			pendingScene = null; pendingOp = null;
-			var old = SceneManager.GetActiveScene();
 			foreach (var g in objects.ToArray())
 				if (!g.m_destroyed && g.m_inScene && !g.m_keep && g.m_transform.m_parent == null) DestroyGameObject(g);
 			ActiveScene = name;
@@ -259,15 +217,11 @@ namespace UnityEngine
 				finally { suspend--; pendingFill.Clear(); }
 				foreach (var g in RootObjects) RefreshTree(g);
 			}
-			if (op != null) Guard(op.Finish);
-			Guard(() => SceneManager.RaiseLoaded(old, SceneManager.GetActiveScene()));
+			op?.Finish();
 		}
-
-		static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
 
 		// ---- objects ----
 		internal static void Register(GameObject g) => objects.Add(g);
-		internal static List<GameObject> LiveObjects() => objects.FindAll(g => !g.m_destroyed);
 		static bool Live(Component c) => !c.m_destroyed && c.m_go != null && !c.m_go.m_destroyed;
 
 		internal static List<Object> FindAll(Type type, bool includeInactive)
@@ -322,8 +276,7 @@ namespace UnityEngine
 			if (typeof(Transform).IsAssignableFrom(t)) return t.IsInstanceOfType(go.m_transform) ? go.m_transform : null;
 			if (t.IsAbstract || t.IsInterface || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("AddComponent: can't add " + t.Name); return null; }
 			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (rt != null && !go.m_comps.Exists(rt.IsInstanceOfType)) AddComponent(go, rt);
+				if (!go.m_comps.Exists(r.m_Type0.IsInstanceOfType)) AddComponent(go, r.m_Type0);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(t, true); }
 			catch (TargetInvocationException e) { throw e.InnerException ?? e; }
@@ -466,7 +419,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { m_owner = mb, m_root = routine, m_method = method };
+			var co = new Coroutine { m_owner = mb, m_method = method };
 			co.m_stack.Push(routine);
 			coroutines.Add(co);
 			Step(co);
@@ -516,21 +469,20 @@ namespace UnityEngine
 		}
 
 		// ---- Invoke ----
-		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate) =>
-			invokes.Add(new Inv { mb = mb, method = method, at = Time.m_time + time, rate = rate, frame = Time.m_frame });
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time) =>
+			invokes.Add(new Inv { mb = mb, method = method, at = Time.m_time + time, frame = Time.m_frame });
 		internal static void CancelInvoke(MonoBehaviour mb, string method)
 		{
 			foreach (var i in invokes) if (i.mb == mb && (method == null || i.method == method)) i.dead = true;
 			invokes.RemoveAll(i => i.dead);
 		}
-		internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Exists(i => !i.dead && i.mb == mb && (method == null || i.method == method));
 		static void RunInvokes()
 		{
 			foreach (var i in invokes.ToArray())
 			{
 				if (i.dead || i.at > Time.m_time + 1e-6 || i.frame >= Time.m_frame) continue;
-				if (!Live(i.mb)) { i.dead = true; continue; }
-				if (i.rate < 0) i.dead = true; else i.at = Math.Max(i.at + i.rate, Time.m_time + (i.rate > 0 ? 0 : 1e-9));
+				i.dead = true;
+				if (!Live(i.mb)) continue;
 				CallMethod(i.mb, i.method, null, out bool found);
 				if (!found) Debug.LogError("Trying to Invoke method: " + i.mb.GetType().Name + "." + i.method + " couldn't be called.");
 			}
@@ -700,7 +652,9 @@ namespace UnityEngine
 					Component up = null;
 					for (var t = go.m_transform; t != null && up == null; t = t.m_parent) up = t.m_go.m_comps.Find(x => x != c && ft.IsInstanceOfType(x));
 					var root = Root(go);
-					if (up == null) up = Array.Find(root.GetComponentsInChildren(ft, true), x => x != c);
+					var inTree = new List<Component>();
+					root.Collect(ft, true, inTree);
+					if (up == null) up = inTree.Find(x => x != c);
 					if (up == null && root.m_inScene) up = (Component)FindAll(ft, true).Find(x => x != c);
 					if (up != null) { f.SetValue(c, up); continue; }
 				}
@@ -755,7 +709,6 @@ namespace UnityEngine
 				{
 					var t = GameType(name);
 					if (t != null) AddComponent(g, t);
-					if (prefabSetups.TryGetValue(name, out var setup)) setup(g);
 					return g;
 				}
 				return type == typeof(Transform) ? g.m_transform : g.GetComponent(type);
