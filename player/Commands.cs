@@ -100,7 +100,7 @@ public static class Commands
         if (!t.gameObject.activeSelf) return;
         string what = NGUIShow.Describe(t.gameObject);
         var sprite = t.GetComponent<tk2dBaseSprite>();
-        if (sprite != null && sprite.CurrentSprite != null) what += " sprite=" + sprite.CurrentSprite.name;
+        if (sprite != null && sprite.CurrentSprite != null && !string.IsNullOrEmpty(sprite.CurrentSprite.name)) what += " sprite=" + sprite.CurrentSprite.name;
         var anim = t.GetComponent<tk2dSpriteAnimator>();
         if (anim != null && anim.CurrentClip != null) what += " clip=" + anim.CurrentClip.name;
         var skel = t.GetComponent<Spine.Unity.SkeletonAnimation>();

@@ -5,13 +5,18 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
     public static string TestSceneName = Environment.GetEnvironmentVariable("PLAYER_TEST_SCENE") ?? "TestScroll";
 
     public static void Register()
     {
         UnityHost.RegisterScene("Title", Title);
+        UnityHost.RegisterScene("Episode", Episode);
+        UnityHost.RegisterScene("Ingame", Ingame);
+        UnityHost.RegisterScene("Challenge", Challenge);
+        UnityHost.RegisterScene("Character", Character);
+        UnityHost.RegisterScene(TestSceneName, TestScene);
     }
 
     static readonly List<GameObject> roots = new List<GameObject>();
@@ -55,20 +60,9 @@ public static class Scenes
         f?.SetValue(c, value);
     }
 
-    static void Activate()
+    public static void Activate()
     {
         foreach (var r in roots) if (r != null) r.SetActive(true);
         roots.Clear();
-    }
-
-    static void Title()
-    {
-        Obj("UI Root/Intro/Skip");
-        Obj("UI Root/Camera", "Camera");
-        Obj("PopupManager", "PopupManager");
-        var title = Obj("TitleManager", "PopupTitle");
-        var logo = Add(Obj("TitleManager/logoPanel"), "Logo");
-        Set(logo, "popupTitle", title.GetComponent(GameType("PopupTitle") ?? typeof(Transform)));
-        Activate();
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -10,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Requests through NetworkManager: to the server stand-in (run as a process), and to small local sockets that
+/// Requests through NetworkManager: to the server stand-in, and to small local sockets that
 /// never answer or answer garbage, for each ErrorReason.
 /// </summary>
 public class NetworkManagerTests : IDisposable
@@ -40,33 +39,11 @@ public class NetworkManagerTests : IDisposable
 		return port;
 	}
 
-	/// <summary>Starts stubs/GameServer once for these tests (its built dll, or dotnet run when it is not built).</summary>
+	/// <summary>Starts the server stand-in (stubs/GameServer) in this process once for these tests.</summary>
 	static string Server()
 	{
 		lock (serverGate)
-		{
-			if (serverUrl != null)
-				return serverUrl;
-			string root = Path.GetDirectoryName(DataFolder.Path);
-			string config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
-			string dll = Path.Combine(root, "stubs", "GameServer", "bin", config, "net10.0", "GameServer.dll");
-			int port = FreePort();
-			var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = root };
-			if (File.Exists(dll))
-				psi.ArgumentList.Add(dll);
-			else
-				foreach (string a in new[] { "run", "--project", Path.Combine(root, "stubs", "GameServer"), "--" })
-					psi.ArgumentList.Add(a);
-			psi.ArgumentList.Add(port.ToString());
-			var process = Process.Start(psi);
-			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { process.Kill(); } catch (Exception) { } };
-			var ready = new ManualResetEventSlim();
-			process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening")) ready.Set(); };
-			process.BeginOutputReadLine();
-			Assert.True(ready.Wait(TimeSpan.FromSeconds(120)), "game server stand-in did not start");
-			serverUrl = "http://127.0.0.1:" + port + "/";
-			return serverUrl;
-		}
+			return serverUrl ?? (serverUrl = GameServer.Server.Start(FreePort(), DataFolder.Path).Url);
 	}
 
 	/// <summary>Runs frames paced to the real clock until done() or the limit.</summary>
@@ -209,6 +186,66 @@ public class NetworkManagerTests : IDisposable
 			Assert.Equal(2, got["missing"].Item1);
 			Assert.Equal(1, got["silent"].Item1);
 			Assert.False(got.ContainsKey("unchecked"));
+		}
+	}
+
+	/// <summary>PopupManager as a scene holds it (a blank object, its children made on first use), subscribed to onRequestError in Awake.</summary>
+	static PopupManager Popups()
+	{
+		UnityHost.Blank("UI Root");
+		var pm = UnityHost.Blank("PopupManager").AddComponent<PopupManager>();
+		UnityHost.Frame();
+		return pm;
+	}
+
+	static PopupSystem OpenSystemPopup() => PopupManager.instance.FindOpenPopup<PopupSystem>();
+
+	[Fact]
+	public void TimeoutPopupResendsTheSameRequestOnOk()
+	{
+		Popups();
+		using (var stop = new CancellationTokenSource())
+		{
+			BTBuildHelper.gameServerUrl = FakeServer(null, stop.Token);
+			NetworkManager.instance.timeout = 1f;
+			ToC_Base reply = null;
+			NetworkManager.instance.sendPacket(new ToS_guestlogin { mid = "", osType = 3, region = "KR", language = "EN" }, res => reply = res);
+			RunUntil(() => OpenSystemPopup() != null, 10f);
+			var popup = OpenSystemPopup();
+			Assert.NotNull(popup);
+			Assert.Equal("ERROR_NETWORK", popup.txt_SystemDesc.labelKey);
+			BTBuildHelper.gameServerUrl = Server();
+			popup.onClickedOk.Invoke(popup.gameObject);
+			RunUntil(() => reply != null);
+			Assert.False(string.IsNullOrEmpty(Assert.IsType<ToC_guestlogin>(reply).accessToken));
+		}
+	}
+
+	[Theory]
+	[InlineData("parse")]
+	[InlineData("www")]
+	[InlineData("token")]
+	public void FailurePopupClearsUserAndGoesToTitleOnOk(string kind)
+	{
+		Popups();
+		bool titleBuilt = false;
+		UnityHost.RegisterScene("Title", () => titleBuilt = true);
+		using (var stop = new CancellationTokenSource())
+		{
+			BTBuildHelper.gameServerUrl = kind == "parse" ? FakeServer("HTTP/1.1 200 OK\r\nContent-Length: 3\r\nConnection: close\r\n\r\n{{{", stop.Token)
+				: kind == "www" ? "http://127.0.0.1:" + FreePort() + "/" : Server();
+			GlobalDataManager.UserData.accessToken = "expired";
+			GlobalDataManager.UserData.userCoin = 5;
+			NetworkManager.instance.sendPacket(new ToS_lounge { episode = 1 }, res => Assert.Fail("no reply expected"));
+			RunUntil(() => OpenSystemPopup() != null, 10f);
+			var popup = OpenSystemPopup();
+			Assert.NotNull(popup);
+			Assert.Equal(kind == "token" ? "invalid access token" : "ERROR_NETWORK", popup.txt_SystemDesc.labelKey);
+			popup.onClickedOk.Invoke(popup.gameObject);
+			RunUntil(() => titleBuilt, 10f);
+			Assert.True(titleBuilt);
+			Assert.Null(GlobalDataManager.UserData.accessToken);
+			Assert.Equal(0, GlobalDataManager.UserData.userCoin);
 		}
 	}
 }
