@@ -1,10 +1,125 @@
-// The Character scene: what CharacterSceneManager and PanelCharacterList find in it.
+// The Character scene: what CharacterSceneManager and PanelCharacterList find in it, with the buttons, tables and
+// cell prefabs the panel's inspector wires, and the same for the popups this scene opens (detail, all sets, dialogs).
 using UnityEngine;
 
 public static partial class Scenes
 {
+    const string CharPanel = "UI Root/UICam/Panel_CharacterList";
+
+    static T Comp<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
+
+    // A button on go whose onClick calls target.method, unless a button there is wired already (shared popups).
+    static void OnTap(GameObject go, MonoBehaviour target, string method)
+    {
+        var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
+        if (b.onClick.Count == 0) b.onClick.Add(new EventDelegate(target, method));
+    }
+
     static void Character()
     {
+        Obj("UI Root/UICam", "Camera");
+        var panel = Comp<PanelCharacterList>(Obj(CharPanel));
+        string[] taps = { "btn_Back:Clicked_Back", "btn_TabMyBuddy:Clicked_TabMyBuddy", "btn_TabBuddyList:Clicked_TabBuddyList",
+            "btn_ToggleTotal:Clicked_ToggleTotal", "btn_ToggleOwn:Clicked_ToggleOwn", "btn_Gacha:Clicked_Gacha", "btn_Tutorial:Clicked_Tutorial",
+            "obj_OnceLook/btn_AllCollection:Clicked_AllCollection", "btn_Cha:Clicked_Cha", "bg_Unselect:Clicked_UnselectedCharacter",
+            "obj_MyChaInfo/obj_LevelLook:Clicked_LookLv", "obj_SortList/btn_Sort:Clicked_SortStart" };
+        foreach (string t in taps)
+            OnTap(Obj(CharPanel + "/" + t.Split(':')[0]), panel, t.Split(':')[1]);
+        panel.obj_MyChaInfo = Obj(CharPanel + "/obj_MyChaInfo");
+        panel.obj_LevelLook = Obj(CharPanel + "/obj_MyChaInfo/obj_LevelLook");
+        panel.obj_OnceLook = Obj(CharPanel + "/obj_OnceLook");
+        panel.obj_SortList = Obj(CharPanel + "/obj_SortList");
+        panel.tp_SortList = Comp<TweenPosition>(Obj(CharPanel + "/obj_SortList/tp_SortList"));
+        panel.tp_SortList.enabled = false;
+        panel.tp_SortList.onFinished.Add(new EventDelegate(panel, "OnFinishedSortList"));
+        string[] sorts = { "Latest", "Grade", "Level" };
+        panel.list_SortTypeTxt = new BTLabel[3];
+        panel.list_SortTypeBtn = new BoxCollider[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var b = Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i]);
+            panel.list_SortTypeBtn[i] = Comp<BoxCollider>(b);
+            panel.list_SortTypeTxt[i] = Comp<BTLabel>(Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i] + "/txt"));
+            OnTap(b, panel, "Clicked_Sort" + sorts[i]);
+        }
+
+        // The character grid: one cell per character, tapped to select it.
+        panel.tb_Buddy = Comp<UITableView>(Obj(CharPanel + "/tb_Buddy"));
+        panel.tb_Buddy.onUpdateCell = "UpdateCellForBuddy";
+        var cha = Obj(CharPanel + "/tb_Buddy/CHA_Item");
+        OnTap(cha, Comp<CharacterItem>(cha), "Clicked_CHAItem");
+        panel.tb_Buddy.cellPrefab = cha;
+
+        // The card over the selected cell: use it, or open its detail.
+        var sel = Obj(CharPanel + "/obj_BuddySelectItem");
+        var selItem = Comp<CharacterSelectItem>(sel);
+        panel.obj_BuddySelectItem = selItem;
+        selItem.obj_SelectOwn = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn");
+        selItem.obj_SelectNoOwn = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectNoOwn");
+        selItem.btn_OwnUse = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn/btn_OwnUse");
+        selItem.btn_OwnUseDisable = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn/btn_OwnUseDisable");
+        OnTap(selItem.btn_OwnUse, selItem, "Clicked_Use");
+        OnTap(Obj(CharPanel + "/obj_BuddySelectItem/btn_Detail"), selItem, "Clicked_Detail");
+
+        // The set cards: each holds slots for the set's characters and the reward button.
+        panel.tb_Collection = Comp<UITableView>(Obj(CharPanel + "/tb_Collection"));
+        panel.tb_Collection.onUpdateCell = "UpdateCellForCollection";
+        var col = Obj(CharPanel + "/tb_Collection/Col_Item");
+        var colItem = Comp<CollectionItem>(col);
+        colItem.obj_ChaList = Comp<UIGrid>(Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList"));
+        for (int i = 0; i < 5; i++)
+        {
+            var slot = Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList/Cha_Item_" + (i + 1));
+            OnTap(slot, Comp<CollectionChaData>(slot), "Clicked_Cha");
+        }
+        colItem.btn_EffectBtn = Comp<BTButton>(Obj(CharPanel + "/tb_Collection/Col_Item/btn_EffectBtn"));
+        OnTap(colItem.btn_EffectBtn.gameObject, colItem, "Clicked_Reward");
+        panel.tb_Collection.cellPrefab = col;
+
+        // Started straight from the editor the scene holds its own PopupManager; after Title the kept one is used.
+        if (Object.FindObjectOfType<PopupManager>() == null) Obj("PopupManager", "PopupManager");
+        CharacterPopups();
         Activate();
+    }
+
+    // The prefabs PopupManager opens from this scene, wired once on the cached templates.
+    static void CharacterPopups()
+    {
+        var detail = Resources.Load<GameObject>("Prefabs/Popup/PopupCharacterDetail").GetComponent<PopupCharacterDetail>();
+        OnTap(detail.btn_Use.gameObject, detail, "Clicked_Use");
+        OnTap(detail.btn_PrevEnable.gameObject, detail, "Clicked_PrevChar");
+        OnTap(detail.btn_NextEnable.gameObject, detail, "Clicked_NextChar");
+        OnTap(detail.obj_LevelLock, detail, "Clicked_LockLv");
+        OnTap(detail.screen, detail, "Clicked_Cha");
+        OnTap(Child(detail.gameObject, "btn_Close"), detail, "Clicked_Close");
+
+        var all = Resources.Load<GameObject>("Prefabs/Popup/PopupAllCollection").GetComponent<PopupAllCollection>();
+        OnTap(all.btn_AcceptAllEnable.gameObject, all, "Clicked_AllReward");
+        OnTap(Child(all.gameObject, "btn_Close"), all, "Clicked_Close");
+        if (all.tb_AllCollection.cellPrefab == null)
+        {
+            all.tb_AllCollection.onUpdateCell = "UpdateCellForAllCollection";
+            var cell = Child(all.tb_AllCollection.gameObject, "AllCol_Item");
+            var item = Comp<AllCollectionItem>(cell);
+            OnTap(item.btn_Reward.gameObject, item, "Clicked_Reward");
+            all.tb_AllCollection.cellPrefab = cell;
+        }
+
+        var sys = Resources.Load<GameObject>("Prefabs/Popup/PopupSystem").GetComponent<PopupSystem>();
+        foreach (var b in new[] { sys.btn_SystemOK, sys.btn_SystemConfirm, sys.btn_BuyCashOK, sys.btn_BuyCashShop })
+            OnTap(b.gameObject, sys, "Clicked_Ok");
+        foreach (var b in new[] { sys.btn_SystemClose, sys.btn_SystemCancel })
+            OnTap(b.gameObject, sys, "Clicked_Close");
+        OnTap(Child(sys.obj_CharacterBreak, "btn_BreakOK"), sys, "Clicked_Ok");
+        OnTap(Child(sys.obj_CharacterBreak, "btn_BreakClose"), sys, "Clicked_Close");
+
+        var gift = Resources.Load<GameObject>("Prefabs/Popup/PopupGiftBox").GetComponent<PopupGiftBox>();
+        OnTap(Child(gift.gameObject, "btn_Ok"), gift, "onOkayBtn");
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var t = parent.transform.Find(name);
+        return t != null ? t.gameObject : UnityHost.Blank(name, parent.transform);
     }
 }

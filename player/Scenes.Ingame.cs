@@ -1,10 +1,113 @@
 // The Ingame scene: what GameManager, GameInput and the in-game UI find in it.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
 {
+    static T C<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
+
+    // A UIButton on go whose onClick calls target.method.
+    static void Button(GameObject go, MonoBehaviour target, string method)
+    {
+        var b = C<UIButton>(go);
+        b.onClick.Add(new EventDelegate(target, method));
+    }
+
     static void Ingame()
     {
+        // GameRoot is a plain object: every null field of GameManager is set by the game's own code.
+        var gameRoot = new GameObject("GameRoot");
+        gameRoot.SetActive(false);
+        roots.Add(gameRoot);
+        C<Animator>(new GameObject("Blocks")).transform.SetParent(gameRoot.transform, false);
+        new GameObject("Tiles").transform.SetParent(gameRoot.transform, false);
+        new GameObject("Borders").transform.SetParent(gameRoot.transform, false);
+
+        // One screen pixel = one board unit: cell (i,j) of a full map is at screen (360-231+66i, 640-372+66j).
+        var cam = Obj("Camera", "Camera");
+        cam.tag = "MainCamera";
+        cam.GetComponent<Camera>().orthographicSize = Screen.height / 2f;
+        cam.transform.position = new Vector3(0, 0, -10);
+        Obj("FrontDepthCamera", "Camera");
+        Obj("FrontDepthUICam", "Camera");
+
+        Obj("UI Root/EffectPresets");
+        var blockUI = C<BlockUI>(Obj("UI Root/NextBlockUI"));
+        var score = C<ScoreUI>(Obj("UI Root/ScoreUI"));
+        score.img_Bar = C<UISprite>(Obj("UI Root/ScoreUI/img_Bar"));
+        score.img_Bar.width = 300;
+        score.list_Star = new List<UISprite>();
+        for (int i = 0; i < 3; i++)
+        {
+            var s = Obj("UI Root/ScoreUI/Star" + i + "/On");
+            Obj("UI Root/ScoreUI/Star" + i + "/Bonus");
+            s.transform.parent.localPosition = new Vector3(100 * (i + 1), 0, 0);
+            score.list_Star.Add(C<UISprite>(s.transform.parent.gameObject));
+        }
+        C<MissionUI>(Obj("UI Root/MissionUI"));
+        C<TimeUI>(Obj("UI Root/TimeUI"));
+        var fail = C<FailUI>(Obj("UI Root/FailUI"));
+        fail.BottomFriendRank = RankStrip("UI Root/FailUI/BottomFriendRank");
+        Button(Obj("UI Root/FailUI/continuePopup/Btn_Continue"), fail, "Clicked_Continue");
+        Button(Obj("UI Root/FailUI/continuePopup/Btn_Close"), fail, "Clicked_ContinuePopupClose");
+        Button(Obj("UI Root/FailUI/tryagainPopup/Btn_TryAgain"), fail, "Clicked_TryAgain");
+        Button(Obj("UI Root/FailUI/tryagainPopup/Btn_Close"), fail, "Clicked_TryAgainPopupClose");
+        fail.continuePopup = Obj("UI Root/FailUI/continuePopup");
+        fail.tryagainPopup = Obj("UI Root/FailUI/tryagainPopup");
+        var clear = C<ClearUI>(Obj("UI Root/ClearUI"));
+        clear.list_Star = new List<GameObject> { Obj("UI Root/ClearUI/Star0"), Obj("UI Root/ClearUI/Star1"), Obj("UI Root/ClearUI/Star2") };
+        clear.BottomFriendRank = RankStrip("UI Root/ClearUI/BottomFriendRank");
+        clear.btns = Obj("UI Root/ClearUI/btns");
+        Button(Obj("UI Root/ClearUI/btns/Btn_Next"), clear, "Clicked_NextStage");
+        Button(Obj("UI Root/ClearUI/btns/Btn_TryAgain"), clear, "Clicked_TryAgain");
+        Button(Obj("UI Root/ClearUI/btns/Btn_Close"), clear, "Clicked_Close");
+        var rankUp = Obj("UI Root/RankUpUI");
+        Button(Obj("UI Root/RankUpUI/Btn_Ok"), C<RankUpUI>(rankUp), "Clicked_Okay");
+        rankUp.SetActive(false);
+        C<UISprite>(Obj("UI Root/TopUI"));
+        var bottom = C<BottomUI>(Obj("UI Root/BottomUI"));
+        for (int i = 0; i < 4; i++) Button(Obj("UI Root/BottomUI/Item" + i + "Btn"), bottom, "onItem" + i + "Btn");
+        C<UIPanel>(Obj("UI Root/ForDimmedUIPanel"));
+        var hammer = C<HammerUI>(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI"));
+        Button(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI/Btn_Ok"), hammer, "onOkayBtn");
+        var tip = C<BottomItemTipUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI"));
+        Button(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/Btn_Close"), tip, "Clicked_Close");
+        var pocket = C<PocketUI>(Obj("UI Root/PocketUI"));
+        Button(Obj("UI Root/PocketUI/Btn"), pocket, "onCloseBtn");
+        var cfs = C<ClearFailScreen>(Obj("UI Root/ClearFailScreen"));
+        Button(Obj("UI Root/ClearFailScreen/Btn_Next"), cfs, "onClick");
+        C<MissionPopup>(Obj("UI Root/MissionPopup"));
+        C<ChallengeTryAgain>(Obj("UI Root/ChallengeTryAgain"));
+        foreach (var n in new[] { "StarPoint", "LeftAnchor", "RightAnchor", "CharacterSkill_TextUI/Balloon/Label" }) Obj("UI Root/" + n);
+        Button(Obj("UI Root/PauseBtn"), bottom, "onPauseBtn");
+        Button(Obj("UI Root/NextBlockUI/obj_Swap"), blockUI, "Clicked_Swap");
+        var uicam = Obj("UI Root/UICam", "Camera");
+        C<UnityStandardAssets.ImageEffects.BlurOptimized>(uicam);
+        var ch = Obj("UI Root/BtnCharacter");
+        Button(ch, C<TouchCharacter>(ch), "Clicked_Character");
+        Obj("UI Root/DimmedLayer/Sprite").transform.parent.gameObject.SetActive(false);
+
+        // The pause popup (a prefab PopupManager opens): its buttons on the cached template.
+        var pause = Resources.Load<GameObject>("Prefabs/Popup/PauseUI");
+        var pauseUI = pause.GetComponent<PauseUI>();
+        if (pause.transform.Find("Btn_Continue") == null || pause.transform.Find("Btn_Continue").GetComponent<UIButton>() == null)
+        {
+            foreach (var b in new[] { "Continue", "Restart", "Main", "Close" }) Button(UnityHost.Blank("Btn_" + b, pause.transform), pauseUI, "Clicked_" + b);
+            Button(pauseUI.soundButton.gameObject, pauseUI, "onSoundToggle");
+            Button(pauseUI.effectButton.gameObject, pauseUI, "onEffectToggle");
+        }
+
+        gameRoot.AddComponent<GameManager>();
+        gameRoot.AddComponent<GameInput>();
         Activate();
+    }
+
+    // The friends' strip under the fail and clear screens: a pool of 5 rank items.
+    static BottomFriendRank RankStrip(string path)
+    {
+        var strip = C<BottomFriendRank>(Obj(path));
+        strip.list_FrinedRank = new List<BottomRankItem>();
+        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Obj(path + "/Rank" + i)));
+        return strip;
     }
 }

@@ -90,7 +90,7 @@ public class AllCollectionItem : MonoBehaviour
 
         // State 1 is claimable; state 2 becomes claimable once its cooldown has run out; any other
         // state stays disabled.
-        if (_rewardState == 1 || (_rewardState == 2 && (rewardRemainTime - (int)(GOHelper.GetUnixTimeAtNow() - rewardUpdTime)) <= 0))
+        if (_rewardState == 1 || (_rewardState == 2 && rewardRemainTime <= 0))
         {
             img_Icon.transform.localPosition = new Vector3(45, 12, 0);
 

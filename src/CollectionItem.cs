@@ -111,7 +111,7 @@ public class CollectionItem : MonoBehaviour {
 		GOHelper.SetIcon(img_EffectIcon, _skillCode.Remove(0, 8));
 
 		// 보상획득 가능
-		if (_rewardState == 1 || (_rewardState == 2 && rewardRemainTime - (GOHelper.GetUnixTimeAtNow() - rewardUpdTime) <= 0))
+		if (_rewardState == 1 || (_rewardState == 2 && rewardRemainTime <= 0))
 		{
 			btn_EffectBtn.enabled = true;
 			btn_EffectBtn.GetComponent<Animator>().enabled = true;

@@ -121,7 +121,7 @@ public class NetworkManagerTests : IDisposable
 						int read = await s.ReadAsync(new byte[65536], 0, 65536);
 						if (answer != null)
 						{
-							byte[] b = Encoding.ASCII.GetBytes(answer);
+							byte[] b = Encoding.Latin1.GetBytes(answer);
 							await s.WriteAsync(b, 0, b.Length);
 						}
 					}
@@ -247,5 +247,32 @@ public class NetworkManagerTests : IDisposable
 			Assert.Null(GlobalDataManager.UserData.accessToken);
 			Assert.Equal(0, GlobalDataManager.UserData.userCoin);
 		}
+	}
+
+	[Fact]
+	public void DownloadedImageLandsOnTheSprite()
+	{
+		using (var stop = new CancellationTokenSource())
+		{
+			string png = "\x89PNG\r\n\x1a\n\0\0\0\rIHDR\0\0\0\x40\0\0\0\x20";
+			string url = FakeServer("HTTP/1.1 200 OK\r\nContent-Type: image/png\r\nContent-Length: 24\r\nConnection: close\r\n\r\n" + png, stop.Token);
+			var banner = new GameObject("banner").AddComponent<UI2DSprite>();
+			NetworkManager.instance.sendDownloadImg(url + "banner.png", banner, true);
+			RunUntil(() => banner.sprite2D != null, 10f);
+			Assert.Equal(64f, banner.sprite2D.rect.width);
+			Assert.Equal(32f, banner.sprite2D.rect.height);
+		}
+	}
+
+	[Fact]
+	public void TinyWWWFetchesTheDataServerFileList()
+	{
+		string text = null;
+		int status = -1;
+		var runner = new GameObject("runner").AddComponent<Runner>();
+		runner.StartCoroutine(Coroutines.TinyWWW.getText(Server() + "data/aos/info.json", 10, (s, t) => { status = s; text = t; }));
+		RunUntil(() => status >= 0, 15f);
+		Assert.Equal(0, status);
+		Assert.Contains("\"files\"", text);
 	}
 }

@@ -94,7 +94,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static JObject data;
-		static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+		static string File => Path.Combine(Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "shared_prefs")).FullName, "PlayerPrefs.json");
 		static JObject Data
 		{
 			get

@@ -1,0 +1,99 @@
+// The shop, package and gacha prefabs (cached Resources.Load templates): buttons wired as the prefabs wire them,
+// table cell callbacks named, array fields given the lengths the code reads; and the lobby's left-panel package buttons.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static T Tmpl<T>(string name) where T : Component => Resources.Load<GameObject>("Prefabs/Popup/" + name).GetComponent<T>();
+
+    // A UIButton on go (made under parent when go is a name) whose onClick calls target.method; once per object.
+    static GameObject Wire(GameObject go, MonoBehaviour target, string method)
+    {
+        var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
+        if (b.onClick.Count == 0) b.onClick.Add(new EventDelegate(target, method));
+        return go;
+    }
+    static GameObject Wire(Component parent, string child, MonoBehaviour target, string method) =>
+        Wire((parent.transform.Find(child) ?? UnityHost.Blank(child, parent.transform).transform).gameObject, target, method);
+
+    public static void ShopPrefabs()
+    {
+        var sys = Tmpl<PopupSystem>("PopupSystem");
+        foreach (var b in new[] { sys.btn_SystemOK, sys.btn_SystemConfirm, sys.btn_BuyCashOK }) Wire(b.gameObject, sys, "Clicked_Ok");
+        foreach (var b in new[] { sys.btn_SystemClose, sys.btn_SystemCancel }) Wire(b.gameObject, sys, "Clicked_Close");
+        Wire(sys.btn_BuyCashShop.gameObject, sys, "Clicked_Ok");
+        Wire(sys.btn_BuyCashFriend.gameObject, sys, "Clicked_Friend");
+
+        var top = Resources.Load<GameObject>("Prefabs/Popup/Panel_UITop").GetComponent<PanelUITop>();
+        Wire(top.obj_Coin, top, "Clicked_Coin");
+        Wire(top.obj_Ruby, top, "Clicked_Ruby");
+        Wire(top.obj_Heart, top, "Clicked_Heart");
+
+        var goods = Tmpl<PopupGoods>("PopupGoods");
+        goods.obj_RubyTable.onUpdateCell = "OnUpdateTableForRuby";
+        goods.obj_CoinTable.onUpdateCell = "OnUpdateTableForCoin";
+        foreach (var t in new[] { goods.obj_RubyTable, goods.obj_CoinTable })
+        {
+            var item = t.cellPrefab.GetComponent<GoodsItem>();
+            Wire(item, "btn_Buy", item, "Clicked_Buy");
+        }
+        Wire(goods, "btn_TabRuby", goods, "Clicked_TabRuby");
+        Wire(goods, "btn_TabCoin", goods, "Clicked_TabCoin");
+        Wire(goods, "btn_TabHeart", goods, "Clicked_TabHeart");
+        Wire(goods, "btn_Close", goods, "Clicked_Close");
+        Wire(goods.obj_HeartContent.transform, "btn_BuyHeart", goods, "Clicked_BuyHeart");
+        Wire(goods.btn_HeartCoin, goods, "Clicked_BuyCoinHeart");
+        Wire(goods.btn_HeartCoinDisable, goods, "Clicked_BuyCoinHeartDisable");
+
+        var first = Tmpl<PopupFirstPackage>("PopupFirstPackage");
+        Wire(first, "btn_Purchase", first, "onPurchaseBtn");
+        Wire(first, "btn_Close", first, "onCloseBtn");
+
+        var chars = Tmpl<PopupCharPackage>("PopupCharPackage");
+        if (chars.characterPanels.Length == 0)
+        {
+            chars.characterPanels = new Transform[7];
+            for (int i = 0; i < 7; i++)
+            {
+                chars.characterPanels[i] = UnityHost.Blank("Panel" + i, chars.transform).transform;
+                Wire(chars.characterPanels[i], "btn_Select", chars, "onClickCharacter");
+            }
+            chars.stars = new Transform[5];
+            for (int i = 0; i < 5; i++) chars.stars[i] = UnityHost.Blank("Star" + i, chars.transform).transform;
+        }
+        Wire(chars.enablePriceBtn, chars, "onPurchaseBtn");
+        Wire(chars, "btn_Close", chars, "onCloseBtn");
+
+        var g = Tmpl<PopupGacha>("PopupGacha");
+        foreach (var b in new[] { g.obj_BtnCoin, g.obj_BtnCTicket }) Wire(b, g, "Clicked_Normal");
+        foreach (var b in new[] { g.obj_BtnRuby, g.obj_BtnPTicket }) Wire(b, g, "Clicked_Premium");
+        Wire(g.btn_Special, g, "Clicked_Special");
+        Wire(g.btn_Tutorial, g, "Clicked_Tutorial");
+        Wire(g.obj_IdleUI.transform, "btn_Close", g, "Clicked_Close");
+        foreach (var ui in new[] { g.obj_StartUI, g.obj_WaitUI, g.obj_GrayUI, g.obj_GoldUI }) Wire(ui.transform, "btn_Skip", g, "Clicked_Skip");
+        Wire(g.obj_BtnOk, g, "Clicked_OK");
+        Wire(g.obj_BtnOkSpecial, g, "Clicked_OK");
+        Wire(g.obj_BtnOnceMore, g, "Clicked_OneMore");
+        Wire(g.obj_BtnNext, g, "Clicked_Next");
+        Wire(g.obj_BtnGoIdle, g, "Clicked_GoIdle");
+        Wire(g.obj_BtnGiftBox, g, "Clicked_GiftBox");
+        Wire(g.obj_Break.transform, "btn_BreakOk", g, "Clicked_BreakOk");
+        Wire(g.btn_ExpOk.gameObject, g, "Clicked_ExpOk");
+        for (int t = 1; t <= 5; t++)
+            if (g.obj_ResultStar.transform.Find(t + "Star_anima") == null) UnityHost.Blank(t + "Star_anima", g.obj_ResultStar.transform);
+    }
+
+    // The lobby's left panel (PanelUILeft): its two package buttons, set before the scene's fill.
+    public static void ShopLeftPanel(GameObject panel)
+    {
+        var left = (MonoBehaviour)Add(panel, "PanelUILeft");
+        var first = Obj(ShopPath(panel) + "/packageFirst");
+        var chars = Obj(ShopPath(panel) + "/packageCharacter");
+        Set(left, "packageFirst", first);
+        Set(left, "packageCharacter", chars);
+        Wire(first, left, "onFirstPackageClick");
+        Wire(chars, left, "onCharacterPackageClick");
+    }
+
+    static string ShopPath(GameObject go) => go.transform.parent == null ? go.name : ShopPath(go.transform.parent.gameObject) + "/" + go.name;
+}
