@@ -47,7 +47,7 @@ public static partial class Scenes
         panel.tb_Buddy = Comp<UITableView>(Obj(CharPanel + "/tb_Buddy"));
         panel.tb_Buddy.onUpdateCell = "UpdateCellForBuddy";
         var cha = Obj(CharPanel + "/tb_Buddy/CHA_Item");
-        OnTap(cha, Comp<CharacterItem>(cha), "Clicked_CHAItem");
+        OnTap(cha, Own(Comp<CharacterItem>(cha)), "Clicked_CHAItem");
         panel.tb_Buddy.cellPrefab = cha;
 
         // The card over the selected cell: use it, or open its detail.
@@ -70,11 +70,14 @@ public static partial class Scenes
         for (int i = 0; i < 5; i++)
         {
             var slot = Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList/Cha_Item_" + (i + 1));
-            OnTap(slot, Comp<CollectionChaData>(slot), "Clicked_Cha");
+            OnTap(slot, Own(Comp<CollectionChaData>(slot)), "Clicked_Cha");
         }
         colItem.btn_EffectBtn = Comp<BTButton>(Obj(CharPanel + "/tb_Collection/Col_Item/btn_EffectBtn"));
         OnTap(colItem.btn_EffectBtn.gameObject, colItem, "Clicked_Reward");
         panel.tb_Collection.cellPrefab = col;
+        Own(colItem);
+        Own(selItem);
+        Own(panel);
 
         // Started straight from the editor the scene holds its own PopupManager; after Title the kept one is used.
         if (Object.FindObjectOfType<PopupManager>() == null) Obj("PopupManager", "PopupManager");
@@ -82,39 +85,74 @@ public static partial class Scenes
         Activate();
     }
 
-    // The prefabs PopupManager opens from this scene, wired once on the cached templates.
+    // The prefabs PopupManager opens from this scene, wired once on the cached templates (their fields set here, as the
+    // scene's own blanks are filled only once it is built).
     static void CharacterPopups()
     {
-        var detail = Resources.Load<GameObject>("Prefabs/Popup/PopupCharacterDetail").GetComponent<PopupCharacterDetail>();
-        OnTap(detail.btn_Use.gameObject, detail, "Clicked_Use");
-        OnTap(detail.btn_PrevEnable.gameObject, detail, "Clicked_PrevChar");
-        OnTap(detail.btn_NextEnable.gameObject, detail, "Clicked_NextChar");
-        OnTap(detail.obj_LevelLock, detail, "Clicked_LockLv");
-        OnTap(detail.screen, detail, "Clicked_Cha");
-        OnTap(Child(detail.gameObject, "btn_Close"), detail, "Clicked_Close");
+        var dgo = Resources.Load<GameObject>("Prefabs/Popup/PopupCharacterDetail");
+        var detail = Own(dgo.GetComponent<PopupCharacterDetail>());
+        OnTap(F(ref detail.btn_Use, dgo, "btn_Use").gameObject, detail, "Clicked_Use");
+        OnTap(F(ref detail.btn_PrevEnable, dgo, "btn_PrevEnable").gameObject, detail, "Clicked_PrevChar");
+        OnTap(F(ref detail.btn_NextEnable, dgo, "btn_NextEnable").gameObject, detail, "Clicked_NextChar");
+        OnTap(G(ref detail.obj_LevelLock, dgo, "obj_LevelLock"), detail, "Clicked_LockLv");
+        OnTap(G(ref detail.screen, dgo, "screen"), detail, "Clicked_Cha");
+        OnTap(Child(dgo, "btn_Close"), detail, "Clicked_Close");
 
-        var all = Resources.Load<GameObject>("Prefabs/Popup/PopupAllCollection").GetComponent<PopupAllCollection>();
-        OnTap(all.btn_AcceptAllEnable.gameObject, all, "Clicked_AllReward");
-        OnTap(Child(all.gameObject, "btn_Close"), all, "Clicked_Close");
-        if (all.tb_AllCollection.cellPrefab == null)
+        var ago = Resources.Load<GameObject>("Prefabs/Popup/PopupAllCollection");
+        var all = Own(ago.GetComponent<PopupAllCollection>());
+        OnTap(F(ref all.btn_AcceptAllEnable, ago, "btn_AcceptAllEnable").gameObject, all, "Clicked_AllReward");
+        OnTap(Child(ago, "btn_Close"), all, "Clicked_Close");
+        var tb = F(ref all.tb_AllCollection, ago, "tb_AllCollection");
+        if (tb.cellPrefab == null)
         {
-            all.tb_AllCollection.onUpdateCell = "UpdateCellForAllCollection";
-            var cell = Child(all.tb_AllCollection.gameObject, "AllCol_Item");
-            var item = Comp<AllCollectionItem>(cell);
-            OnTap(item.btn_Reward.gameObject, item, "Clicked_Reward");
-            all.tb_AllCollection.cellPrefab = cell;
+            tb.onUpdateCell = "UpdateCellForAllCollection";
+            var cell = Child(tb.gameObject, "AllCol_Item");
+            var item = Own(Comp<AllCollectionItem>(cell));
+            OnTap(F(ref item.btn_Reward, cell, "btn_Reward").gameObject, item, "Clicked_Reward");
+            tb.cellPrefab = cell;
         }
 
-        var sys = Resources.Load<GameObject>("Prefabs/Popup/PopupSystem").GetComponent<PopupSystem>();
-        foreach (var b in new[] { sys.btn_SystemOK, sys.btn_SystemConfirm, sys.btn_BuyCashOK, sys.btn_BuyCashShop })
-            OnTap(b.gameObject, sys, "Clicked_Ok");
-        foreach (var b in new[] { sys.btn_SystemClose, sys.btn_SystemCancel })
-            OnTap(b.gameObject, sys, "Clicked_Close");
-        OnTap(Child(sys.obj_CharacterBreak, "btn_BreakOK"), sys, "Clicked_Ok");
-        OnTap(Child(sys.obj_CharacterBreak, "btn_BreakClose"), sys, "Clicked_Close");
+        var sgo = Resources.Load<GameObject>("Prefabs/Popup/PopupSystem");
+        var sys = Own(sgo.GetComponent<PopupSystem>());
+        foreach (string b in new[] { "btn_SystemOK", "btn_SystemConfirm", "btn_BuyCashOK", "btn_BuyCashShop", "btn_SystemClose", "btn_SystemCancel" })
+        {
+            var f = typeof(PopupSystem).GetField(b);
+            if (f.GetValue(sys) as BTButton == null) f.SetValue(sys, Comp<BTButton>(Child(sgo, b)));
+            OnTap(((BTButton)f.GetValue(sys)).gameObject, sys, b.EndsWith("Close") || b.EndsWith("Cancel") ? "Clicked_Close" : "Clicked_Ok");
+        }
+        var brk = G(ref sys.obj_CharacterBreak, sgo, "obj_CharacterBreak");
+        OnTap(Child(brk, "btn_BreakOK"), sys, "Clicked_Ok");
+        OnTap(Child(brk, "btn_BreakClose"), sys, "Clicked_Close");
 
-        var gift = Resources.Load<GameObject>("Prefabs/Popup/PopupGiftBox").GetComponent<PopupGiftBox>();
-        OnTap(Child(gift.gameObject, "btn_Ok"), gift, "onOkayBtn");
+        var ggo = Resources.Load<GameObject>("Prefabs/Popup/PopupGiftBox");
+        OnTap(Child(ggo, "btn_Ok"), Own(ggo.GetComponent<PopupGiftBox>()), "onOkayBtn");
+    }
+
+    static T F<T>(ref T field, GameObject owner, string name) where T : Component
+    {
+        if (field == null) field = Comp<T>(Child(owner, name));
+        return field;
+    }
+
+    static GameObject G(ref GameObject field, GameObject owner, string name)
+    {
+        if (field == null) field = Child(owner, name);
+        return field;
+    }
+
+    // The game components a prefab holds as its own parts (labels, buttons, badges), each on a child named after its
+    // field; the blank fill would link them all to one instance of the type found nearby.
+    static T Own<T>(T c) where T : Component
+    {
+        for (var t = c.GetType(); t != null && t.Assembly == typeof(PanelCharacterList).Assembly; t = t.BaseType)
+            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType)
+                    && f.FieldType.Assembly == t.Assembly && f.GetValue(c) as Object == null)
+                {
+                    var go = Child(c.gameObject, f.Name);
+                    f.SetValue(c, go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType));
+                }
+        return c;
     }
 
     static GameObject Child(GameObject parent, string name)

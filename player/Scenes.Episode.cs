@@ -1,5 +1,6 @@
 // The Episode scene (the lobby): what EpisodeManager, PanelEpisode and the panels find in it.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -14,8 +15,134 @@ public static partial class Scenes
         return b.gameObject;
     }
 
+    // Each field typed as a game component (BTLabel, BTButton, BadgeEvent, ...) that is empty, or shares its widget with an
+    // earlier field, or points out of the object, gets its own blank child carrying it, as the prefab holds one widget per field.
+    static void OwnWidgets(Component c, int depth = 0)
+    {
+        var game = typeof(PanelEpisode).Assembly;
+        var seen = new HashSet<Object>();
+        var parents = c.GetComponentsInParent<Component>(true);
+        foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+        {
+            var t = f.FieldType;
+            if (f.IsPrivate && !f.IsDefined(typeof(SerializeField)) || t.Assembly != game || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) continue;
+            var v = f.GetValue(c) as Component;
+            if (v != null ? System.Array.IndexOf(parents, v) >= 0 || seen.Add(v) && Under(v.transform, c.transform) : System.Array.Exists(parents, t.IsInstanceOfType)) continue;
+            var w = UnityHost.Blank(f.Name, c.transform).AddComponent(t);
+            f.SetValue(c, w);
+            if (depth < 2) OwnWidgets(w, depth + 1);
+        }
+    }
+
+    static bool Under(Transform t, Transform p) { for (; t != null; t = t.parent) if (t == p) return true; return false; }
+
+    // The top bar: the prefab PopupManager makes it from, and the one it holds (a blank PopupManager holds a blank top bar).
+    public static void TopBar(PopupManager pm = null)
+    {
+        Template<PanelUITop>("Prefabs/Popup/Panel_UITop", t => { });
+        pm = pm ?? Object.FindObjectOfType<PopupManager>();
+        if (pm != null && pm.panelUITop != null && setUp.Add(pm.panelUITop)) OwnWidgets(pm.panelUITop);
+    }
+
+    // A button named name under parent whose onClick calls target.method.
+    static GameObject EpBtn(Transform parent, string name, MonoBehaviour target, string method)
+    {
+        var t = parent.Find(name);
+        var go = t != null ? t.gameObject : UnityHost.Blank(name, parent);
+        var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
+        b.onClick.Add(new EventDelegate(target, method));
+        return go;
+    }
+
+    // The stand-in widget the field names, made now (templates are set up while the blank fill still waits).
+    static T Field<T>(Component owner, string field) where T : Component
+    {
+        var f = owner.GetType().GetField(field);
+        var w = f.GetValue(owner) as T;
+        if (w == null) { w = UnityHost.Blank(field, owner.transform).AddComponent<T>(); f.SetValue(owner, w); }
+        return w;
+    }
+
+    static readonly HashSet<Object> setUp = new HashSet<Object>();
+
+    // The cached Resources.Load template of a lobby prefab, set up once (per device start) as the prefab holds it.
+    static T Template<T>(string path, System.Action<T> setup) where T : Component
+    {
+        var go = Resources.Load<GameObject>(path);
+        var c = go.GetComponent<T>();
+        if (setUp.Add(go)) { OwnWidgets(c); setup(c); }
+        return c;
+    }
+
+    static void LobbyPrefabs()
+    {
+        Template<PopupQuestList>("Prefabs/Popup/PopupQuestList", q =>
+        {
+            Field<UIProgressBar>(q, "progressBar").foregroundWidget = q.progressBar.gameObject.AddComponent<UISprite>();
+            EpBtn(q.transform, "btn_Close", q, "Clicked_Close");
+            Field<UIButton>(q, "leftBtn").onClick.Add(new EventDelegate(q, "Clicked_Left"));
+            Field<UIButton>(q, "rightBtn").onClick.Add(new EventDelegate(q, "Clicked_Right"));
+            Field<UIButton>(q, "allQuestDoneBtn").onClick.Add(new EventDelegate(q, "onAllQuestRewardBtn"));
+        });
+        // The claim button sits three levels under the row (PopupQuestList.onReceiveBtn goes three parents up).
+        Template<QuestItem>("Prefabs/Item/OBJ_QuestItem", qi =>
+        {
+            qi.receiveAvailable = UnityHost.Blank("receiveAvailable", qi.transform);
+            qi.receiveBtn = UnityHost.Blank("receiveBtn", UnityHost.Blank("btn", qi.receiveAvailable.transform).transform).AddComponent<BTButton>();
+        });
+        Template<PopupNotice>("Prefabs/Popup/PopupNotice", n =>
+        {
+            EpBtn(n.transform, "btn_Close", n, "Clicked_Close");
+            EpBtn(n.transform, "btn_Today", n, "Clicked_Today");
+            n.btn_Back.onClick.Add(new EventDelegate(n, "Clicked_Back"));
+            var cell = UnityHost.Blank("cellPrefab", n.obj_TableView.transform).AddComponent<NoticeItem>();
+            EpBtn(cell.transform.parent, "cellPrefab", cell, "Clicked_Detail");
+            n.obj_TableView.cellPrefab = cell.gameObject;
+        });
+        Template<PopupReview>("Prefabs/Popup/PopupReview", r =>
+        {
+            EpBtn(r.transform, "btn_NotNow", r, "Clicked_NotNow");
+            EpBtn(r.transform, "btn_Ok", r, "Clicked_Ok");
+        });
+        Template<PopupUnlockEpisode>("Prefabs/Popup/PopupUnlockEpisode", u =>
+        {
+            EpBtn(u.transform, "btn_Star", u, "Clicked_OpenTypeStar");
+            EpBtn(u.transform, "btn_Ruby", u, "Clicked_OpenTypeRuby");
+            EpBtn(u.transform, "btn_Close", u, "Clicked_Close");
+        });
+        Template<PushBoard>("Prefabs/Popup/PushBoard", b =>
+        {
+            EpBtn(b.transform, "btn_Push", b, "onClick");
+            EpBtn(b.transform, "btn_Close", b, "Clicked_Close");
+        });
+        PrologueTemplate();
+        TopBar();
+    }
+
+    // The prologue's pages: Type0..Type11 (one per Type1Step), each with a page "0".."2" per text TUTORIAL_TYPE1_{step}_{page}
+    // holding TextBG/text; Type10 (the gift) also holds the characters. A tap anywhere (bgBtn) turns the page; okayBtn takes the gift.
+    // The Ingame builder uses the same prefab for the in-game steps.
+    public static PrologueUI PrologueTemplate() => Template<PrologueUI>("Prefabs/Popup/PrologueUI", p =>
+    {
+        for (int i = 0; i < 12; i++)
+        {
+            var type = UnityHost.Blank("Type" + i, p.transform).transform;
+            for (int k = 0; k < 3; k++)
+            {
+                var page = UnityHost.Blank(k.ToString(), type).transform;
+                UnityHost.Blank("text", UnityHost.Blank("TextBG", page).AddComponent<UISprite>().transform).AddComponent<BTLabel>();
+            }
+            if (i == 10) UnityHost.Blank("Characters", type);
+        }
+        Field<UIButton>(p, "bgBtn").onClick.Add(new EventDelegate(p, "onClick"));
+        Field<UIButton>(p, "okayBtn").onClick.Add(new EventDelegate(p, "onCharSelOkay"));
+        p.nextIndicator = UnityHost.Blank("nextIndicator", p.transform).transform;
+        p.nextIndicator.gameObject.AddComponent<TweenAlpha>();
+    });
+
     static void Episode()
     {
+        LobbyPrefabs();
         // Started straight from the editor the scene holds its own PopupManager; after Title the kept one is used.
         if (Object.FindObjectOfType<PopupManager>() == null) Obj("PopupManager", "PopupManager");
         const string cam = "UI Root/UICam";
@@ -57,7 +184,7 @@ public static partial class Scenes
         EpBtn(sc + "/obj_Tp/tb_ShortCut/cellPrefab", card, "Clicked_ShortCutItem");
         shortcut.tb_ShortCut.cellPrefab = card.gameObject;
 
-        Obj(cam + "/Panel_Cut", "PanelCut").SetActive(false);
+        Obj(cam + "/Panel_Cut", "PanelCut");
 
         string bottom = cam + "/Panel_UIBottom";
         var ub = EpC<PanelUIBottom>(bottom);
@@ -85,6 +212,8 @@ public static partial class Scenes
         Obj(left + "/parent/0"); Obj(left + "/parent/1");
 
         Obj(cam + "/Panel_Guard");
+        foreach (var c in Obj(cam).GetComponentsInChildren<MonoBehaviour>(true))
+            if (c.GetType().Assembly == typeof(PanelEpisode).Assembly) OwnWidgets(c);
         Activate();
     }
 }

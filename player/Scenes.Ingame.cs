@@ -75,31 +75,58 @@ public static partial class Scenes
         var pocket = C<PocketUI>(Obj("UI Root/PocketUI"));
         Button(Obj("UI Root/PocketUI/Btn"), pocket, "onCloseBtn");
         var cfs = C<ClearFailScreen>(Obj("UI Root/ClearFailScreen"));
-        Button(Obj("UI Root/ClearFailScreen/Btn_Next"), cfs, "onClick");
+        cfs.Btn_Next = Obj("UI Root/ClearFailScreen/Btn_Next");
+        Button(cfs.Btn_Next, cfs, "onClick");
         C<MissionPopup>(Obj("UI Root/MissionPopup"));
         C<ChallengeTryAgain>(Obj("UI Root/ChallengeTryAgain"));
         foreach (var n in new[] { "StarPoint", "LeftAnchor", "RightAnchor", "CharacterSkill_TextUI/Balloon/Label" }) Obj("UI Root/" + n);
         Button(Obj("UI Root/PauseBtn"), bottom, "onPauseBtn");
-        Button(Obj("UI Root/NextBlockUI/obj_Swap"), blockUI, "Clicked_Swap");
+        blockUI.obj_Swap = Obj("UI Root/NextBlockUI/obj_Swap");
+        Button(blockUI.obj_Swap, blockUI, "Clicked_Swap");
         var uicam = Obj("UI Root/UICam", "Camera");
         C<UnityStandardAssets.ImageEffects.BlurOptimized>(uicam);
         var ch = Obj("UI Root/BtnCharacter");
         Button(ch, C<TouchCharacter>(ch), "Clicked_Character");
         Obj("UI Root/DimmedLayer/Sprite").transform.parent.gameObject.SetActive(false);
 
-        // The pause popup (a prefab PopupManager opens): its buttons on the cached template.
-        var pause = Resources.Load<GameObject>("Prefabs/Popup/PauseUI");
-        var pauseUI = pause.GetComponent<PauseUI>();
-        if (pause.transform.Find("Btn_Continue") == null || pause.transform.Find("Btn_Continue").GetComponent<UIButton>() == null)
-        {
-            foreach (var b in new[] { "Continue", "Restart", "Main", "Close" }) Button(UnityHost.Blank("Btn_" + b, pause.transform), pauseUI, "Clicked_" + b);
-            Button(pauseUI.soundButton.gameObject, pauseUI, "onSoundToggle");
-            Button(pauseUI.effectButton.gameObject, pauseUI, "onEffectToggle");
-        }
+        PauseUIPrefab();
+        GameStartPrefab();
 
         gameRoot.AddComponent<GameManager>();
         gameRoot.AddComponent<GameInput>();
         Activate();
+    }
+
+    static bool HasChild(GameObject go, string name)
+    {
+        for (int i = 0; i < go.transform.childCount; i++) if (go.transform.GetChild(i).name == name) return true;
+        return false;
+    }
+
+    // The pause popup (a prefab PopupManager opens): its buttons, once, on the cached template.
+    static void PauseUIPrefab()
+    {
+        var pause = Resources.Load<GameObject>("Prefabs/Popup/PauseUI");
+        var ui = pause.GetComponent<PauseUI>();
+        if (HasChild(pause, "Btn_Continue")) return;
+        foreach (var b in new[] { "Continue", "Restart", "Main", "Close" }) Button(UnityHost.Blank("Btn_" + b, pause.transform), ui, "Clicked_" + b);
+        ui.soundButton = ui.soundButton ?? C<UIButton>(UnityHost.Blank("soundButton", pause.transform));
+        ui.effectButton = ui.effectButton ?? C<UIButton>(UnityHost.Blank("effectButton", pause.transform));
+        Button(ui.soundButton.gameObject, ui, "onSoundToggle");
+        Button(ui.effectButton.gameObject, ui, "onEffectToggle");
+    }
+
+    // The stage-start popup (a prefab): four booster slots under its inventory, the start and close buttons, once, on the cached template.
+    public static void GameStartPrefab()
+    {
+        var popup = Resources.Load<GameObject>("Prefabs/Popup/PopupGameStart");
+        var gs = popup.GetComponent<PopupGameStart>();
+        if (HasChild(popup, "Btn_Close")) return;
+        gs.obj_Inventory = gs.obj_Inventory ?? UnityHost.Blank("obj_Inventory", popup.transform);
+        for (int i = 0; i < 4; i++) C<ItemSetting>(UnityHost.Blank("Booster" + i, gs.obj_Inventory.transform));
+        gs.startBtn = gs.startBtn ?? UnityHost.Blank("startBtn", popup.transform);
+        Button(gs.startBtn, gs, "Clicked_Start");
+        Button(UnityHost.Blank("Btn_Close", popup.transform), gs, "Clicked_Close");
     }
 
     // The friends' strip under the fail and clear screens: a pool of 5 rank items.

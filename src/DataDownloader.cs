@@ -527,7 +527,7 @@ public class DataLoader
 			
 			yield return null;
 
-			DeleteNotExist(childDi);
+			yield return DeleteNotExist(childDi);
 		}
 	}
 

@@ -226,6 +226,7 @@ public class FriendRankItem : MonoBehaviour
 				data.heartFlag = response.friend.heartFlag;
 				data.cooltime = response.friend.cooltime;
 				data.reqCooltime = response.friend.reqCooltime;
+				data.updtime = GOHelper.GetUnixTimeAtNow();
 				
 				Set_Heart(data);
 			});
@@ -249,6 +250,7 @@ public class FriendRankItem : MonoBehaviour
 				data.heartFlag = response.friend.heartFlag;
 				data.cooltime = response.friend.cooltime;
 				data.reqCooltime = response.friend.reqCooltime;
+				data.updtime = GOHelper.GetUnixTimeAtNow();
 				
 				Set_Heart(data);
 			});

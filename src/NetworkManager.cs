@@ -12,11 +12,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using JsonFx.Json;
 using UnityEngine;
 
@@ -27,8 +23,6 @@ public class NetworkManager : Singleton<NetworkManager>
 	public delegate void RequestErrorHandler(ToS_Base req, ErrorReason reason, object errorData, Action<ToC_Base> callback);
 
 	public event RequestErrorHandler onRequestError;
-
-	static readonly HttpClient http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
 	public byte[] hmac;
 	public float timeout = 15f;
@@ -53,15 +47,14 @@ public class NetworkManager : Singleton<NetworkManager>
 		frame.code = code;
 		frame.data = packet;
 		byte[] body = Encoding.UTF8.GetBytes(JsonWriter.Serialize(frame));
-		HttpRequestMessage request = new HttpRequestMessage(System.Net.Http.HttpMethod.Post, BTBuildHelper.gameServerUrl);
-		request.Content = new ByteArrayContent(body);
-		request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+		Dictionary<string, string> headers = new Dictionary<string, string>();
+		headers["Content-Type"] = "application/json";
 		if (hmac != null)
-			request.Headers.Add("hmac", Convert.ToBase64String(HMACSHA256.HashData(hmac, body)));
+			headers["hmac"] = Convert.ToBase64String(HMACSHA256.HashData(hmac, body));
 
-		Task<HttpResponseMessage> task = http.SendAsync(request);
+		WWW www = new WWW(BTBuildHelper.gameServerUrl, body, headers);
 		float until = Time.realtimeSinceStartup + timeout;
-		while (!task.IsCompleted)
+		while (!www.isDone)
 		{
 			if (Time.realtimeSinceStartup > until)
 			{
@@ -70,16 +63,8 @@ public class NetworkManager : Singleton<NetworkManager>
 			}
 			yield return null;
 		}
-		string text = null;
-		string wwwError = null;
-		if (task.Status != TaskStatus.RanToCompletion)
-			wwwError = task.Exception.GetBaseException().Message;
-		else
-		{
-			text = task.Result.Content.ReadAsStringAsync().Result;
-			if (!task.Result.IsSuccessStatusCode)
-				wwwError = (int)task.Result.StatusCode + " " + task.Result.ReasonPhrase;
-		}
+		string text = www.text;
+		string wwwError = www.error;
 
 		ToC_Base reply = null;
 		try

@@ -67,6 +67,7 @@ public class PanelUIBottom : MonoBehaviour
     void Request_SNSLogin()
     {
         ToS_snsusercheck toserver = new ToS_snsusercheck();
+        GlobalDataManager.UserData.userSnsID = SocialFacebook.UserFB_Id;
         toserver.snsId = GlobalDataManager.UserData.userSnsID;
         toserver.userType = 2;
         Singleton<NetworkManager>.instance.sendPacket(toserver, (res) =>

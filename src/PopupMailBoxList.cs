@@ -164,9 +164,7 @@ public class PopupMailBoxList : MonoBehaviour {
 			return;
 		}
 
-		// Stopping by name does not stop coroutines started from an IEnumerator, as
-		// Cor_RemainTimer is here.
-		base.StopCoroutine ("Cor_RemainTimer");
+		base.StopAllCoroutines ();
 
 		ToS_gettingmailall packet = new ToS_gettingmailall ();
 		Singleton<NetworkManager>.instance.sendPacket (packet, delegate (ToC_Base response) {

@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
-using System.IO;
-using System.Net.Http;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Coroutines
@@ -15,8 +11,6 @@ namespace Coroutines
 	/// </summary>
 	public static class TinyWWW
 	{
-		static readonly HttpClient http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
-
 		public static IEnumerator getText(string url, int timeout, Action<int, string> callback)
 		{
 			return get(url, timeout, true, (status, bytes) => callback(status, bytes == null ? null : Encoding.UTF8.GetString(bytes)));
@@ -37,9 +31,9 @@ namespace Coroutines
 
 		static IEnumerator get(string url, int timeout, bool checkTime, Action<int, byte[]> callback)
 		{
-			Task<byte[]> task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath)) : http.GetByteArrayAsync(url);
+			WWW www = new WWW(url);
 			float until = Time.realtimeSinceStartup + timeout;
-			while (!task.IsCompleted)
+			while (!www.isDone)
 			{
 				if (checkTime && Time.realtimeSinceStartup > until)
 				{
@@ -48,8 +42,8 @@ namespace Coroutines
 				}
 				yield return null;
 			}
-			if (task.Status == TaskStatus.RanToCompletion)
-				callback(0, task.Result);
+			if (string.IsNullOrEmpty(www.error))
+				callback(0, www.bytes);
 			else
 				callback(2, null);
 		}

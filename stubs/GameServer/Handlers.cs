@@ -32,7 +32,8 @@ namespace GameServer
 		{
 			var q = d.ToObject<ToS_guestlogin>();
 			User u = string.IsNullOrEmpty(q.mid) ? null : users.FirstOrDefault(x => x.mid == q.mid && x.snsId == null);
-			if (u == null) { u = NewUser(); if (!string.IsNullOrEmpty(q.mid)) u.mid = q.mid; }
+			if (u == null) { u = NewUser(); if (!string.IsNullOrEmpty(q.mid)) u.mid = q.mid; Console.WriteLine("new user " + u.userId + " (guest); users: " + users.Count); }
+			else Console.WriteLine("user " + u.userId + " (guest) logs in again; users: " + users.Count);
 			Issue(u);
 			return new ToC_guestlogin { userId = u.userId, accessToken = u.token, gameId = u.gameId, mid = u.mid, hmacKey = u.hmacKey, prologFlag = u.prologFlag };
 		}
@@ -53,7 +54,7 @@ namespace GameServer
 				if (n > 0) { u.freeRuby += n; reg = new SnsRegReward { rewardType = "RUBY", rewardCode = "RUBY", rewardCount = n }; }
 			}
 			else if (sns != null) u = sns;
-			else { u = NewUser(); u.snsId = q.snsId; u.userType = q.userType; }
+			else { u = NewUser(); u.snsId = q.snsId; u.userType = q.userType; Console.WriteLine("new user " + u.userId + " (sns " + q.snsId + "); users: " + users.Count); }
 			if (u.name.StartsWith("Guest")) u.name = "FB" + q.snsId;
 			Issue(u);
 			return new ToC_login { userId = u.userId, accessToken = u.token, gameId = u.gameId, mid = u.mid, hmacKey = u.hmacKey, prologFlag = u.prologFlag, isFlistExpired = 0, snsRegReward = reg };
@@ -109,7 +110,7 @@ namespace GameServer
 			{
 				maxStage = u.maxStage, maxEpisode = u.maxEpisode, curCharCode = u.curChar,
 				chargedRuby = u.chargedRuby, freeRuby = u.freeRuby, chargedCoin = u.chargedCoin, freeCoin = u.freeCoin,
-				maxEpOfGame = EpisodeCount, mapType = 0,
+				maxEpOfGame = EpisodeCount, mapType = (ep - 1) % 4 + 1,   // the map layout (StagePosition 1-4) of this episode
 				stages = Enumerable.Range(first, StagesPerEpisode).Select(s => new StageData { stage = s, star = Stars(u, s), friends = FriendsAt(u, o => o.maxStage == s) }).ToList(),
 				quest = Quests(u, ep).Where(x => x.completeFlag == 1).ToList(),
 				sysBannerEvents = new List<int>(), bannerEvents = new List<int>(), eventList = Events(u),

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using UnityEngine;
@@ -72,5 +73,72 @@ static class GameHarness
 		Assert.True(go != null, "no active object " + path);
 		UICamera.Tap(go);
 		UnityHost.Frame();
+	}
+
+	/// <summary>
+	/// Starts the game on a new device (or again on the device whose data folder is dir) and runs the Title scene as the player
+	/// does: answers the language choice, taps the guest button and confirms (or the Facebook button), agrees to the terms, skips the intro (or waits it
+	/// out on the first run, where Skip is hidden), until the Episode scene's PanelEpisode has its lounge reply.
+	/// Any other popup or a logged exception on the way fails the test with its text.
+	/// </summary>
+	public static void StartToLobby(string dir = null, bool facebook = false)
+	{
+		if (dir == null) NewDevice(); else SameDevice(dir);
+		GlobalDataManager.maxEpisodeCount = 0;
+		Answered.Clear();
+		var errors = new List<string>();
+		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace); };
+		Application.logMessageReceived += log;
+		try
+		{
+			Load("Title");
+			var watch = Stopwatch.StartNew();
+			while (true)
+			{
+				UnityHost.Frame();
+				if (InLobby()) break;
+				Assert.True(errors.Count == 0, "exception on the way to the lobby: " + string.Join(" | ", errors));
+				Assert.True(watch.Elapsed.TotalSeconds < 60, "no lobby within 60 s (scene " + UnityHost.ActiveScene + ")\n" + Commands.Show(""));
+				var lang = Open<PopupSettingLang>();
+				var sys = Open<PopupSystem>();
+				var terms = Open<PopupTermsOfUse>();
+				if (lang != null) TapNow(lang.btn_Ok.gameObject);
+				else if (sys != null)
+				{
+					Assert.True(sys.txt_SystemDesc.text == Localization.Get("POP_GUESTLOGIN_ING"), "popup: " + sys.txt_SystemDesc.text);
+					TapNow(sys.btn_SystemOK.gameObject);
+				}
+				else if (terms != null) TapNow(Find("btn_AgreeAll"));
+				else if (Find("TitleManager/btn_GSLogin") != null) TapNow(Find(facebook ? "TitleManager/btn_FBLogin" : "TitleManager/btn_GSLogin"));
+				else if (Find("UI Root/Intro/Skip") != null) TapNow(Find("UI Root/Intro/Skip"));
+			}
+		}
+		finally { Application.logMessageReceived -= log; }
+	}
+
+	/// <summary>The open popup of class T (by its object's name: GetComponent on a blank popup would add T to it).</summary>
+	public static T Open<T>() where T : Component
+	{
+		var go = Find("PopupManager/" + typeof(T).Name + "(Clone)");
+		return go != null ? go.GetComponent<T>() : null;
+	}
+
+	/// <summary>What the last StartToLobby tapped, in order (button names).</summary>
+	public static readonly List<string> Answered = new List<string>();
+
+	static void TapNow(GameObject go)
+	{
+		if (go == null || !go.activeInHierarchy) return;
+		Answered.Add(go.name);
+		UICamera.Tap(go);
+	}
+
+	// The Episode scene is loaded and its PanelEpisode (once the scene holds one) has the lounge reply.
+	static bool InLobby()
+	{
+		if (UnityHost.ActiveScene != "Episode") return false;
+		var panel = UnityEngine.Object.FindObjectOfType<PanelEpisode>();
+		if (panel == null) return Find("UI Root") != null;
+		return GlobalDataManager.maxEpisodeCount > 0; // set from the lounge reply
 	}
 }

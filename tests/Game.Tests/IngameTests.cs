@@ -24,10 +24,20 @@ public class IngameTests
 		return (T)reply;
 	}
 
-	/// <summary>A new guest with its first character, on stage `stage` of episode 1, in GS_PLAY.</summary>
-	internal static GameManager StartStage(int stage = 1, Action beforeStart = null)
+	/// <summary>A new guest with its first character, logged in, master data loaded, on stage `stage` of episode 1 (as the lobby leaves it).</summary>
+	internal static void LogIn(int stage = 1)
 	{
 		GameHarness.NewDevice();
+		// The popup manager the Title scene holds (kept across scenes), and that scene's UI Root.
+		UnityHost.Blank("UI Root");
+		var pm = UnityHost.Blank("PopupManager");
+		pm.SetActive(false);
+		pm.AddComponent<PopupManager>();
+		pm.SetActive(true);
+		// Master data as the Title scene loads it (from the data server stand-in).
+		bool loaded = false;
+		pm.GetComponent<PopupManager>().StartCoroutine(MasterData.instance.loadMasterdata(ok => loaded = ok));
+		Assert.True(GameHarness.RunUntil(() => loaded || MasterData.instance.isLoaded, 30f), "master data");
 		// Unpaced frames run the simulated clock ahead of the real one: no simulated timeout for the local server's replies.
 		Singleton<NetworkManager>.instance.timeout = 1e6f;
 		var login = Send<ToC_guestlogin>(new ToS_guestlogin());
@@ -41,7 +51,13 @@ public class IngameTests
 		GlobalDataManager.UserData.userCharCode = lounge.curCharCode;
 		GlobalDataManager.UserData.userCurEpisode = 0;
 		GlobalDataManager.UserData.userCurStage = stage - 1;
-		// As PopupGameStart.Init and SendStageStartPacket do.
+		Singleton<UIManager>.instance.list_StageData = lounge.stages;
+	}
+
+	/// <summary>As LogIn, then as PopupGameStart.Init and SendStageStartPacket do, into the Ingame scene in GS_PLAY.</summary>
+	internal static GameManager StartStage(int stage = 1, Action beforeStart = null)
+	{
+		LogIn(stage);
 		var info = Send<ToC_stageinfo>(new ToS_stageinfo { episode = 1, stage = stage });
 		Singleton<UIManager>.instance.stageType = info.stageType;
 		Singleton<UIManager>.instance.list_Item = info.items;
@@ -51,8 +67,13 @@ public class IngameTests
 		beforeStart?.Invoke();
 		var start = Send<ToC_stagestart>(new ToS_stagestart { episode = 1, stage = stage, boosters = new List<ItemInfo>() });
 		GlobalDataManager.beforeGameStartMyCoin = start.chargedCoin + start.freeCoin;
-		GameHarness.Load("Ingame");
-		Assert.True(GameHarness.RunUntil(() => GameManager.instance != null && GameManager.instance.gameState == GameState.GS_PLAY, 60f), "stage did not reach GS_PLAY");
+		Singleton<SceneManager>.instance.ChangeScene("Ingame", null);
+		return WaitPlay();
+	}
+
+	internal static GameManager WaitPlay()
+	{
+		Assert.True(GameHarness.RunUntil(() => GameManager.instance != null && GameManager.instance.gameState == GameState.GS_PLAY, 60f), "stage did not reach GS_PLAY: " + GameManager.instance?.gameState + " jobs clear " + SerialJobManager.IsJobClear() + " ended " + SerialJobManager.EndedJobCount() + " progress " + Singleton<SceneManager>.instance.progress + " async " + Singleton<ResourceManager>.instance.loadAsyncComplete + " board " + (GameManager.instance?.board != null) + " sm " + (GameManager.instance?.shapeManager != null));
 		return GameManager.instance;
 	}
 
@@ -80,13 +101,163 @@ public class IngameTests
 		UnityHost.Run(1f);
 	}
 
-	/// <summary>The game's own hint (ShapeManager.RecommendPosition) for the current shape, traced.</summary>
+	/// <summary>Of the game's own hints (ShapeManager.RecommendPosition) for the current shape, the one that fills most of its rows, traced.</summary>
 	internal static void PlaceHint(GameManager gm)
 	{
 		gm.shapeManager.FindRcdPositionAgain();
 		gm.shapeManager.RecommendPosition();
-		Trace(gm.shapeManager.bestRcdPosition.Cast<Vector2>().ToArray());
+		var all = (List<ArrayList>)typeof(ShapeManager).GetField("allRcdPositions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gm.shapeManager);
+		var best = all.Select(a => a.Cast<Vector2>().ToArray()).OrderByDescending(c => Fill(gm.board, c)).First();
+		Trace(best);
 		Settle(gm);
+	}
+
+	// How full the rows of these cells would be with them placed: full rows count most, then filled cells, then lower rows.
+	static float Fill(Board board, Vector2[] cells)
+	{
+		float score = 0;
+		foreach (int y in cells.Select(c => (int)c.y).Distinct())
+		{
+			int cellsInRow = 0, filled = 0;
+			for (int x = 0; x < IngameDefines.xSize; x++)
+			{
+				var ci = board.cells[x, y];
+				if (ci.dolStat == EN_DSTAT.NA) continue;
+				cellsInRow++;
+				if (ci.dolStat == EN_DSTAT.FIRM || cells.Contains(new Vector2(x, y))) filled++;
+			}
+			score += (filled == cellsInRow ? 1000 : 0) + filled * 10 - y;
+		}
+		return score;
+	}
+
+	internal static string Dump(GameManager gm)
+	{
+		var sb = new System.Text.StringBuilder();
+		for (int y = IngameDefines.ySize - 1; y >= 0; y--)
+		{
+			for (int x = 0; x < IngameDefines.xSize; x++)
+				sb.Append(gm.board.cells[x, y].dolStat switch { EN_DSTAT.NA => " .", EN_DSTAT.NONE => " _", EN_DSTAT.FIRM => " #", _ => " f" });
+			sb.Append('\n');
+		}
+		return sb.ToString();
+	}
+
+	internal static void Tap(int x, int y)
+	{
+		UnityHost.SetMouse(Screen(x, y), true);
+		UnityHost.Frame(); UnityHost.Frame();
+		UnityHost.SetMouse(Screen(x, y), false);
+		UnityHost.Frame();
+	}
+
+	static int Amount(string itemCode) => Send<ToC_stageinfo>(new ToS_stageinfo { episode = 1, stage = 1 }).items.Find(i => i.itemCode == itemCode).itemAmount;
+
+	[Fact]
+	public void J6_StartPopupWithBoosterStartsStageWithThreeMoreTurns()
+	{
+		LogIn();
+		Scenes.GameStartPrefab();
+		PopupGameStart.sendStagePopup(0);
+		PopupGameStart popup = null;
+		Assert.True(GameHarness.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PopupGameStart>()) != null && popup.startBtn.GetComponent<UIButton>().enabled, 20f));
+		var slot = popup.obj_Inventory.GetComponentsInChildren<ItemSetting>().First(i => i.itemType == ITEM_CODE.BS_ADDTURN);
+		UICamera.Tap(slot.gameObject);
+		Assert.True(GlobalDataManager.plus3);
+		UICamera.Tap(popup.startBtn);
+		var gm = WaitPlay();
+		Assert.Equal(gm.levelData.turnCount + 3, gm.statistics.RemainTurnCount);
+		Assert.Equal(2, Amount("BS_ADDTURN"));
+	}
+
+	[Fact]
+	public void J8_SwapBoosterSwapsCurrentAndNextShape()
+	{
+		var gm = StartStage(1, () => GlobalDataManager.swap = true);
+		Assert.True(gm.blockUI.obj_Swap.activeSelf);
+		while (gm.shapeManager.cnst0 == gm.shapeManager.cnst1) PlaceHint(gm);
+		var (first, next) = (gm.shapeManager.cnst0, gm.shapeManager.cnst1);
+		int swaps = GlobalDataManager.swap_Count;
+		UICamera.Tap(gm.blockUI.obj_Swap);
+		UnityHost.Run(1f);
+		Assert.Equal((next, first), (gm.shapeManager.cnst0, gm.shapeManager.cnst1));
+		Assert.Equal(swaps - 1, GlobalDataManager.swap_Count);
+	}
+
+	[Fact]
+	public void J9_MiniHammerBurstsTheTappedBlockAndReportsTheItem()
+	{
+		var gm = StartStage();
+		Assert.Equal(EN_DSTAT.FIRM, gm.board.cells[0, 0].dolStat);
+		int turns = gm.statistics.RemainTurnCount;
+		GameHarness.Tap("UI Root/BottomUI/Item1Btn");
+		Assert.Equal("IT_MINIHAM", gm.bottomUI.settedItemCode[1]);
+		Tap(0, 0);
+		Settle(gm);
+		Assert.Equal(EN_DSTAT.NONE, gm.board.cells[0, 0].dolStat);
+		Assert.Equal(turns, gm.statistics.RemainTurnCount);
+		Assert.Equal(GameState.GS_PLAY, gm.gameState);
+		Assert.Equal(2, Amount("IT_MINIHAM"));
+	}
+
+	[Fact]
+	public void J10_PauseStopsPlayAndContinueResumes()
+	{
+		var gm = StartStage();
+		GameHarness.Tap("UI Root/PauseBtn");
+		UnityHost.Run(1f);
+		var pause = UnityEngine.Object.FindObjectOfType<PauseUI>();
+		Assert.True(pause != null && pause.gameObject.activeInHierarchy);
+		Assert.Equal(GameState.GS_MENU, gm.gameState);
+		Tap(2, 1);
+		Assert.Equal(EN_DSTAT.NONE, gm.board.cells[2, 1].dolStat);
+		GameHarness.Tap("Btn_Continue");
+		UnityHost.Run(1f);
+		Assert.Equal(GameState.GS_PLAY, gm.gameState);
+		PlaceHint(gm);
+		Assert.Equal(gm.levelData.turnCount - 1, gm.statistics.RemainTurnCount);
+	}
+
+	[Fact]
+	public void J11_TurnsUsedUpFailContinueOnceForFiveTurnsThenTryAgain()
+	{
+		var gm = StartStage();
+		gm.statistics.RemainTurnCount = 1;
+		PlaceHint(gm);
+		Assert.True(GameHarness.RunUntil(() => gm.CFScreen.Btn_Next.activeInHierarchy, 20f), "fail screen");
+		Assert.Equal(GameState.GS_END, gm.gameState);
+		GameHarness.Tap("UI Root/ClearFailScreen/Btn_Next");
+		Assert.True(GameHarness.RunUntil(() => gm.failUI.continuePopup.activeInHierarchy, 10f), "continue popup");
+		int rubies = GlobalDataManager.UserData.userRuby;
+		GameHarness.Tap("UI Root/FailUI/continuePopup/Btn_Continue");
+		Assert.True(GameHarness.RunUntil(() => gm.gameState == GameState.GS_PLAY, 20f), "play after continue");
+		Assert.Equal(5, gm.statistics.RemainTurnCount);
+		Assert.Equal(rubies - 5, GlobalDataManager.UserData.userRuby);
+		Assert.True(GlobalDataManager.b_ForceFail);
+		// A second fail goes straight to try again (ToS_stageranking), no second continue.
+		gm.statistics.RemainTurnCount = 1;
+		PlaceHint(gm);
+		Assert.True(GameHarness.RunUntil(() => gm.CFScreen.Btn_Next.activeInHierarchy, 20f), "second fail screen");
+		GameHarness.Tap("UI Root/ClearFailScreen/Btn_Next");
+		Assert.True(GameHarness.RunUntil(() => gm.failUI.tryagainPopup.activeInHierarchy, 10f), "try-again popup");
+		Assert.False(gm.failUI.continuePopup.activeSelf);
+	}
+
+	[Fact]
+	public void J12_MissionMetClearsWithStarsAndCoinsAndOpensTheNextStage()
+	{
+		var gm = StartStage();
+		for (int i = 0; i < 25 && gm.gameState == GameState.GS_PLAY; i++)
+			PlaceHint(gm);
+		Assert.True(GameHarness.RunUntil(() => gm.CFScreen.Btn_Next.activeInHierarchy, 60f), "clear screen: " + gm.gameState + "\n" + Dump(gm));
+		GameHarness.Tap("UI Root/ClearFailScreen/Btn_Next");
+		Assert.True(GameHarness.RunUntil(() => gm.clearUI.btns.activeInHierarchy, 30f), "clear UI");
+		Assert.Contains(true, gm.clearUI.list_Star.Select(s => s.activeSelf));
+		var lounge = Send<ToC_lounge>(new ToS_lounge { episode = 1 });
+		Assert.Equal(2, lounge.maxStage);
+		Assert.True(lounge.stages[0].star >= 1);
+		Assert.Equal(lounge.stages[0].star, gm.clearUI.list_Star.Count(s => s.activeSelf));
+		Assert.True(GlobalDataManager.UserData.userCoin > GlobalDataManager.beforeGameStartMyCoin);
 	}
 
 	[Fact]
@@ -96,7 +267,7 @@ public class IngameTests
 		int turns = gm.statistics.RemainTurnCount;
 		for (int i = 0; i < 12 && gm.statistics.MissionCurCount == 0; i++)
 			PlaceHint(gm);
-		Assert.True(gm.statistics.MissionCurCount > 0);
+		Assert.True(gm.statistics.MissionCurCount > 0, Dump(gm));
 		Assert.True(gm.statistics.lastScore > 0);
 		Assert.True(gm.statistics.RemainTurnCount < turns);
 	}

@@ -1,0 +1,45 @@
+// The mail and friend prefabs (cached Resources.Load templates): buttons wired as the prefabs wire them, table cells and their
+// callbacks named, labels that show string-table keys marked so.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void Keys(params BTLabel[] labels) { foreach (var l in labels) l.usingStrTable = true; }
+
+    public static void MailPrefabs()
+    {
+        var mail = Tmpl<PopupMailBoxList>("PopupMailBoxList");
+        mail.obj_GiftTable.onUpdateCell = "OnUpdateTableViewForGift";
+        var row = Unshare(mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>());
+        Wire(row, "btn_Accept", row, "Clicked_Accept");
+        Keys(row.txt_Desc, row.txt_Message);
+        Wire(mail.btn_AllAccept, mail, "Clicked_AllAccept");
+        Wire(mail, "btn_Close", mail, "Clicked_Close");
+
+        var gift = Tmpl<PopupGiftBox>("PopupGiftBox");
+        Wire(gift, "btn_Okay", gift, "onOkayBtn");
+        Wire(gift, "btn_GiftBox", gift, "onGiftBoxBtn");
+
+        var rank = Tmpl<PopupFriendRank>("PopupFriendRank");
+        rank.tb_FriendList.onUpdateCell = "OnUpdateCellItemAtIndex";
+        foreach (var item in new[] { Unshare(rank.tb_FriendList.cellPrefab.GetComponent<FriendRankItem>()), rank.obj_MyRank })
+        {
+            Wire(item.btn_HeartSend, item, "Clicked_SendHeart");
+            Wire(item.btn_HeartMessage, item, "Clicked_ReqeustHeart");
+            Keys(item.txt_ScoreTitle);
+        }
+        Wire(rank.btn_Invite, rank, "Clicked_Invite");
+        Wire(rank.btn_FaceBookLogin, rank, "Clicked_FaceBookLogin");
+        Wire(rank.img_StageBG.gameObject, rank, "Clicked_Stage");
+        Wire(rank.img_StarBG.gameObject, rank, "Clicked_Star");
+        Wire(rank, "btn_Share", rank, "Clicked_ShareInvite");
+        Wire(rank, "btn_Close", rank, "Clicked_Close");
+
+        var acc = Tmpl<PopupUserAccount>("PopupUserAccount");
+        Keys(acc.txt_curEpisode, acc.txt_curStage, acc.txt_befEpisode, acc.txt_befStage);
+        Wire(acc.obj_curBgNormal, acc, "Clicked_Current");
+        Wire(acc.obj_befBgNormal, acc, "Clicked_Before");
+        Wire(acc, "btn_OK", acc, "Clicked_OK");
+        Wire(acc, "btn_Close", acc, "Clicked_Close");
+    }
+}
