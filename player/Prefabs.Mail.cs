@@ -1,24 +1,37 @@
-// The mail and friend prefabs (cached Resources.Load templates): buttons wired as the prefabs wire them, table cells and their
+// The mail, friend and account-link prefabs (cached Resources.Load templates; PopupGiftBox is set up in Scenes.Challenge.cs): buttons wired as the prefabs wire them, table cells and their
 // callbacks named, labels that show string-table keys marked so.
 using UnityEngine;
 
 public static partial class Scenes
 {
     static void Keys(params BTLabel[] labels) { foreach (var l in labels) l.usingStrTable = true; }
+    // Icons hold an atlas in the prefab (GOHelper.SetIcon reads its name).
+    static void MailAtlas(params UISprite[] icons) { foreach (var i in icons) if (i.atlas == null) i.atlas = Resources.Load<UIAtlas>("Atlas/uicommon"); }
+
+    // Inside a scene builder the blank fill of loaded templates waits until the builder returns: the set-up then runs from this
+    // object's Awake, which comes after the fill.
+    class MailSetUp : MonoBehaviour { void Awake() { MailPrefabs(); Object.Destroy(gameObject); } }
 
     public static void MailPrefabs()
     {
+        var t = Resources.Load<GameObject>("Prefabs/Popup/PopupMailBoxList").GetComponent<PopupMailBoxList>();
+        if (t == null || t.obj_GiftTable == null)
+        {
+            new GameObject("MailSetUp").AddComponent<MailSetUp>();
+            return;
+        }
+        // Each claim answers with a PopupSystem: a closed one must stay cached for the next (see Solid).
+        Solid(Tmpl<PopupSystem>("PopupSystem"));
+
         var mail = Tmpl<PopupMailBoxList>("PopupMailBoxList");
         mail.obj_GiftTable.onUpdateCell = "OnUpdateTableViewForGift";
         var row = Unshare(mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>());
         Wire(row, "btn_Accept", row, "Clicked_Accept");
         Keys(row.txt_Desc, row.txt_Message);
+        MailAtlas(row.img_Item, row.img_Cha);
         Wire(mail.btn_AllAccept, mail, "Clicked_AllAccept");
         Wire(mail, "btn_Close", mail, "Clicked_Close");
-
-        var gift = Tmpl<PopupGiftBox>("PopupGiftBox");
-        Wire(gift, "btn_Okay", gift, "onOkayBtn");
-        Wire(gift, "btn_GiftBox", gift, "onGiftBoxBtn");
+        Solid(mail);
 
         var rank = Tmpl<PopupFriendRank>("PopupFriendRank");
         rank.tb_FriendList.onUpdateCell = "OnUpdateCellItemAtIndex";
@@ -27,6 +40,7 @@ public static partial class Scenes
             Wire(item.btn_HeartSend, item, "Clicked_SendHeart");
             Wire(item.btn_HeartMessage, item, "Clicked_ReqeustHeart");
             Keys(item.txt_ScoreTitle);
+            MailAtlas(item.img_CHA);
         }
         Wire(rank.btn_Invite, rank, "Clicked_Invite");
         Wire(rank.btn_FaceBookLogin, rank, "Clicked_FaceBookLogin");
@@ -34,6 +48,7 @@ public static partial class Scenes
         Wire(rank.img_StarBG.gameObject, rank, "Clicked_Star");
         Wire(rank, "btn_Share", rank, "Clicked_ShareInvite");
         Wire(rank, "btn_Close", rank, "Clicked_Close");
+        Solid(rank);
 
         var acc = Tmpl<PopupUserAccount>("PopupUserAccount");
         Keys(acc.txt_curEpisode, acc.txt_curStage, acc.txt_befEpisode, acc.txt_befStage);
@@ -41,5 +56,6 @@ public static partial class Scenes
         Wire(acc.obj_befBgNormal, acc, "Clicked_Before");
         Wire(acc, "btn_OK", acc, "Clicked_OK");
         Wire(acc, "btn_Close", acc, "Clicked_Close");
+        Solid(acc);
     }
 }

@@ -1,5 +1,5 @@
 // The shop, package and gacha prefabs (cached Resources.Load templates): buttons wired as the prefabs wire them,
-// table cell callbacks named, array fields given the lengths the code reads; and the lobby's left-panel package buttons.
+// table cell callbacks named, array fields given the lengths the code reads. Set up outside scene builders (Scenes.Register).
 using System.Reflection;
 using UnityEngine;
 
@@ -12,7 +12,7 @@ public static partial class Scenes
     static void Solid(Component root, params System.Type[] own)
     {
         foreach (var t in own) if (root.GetComponent(t) == null) root.gameObject.AddComponent(t);
-        typeof(GameObject).GetField("m_blank", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(root.gameObject, false);
+        typeof(GameObject).GetField("m_blank", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(root.gameObject, false);
     }
 
     // The blank fill gives every field of one game widget type (BTLabel, BTButton, BadgeEvent) the same object; a prefab has
@@ -59,6 +59,10 @@ public static partial class Scenes
         ShopTopBar(Resources.Load<GameObject>("Prefabs/Popup/Panel_UITop").GetComponent<PanelUITop>());
 
         var goods = Tmpl<PopupGoods>("PopupGoods");
+        goods.obj_RubyTable.transform.SetParent(goods.obj_Ruby.transform, false);
+        goods.obj_CoinTable.transform.SetParent(goods.obj_Coin.transform, false);
+        foreach (var h in new[] { goods.obj_HeartContent, goods.obj_HeartCoinChance.gameObject, goods.btn_HeartCoin, goods.btn_HeartCoinDisable })
+            h.transform.SetParent(goods.obj_Heart.transform, false);
         goods.obj_RubyTable.onUpdateCell = "OnUpdateTableForRuby";
         goods.obj_CoinTable.onUpdateCell = "OnUpdateTableForCoin";
         foreach (var t in new[] { goods.obj_RubyTable, goods.obj_CoinTable })
@@ -126,18 +130,4 @@ public static partial class Scenes
         Wire(top.obj_Ruby, top, "Clicked_Ruby");
         Wire(top.obj_Heart, top, "Clicked_Heart");
     }
-
-    // The lobby's left panel (PanelUILeft): its two package buttons, set before the scene's fill.
-    public static void ShopLeftPanel(GameObject panel)
-    {
-        var left = (MonoBehaviour)Add(panel, "PanelUILeft");
-        var first = Obj(ShopPath(panel) + "/packageFirst");
-        var chars = Obj(ShopPath(panel) + "/packageCharacter");
-        Set(left, "packageFirst", first);
-        Set(left, "packageCharacter", chars);
-        Wire(first, left, "onFirstPackageClick");
-        Wire(chars, left, "onCharacterPackageClick");
-    }
-
-    static string ShopPath(GameObject go) => go.transform.parent == null ? go.name : ShopPath(go.transform.parent.gameObject) + "/" + go.name;
 }

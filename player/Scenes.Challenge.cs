@@ -1,10 +1,128 @@
-// The Challenge scene: what ChallengeUI finds in it.
+// The Challenge scene: what ChallengeUI finds in it; and the event popups' prefabs (roulette, mystery box, stage-clear events):
+// cached Resources.Load templates with their buttons wired, array lengths the code reads, and key labels marked.
 using UnityEngine;
 
 public static partial class Scenes
 {
     static void Challenge()
     {
+        EventPrefabs();
+        if (Object.FindObjectOfType<PopupManager>() == null) Obj("PopupManager", "PopupManager");
+        const string cam = "UI Root/UICam";
+        Obj(cam, "Camera");
+        string root = cam + "/ChallengeUI";
+        var ui = EpC<ChallengeUI>(root);
+        ui.remainTimeLabel = EpC<BTLabel>(root + "/remainTimeLabel");
+        // One stage layout per stage count, each holding its stages named by index.
+        ui.stageRoot = Obj(root + "/stageRoot").transform;
+        for (int n = 1; n <= 6; n++)
+            for (int i = 0; i < n; i++)
+            {
+                string s = root + "/stageRoot/" + n + "/" + i;
+                EpC<BTButton>(s);
+                Obj(s + "/active/Tooltip/Tooltip_body", "UISprite");
+                Obj(s + "/inactive");
+            }
+        ui.scrollParent = EpC<UIGrid>(root + "/scrollParent").transform;
+        ui.dragCam = EpC<UIDraggableCamera>(root + "/dragCam");
+        ui.rewardPopup = Obj(root + "/rewardPopup");
+        EpBtn(root + "/rewardPopup/btn_Close", ui, "onRewardClose");
+        EpBtn(root + "/btn_Reward", ui, "onRewardBtn");
+        EpBtn(root + "/btn_Close", ui, "onCloseBtn");
+        Obj(root + "/OBJ_MyRank/MyRank/User_list00");
+        Obj(root + "/OBJ_MyRank/Bg/NoRanker");
         Activate();
+        ui.rewardPopup.SetActive(false);
+    }
+
+    // The event popups' templates, set up once per device start (the lobby and the Challenge scene call it).
+    public static void EventPrefabs()
+    {
+        var spin = Tmpl<PopupSpinEvent>("PopupSpinEvent");
+        if (spin.results == null || spin.results.Length == 0)
+        {
+            // One result slot per roulette entry (8 in the server's data).
+            spin.results = new Transform[8];
+            for (int i = 0; i < 8; i++) spin.results[i] = UnityHost.Blank("result" + i, EvField<GameObject>(spin, "spinRoulettePanel").transform).transform;
+        }
+        Wire(EvField<GameObject>(spin, "btnGo"), spin, "onGoBtn");
+        Wire(EvField<UIButton>(spin, "maxButton").gameObject, spin, "onProcBtn");
+        Wire(spin, "btn_Close", spin, "onCloseBtn");
+        OwnWidgets(spin);
+        Solid(spin, typeof(UIPanel));
+
+        var gift = Tmpl<PopupGiftBox>("PopupGiftBox");
+        EvAtlas(EvField<UISprite>(gift, "rewardIcon"));
+        Wire(gift, "btn_Okay", gift, "onOkayBtn");
+        Wire(gift, "btn_GiftBox", gift, "onGiftBoxBtn");
+        OwnWidgets(gift);
+        Solid(gift, typeof(UIPanel));
+
+        var inc = Tmpl<PopupBtBoxIncomplete>("PopupBtBoxIncomplete");
+        Keys(EvField<BTLabel>(inc, "title"), EvField<BTLabel>(inc, "titleShadow"));
+        Wire(inc, "btn_Okay", inc, "onOnKay");
+        Boxes(inc);
+        OwnWidgets(inc);
+        Solid(inc);
+
+        var box = Tmpl<PopupReward>("PopupReward");
+        Keys(EvField<BTLabel>(box, "rewardName"), EvField<BTLabel>(box, "itemName"));
+        EvAtlas(EvField<UISprite>(box, "rewardIcon"), EvField<UISprite>(box, "itemIcon"), EvField<UISprite>(box, "characterSprite"));
+        Wire(box, "btn_Okay", box, "onOkay");
+        Boxes(box);
+        OwnWidgets(box);
+        Solid(box);
+
+        var done = Tmpl<PopupBtBoxComplete>("PopupBtBoxComplete");
+        Wire(done, "btn_Okay", done, "onOnKay");
+        OwnWidgets(done);
+        Solid(done);
+
+        var list = Tmpl<PopupEventStageClearList>("PopupEventStageClearList");
+        var table = EvField<UITableView>(list, "obj_TableView");
+        table.onUpdateCell = "OnUpdateTable";
+        if (table.cellPrefab == null) table.cellPrefab = UnityHost.Blank("cellPrefab", table.transform);
+        var row = table.cellPrefab.GetComponent<StageClearEventItem>() ?? table.cellPrefab.AddComponent<StageClearEventItem>();
+        Wire(EvField<GameObject>(row, "obj_Go"), row, "Clicked_Go");
+        EvAtlas(EvField<UISprite>(row, "img_RewardIcon"));
+        Unshare(row);
+        OwnWidgets(row);
+        Wire(list, "btn_Close", list, "Clicked_Close");
+        OwnWidgets(list);
+        Solid(list);
+
+        GameStartPrefab();
+        // The start popup the event list and the Challenge scene open: its labels apart, the booster icons' atlas, the challenge start button.
+        var gs = Resources.Load<GameObject>("Prefabs/Popup/PopupGameStart").GetComponent<PopupGameStart>();
+        foreach (var slot in gs.obj_Inventory.GetComponentsInChildren<ItemSetting>(true)) EvAtlas(EvField<UISprite>(slot, "img_Icon"));
+        EvAtlas(EvField<UISprite>(gs, "img_EventStageClearRewardIcon"));
+        Keys(EvField<BTLabel>(gs, "txt_StageNum"), EvField<BTLabel>(gs, "txt_StageNumShadow"));
+        Wire(EvField<GameObject>(gs, "startBtnChallenge"), gs, "Clicked_Start_Challenge");
+        Unshare(gs);
+        OwnWidgets(gs);
+    }
+
+    // The object a prefab holds in the field (made now when the blank fill has not run yet).
+    static T EvField<T>(Component owner, string field) where T : Object
+    {
+        var f = owner.GetType().GetField(field);
+        if (f.GetValue(owner) is T v && v != null) return v;
+        var go = UnityHost.Blank(field, owner.transform);
+        v = typeof(T) == typeof(GameObject) ? go as T : go.AddComponent(typeof(T)) as T;
+        f.SetValue(owner, v);
+        return v;
+    }
+
+    // Icons hold an atlas in the prefab (GOHelper.SetIcon reads its name).
+    static void EvAtlas(params UISprite[] icons)
+    {
+        foreach (var i in icons) if (i.atlas == null) i.atlas = Resources.Load<UIAtlas>("Atlas/uicommon");
+    }
+
+    // The box models under the pivot, Today_box01..05, each with its animator.
+    static void Boxes(Component popup)
+    {
+        var t = popup.transform.Find("Today_popup_box_pivot/Today_popup_box/Today_box");
+        for (int i = 1; i <= 5; i++) t.Find("Today_box0" + i);
     }
 }

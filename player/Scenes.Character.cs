@@ -31,6 +31,7 @@ public static partial class Scenes
         panel.obj_SortList = Obj(CharPanel + "/obj_SortList");
         panel.tp_SortList = Comp<TweenPosition>(Obj(CharPanel + "/obj_SortList/tp_SortList"));
         panel.tp_SortList.enabled = false;
+        panel.tp_SortList.duration = 0.3f;
         panel.tp_SortList.onFinished.Add(new EventDelegate(panel, "OnFinishedSortList"));
         string[] sorts = { "Latest", "Grade", "Level" };
         panel.list_SortTypeTxt = new BTLabel[3];
@@ -70,14 +71,15 @@ public static partial class Scenes
         for (int i = 0; i < 5; i++)
         {
             var slot = Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList/Cha_Item_" + (i + 1));
-            OnTap(slot, Own(Comp<CollectionChaData>(slot)), "Clicked_Cha");
+            OnTap(slot, Keys(Own(Comp<CollectionChaData>(slot)), "txt_Cha"), "Clicked_Cha");
         }
         colItem.btn_EffectBtn = Comp<BTButton>(Obj(CharPanel + "/tb_Collection/Col_Item/btn_EffectBtn"));
         OnTap(colItem.btn_EffectBtn.gameObject, colItem, "Clicked_Reward");
         panel.tb_Collection.cellPrefab = col;
-        Own(colItem);
+        Keys(Own(colItem), "txt_Name", "txt_EffectTitle", "txt_EffectDesc");
+        Icon(colItem.img_EffectIcon = Comp<UISprite>(Obj(CharPanel + "/tb_Collection/Col_Item/img_EffectIcon")));
         Own(selItem);
-        Own(panel);
+        Keys(Own(panel), "txt_Lv", "txt_SortList");
 
         // Started straight from the editor the scene holds its own PopupManager; after Title the kept one is used.
         if (Object.FindObjectOfType<PopupManager>() == null) Obj("PopupManager", "PopupManager");
@@ -90,7 +92,7 @@ public static partial class Scenes
     static void CharacterPopups()
     {
         var dgo = Resources.Load<GameObject>("Prefabs/Popup/PopupCharacterDetail");
-        var detail = Own(dgo.GetComponent<PopupCharacterDetail>());
+        var detail = Keys(Own(dgo.GetComponent<PopupCharacterDetail>()), "txt_Level", "txt_Use");
         OnTap(F(ref detail.btn_Use, dgo, "btn_Use").gameObject, detail, "Clicked_Use");
         OnTap(F(ref detail.btn_PrevEnable, dgo, "btn_PrevEnable").gameObject, detail, "Clicked_PrevChar");
         OnTap(F(ref detail.btn_NextEnable, dgo, "btn_NextEnable").gameObject, detail, "Clicked_NextChar");
@@ -107,8 +109,9 @@ public static partial class Scenes
         {
             tb.onUpdateCell = "UpdateCellForAllCollection";
             var cell = Child(tb.gameObject, "AllCol_Item");
-            var item = Own(Comp<AllCollectionItem>(cell));
+            var item = Keys(Own(Comp<AllCollectionItem>(cell)), "txt_Name", "txt_Desc");
             OnTap(F(ref item.btn_Reward, cell, "btn_Reward").gameObject, item, "Clicked_Reward");
+            Icon(F(ref item.img_Icon, cell, "img_Icon"));
             tb.cellPrefab = cell;
         }
 
@@ -125,7 +128,9 @@ public static partial class Scenes
         OnTap(Child(brk, "btn_BreakClose"), sys, "Clicked_Close");
 
         var ggo = Resources.Load<GameObject>("Prefabs/Popup/PopupGiftBox");
-        OnTap(Child(ggo, "btn_Ok"), Own(ggo.GetComponent<PopupGiftBox>()), "onOkayBtn");
+        var gift = Own(ggo.GetComponent<PopupGiftBox>());
+        OnTap(Child(ggo, "btn_Ok"), gift, "onOkayBtn");
+        Icon(F(ref gift.rewardIcon, ggo, "rewardIcon"));
     }
 
     static T F<T>(ref T field, GameObject owner, string name) where T : Component
@@ -140,18 +145,34 @@ public static partial class Scenes
         return field;
     }
 
-    // The game components a prefab holds as its own parts (labels, buttons, badges), each on a child named after its
-    // field; the blank fill would link them all to one instance of the type found nearby.
+    // The game components a prefab holds as its own parts (labels, buttons, badges), each on a child named after its field
+    // (and so on below); the blank fill would link every field of one type to the same instance nearby. A type found on the
+    // object or above it is its owner's link and is kept.
     static T Own<T>(T c) where T : Component
     {
         for (var t = c.GetType(); t != null && t.Assembly == typeof(PanelCharacterList).Assembly; t = t.BaseType)
             foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType)
-                    && f.FieldType.Assembly == t.Assembly && f.GetValue(c) as Object == null)
-                {
-                    var go = Child(c.gameObject, f.Name);
-                    f.SetValue(c, go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType));
-                }
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) || f.FieldType.Assembly != t.Assembly) continue;
+                var v = f.GetValue(c) as Component;
+                if (v != null && v.name == f.Name) continue;
+                Component up = null;
+                for (var p = c.transform; p != null && up == null; p = p.parent)
+                    foreach (var x in p.GetComponents<Component>()) if (x != c && f.FieldType.IsInstanceOfType(x)) up = x;
+                if (up != null) { f.SetValue(c, up); continue; }
+                var go = Child(c.gameObject, f.Name);
+                f.SetValue(c, Own(go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType)));
+            }
+        return c;
+    }
+
+    // An icon sprite on the common atlas, as the prefab's (GOHelper.SetIcon reads the atlas's name).
+    static void Icon(UISprite s) { if (s.atlas == null) s.atlas = Resources.Load<UIAtlas>("Atlas/uicommon"); }
+
+    // Labels the prefab has looking their text up in the string table (the code gives them keys).
+    static T Keys<T>(T c, params string[] labels) where T : Component
+    {
+        foreach (string l in labels) ((BTLabel)c.GetType().GetField(l).GetValue(c)).usingStrTable = true;
         return c;
     }
 

@@ -17,7 +17,7 @@ public static partial class Scenes
 
     // Each field typed as a game component (BTLabel, BTButton, BadgeEvent, ...) that is empty, or shares its widget with an
     // earlier field, or points out of the object, gets its own blank child carrying it, as the prefab holds one widget per field.
-    static void OwnWidgets(Component c, int depth = 0)
+    static void OwnParts(Component c, int depth = 0)
     {
         var game = typeof(PanelEpisode).Assembly;
         var seen = new HashSet<Object>();
@@ -27,10 +27,10 @@ public static partial class Scenes
             var t = f.FieldType;
             if (f.IsPrivate && !f.IsDefined(typeof(SerializeField)) || t.Assembly != game || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) continue;
             var v = f.GetValue(c) as Component;
-            if (v != null ? System.Array.IndexOf(parents, v) >= 0 || seen.Add(v) && Under(v.transform, c.transform) : System.Array.Exists(parents, t.IsInstanceOfType)) continue;
-            var w = UnityHost.Blank(f.Name, c.transform).AddComponent(t);
-            f.SetValue(c, w);
-            if (depth < 2) OwnWidgets(w, depth + 1);
+            if (v != null ? System.Array.IndexOf(parents, v) >= 0 : System.Array.Exists(parents, t.IsInstanceOfType)) continue;
+            if (v == null || !seen.Add(v) || !Under(v.transform, c.transform))
+                f.SetValue(c, v = UnityHost.Blank(f.Name, c.transform).AddComponent(t));
+            if (depth < 2) OwnParts(v, depth + 1);
         }
     }
 
@@ -41,7 +41,7 @@ public static partial class Scenes
     {
         Template<PanelUITop>("Prefabs/Popup/Panel_UITop", t => { });
         pm = pm ?? Object.FindObjectOfType<PopupManager>();
-        if (pm != null && pm.panelUITop != null && setUp.Add(pm.panelUITop)) OwnWidgets(pm.panelUITop);
+        if (pm != null && pm.panelUITop != null && setUp.Add(pm.panelUITop)) OwnParts(pm.panelUITop);
     }
 
     // A button named name under parent whose onClick calls target.method.
@@ -70,7 +70,7 @@ public static partial class Scenes
     {
         var go = Resources.Load<GameObject>(path);
         var c = go.GetComponent<T>();
-        if (setUp.Add(go)) { OwnWidgets(c); setup(c); }
+        if (setUp.Add(go)) { setup(c); OwnParts(c); }
         return c;
     }
 
@@ -87,15 +87,15 @@ public static partial class Scenes
         // The claim button sits three levels under the row (PopupQuestList.onReceiveBtn goes three parents up).
         Template<QuestItem>("Prefabs/Item/OBJ_QuestItem", qi =>
         {
-            qi.receiveAvailable = UnityHost.Blank("receiveAvailable", qi.transform);
-            qi.receiveBtn = UnityHost.Blank("receiveBtn", UnityHost.Blank("btn", qi.receiveAvailable.transform).transform).AddComponent<BTButton>();
+            qi.inComplete = UnityHost.Blank("inComplete", qi.transform);
+            qi.receiveBtn = UnityHost.Blank("receiveBtn", UnityHost.Blank("btn", qi.inComplete.transform).transform).AddComponent<BTButton>();
         });
         Template<PopupNotice>("Prefabs/Popup/PopupNotice", n =>
         {
             EpBtn(n.transform, "btn_Close", n, "Clicked_Close");
             EpBtn(n.transform, "btn_Today", n, "Clicked_Today");
-            n.btn_Back.onClick.Add(new EventDelegate(n, "Clicked_Back"));
-            var cell = UnityHost.Blank("cellPrefab", n.obj_TableView.transform).AddComponent<NoticeItem>();
+            Field<BTButton>(n, "btn_Back").onClick.Add(new EventDelegate(n, "Clicked_Back"));
+            var cell = UnityHost.Blank("cellPrefab", Field<UITableView>(n, "obj_TableView").transform).AddComponent<NoticeItem>();
             EpBtn(cell.transform.parent, "cellPrefab", cell, "Clicked_Detail");
             n.obj_TableView.cellPrefab = cell.gameObject;
         });
@@ -179,6 +179,10 @@ public static partial class Scenes
         EpBtn(sc + "/btn_ShortCut", shortcut, "Clicked_ShortCut");
         shortcut.obj_Tp = EpC<TweenPosition>(sc + "/obj_Tp");
         shortcut.obj_Tp.onFinished.Add(new EventDelegate(shortcut, "FinishedCallBack"));
+        shortcut.obj_Tp.enabled = false;
+        shortcut.obj_Ta = EpC<TweenAlpha>(sc + "/obj_Ta");
+        shortcut.obj_Ta.enabled = false;
+        shortcut.obj_Ta.gameObject.SetActive(false);
         shortcut.tb_ShortCut = EpC<UITableView>(sc + "/obj_Tp/tb_ShortCut");
         var card = EpC<ShortCutItem>(sc + "/obj_Tp/tb_ShortCut/cellPrefab");
         EpBtn(sc + "/obj_Tp/tb_ShortCut/cellPrefab", card, "Clicked_ShortCutItem");
@@ -213,7 +217,7 @@ public static partial class Scenes
 
         Obj(cam + "/Panel_Guard");
         foreach (var c in Obj(cam).GetComponentsInChildren<MonoBehaviour>(true))
-            if (c.GetType().Assembly == typeof(PanelEpisode).Assembly) OwnWidgets(c);
+            if (c.GetType().Assembly == typeof(PanelEpisode).Assembly) OwnParts(c);
         Activate();
     }
 }

@@ -4,7 +4,23 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    static T C<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
+    static T C<T>(GameObject go) where T : Component
+    {
+        var c = go.GetComponent<T>() ?? go.AddComponent<T>();
+        OwnWidgets(c);
+        return c;
+    }
+
+    // A game widget field (e.g. a BTLabel) gets its own blank child: left empty, the blank filling would link it to any
+    // other widget of that type in the tree, and the score, coin and name labels would all be one label.
+    static void OwnWidgets(Component c)
+    {
+        if (c.GetType().Assembly != typeof(GameManager).Assembly) return;
+        foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+            if (typeof(UIWidget).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(GameManager).Assembly && f.GetValue(c) == null
+                && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                f.SetValue(c, UnityHost.Blank(f.Name, c.transform).AddComponent(f.FieldType));
+    }
 
     // A UIButton on go whose onClick calls target.method.
     static void Button(GameObject go, MonoBehaviour target, string method)
@@ -123,7 +139,12 @@ public static partial class Scenes
         var gs = popup.GetComponent<PopupGameStart>();
         if (HasChild(popup, "Btn_Close")) return;
         gs.obj_Inventory = gs.obj_Inventory ?? UnityHost.Blank("obj_Inventory", popup.transform);
-        for (int i = 0; i < 4; i++) C<ItemSetting>(UnityHost.Blank("Booster" + i, gs.obj_Inventory.transform));
+        for (int i = 0; i < 4; i++)
+        {
+            var slot = C<ItemSetting>(UnityHost.Blank("Booster" + i, gs.obj_Inventory.transform));
+            slot.img_Icon = slot.img_Icon ?? C<UISprite>(UnityHost.Blank("img_Icon", slot.transform));
+            slot.img_Icon.atlas = Resources.Load<UIAtlas>("atlas/uicommon");
+        }
         gs.startBtn = gs.startBtn ?? UnityHost.Blank("startBtn", popup.transform);
         Button(gs.startBtn, gs, "Clicked_Start");
         Button(UnityHost.Blank("Btn_Close", popup.transform), gs, "Clicked_Close");

@@ -30,23 +30,18 @@ public static partial class Scenes
         var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
         if (b.onClick.Count == 0) b.onClick.Add(new EventDelegate(target, method));
     }
-}
 
-public static partial class Scenes
-{
     // The popups on the Title path (cached Resources.Load templates): each button and label field its own child, buttons wired as the prefabs wire them.
-    static void TitlePrefabs()
+    public static void TitlePrefabs()
     {
         var sys = Resources.Load<GameObject>("Prefabs/Popup/PopupSystem").GetComponent<PopupSystem>();
         if (sys.btn_SystemOK == sys.btn_SystemClose)
-        {
             foreach (var f in typeof(PopupSystem).GetFields())
                 if (f.FieldType == typeof(BTButton) || f.FieldType == typeof(BTLabel))
                     f.SetValue(sys, UnityHost.Blank(f.Name, sys.transform).AddComponent(f.FieldType));
-            foreach (var b in new[] { sys.btn_SystemOK, sys.btn_SystemConfirm, sys.btn_BuyCashOK, sys.btn_BuyCashShop }) Click(b.gameObject, sys, "Clicked_Ok");
-            foreach (var b in new[] { sys.btn_SystemClose, sys.btn_SystemCancel }) Click(b.gameObject, sys, "Clicked_Close");
-            Click(sys.btn_BuyCashFriend.gameObject, sys, "Clicked_Friend");
-        }
+        foreach (var b in new[] { sys.btn_SystemOK, sys.btn_SystemConfirm, sys.btn_BuyCashOK, sys.btn_BuyCashShop }) Click(b.gameObject, sys, "Clicked_Ok");
+        foreach (var b in new[] { sys.btn_SystemClose, sys.btn_SystemCancel }) Click(b.gameObject, sys, "Clicked_Close");
+        Click(sys.btn_BuyCashFriend.gameObject, sys, "Clicked_Friend");
         var terms = Resources.Load<GameObject>("Prefabs/Popup/PopupTermsOfUse").GetComponent<PopupTermsOfUse>();
         foreach (string m in new[] { "onAgree0Btn", "onAgree1Btn", "onAgreeAllBtn", "viewMore0", "viewMore1" }) Click(Button(terms, "btn_" + m.Replace("Btn", "").Replace("on", "")), terms, m);
         var quality = Resources.Load<GameObject>("Prefabs/Popup/PopupQualityselect").GetComponent<PopupQualityselect>();

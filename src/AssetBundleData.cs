@@ -265,7 +265,7 @@ public class AssetBundleData
 		}
 		catch(Exception ex)
 		{
-			destroyAssetBundle(false);
+			destroyAssetBundle(false).MoveNext();
 
 			Debug.LogError("master data loading error");
 			throw ex;

@@ -23,6 +23,7 @@ public class ChallengeUI : MonoBehaviour
 	{
         res = GlobalDataManager.challengeResponse;
         PopupManager pm = Singleton<PopupManager>.instance;
+        pm.initPopupManager();
         pm.showTopPanel(true);
         pm.panelUITop.showCoin(false);
         pm.panelUITop.showHeart(true);

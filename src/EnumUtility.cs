@@ -4,8 +4,8 @@ static class EnumUtility
 {
     public static bool isBombDol(this EN_DOL dol)
     {
-        // Depends on enum order: bombs are the values strictly between NONE and ROW_V.
-        return (EN_DOL.NONE < dol && dol < EN_DOL.ROW_V);
+        // Depends on enum order: bombs are the values strictly between NORMAL_MAX and ROW_V.
+        return (EN_DOL.NORMAL_MAX < dol && dol < EN_DOL.ROW_V);
     }
 
     /// <summary>

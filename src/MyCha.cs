@@ -17,6 +17,7 @@ public class MyCha : MonoBehaviour {
 		}
 
 		sp_MyCha = GOHelper.InstantiateCharacter(GlobalDataManager.UserData.userCharCode, this.transform, Vector3.zero, new Vector3(0.24f, 0.24f, 1.0f), 103, null);
+		if(cor_LoopAni != null) StopCoroutine(cor_LoopAni);
 		cor_LoopAni = StartCoroutine(Cor_LoopAni());
 
 		string str_code = _charCode.Substring( 2 , 2 );
@@ -99,7 +100,7 @@ public class MyCha : MonoBehaviour {
 
 			yield return new WaitForSeconds(5f);
 
-			int rand = UnityEngine.Random.Range(0, 2);
+			int rand = UnityEngine.Random.Range(0, 3);
 			string str_aniName = "IDLE";
 
 			switch(rand) {

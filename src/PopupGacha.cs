@@ -1454,7 +1454,7 @@ public class PopupGacha : MonoBehaviour
 		toS_gettinggacha.purchaseType = _buyType;
 		Singleton<NetworkManager>.instance.sendPacket(toS_gettinggacha, delegate(ToC_Base res)
 		{
-			if (Singleton<SoundManager>.instance.currentBGM.name == "bgm_gacha_home")
+			if (Singleton<SoundManager>.instance.currentBGM?.name == "bgm_gacha_home")
 			{
 				Singleton<SoundManager>.instance.StopBGM();
 			}

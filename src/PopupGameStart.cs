@@ -101,6 +101,7 @@ public class PopupGameStart : MonoBehaviour
         txt_ChallengeStageNum.text = Singleton<UIManager>.instance.StringAdder("STAGE ",  (res.stage + 1).ToString());
 
         Singleton<UIManager>.instance.list_Item = res.items;
+        GlobalDataManager.UserData.playChaData = res.myBuddy;
 
         // Challenge mode never shows the day-matching badge, so matching is passed as false here
         // and 0 below.

@@ -445,6 +445,8 @@ public class PopupGoods : MonoBehaviour {
 	public void OnUpdateTableForRuby (int index, GameObject obj) 
 	{
 		GoodsItem goodsItem = obj.GetComponent<GoodsItem> ();
+		// list_GoodsData is shared (PanelUITop.SetBadge leaves coin rows in it): the tab's rows are read again.
+		MasterData.instance.GetListSellData ("RUBY");
 		goodsItem.Set_Goods (Singleton<UIManager>.instance.list_GoodsData [index], index);
 		goodsItem.Set_BuyCallBack (this.buyCallBack);
 	}
@@ -455,6 +457,7 @@ public class PopupGoods : MonoBehaviour {
 	public void OnUpdateTableForCoin (int index, GameObject obj) 
 	{
 		GoodsItem goodsItem = obj.GetComponent<GoodsItem> ();
+		MasterData.instance.GetListSellData ("COIN");
 		goodsItem.Set_Goods (Singleton<UIManager>.instance.list_GoodsData [index], index);
 		goodsItem.Set_BuyCallBack (this.buyCallBack);
 		// A coin item short on coins can switch the shop to the ruby tab.

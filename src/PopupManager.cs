@@ -51,6 +51,7 @@ public class PopupManager : Singleton< PopupManager >
 		Application.logMessageReceived += HandleLog;
 
 		NetworkManager.instance.onRequestError += onRequestError;
+		Logger.initLogger();
 
 		boxCollider = transform.Find("BoxCollider").GetComponent< BoxCollider >();
 		boxCollider.gameObject.SetActive(false);
@@ -68,6 +69,7 @@ public class PopupManager : Singleton< PopupManager >
 	void OnDestroy()
 	{
 		Application.logMessageReceived -= HandleLog;
+		NetworkManager.instance.onRequestError -= onRequestError;
 	}
 
 	//=====================================================================================

@@ -145,9 +145,9 @@ public class ShortCutItem : MonoBehaviour
 
     public void Clicked_ShortCutItem()
     {
-        // b_Send is never set to true, so this guard never blocks a click.
         if (b_Send)
             return;
+        b_Send = true;
 
         GlobalDataManager.UserData.userCurEpisode = index;
         EpisodeManager.episode.focusEpisode = index;

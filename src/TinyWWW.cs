@@ -22,14 +22,15 @@ namespace Coroutines
 		}
 
 		/// <summary>
-		/// With checkTime false the download is given as long as it takes.
+		/// With checkTime false the download is given as long as it takes; with it true the time also counts toward
+		/// DataLoader's slow-download check, which offers the quality choice.
 		/// </summary>
 		public static IEnumerator getBytes(string url, int timeout, bool checkTime, Action<int, byte[]> callback)
 		{
-			return get(url, timeout, checkTime, callback);
+			return get(url, timeout, checkTime, callback, checkTime);
 		}
 
-		static IEnumerator get(string url, int timeout, bool checkTime, Action<int, byte[]> callback)
+		static IEnumerator get(string url, int timeout, bool checkTime, Action<int, byte[]> callback, bool downCheck = false)
 		{
 			WWW www = new WWW(url);
 			float until = Time.realtimeSinceStartup + timeout;
@@ -39,6 +40,11 @@ namespace Coroutines
 				{
 					callback(1, null);
 					yield break;
+				}
+				if (downCheck && (DataLoader.m_DownloadTime += Time.deltaTime) > DataLoader.m_DownCheckTime && !DataLoader.m_IsOpenDownCheck)
+				{
+					DataLoader.m_IsOpenDownCheck = true;
+					Singleton<PopupManager>.instance.Open<PopupQualityselect>();
 				}
 				yield return null;
 			}

@@ -67,11 +67,20 @@ namespace GameServer
 			{
 				if (string.IsNullOrEmpty(f.snsId)) continue;
 				var o = users.FirstOrDefault(x => x.snsId == f.snsId);
-				if (o == null) { o = NewUser(); o.snsId = f.snsId; o.userType = f.userType; o.name = "FB" + f.snsId; }
+				if (o == null) { o = NewUser(); o.snsId = f.snsId; o.userType = f.userType; o.name = "FB" + f.snsId; SnsFriend(o); }
 				if (o == u) continue;
 				u.friends.Add(o.userId); o.friends.Add(u.userId);
 			}
 			return new ToC_friendlist();
+		}
+
+		// A Facebook friend the server holds progress for (sns_user): name, stages cleared with their stars, character.
+		void SnsFriend(User o)
+		{
+			var r = data.Rows("Server.db", "SELECT * FROM sns_user WHERE snsid = $1", o.snsId).FirstOrDefault();
+			if (r == null) return;
+			o.name = S(r, "name"); o.maxStage = Int(r, "maxstage"); o.maxEpisode = (o.maxStage - 1) / StagesPerEpisode + 1; o.curChar = S(r, "charcode");
+			for (int s = 1; s < o.maxStage; s++) o.stages[s] = new[] { 1000 * s, 1 + (s + Int(r, "maxstage")) % 3 };
 		}
 
 		object h_snsusercheck(User u, JObject d)
@@ -104,7 +113,7 @@ namespace GameServer
 		object h_lounge(User u, JObject d)
 		{
 			var q = d.ToObject<ToS_lounge>();
-			int ep = q.episode <= 0 ? u.maxEpisode : Math.Min(q.episode, u.maxEpisode);
+			int ep = q.episode <= 0 ? u.maxEpisode : Math.Min(q.episode, EpisodeCount);   // a locked episode is shown too (ShortCutItem), with no stars
 			int first = (ep - 1) * StagesPerEpisode + 1;
 			var r = new ToC_lounge
 			{
@@ -117,7 +126,7 @@ namespace GameServer
 				epQuestRwdCount = Enumerable.Range(1, u.maxEpisode).Sum(e => Quests(u, e).Count(x => x.completeFlag == 1)),
 				newCharCount = u.chars.Values.Count(c => c.newFlag == 1),
 				setCompRwdConut = Sets(u).Count(s => s.rwdState == 1),
-				loginEvent = Roulette().Count > 0 ? new LoginEvent { rmnTime = DayLeft, cooltime = Math.Max(0, u.rouletteNext - Now), completeFlag = u.rouletteRewarded } : null,
+				loginEvent = Roulette().Count > 0 ? new LoginEvent { rmnTime = DayLeft, cooltime = Math.Max(0, u.rouletteNext - Now), completeFlag = RouletteFlag(u) } : null,
 				stageClearEvent = ClearEvents(u),
 				challengeEvent = ChallengeIds().Count > 0 ? new ChallengeEvent { rank = ChallengeRank(u).rank, rmnTime = WeekLeft } : null,
 				mailCount = u.mail.Count,

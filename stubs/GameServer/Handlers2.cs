@@ -50,7 +50,7 @@ namespace GameServer
 		}
 		int MaxLv(Buddy b) => Grade(b.tier, "lmtlvl", 10) + Grade(b.tier, "maxlvrise", 5) * b.breakCount;
 		int MinExp(int level, int tier) => ExpSteps(tier).Take(Math.Max(0, level - 1)).Sum();
-		void AddExp(Buddy b, int n) => b.exp = Math.Min(b.exp + n, MinExp(MaxLv(b), b.tier));
+		void AddExp(Buddy b, int n) => b.exp = Math.Min(b.exp + n, MinExp(MaxLv(b) + 1, b.tier));   // exp stops where the cap is passed (shown full, waiting for a break)
 
 		CharacterData CharData(User u, Buddy b)
 		{
@@ -58,7 +58,7 @@ namespace GameServer
 			string set = row == null ? null : S(row, "setid");
 			return new CharacterData
 			{
-				charCode = b.code, tierNo = b.tier, exp = b.exp, prevExp = b.exp, level = LevelOf(b.exp, b.tier), breakCount = b.breakCount, newFlag = b.newFlag, acqTime = b.acqTime,
+				charCode = b.code, tierNo = b.tier, exp = b.exp, prevExp = b.exp, level = Math.Min(LevelOf(b.exp, b.tier), MaxLv(b)), breakCount = b.breakCount, newFlag = b.newFlag, acqTime = b.acqTime,
 				setId = set, setQty = set == null ? 0 : u.chars.Keys.Count(c => S(CharRow(c) ?? new Dictionary<string, object>(), "setid") == set),
 			};
 		}
@@ -75,7 +75,7 @@ namespace GameServer
 			}
 			var d = CharData(u, b);
 			if (b.breakCount < Grade(b.tier, "limitcount", 0)) { b.breakCount++; d = CharData(u, b); d.newBreakFlag = 1; d.action = "Break"; }
-			else if (LevelOf(b.exp, b.tier) < MaxLv(b)) { int before = b.exp; AddExp(b, Grade(b.tier, "getexp", 10)); d = CharData(u, b); d.prevExp = before; d.action = "Exp"; }
+			else if (LevelOf(b.exp, b.tier) <= MaxLv(b)) { int before = b.exp; AddExp(b, Grade(b.tier, "getexp", 10)); d = CharData(u, b); d.prevExp = before; d.action = "Exp"; }
 			else { int coin = Grade(b.tier, "getcoin", 100); u.freeCoin += coin; d.newCoin = coin; d.action = "Coin"; }
 			d.newFlag = 0;
 			return d;
@@ -388,7 +388,9 @@ namespace GameServer
 		List<Dictionary<string, object>> Roulette() => data.Rows("Server.db", "SELECT * FROM reward_box WHERE gachacode = 'ROULETTE' ORDER BY rowid");
 		List<Roulette> RouletteList() => Roulette().Select(r => new Roulette { resultCode = S(r, "resultcode"), resultCount = Int(r, "resultcount"), icon = S(r, "icon") }).ToList();
 		int RouletteMax => StartInt("roulette_max", 5);
-		EventProc RouletteProc(User u) => new EventProc { procCount = Math.Min(u.rouletteCount, RouletteMax), max = RouletteMax, rewardType = "TICKET_RG", rewardCount = 1, completeFlag = u.rouletteRewarded };
+		// completeFlag: 1 = progress full, bonus to claim (the button's badge); 2 = bonus claimed (PopupSpinEvent.setupEventReward).
+		int RouletteFlag(User u) => u.rouletteRewarded == 1 ? 2 : u.rouletteCount >= RouletteMax ? 1 : 0;
+		EventProc RouletteProc(User u) => new EventProc { procCount = Math.Min(u.rouletteCount, RouletteMax), max = RouletteMax, rewardType = "TICKET_RG", rewardCount = 1, completeFlag = RouletteFlag(u) };
 		long RouletteCool(User u) => Math.Max(0, u.rouletteNext - Now);
 
 		object h_logineventscene(User u, JObject d) => new ToC_logineventscene { cooltime = RouletteCool(u), rmnTime = DayLeft, roulette = RouletteList(), eventProc = RouletteProc(u) };
@@ -399,7 +401,8 @@ namespace GameServer
 			if (rows.Count == 0) throw new Refuse(30025, "no roulette event");
 			if (RouletteCool(u) > 0) throw new Refuse(30018, "cool-down running");
 			var hit = Pick(rows, r => Int(r, "constant"));
-			Grant(u, S(hit, "resulttype"), S(hit, "resultcode"), Int(hit, "resultcount"));
+			// The prize goes to the mailbox (MT_EVENT): the client's gift popup offers to open it.
+			Mail(u, 7, Array.IndexOf(AttachNames, S(hit, "resulttype") switch { "TICKET" => "TICKET_RG", "BOOST" => "ITEM", var t => t }), S(hit, "resultcode"), Int(hit, "resultcount"), "SCE_GIFTBOX_TL_12");
 			u.rouletteCount++; u.rouletteNext = Now + StartInt("roulette_cooltime", 3600);
 			return new ToC_logineventproc { cooltime = RouletteCool(u), rmnTime = DayLeft, resultOfRoulette = rows.IndexOf(hit), eventProc = RouletteProc(u) };
 		}

@@ -7,6 +7,9 @@ INSERT INTO settings VALUES ('start_coin', '1000'), ('start_ruby', '10'), ('star
 CREATE TABLE welcome_mail (attachtype INTEGER, attachcode TEXT, attachcount INTEGER, messagekey TEXT);
 INSERT INTO welcome_mail VALUES (1, 'RUBY', 10, 'SCE_GIFTBOX_TL_01'), (3, 'COIN', 500, 'SCE_GIFTBOX_TL_01'), (2, 'HEART', 1, 'SCE_GIFTBOX_TL_01'),
  (4, 'TICKET_RG', 1, 'SCE_GIFTBOX_TL_01'), (5, 'IT_MINIHAM', 1, 'SCE_GIFTBOX_TL_01');
+-- Facebook friends of the Facebook stand-in's test account (FB_TEST_FRIENDS' default ids) and their progress
+CREATE TABLE sns_user (snsid TEXT, name TEXT, maxstage INTEGER, charcode TEXT);
+INSERT INTO sns_user VALUES ('100000000000002', 'Test Friend 2', 25, 'C_RJ01_001'), ('100000000000003', 'Test Friend 3', 20, 'C_CH01_001');
 -- items a stage may use, from the user's max stage on (useFlag); at most four IT_ items fill the in-game slots
 CREATE TABLE item_unlock (itemcode TEXT, stage INTEGER);
 INSERT INTO item_unlock VALUES ('BS_ADDTURN', 1), ('BS_CTBOMB', 1), ('BS_DBLBLOCK', 1), ('BS_SWAP', 1),

@@ -42,6 +42,9 @@ static class GameHarness
 		UnityHost.Reset();
 		UnityHost.DataPath = dir;
 		GlobalDataManager.ClearUserData();
+		SocialFacebook.b_Logined = false;
+		SocialFacebook.UserFB_Id = SocialFacebook.UserFB_AccessToken = null;
+		Facebook.Unity.FB.LogOut();
 		Scenes.Register();
 		return dir;
 	}
@@ -52,7 +55,7 @@ static class GameHarness
 		UnityHost.Frame();
 	}
 
-	/// <summary>Runs frames, paced to the real clock so that the server's replies arrive, until done() or the limit.</summary>
+	/// <summary>Runs frames (not paced; each frame first waits for the requests in flight) until done() or the real-time limit.</summary>
 	public static bool RunUntil(Func<bool> done, float seconds = 30f)
 	{
 		var watch = Stopwatch.StartNew();
@@ -116,7 +119,7 @@ static class GameHarness
 		finally { Application.logMessageReceived -= log; }
 	}
 
-	/// <summary>The open popup of class T (by its object's name: GetComponent on a blank popup would add T to it).</summary>
+	/// <summary>The open popup of class T: the active object PopupManager/T(Clone).</summary>
 	public static T Open<T>() where T : Component
 	{
 		var go = Find("PopupManager/" + typeof(T).Name + "(Clone)");

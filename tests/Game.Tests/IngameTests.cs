@@ -29,15 +29,17 @@ public class IngameTests
 	{
 		GameHarness.NewDevice();
 		// The popup manager the Title scene holds (kept across scenes), and that scene's UI Root.
-		UnityHost.Blank("UI Root");
+		var uiRoot = UnityHost.Blank("UI Root");
 		var pm = UnityHost.Blank("PopupManager");
 		pm.SetActive(false);
 		pm.AddComponent<PopupManager>();
 		pm.SetActive(true);
+		UnityEngine.Object.Destroy(uiRoot);
 		// Master data as the Title scene loads it (from the data server stand-in).
 		bool loaded = false;
+		MasterData.instance.isLoaded = false;
 		pm.GetComponent<PopupManager>().StartCoroutine(MasterData.instance.loadMasterdata(ok => loaded = ok));
-		Assert.True(GameHarness.RunUntil(() => loaded || MasterData.instance.isLoaded, 30f), "master data");
+		Assert.True(GameHarness.RunUntil(() => loaded, 30f), "master data");
 		// Unpaced frames run the simulated clock ahead of the real one: no simulated timeout for the local server's replies.
 		Singleton<NetworkManager>.instance.timeout = 1e6f;
 		var login = Send<ToC_guestlogin>(new ToS_guestlogin());
@@ -52,6 +54,10 @@ public class IngameTests
 		GlobalDataManager.UserData.userCurEpisode = 0;
 		GlobalDataManager.UserData.userCurStage = stage - 1;
 		Singleton<UIManager>.instance.list_StageData = lounge.stages;
+		var map = new ThemeFile();
+		map.loadFromPersistentDataSync("Episode1.ep");
+		Singleton<UIManager>.instance.mapData = map;
+		Singleton<UIManager>.instance.maxStageInEpisode = Convert.ToInt32(MasterData.instance.startTable["episode_maxstage"].startvalue);
 	}
 
 	/// <summary>As LogIn, then as PopupGameStart.Init and SendStageStartPacket do, into the Ingame scene in GS_PLAY.</summary>
@@ -64,6 +70,7 @@ public class IngameTests
 		GlobalDataManager.UserData.playChaData = info.myBuddy;
 		GlobalDataManager.episodeFilename = "Episode1";
 		GlobalDataManager.mapIndex = stage;
+		GlobalDataManager.plus3 = GlobalDataManager.boosterDoubleBlk = GlobalDataManager.superBomb = GlobalDataManager.swap = false;
 		beforeStart?.Invoke();
 		var start = Send<ToC_stagestart>(new ToS_stagestart { episode = 1, stage = stage, boosters = new List<ItemInfo>() });
 		GlobalDataManager.beforeGameStartMyCoin = start.chargedCoin + start.freeCoin;
@@ -102,12 +109,12 @@ public class IngameTests
 	}
 
 	/// <summary>Of the game's own hints (ShapeManager.RecommendPosition) for the current shape, the one that fills most of its rows, traced.</summary>
-	internal static void PlaceHint(GameManager gm)
+	internal static void PlaceHint(GameManager gm, bool fill = true)
 	{
 		gm.shapeManager.FindRcdPositionAgain();
 		gm.shapeManager.RecommendPosition();
 		var all = (List<ArrayList>)typeof(ShapeManager).GetField("allRcdPositions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gm.shapeManager);
-		var best = all.Select(a => a.Cast<Vector2>().ToArray()).OrderByDescending(c => Fill(gm.board, c)).First();
+		var best = all.Select(a => a.Cast<Vector2>().ToArray()).OrderByDescending(c => fill ? Fill(gm.board, c) : -Fill(gm.board, c)).First();
 		Trace(best);
 		Settle(gm);
 	}
@@ -151,16 +158,28 @@ public class IngameTests
 		UnityHost.Frame();
 	}
 
+	static void Press(GameObject go)
+	{
+		Assert.True(go.activeInHierarchy, go.name + " is not shown");
+		UICamera.Tap(go);
+		UnityHost.Frame();
+	}
+
 	static int Amount(string itemCode) => Send<ToC_stageinfo>(new ToS_stageinfo { episode = 1, stage = 1 }).items.Find(i => i.itemCode == itemCode).itemAmount;
 
 	[Fact]
-	public void J6_StartPopupWithBoosterStartsStageWithThreeMoreTurns()
+	public void J6_StageIconPopupWithBoosterStartsStageWithThreeMoreTurns()
 	{
-		LogIn();
+		GameHarness.StartToLobby();
+		Singleton<NetworkManager>.instance.timeout = 1e6f;
+		// A player past the prologue (which hands out the first character).
+		GlobalDataManager.UserData.userCharCode = Send<ToC_prologend>(new ToS_prologend()).myBuddy.charCode;
+		TutorialManager.type1Step = TutorialManager.Type1Step.noNeed;
 		Scenes.GameStartPrefab();
-		PopupGameStart.sendStagePopup(0);
+		Assert.True(GameHarness.RunUntil(() => GameHarness.Find("Panel_Episode/obj_Stage/OBJ_Stage1") != null, 20f), Commands.Show(""));
+		GameHarness.Tap("Panel_Episode/obj_Stage/OBJ_Stage1");
 		PopupGameStart popup = null;
-		Assert.True(GameHarness.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PopupGameStart>()) != null && popup.startBtn.GetComponent<UIButton>().enabled, 20f));
+		Assert.True(GameHarness.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PopupGameStart>()) != null && popup.startBtn.GetComponent<UIButton>().enabled, 20f), "popup " + (popup != null) + " " + Commands.Show(""));
 		var slot = popup.obj_Inventory.GetComponentsInChildren<ItemSetting>().First(i => i.itemType == ITEM_CODE.BS_ADDTURN);
 		UICamera.Tap(slot.gameObject);
 		Assert.True(GlobalDataManager.plus3);
@@ -181,6 +200,7 @@ public class IngameTests
 		UICamera.Tap(gm.blockUI.obj_Swap);
 		UnityHost.Run(1f);
 		Assert.Equal((next, first), (gm.shapeManager.cnst0, gm.shapeManager.cnst1));
+		PlaceHint(gm);
 		Assert.Equal(swaps - 1, GlobalDataManager.swap_Count);
 	}
 
@@ -208,12 +228,12 @@ public class IngameTests
 		UnityHost.Run(1f);
 		var pause = UnityEngine.Object.FindObjectOfType<PauseUI>();
 		Assert.True(pause != null && pause.gameObject.activeInHierarchy);
-		Assert.Equal(GameState.GS_MENU, gm.gameState);
+		Assert.True(gm.pause);
 		Tap(2, 1);
 		Assert.Equal(EN_DSTAT.NONE, gm.board.cells[2, 1].dolStat);
 		GameHarness.Tap("Btn_Continue");
 		UnityHost.Run(1f);
-		Assert.Equal(GameState.GS_PLAY, gm.gameState);
+		Assert.False(gm.pause);
 		PlaceHint(gm);
 		Assert.Equal(gm.levelData.turnCount - 1, gm.statistics.RemainTurnCount);
 	}
@@ -223,22 +243,22 @@ public class IngameTests
 	{
 		var gm = StartStage();
 		gm.statistics.RemainTurnCount = 1;
-		PlaceHint(gm);
+		PlaceHint(gm, false);
 		Assert.True(GameHarness.RunUntil(() => gm.CFScreen.Btn_Next.activeInHierarchy, 20f), "fail screen");
 		Assert.Equal(GameState.GS_END, gm.gameState);
-		GameHarness.Tap("UI Root/ClearFailScreen/Btn_Next");
+		Press(gm.CFScreen.Btn_Next);
 		Assert.True(GameHarness.RunUntil(() => gm.failUI.continuePopup.activeInHierarchy, 10f), "continue popup");
 		int rubies = GlobalDataManager.UserData.userRuby;
-		GameHarness.Tap("UI Root/FailUI/continuePopup/Btn_Continue");
+		Press(gm.failUI.continuePopup.transform.Find("Btn_Continue").gameObject);
 		Assert.True(GameHarness.RunUntil(() => gm.gameState == GameState.GS_PLAY, 20f), "play after continue");
 		Assert.Equal(5, gm.statistics.RemainTurnCount);
 		Assert.Equal(rubies - 5, GlobalDataManager.UserData.userRuby);
 		Assert.True(GlobalDataManager.b_ForceFail);
 		// A second fail goes straight to try again (ToS_stageranking), no second continue.
 		gm.statistics.RemainTurnCount = 1;
-		PlaceHint(gm);
+		PlaceHint(gm, false);
 		Assert.True(GameHarness.RunUntil(() => gm.CFScreen.Btn_Next.activeInHierarchy, 20f), "second fail screen");
-		GameHarness.Tap("UI Root/ClearFailScreen/Btn_Next");
+		Press(gm.CFScreen.Btn_Next);
 		Assert.True(GameHarness.RunUntil(() => gm.failUI.tryagainPopup.activeInHierarchy, 10f), "try-again popup");
 		Assert.False(gm.failUI.continuePopup.activeSelf);
 	}
@@ -250,14 +270,18 @@ public class IngameTests
 		for (int i = 0; i < 25 && gm.gameState == GameState.GS_PLAY; i++)
 			PlaceHint(gm);
 		Assert.True(GameHarness.RunUntil(() => gm.CFScreen.Btn_Next.activeInHierarchy, 60f), "clear screen: " + gm.gameState + "\n" + Dump(gm));
-		GameHarness.Tap("UI Root/ClearFailScreen/Btn_Next");
+		Press(gm.CFScreen.Btn_Next);
 		Assert.True(GameHarness.RunUntil(() => gm.clearUI.btns.activeInHierarchy, 30f), "clear UI");
-		Assert.Contains(true, gm.clearUI.list_Star.Select(s => s.activeSelf));
 		var lounge = Send<ToC_lounge>(new ToS_lounge { episode = 1 });
+		GameHarness.RunUntil(() => gm.clearUI.list_Star.Count(s => s.activeSelf) == lounge.stages[0].star, 10f);
 		Assert.Equal(2, lounge.maxStage);
 		Assert.True(lounge.stages[0].star >= 1);
 		Assert.Equal(lounge.stages[0].star, gm.clearUI.list_Star.Count(s => s.activeSelf));
-		Assert.True(GlobalDataManager.UserData.userCoin > GlobalDataManager.beforeGameStartMyCoin);
+		Assert.Equal("x" + (lounge.chargedCoin + lounge.freeCoin - GlobalDataManager.beforeGameStartMyCoin), gm.clearUI.txt_RewardNum.text);
+		// Back on the map: stage 1 in its cleared look, stage 2 open.
+		Press(gm.clearUI.btns.transform.Find("Btn_Close").gameObject);
+		Assert.True(GameHarness.RunUntil(() => UnityHost.ActiveScene == "Episode" && GameHarness.Find("OBJ_Stage2/img_BG_On") != null, 30f), "map");
+		Assert.Equal("stage_clear", GameHarness.Find("OBJ_Stage1/img_BG_AlreadyOn").GetComponent<UISprite>().spriteName);
 	}
 
 	[Fact]

@@ -91,7 +91,12 @@ public class LobbyTests
 		UnityHost.RunRealtime(0.1f);
 	}
 
-	static T Open<T>() where T : Component => PopupManager.instance.FindOpenPopup<T>();
+	// The open popup of type T (FindPopup looks it up by type; FindOpenPopup would ask every open blank popup for a T).
+	static T Open<T>() where T : Component
+	{
+		var p = PopupManager.instance.FindPopup<T>();
+		return p != null && p.gameObject.activeSelf ? p : null;
+	}
 
 	[Fact]
 	public void EnterLobbyShowsTheUserAndTheFirstEpisode()
@@ -111,5 +116,163 @@ public class LobbyTests
 		Assert.Equal(3, icons[0].list_Star.Count(x => x.gameObject.activeSelf));
 		Assert.Equal(2, GlobalDataManager.UserData.userMaxStage);
 		Assert.Contains("OBJ_Stage17", screen);
+	}
+
+	[Fact]
+	public void QuestsListAndACompletedOneIsClaimed()
+	{
+		var u = Player();
+		Clear(u, 5);                            // quest 101: clear stage 5 (3 rubies)
+		int rubies = u.Ruby;
+		Lobby();
+		Assert.True(EpisodeManager.uiLeft.obj_QuestNew.gameObject.activeInHierarchy);
+		TapGo(GameObject.Find(Cam + "Panel_UILeft/questBtn"));
+		Assert.True(Until(() => Open<PopupQuestList>() != null));
+		var list = Open<PopupQuestList>();
+		var rows = list.grid.GetComponentsInChildren<QuestItem>().ToList();
+		Assert.Equal(new[] { 101, 102, 103 }, rows.Select(r => r.questData.questId));
+		Assert.Equal(new[] { 1, 0, 0 }, rows.Select(r => r.questData.completeFlag));
+		TapGo(rows[0].receiveBtn.gameObject);
+		Assert.True(Until(() => rows[0].questData.completeFlag == 3));
+		Assert.True(Until(() => GlobalDataManager.UserData.userRuby == rubies + 3, 10));
+		Assert.Equal(rubies + 3, u.Ruby);
+		Assert.Equal("1 / 3", list.txt_questProgress.text);
+		UnityHost.RunRealtime(2f);
+		Assert.Equal(PopupManager.instance.panelUITop.txt_Ruby.text, (rubies + 3).ToString());
+		TapGo(list.transform.Find("btn_Close").gameObject);
+		Assert.True(Until(() => Open<PopupQuestList>() == null));
+	}
+
+	[Fact]
+	public void ShortcutMapShowsEachEpisodeAndMovesTheMap()
+	{
+		var u = Player();
+		Clear(u, 3);
+		Lobby();
+		TapGo(GameObject.Find(Cam + "Panel_ShortCut/btn_ShortCut"));
+		Assert.True(Until(() => Singleton<UIManager>.instance.list_EpisodeData.Count > 0));
+		UnityHost.RunRealtime(1f);
+		var cards = EpisodeManager.shortcut.tb_ShortCut.GetCellList().Where(c => c.activeSelf).Select(c => c.GetComponent<ShortCutItem>()).ToList();
+		output.WriteLine(Commands.Show(Cam + "Panel_ShortCut"));
+		Assert.Equal(Singleton<UIManager>.instance.list_EpisodeData.Count + 1, cards.Count);
+		Assert.Equal("9", cards[0].txt_CurrentCurrStar.text);
+		Assert.True(cards[0].obj_Current.activeSelf);
+		Assert.True(cards[1].obj_Disable.activeSelf);
+		Assert.True(cards[cards.Count - 1].obj_CommingSoon.activeSelf);
+		TapGo(cards[1].gameObject);
+		Assert.True(Until(() => EpisodeManager.episode.list_StageIcon.Count == 17 && EpisodeManager.episode.list_StageIcon.Min(i => i.index) == 17, 20));
+		Assert.Equal(1, GlobalDataManager.UserData.userCurEpisode);
+	}
+
+	[Fact]
+	public void WithTheLastStageClearedTheNextEpisodeOpens()
+	{
+		var u = Player();
+		Clear(u, 16);
+		u.maxStage = 17;
+		u.stages[17] = new[] { 1000, 1 };
+		Lobby();
+		Assert.True(EpisodeManager.episode.obj_EpisodeLock.obj_WormHoleOn.activeSelf);
+		TapGo(GameObject.Find(Cam + "Panel_Episode/obj_EpisodeLock"));
+		Assert.True(Until(() => u.maxEpisode == 2));
+		Assert.True(Until(() => EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17 && EpisodeManager.episode.list_StageIcon.Min(i => i.index) == 17, 30));
+		Assert.Equal(1, GlobalDataManager.UserData.userMaxEpisode);
+		Assert.Equal(17, GlobalDataManager.UserData.userMaxStage);
+	}
+
+	static void PageThrough(PrologueUI p, Func<bool> until)
+	{
+		for (int i = 0; i < 20 && !until(); i++)
+		{
+			TapGo(p.bgBtn.gameObject);
+			UnityHost.RunRealtime(0.5f);
+		}
+		Assert.True(until(), "prologue pages");
+	}
+
+	[Fact]
+	public void PrologueRunsForANewUserEndsWithACharacterAndNeverComesAgain()
+	{
+		var u = NewGuest();
+		Scenes.ShopPrefabs();                               // PopupGacha, as the lobby's gacha button finds it
+		UnityHost.RegisterScene("Ingame", () => { });       // the tutorial stage Episode0 itself is not played here
+		Lobby();
+		var pro = Open<PrologueUI>();
+		Assert.NotNull(pro);
+		Assert.True(pro.transform.Find("Type0").gameObject.activeSelf);
+		PageThrough(pro, () => TutorialManager.type1Step != TutorialManager.Type1Step.stageFirst);
+		Assert.Equal(TutorialManager.Type1Step.ingameBlockFocusFirst, TutorialManager.type1Step);
+		Assert.Equal("Episode0", GlobalDataManager.episodeFilename);
+		Assert.True(Until(() => UnityHost.ActiveScene == "Ingame"));
+		PopupManager.instance.initPopupManager();          // as GameManager.BeforeStart does
+
+		// The stage's last page (GameManager makes it from the same prefab): the gift, whose OK sends ToS_prologend.
+		TutorialManager.type1Step = TutorialManager.Type1Step.ingameGift;
+		var gift = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Popup/PrologueUI")).GetComponent<PrologueUI>();
+		gift.initialize();
+		gift.setTarget((int)TutorialManager.type1Step);
+		TapGo(gift.okayBtn.gameObject);
+		Assert.True(Until(() => Open<PopupGacha>() != null));
+		Assert.Equal(1, u.prologFlag);
+		Assert.NotNull(u.curChar);
+		var gacha = Open<PopupGacha>();
+		Assert.True(Until(() => gacha.aniType == GachaAnimationType.END, 20));
+		Assert.Equal(u.curChar, gacha.txt_ResultName.text);
+		TapGo(gacha.obj_BtnGiftBox);
+		Assert.True(Until(() => UnityHost.ActiveScene == "Episode" && EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17));
+
+		// Back in the lobby, the last pages; then the lobby as usual.
+		Assert.True(Until(() => Open<PrologueUI>() != null));
+		pro = Open<PrologueUI>();
+		Assert.True(pro.transform.Find("Type11").gameObject.activeSelf);
+		PageThrough(pro, () => TutorialManager.type1Step == TutorialManager.Type1Step.noNeed);
+		Assert.True(Until(() => PopupManager.instance.panelUITop.gameObject.activeSelf));
+		Assert.Equal(u.curChar, GlobalDataManager.UserData.userCharCode);
+
+		// The next start: the server says the prologue is done.
+		var again = Send<ToC_guestlogin>(new ToS_guestlogin { mid = u.mid, osType = PopupTitle.getOsCode(), region = "US", language = "EN" });
+		Assert.Equal(u.userId, again.userId);
+		Assert.Equal(1, again.prologFlag);
+	}
+
+	[Fact]
+	public void AtStage18TheReviewPromptFollowsTheNoticesOnce()
+	{
+		var u = Player();
+		Clear(u, 18);                           // userMaxStage 18 (0-based), in episode 2
+		u.maxEpisode = 2;
+		Lobby();
+		var notice = Open<PopupNotice>();       // the day's banner list comes first
+		Assert.NotNull(notice);
+		Assert.Null(Open<PopupReview>());
+		TapGo(notice.transform.Find("btn_Close").gameObject);
+		Assert.True(Until(() => Open<PopupReview>() != null));
+		Assert.Equal(1, PlayerPrefs.GetInt("Review18", 0));
+		TapGo(Open<PopupReview>().transform.Find("btn_NotNow").gameObject);
+		Assert.True(Until(() => Open<PopupReview>() == null));
+		Assert.Equal(0, PlayerPrefs.GetInt("ReviewComplete", 0));
+
+		// Back in the lobby later: neither the notices nor the prompt.
+		GameHarness.Load("Episode");
+		Assert.True(Until(() => EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17));
+		UnityHost.RunRealtime(2f);
+		Assert.Null(Open<PopupNotice>());
+		Assert.Null(Open<PopupReview>());
+	}
+
+	[Fact]
+	public void TheServerRefusesAnEpisodeBeforeItsFinaleAndAQuestNotDone()
+	{
+		var u = Player();
+		Clear(u, 16);                           // the finale (17) is open but has no star
+		Lobby();
+		bool answered = false;
+		NetworkManager.instance.sendPacket(new ToS_episodeopen(), r => answered = true);
+		NetworkManager.instance.sendPacket(new ToS_episodequestreward { questId = 103 }, r => answered = true);
+		Assert.True(Until(() => Open<PopupSystem>() != null));
+		UnityHost.RunRealtime(1f);
+		Assert.False(answered);
+		Assert.Equal(1, u.maxEpisode);
+		Assert.Empty(u.questsDone);
 	}
 }

@@ -16,6 +16,7 @@ public class MailFriendTests
 	static GameServer.User Lobby(string dir = null)
 	{
 		GameHarness.StartToLobby(dir);
+		Scenes.ShopPrefabs();
 		Scenes.MailPrefabs();
 		Settle(2f);
 		return GameHarness.Server.Game.users.First(u => u.userId == GlobalDataManager.UserData.userID);
@@ -23,8 +24,8 @@ public class MailFriendTests
 
 	static void Settle(float s = 1f) { for (float t = 0; t < s; t += 0.1f) UnityHost.RunRealtime(0.1f); }
 	static bool Until(Func<bool> done, float s = 20f) => GameHarness.RunUntil(done, s);
-	static T Open<T>() where T : Component => PopupManager.instance.FindOpenPopup<T>();
-	static string Text(BTLabel l) => l.GetComponent<UILabel>().text;
+	static T Open<T>() where T : Component => GameHarness.Open<T>();
+	static string Text(UILabel l) => l.text;
 	static void Tap(GameObject go) { Assert.True(go.activeInHierarchy, go.name + " not shown"); UICamera.Tap(go); UnityHost.Frame(); }
 	static void Ok() { var p = Open<PopupSystem>(); Assert.NotNull(p); Tap(p.btn_SystemOK.gameObject); Settle(); }
 	static string SystemText() => Open<PopupSystem>() is PopupSystem p ? Text(p.txt_SystemDesc) : null;
@@ -43,7 +44,7 @@ public class MailFriendTests
 	[Fact]
 	public void ClaimOneGiftThenAllEmptiesTheMailbox()
 	{
-		var u = Lobby();
+		var u = QuickLobby();
 		var top = PopupManager.instance.panelUITop;
 		var box = OpenMailbox();
 		Assert.Equal(u.mail.Count, Rows(box).Length);
@@ -52,8 +53,7 @@ public class MailFriendTests
 		string ruby = Text(top.txt_Ruby);
 		Tap(Row(box, ATTACH_TYPE.AT_RUBY).transform.Find("btn_Accept").gameObject);
 		Assert.True(Until(() => Open<PopupSystem>() != null), "no claim popup");
-		output.WriteLine(Commands.Show("PopupManager"));
-		Assert.Equal("You received Ruby x10.", SystemText());
+		Assert.Equal("You received Rubies x10.", SystemText());
 		Assert.Equal(int.Parse(ruby) + 10, int.Parse(Text(top.txt_Ruby)));
 		Ok();
 		Assert.Equal(u.mail.Count, Rows(box).Length);
@@ -64,5 +64,153 @@ public class MailFriendTests
 		Assert.Empty(u.mail);
 		Assert.Empty(Rows(box));
 		Assert.True(box.btn_AllAcceptDis.activeSelf);
+	}
+
+	static bool InLobbyAgain() => UnityHost.ActiveScene == "Episode" && EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17
+		&& GameHarness.Open<PopupLoading>() == null && GameHarness.Find(Bottom + "BTN_Friends") != null;
+
+	// The first character, as the prologue gives it (a ranking row shows the player's character).
+	static void PastPrologue()
+	{
+		ToC_Base got = null;
+		NetworkManager.instance.sendPacket(new ToS_prologend(), r => got = r);
+		Assert.True(Until(() => got != null), "prologend");
+		TutorialManager.type1Step = TutorialManager.Type1Step.noNeed;
+	}
+
+	static PopupFriendRank OpenRanking()
+	{
+		GameHarness.Tap(Bottom + "BTN_Friends");
+		Assert.True(Until(() => Open<PopupFriendRank>() != null), "no friend ranking");
+		Settle(0.5f);
+		return Open<PopupFriendRank>();
+	}
+
+	static FriendRankItem[] Ranks(PopupFriendRank p) => p.tb_FriendList.GetCellList().Where(c => c.activeSelf).Select(c => c.GetComponent<FriendRankItem>()).ToArray();
+
+	[Fact]
+	public void GuestLinksFacebookFromTheRankingThenSendsAHeart()
+	{
+		string fbId = "1000" + DateTime.UtcNow.Ticks % 100000000000;
+		Environment.SetEnvironmentVariable("FB_TEST_USER_ID", fbId);
+		Facebook.Unity.FB.LogOut();
+		try
+		{
+			var u = Lobby();
+			PastPrologue();
+			var rank = OpenRanking();
+			output.WriteLine(Commands.Show("PopupManager/PopupFriendRank(Clone)"));
+			Assert.True(rank.btn_FaceBookLogin.activeSelf);
+			Tap(rank.btn_FaceBookLogin);
+			Assert.True(Until(() => UnityHost.ActiveScene == "Title", 20), "no return to the title");
+			Assert.True(Until(InLobbyAgain, 60), "no lobby after linking");
+			Settle(2f);
+			Assert.Equal(fbId, u.snsId);
+			Assert.Equal(u.userId, GlobalDataManager.UserData.userID);
+			Assert.Equal(2, u.friends.Count);
+
+			rank = OpenRanking();
+			output.WriteLine(Commands.Show("PopupManager/PopupFriendRank(Clone)"));
+			var rows = Ranks(rank);
+			Assert.Equal(new[] { "Test Friend 2", "Test Friend 3", u.name }, rows.Select(r => Text(r.txt_Name)));
+			var friend = rows[0];
+			Tap(friend.btn_HeartSend);
+			Ok();
+			Assert.True(Until(() => friend.btn_HeartMessage.activeSelf), "no heart sent");
+			Tap(friend.btn_HeartMessage);
+			Ok();
+			Assert.True(Until(() => friend.btn_heartCooltime.activeSelf), "no cool-down shown");
+			Settle(2f);
+			output.WriteLine(Commands.Show("PopupManager/PopupFriendRank(Clone)"));
+			Assert.Matches("^59m 5[6-9]s$", Text(friend.txt_SendCoolTime));
+		}
+		finally { Environment.SetEnvironmentVariable("FB_TEST_USER_ID", null); Facebook.Unity.FB.LogOut(); }
+	}
+
+	class Host : MonoBehaviour { }
+
+	// A guest logged in as the title leaves one (PopupTitle's guest login), past the prologue, in the lobby: quicker than the title's run.
+	static GameServer.User QuickLobby()
+	{
+		GameHarness.NewDevice();
+		Scenes.ShopPrefabs();
+		Scenes.MailPrefabs();
+		Scenes.Obj("UI Root");
+		Scenes.Obj("PopupManager", "PopupManager");
+		Scenes.Activate();
+		Scenes.ShopTopBar(PopupManager.instance.panelUITop);
+		if (!MasterData.instance.isLoaded)
+		{
+			bool done = false;
+			new GameObject("loader").AddComponent<Host>().StartCoroutine(MasterData.instance.loadMasterdata(ok => done = true));
+			Assert.True(Until(() => done, 60), "master data");
+		}
+		ToC_guestlogin res = null;
+		NetworkManager.instance.sendPacket(new ToS_guestlogin { osType = PopupTitle.getOsCode(), region = "US", language = "EN" }, r => res = (ToC_guestlogin)r);
+		Assert.True(Until(() => res != null), "guestlogin");
+		GlobalDataManager.UserData.userID = res.userId;
+		GlobalDataManager.UserData.accessToken = res.accessToken;
+		GlobalDataManager.UserData.mid = res.mid;
+		NetworkManager.instance.hmac = Convert.FromBase64String(res.hmacKey);
+		Singleton<UIManager>.instance.loginType = LOGINTYPE.GUEST;
+		Singleton<UIManager>.instance.b_TitleLogin = true;
+		PastPrologue();
+		GameHarness.Load("Episode");
+		Assert.True(Until(InLobbyAgain, 30), "lobby");
+		Settle(2f);
+		return GameHarness.Server.Game.users.First(u => u.userId == res.userId);
+	}
+
+	[Fact]
+	public void FullHeartsRefuseAHeartGiftAndClaimAllLeavesAFriendsRequestCountingDown()
+	{
+		var u = QuickLobby();
+		u.mail.Add(new GameServer.Mail { id = 900000 + u.userId, mailType = 6, messageKey = "SCE_GIFTBOX_TL_06", userName = "Test Friend 2", snsId = "", expires = GameServer.Game.Now + 3600 });
+		var box = OpenMailbox();
+		Assert.Equal(6, Rows(box).Length);
+		var request = Rows(box).Single(r => r.mailData.mailType == 6);
+		Assert.True(request.obj_MessageBox.activeSelf);
+		Assert.Equal("Test Fri.. asks for a heart.", Text(request.txt_Message));
+
+		Assert.Equal(5, u.hearts);
+		Tap(Row(box, ATTACH_TYPE.AT_HEART).transform.Find("btn_Accept").gameObject);
+		Assert.Equal(MasterData.instance.getString("POP_ACCEPT_STR_13"), SystemText());
+		Ok();
+		Assert.Equal(6, u.mail.Count);
+
+		Tap(box.btn_AllAccept);
+		Assert.True(Until(() => Open<PopupSystem>() != null), "no claim-all popup");
+		Ok();
+		Assert.Equal(request.mailData.mailId, Rows(box).Single().mailData.mailId);
+		request = Rows(box).Single();
+		int before = request.remainTime;
+		Settle(3f);
+		Assert.InRange(before - request.remainTime, 2, 4);
+
+		Tap(request.transform.Find("btn_Accept").gameObject);
+		Assert.Equal("Heart sent.", SystemText());
+		Ok();
+		Assert.True(Until(() => Rows(box).Length == 0), "request still listed");
+		Assert.Empty(u.mail);
+	}
+
+	[Fact]
+	public void GuestSwitchesToItsFacebookAccountFromTheBottomBar()
+	{
+		string fbId = "2000" + DateTime.UtcNow.Ticks % 100000000000;
+		Environment.SetEnvironmentVariable("FB_TEST_USER_ID", fbId);
+		Facebook.Unity.FB.LogOut();
+		try
+		{
+			var guest = QuickLobby();
+			var fb = new GameServer.User { userId = 800000 + guest.userId, gameId = 900000 + guest.userId, mid = "fb" + fbId, snsId = fbId, userType = 2, name = "Test User", maxStage = 9, hearts = 5, heartAt = GameServer.Game.Now };
+			GameHarness.Server.Game.users.Add(fb);
+			GameHarness.Tap(Bottom + "BTN_Facebook");
+			Assert.True(Until(() => GlobalDataManager.UserData.userID == fb.userId && InLobbyAgain(), 30), "not in the lobby as the Facebook account");
+			Assert.Equal(fbId, AES.AESDecrypt256(PlayerPrefs.GetString("UserSnsID"), Const.pk));
+			Assert.Null(guest.snsId);
+			Assert.Equal(8, GlobalDataManager.UserData.userMaxStage);
+		}
+		finally { Environment.SetEnvironmentVariable("FB_TEST_USER_ID", null); Facebook.Unity.FB.LogOut(); }
 	}
 }

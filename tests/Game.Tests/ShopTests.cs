@@ -28,10 +28,26 @@ public class ShopTests
 			foreach (var s in dbs.Values) s.CloseSqlite();
 		}
 		Scenes.ShopPrefabs();
-		UnityHost.RegisterScene("ShopLobby", () => { Scenes.Obj("UI Root/Camera", "Camera"); Scenes.Obj("PopupManager", "PopupManager"); Scenes.Activate(); });
+		UnityHost.RegisterScene("ShopLobby", () =>
+		{
+			Scenes.Obj("UI Root/Camera", "Camera");
+			Scenes.Obj("PopupManager", "PopupManager");
+			// The lobby's left panel with its two package buttons.
+			var left = (PanelUILeft)Scenes.Add(Scenes.Obj("UI Root/UICam/Panel_UILeft"), "PanelUILeft");
+			foreach (var (name, method) in new[] { ("packageFirst", "onFirstPackageClick"), ("packageCharacter", "onCharacterPackageClick") })
+			{
+				var b = Scenes.Obj("UI Root/UICam/Panel_UILeft/" + name, "UIButton");
+				b.GetComponent<UIButton>().onClick.Add(new EventDelegate(left, method));
+				Scenes.Set(left, name, b);
+			}
+			Scenes.Activate();
+		});
 		GameHarness.Load("ShopLobby");
 		// Unpaced frames do not wait for NetworkManager's HttpClient requests: a long timeout keeps a slow first reply from failing.
 		NetworkManager.instance.timeout = 600f;
+		// A new start of the app: Purchaser keeps its store connection in statics, which outlive UnityHost.Reset.
+		foreach (string f in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+			typeof(Purchaser).GetField(f, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		Purchaser.instance.InitializePurchasing();
 		ToC_guestlogin res = null;
 		NetworkManager.instance.sendPacket(new ToS_guestlogin { mid = "", osType = 3, region = "KR", language = "EN" }, r => res = (ToC_guestlogin)r);
@@ -45,7 +61,6 @@ public class ShopTests
 		return GameHarness.Server.Game.users.First(u => u.userId == res.userId);
 	}
 
-	static string Label(BTLabel l) => l.GetComponent<UILabel>().text;
 	// The popup of that type when it is open (FindOpenPopup's GetComponent would add T to a blank popup).
 	static T Open<T>() where T : Component { var p = PopupManager.instance.FindPopup<T>(); return p != null && p.gameObject.activeSelf ? p : null; }
 	static void Tap(GameObject go) { Assert.True(go.activeInHierarchy, go.name + " not shown"); UICamera.Tap(go); UnityHost.Frame(); }
@@ -56,23 +71,29 @@ public class ShopTests
 	static void Ok() { var p = Open<PopupSystem>(); Assert.NotNull(p); Tap(p.btn_SystemOK.gameObject); Settle(); }
 
 	[Fact]
-	public void BuyCoinsWithRubiesFromTheTopBar()
+	public void BuyCoinsWithRubiesFromTheLobbyTopBar()
 	{
-		var u = Lobby();
+		GameHarness.StartToLobby();
+		Scenes.ShopPrefabs();
+		Scenes.ShopTopBar(PopupManager.instance.panelUITop);
+		NetworkManager.instance.timeout = 600f;
+		var u = GameHarness.Server.Game.users.Single(x => x.token == GlobalDataManager.UserData.accessToken);
 		var top = PopupManager.instance.panelUITop;
-		Assert.Equal("10", Label(top.txt_Ruby));
-		Assert.Equal("1,000", Label(top.txt_Coin));
-		Tap(top.obj_Coin);
-		var shop = Open<PopupGoods>();
+		Assert.Equal(u.Ruby.ToString(), top.txt_Ruby.text);
+		Assert.Equal(u.Coin.ToString("N0", System.Globalization.CultureInfo.InvariantCulture), top.txt_Coin.text);
+		int ruby = u.Ruby, coin = u.Coin;
+		var shop = Shop(top.obj_Coin);
 		Assert.True(shop.obj_Coin.activeInHierarchy);
-		var cell = shop.obj_CoinTable.GetCellList()[0].GetComponent<GoodsItem>();
+		var cell = Cell(shop.obj_CoinTable, 0);
+		Assert.Equal("x1,000", cell.txt_ChargeValue.text);
+		Assert.Equal("10", cell.txt_PriceRuby.text);
 		Tap(cell.transform.Find("btn_Buy").gameObject);
 		Ok();
 		Settle(3f);
-		Assert.Equal(0, u.Ruby);
-		Assert.Equal(2000, u.Coin);
-		Assert.Equal("0", Label(top.txt_Ruby));
-		Assert.Equal("2,000", Label(top.txt_Coin));
+		Assert.Equal(ruby - 10, u.Ruby);
+		Assert.Equal(coin + 1000, u.Coin);
+		Assert.Equal((ruby - 10).ToString(), top.txt_Ruby.text);
+		Assert.Equal((coin + 1000).ToString("N0", System.Globalization.CultureInfo.InvariantCulture), top.txt_Coin.text);
 	}
 
 	static GoodsItem Cell(UITableView table, int i) => table.GetCellList()[i].GetComponent<GoodsItem>();
@@ -150,6 +171,159 @@ public class ShopTests
 		Tap(shop.obj_HeartContent.transform.Find("btn_BuyHeart").gameObject);
 		Assert.Equal("POP_BUYHEART_FAIL", Desc());
 		Assert.Equal(5, u.hearts);
+		Assert.Equal(10, u.Ruby);
+	}
+
+	// The lobby's left panel as EpisodeManager and PanelEpisode set it up from the lounge answer.
+	static PanelUILeft LeftPanel()
+	{
+		var left = GameObject.Find("UI Root/UICam/Panel_UILeft").GetComponent<PanelUILeft>();
+		EpisodeManager.uiLeft = left;
+		ToC_lounge res = null;
+		NetworkManager.instance.sendPacket(new ToS_lounge { episode = 0 }, r => res = (ToC_lounge)r);
+		Assert.True(GameHarness.RunUntil(() => res != null));
+		left.activeFirstPackage(res.packageInfo.Single(p => p.packageType == "FIRST"));
+		left.activeCharacterPackage(res.packageInfo.Single(p => p.packageType == "CHAR"));
+		return left;
+	}
+
+	static PopupFirstPackage FirstPackage(PanelUILeft left)
+	{
+		Tap(left.packageFirst);
+		Settle();
+		var popup = Open<PopupFirstPackage>();
+		Assert.NotNull(popup);
+		Assert.Equal("$0.01", popup.priceLabel.text);
+		Assert.Equal("70%", popup.saleRatioLabel.text);
+		Assert.Matches(@"^0[67]d \d\dh$", popup.remainTimeLabel.text);     // the week the server gives a new player
+		Tap(popup.transform.Find("btn_Purchase").gameObject);
+		Assert.Equal("POP_PURCHASE_STR_01", Desc());
+		return popup;
+	}
+
+	[Fact]
+	public void FirstPackageIsRefusedWhileTheStoreDoesNotPay()
+	{
+		var u = Lobby();
+		var left = LeftPanel();
+		var popup = FirstPackage(left);
+		Ok();
+		Settle();
+		Assert.Equal("POP_PURCHASE_CANCEL", Desc());
+		Assert.Empty(u.packagesBought);
+		Assert.Equal(10, u.Ruby);
+		Assert.Equal(1000, u.Coin);
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.True(left.packageFirst.activeSelf);
+	}
+
+	[Fact]
+	public void FirstPackagePaidGrantsItsGoodsAndLeavesTheLobby()
+	{
+		var u = Lobby();
+		var left = LeftPanel();
+		var popup = FirstPackage(left);
+		StandInStore.PayNextPurchaseForTest();
+		Ok();
+		Settle();
+		Assert.Equal("POP_PACKAGE_BUYCOMPLETE", Desc());
+		Assert.Contains("PG_FIRST_01", u.packagesBought);
+		Assert.Equal(10 + 60, u.Ruby);
+		Assert.Equal(1000 + 5000, u.Coin);
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.False(left.packageFirst.activeSelf);
+	}
+
+	[Fact]
+	public void CharacterPackageShowsEachCharacterAndIsRefusedUnpaid()
+	{
+		var u = Lobby();
+		var left = LeftPanel();
+		Tap(left.packageCharacter);
+		Settle();
+		var popup = Open<PopupCharPackage>();
+		Assert.NotNull(popup);
+		var codes = MasterData.instance.getPackageList("PG_CHAR_01").Select(d => d.pg_code).ToList();
+		Assert.Equal(codes[0], popup.mainNameLabel.text);
+		Tap(popup.characterPanels[1].Find("btn_Select").gameObject);
+		Assert.Equal(codes[1], popup.mainNameLabel.text);
+		Assert.Equal("$0.01", popup.enablePriceLabel.text);
+		Assert.True(popup.enablePriceBtn.activeSelf);
+		Tap(popup.enablePriceBtn);
+		Ok();
+		Settle();
+		Assert.Equal("POP_PURCHASE_CANCEL", Desc());
+		Assert.Empty(u.packagesBought);
+		Assert.Empty(u.chars);
+	}
+
+	// As the lobby's gacha button opens it (PanelUIBottom.Clicked_Gacha), after the intro.
+	static PopupGacha Gacha()
+	{
+		PlayerPrefs.SetInt("t3gacha", 1);     // the first visit's tutorial pages (art) were seen
+		var g = PopupManager.instance.Open<PopupGacha>();
+		g.SetGachaInfo(null);
+		g.SetAnimationType(GachaAnimationType.IDLE);
+		Settle(2f);
+		return g;
+	}
+
+	[Fact]
+	public void CoinGachaShowsTheDrawnCharacterAndOwnsIt()
+	{
+		var u = Lobby();
+		var g = Gacha();
+		Assert.Equal("1,000", g.txt_NormalPrice.text);
+		Assert.Equal("30", g.txt_PremiumPrice.text);
+		Tap(g.obj_BtnCoin);
+		Assert.Equal("SCE_GACHACONF_STR_01", Desc());
+		Ok();
+		Settle(10f);
+		Assert.Single(u.chars);
+		string code = u.chars.Keys.Single();
+		Assert.Contains(code, GameHarness.Server.Data.Rows("GachaData.db", "SELECT resultcode FROM random_box_data WHERE gachacode = $1", "G_COIN_01").Select(r => (string)r["resultcode"]));
+		Assert.Equal(GachaAnimationType.END, g.aniType);
+		Assert.True(g.ani_Result.gameObject.activeSelf);
+		Assert.Equal(code, g.txt_ResultName.text);
+		Assert.True(g.obj_ResultNew.activeSelf);
+		Assert.StartsWith(code, g.spine_ResultChar.name);
+		Assert.True(g.obj_BtnOnceMore.activeSelf);
+		Assert.Equal("1,000", g.txt_OneMoreCnt.text);
+		Assert.Equal(0, u.Coin);
+		Assert.Equal("0", PopupManager.instance.panelUITop.txt_Coin.text);
+		// One more with too few coins: the shop opens on its coin tab.
+		Tap(g.obj_BtnOnceMore);
+		var p = Open<PopupSystem>();
+		Assert.Equal("POP_COREQ_STR_01", p.txt_BuyCashDesc.labelKey);
+		Tap(p.btn_BuyCashOK.gameObject);
+		Settle();
+		var shop = Open<PopupGoods>();
+		Assert.NotNull(shop);
+		Assert.True(shop.obj_Coin.activeSelf);
+		Assert.Single(u.chars);
+	}
+
+	[Fact]
+	public void PremiumTicketDrawOfAnOwnedCharacterBreaksItsLimit()
+	{
+		var u = Lobby();
+		foreach (var r in GameHarness.Server.Data.Rows("GachaData.db", "SELECT resultcode FROM random_box_data WHERE gachacode = $1", "G_RUBY_01"))
+			u.chars[(string)r["resultcode"]] = new GameServer.Buddy { code = (string)r["resultcode"], tier = 1, newFlag = 0 };
+		u.gachaTicket = 1;
+		LeftPanel();      // any answer brings the ticket count
+		var g = Gacha();
+		Assert.True(g.obj_BtnPTicket.activeSelf);
+		Assert.Equal("1", g.txt_PTicketCnt.text);
+		Tap(g.obj_BtnPTicket);
+		Ok();
+		Settle(10f);
+		var b = u.chars.Values.Single(c => c.breakCount == 1);
+		Assert.Equal(GachaAnimationType.BREAK, g.aniType);
+		Assert.True(g.obj_Break.activeInHierarchy);
+		Assert.Equal(b.code, g.txt_BreakChaName.text);
+		Assert.Equal("POP_GACHADOUBLE_STR", g.txt_BreakDesc.labelKey);
+		Assert.Equal("2/6", g.txt_SkillCntAfter.text);
+		Assert.Equal(0, u.gachaTicket);
 		Assert.Equal(10, u.Ruby);
 	}
 }

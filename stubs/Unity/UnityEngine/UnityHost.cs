@@ -622,6 +622,8 @@ namespace UnityEngine
 		internal static Component BlankAdd(GameObject go, Type type)
 		{
 			if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type)) return null;
+			// A blank object that already carries one of the game's scripts (a prefab's root) held no other: type tests see null.
+			if (!StandIn(type) && go.m_comps.Exists(c => !StandIn(c.GetType()))) return null;
 			return AddComponent(go, type);
 		}
 
