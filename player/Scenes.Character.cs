@@ -6,10 +6,10 @@ public static partial class Scenes
 {
     const string CharPanel = "UI Root/UICam/Panel_CharacterList";
 
-    static T Comp<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
+    static T ChComp<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
 
     // A button on go whose onClick calls target.method, unless a button there is wired already (shared popups).
-    static void OnTap(GameObject go, MonoBehaviour target, string method)
+    static void ChTap(GameObject go, MonoBehaviour target, string method)
     {
         var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
         if (b.onClick.Count == 0) b.onClick.Add(new EventDelegate(target, method));
@@ -18,18 +18,18 @@ public static partial class Scenes
     static void Character()
     {
         Obj("UI Root/UICam", "Camera");
-        var panel = Comp<PanelCharacterList>(Obj(CharPanel));
+        var panel = ChComp<PanelCharacterList>(Obj(CharPanel));
         string[] taps = { "btn_Back:Clicked_Back", "btn_TabMyBuddy:Clicked_TabMyBuddy", "btn_TabBuddyList:Clicked_TabBuddyList",
             "btn_ToggleTotal:Clicked_ToggleTotal", "btn_ToggleOwn:Clicked_ToggleOwn", "btn_Gacha:Clicked_Gacha", "btn_Tutorial:Clicked_Tutorial",
             "obj_OnceLook/btn_AllCollection:Clicked_AllCollection", "btn_Cha:Clicked_Cha", "bg_Unselect:Clicked_UnselectedCharacter",
             "obj_MyChaInfo/obj_LevelLook:Clicked_LookLv", "obj_SortList/btn_Sort:Clicked_SortStart" };
         foreach (string t in taps)
-            OnTap(Obj(CharPanel + "/" + t.Split(':')[0]), panel, t.Split(':')[1]);
+            ChTap(Obj(CharPanel + "/" + t.Split(':')[0]), panel, t.Split(':')[1]);
         panel.obj_MyChaInfo = Obj(CharPanel + "/obj_MyChaInfo");
         panel.obj_LevelLook = Obj(CharPanel + "/obj_MyChaInfo/obj_LevelLook");
         panel.obj_OnceLook = Obj(CharPanel + "/obj_OnceLook");
         panel.obj_SortList = Obj(CharPanel + "/obj_SortList");
-        panel.tp_SortList = Comp<TweenPosition>(Obj(CharPanel + "/obj_SortList/tp_SortList"));
+        panel.tp_SortList = ChComp<TweenPosition>(Obj(CharPanel + "/obj_SortList/tp_SortList"));
         panel.tp_SortList.enabled = false;
         panel.tp_SortList.duration = 0.3f;
         panel.tp_SortList.onFinished.Add(new EventDelegate(panel, "OnFinishedSortList"));
@@ -39,47 +39,47 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
         {
             var b = Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i]);
-            panel.list_SortTypeBtn[i] = Comp<BoxCollider>(b);
-            panel.list_SortTypeTxt[i] = Comp<BTLabel>(Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i] + "/txt"));
-            OnTap(b, panel, "Clicked_Sort" + sorts[i]);
+            panel.list_SortTypeBtn[i] = ChComp<BoxCollider>(b);
+            panel.list_SortTypeTxt[i] = ChComp<BTLabel>(Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i] + "/txt"));
+            ChTap(b, panel, "Clicked_Sort" + sorts[i]);
         }
 
         // The character grid: one cell per character, tapped to select it.
-        panel.tb_Buddy = Comp<UITableView>(Obj(CharPanel + "/tb_Buddy"));
+        panel.tb_Buddy = ChComp<UITableView>(Obj(CharPanel + "/tb_Buddy"));
         panel.tb_Buddy.onUpdateCell = "UpdateCellForBuddy";
         var cha = Obj(CharPanel + "/tb_Buddy/CHA_Item");
-        OnTap(cha, Own(Comp<CharacterItem>(cha)), "Clicked_CHAItem");
+        ChTap(cha, ChOwn(ChComp<CharacterItem>(cha)), "Clicked_CHAItem");
         panel.tb_Buddy.cellPrefab = cha;
 
         // The card over the selected cell: use it, or open its detail.
         var sel = Obj(CharPanel + "/obj_BuddySelectItem");
-        var selItem = Comp<CharacterSelectItem>(sel);
+        var selItem = ChComp<CharacterSelectItem>(sel);
         panel.obj_BuddySelectItem = selItem;
         selItem.obj_SelectOwn = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn");
         selItem.obj_SelectNoOwn = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectNoOwn");
         selItem.btn_OwnUse = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn/btn_OwnUse");
         selItem.btn_OwnUseDisable = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn/btn_OwnUseDisable");
-        OnTap(selItem.btn_OwnUse, selItem, "Clicked_Use");
-        OnTap(Obj(CharPanel + "/obj_BuddySelectItem/btn_Detail"), selItem, "Clicked_Detail");
+        ChTap(selItem.btn_OwnUse, selItem, "Clicked_Use");
+        ChTap(Obj(CharPanel + "/obj_BuddySelectItem/btn_Detail"), selItem, "Clicked_Detail");
 
         // The set cards: each holds slots for the set's characters and the reward button.
-        panel.tb_Collection = Comp<UITableView>(Obj(CharPanel + "/tb_Collection"));
+        panel.tb_Collection = ChComp<UITableView>(Obj(CharPanel + "/tb_Collection"));
         panel.tb_Collection.onUpdateCell = "UpdateCellForCollection";
         var col = Obj(CharPanel + "/tb_Collection/Col_Item");
-        var colItem = Comp<CollectionItem>(col);
-        colItem.obj_ChaList = Comp<UIGrid>(Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList"));
+        var colItem = ChComp<CollectionItem>(col);
+        colItem.obj_ChaList = ChComp<UIGrid>(Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList"));
         for (int i = 0; i < 5; i++)
         {
             var slot = Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList/Cha_Item_" + (i + 1));
-            OnTap(slot, Keys(Own(Comp<CollectionChaData>(slot)), "txt_Cha"), "Clicked_Cha");
+            ChTap(slot, ChKeys(ChOwn(ChComp<CollectionChaData>(slot)), "txt_Cha"), "Clicked_Cha");
         }
-        colItem.btn_EffectBtn = Comp<BTButton>(Obj(CharPanel + "/tb_Collection/Col_Item/btn_EffectBtn"));
-        OnTap(colItem.btn_EffectBtn.gameObject, colItem, "Clicked_Reward");
+        colItem.btn_EffectBtn = ChComp<BTButton>(Obj(CharPanel + "/tb_Collection/Col_Item/btn_EffectBtn"));
+        ChTap(colItem.btn_EffectBtn.gameObject, colItem, "Clicked_Reward");
         panel.tb_Collection.cellPrefab = col;
-        Keys(Own(colItem), "txt_Name", "txt_EffectTitle", "txt_EffectDesc");
-        Icon(colItem.img_EffectIcon = Comp<UISprite>(Obj(CharPanel + "/tb_Collection/Col_Item/img_EffectIcon")));
-        Own(selItem);
-        Keys(Own(panel), "txt_Lv", "txt_SortList");
+        ChKeys(ChOwn(colItem), "txt_Name", "txt_EffectTitle", "txt_EffectDesc");
+        ChIcon(colItem.img_EffectIcon = ChComp<UISprite>(Obj(CharPanel + "/tb_Collection/Col_Item/img_EffectIcon")));
+        ChOwn(selItem);
+        ChKeys(ChOwn(panel), "txt_Lv", "txt_SortList", "txt_Name");
 
         // Started straight from the editor the scene holds its own PopupManager; after Title the kept one is used.
         if (Object.FindObjectOfType<PopupManager>() == null) Obj("PopupManager", "PopupManager");
@@ -92,63 +92,63 @@ public static partial class Scenes
     static void CharacterPopups()
     {
         var dgo = Resources.Load<GameObject>("Prefabs/Popup/PopupCharacterDetail");
-        var detail = Keys(Own(dgo.GetComponent<PopupCharacterDetail>()), "txt_Level", "txt_Use");
-        OnTap(F(ref detail.btn_Use, dgo, "btn_Use").gameObject, detail, "Clicked_Use");
-        OnTap(F(ref detail.btn_PrevEnable, dgo, "btn_PrevEnable").gameObject, detail, "Clicked_PrevChar");
-        OnTap(F(ref detail.btn_NextEnable, dgo, "btn_NextEnable").gameObject, detail, "Clicked_NextChar");
-        OnTap(G(ref detail.obj_LevelLock, dgo, "obj_LevelLock"), detail, "Clicked_LockLv");
-        OnTap(G(ref detail.screen, dgo, "screen"), detail, "Clicked_Cha");
-        OnTap(Child(dgo, "btn_Close"), detail, "Clicked_Close");
+        var detail = ChKeys(ChOwn(dgo.GetComponent<PopupCharacterDetail>()), "txt_Level", "txt_Use", "txt_Name");
+        ChTap(ChF(ref detail.btn_Use, dgo, "btn_Use").gameObject, detail, "Clicked_Use");
+        ChTap(ChF(ref detail.btn_PrevEnable, dgo, "btn_PrevEnable").gameObject, detail, "Clicked_PrevChar");
+        ChTap(ChF(ref detail.btn_NextEnable, dgo, "btn_NextEnable").gameObject, detail, "Clicked_NextChar");
+        ChTap(ChG(ref detail.obj_LevelLock, dgo, "obj_LevelLock"), detail, "Clicked_LockLv");
+        ChTap(ChG(ref detail.screen, dgo, "screen"), detail, "Clicked_Cha");
+        ChTap(ChChild(dgo, "btn_Close"), detail, "Clicked_Close");
 
         var ago = Resources.Load<GameObject>("Prefabs/Popup/PopupAllCollection");
-        var all = Own(ago.GetComponent<PopupAllCollection>());
-        OnTap(F(ref all.btn_AcceptAllEnable, ago, "btn_AcceptAllEnable").gameObject, all, "Clicked_AllReward");
-        OnTap(Child(ago, "btn_Close"), all, "Clicked_Close");
-        var tb = F(ref all.tb_AllCollection, ago, "tb_AllCollection");
+        var all = ChOwn(ago.GetComponent<PopupAllCollection>());
+        ChTap(ChF(ref all.btn_AcceptAllEnable, ago, "btn_AcceptAllEnable").gameObject, all, "Clicked_AllReward");
+        ChTap(ChChild(ago, "btn_Close"), all, "Clicked_Close");
+        var tb = ChF(ref all.tb_AllCollection, ago, "tb_AllCollection");
         if (tb.cellPrefab == null)
         {
             tb.onUpdateCell = "UpdateCellForAllCollection";
-            var cell = Child(tb.gameObject, "AllCol_Item");
-            var item = Keys(Own(Comp<AllCollectionItem>(cell)), "txt_Name", "txt_Desc");
-            OnTap(F(ref item.btn_Reward, cell, "btn_Reward").gameObject, item, "Clicked_Reward");
-            Icon(F(ref item.img_Icon, cell, "img_Icon"));
+            var cell = ChChild(tb.gameObject, "AllCol_Item");
+            var item = ChKeys(ChOwn(ChComp<AllCollectionItem>(cell)), "txt_Name", "txt_Desc");
+            ChTap(ChF(ref item.btn_Reward, cell, "btn_Reward").gameObject, item, "Clicked_Reward");
+            ChIcon(ChF(ref item.img_Icon, cell, "img_Icon"));
             tb.cellPrefab = cell;
         }
 
         var sgo = Resources.Load<GameObject>("Prefabs/Popup/PopupSystem");
-        var sys = Own(sgo.GetComponent<PopupSystem>());
+        var sys = ChOwn(sgo.GetComponent<PopupSystem>());
         foreach (string b in new[] { "btn_SystemOK", "btn_SystemConfirm", "btn_BuyCashOK", "btn_BuyCashShop", "btn_SystemClose", "btn_SystemCancel" })
         {
             var f = typeof(PopupSystem).GetField(b);
-            if (f.GetValue(sys) as BTButton == null) f.SetValue(sys, Comp<BTButton>(Child(sgo, b)));
-            OnTap(((BTButton)f.GetValue(sys)).gameObject, sys, b.EndsWith("Close") || b.EndsWith("Cancel") ? "Clicked_Close" : "Clicked_Ok");
+            if (f.GetValue(sys) as BTButton == null) f.SetValue(sys, ChComp<BTButton>(ChChild(sgo, b)));
+            ChTap(((BTButton)f.GetValue(sys)).gameObject, sys, b.EndsWith("Close") || b.EndsWith("Cancel") ? "Clicked_Close" : "Clicked_Ok");
         }
-        var brk = G(ref sys.obj_CharacterBreak, sgo, "obj_CharacterBreak");
-        OnTap(Child(brk, "btn_BreakOK"), sys, "Clicked_Ok");
-        OnTap(Child(brk, "btn_BreakClose"), sys, "Clicked_Close");
+        var brk = ChG(ref sys.obj_CharacterBreak, sgo, "obj_CharacterBreak");
+        ChTap(ChChild(brk, "btn_BreakOK"), sys, "Clicked_Ok");
+        ChTap(ChChild(brk, "btn_BreakClose"), sys, "Clicked_Close");
 
         var ggo = Resources.Load<GameObject>("Prefabs/Popup/PopupGiftBox");
-        var gift = Own(ggo.GetComponent<PopupGiftBox>());
-        OnTap(Child(ggo, "btn_Ok"), gift, "onOkayBtn");
-        Icon(F(ref gift.rewardIcon, ggo, "rewardIcon"));
+        var gift = ChOwn(ggo.GetComponent<PopupGiftBox>());
+        ChTap(ChChild(ggo, "btn_Ok"), gift, "onOkayBtn");
+        ChIcon(ChF(ref gift.rewardIcon, ggo, "rewardIcon"));
     }
 
-    static T F<T>(ref T field, GameObject owner, string name) where T : Component
+    static T ChF<T>(ref T field, GameObject owner, string name) where T : Component
     {
-        if (field == null) field = Comp<T>(Child(owner, name));
+        if (field == null) field = ChComp<T>(ChChild(owner, name));
         return field;
     }
 
-    static GameObject G(ref GameObject field, GameObject owner, string name)
+    static GameObject ChG(ref GameObject field, GameObject owner, string name)
     {
-        if (field == null) field = Child(owner, name);
+        if (field == null) field = ChChild(owner, name);
         return field;
     }
 
     // The game components a prefab holds as its own parts (labels, buttons, badges), each on a child named after its field
     // (and so on below); the blank fill would link every field of one type to the same instance nearby. A type found on the
     // object or above it is its owner's link and is kept.
-    static T Own<T>(T c) where T : Component
+    static T ChOwn<T>(T c) where T : Component
     {
         for (var t = c.GetType(); t != null && t.Assembly == typeof(PanelCharacterList).Assembly; t = t.BaseType)
             foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
@@ -160,23 +160,23 @@ public static partial class Scenes
                 for (var p = c.transform; p != null && up == null; p = p.parent)
                     foreach (var x in p.GetComponents<Component>()) if (x != c && f.FieldType.IsInstanceOfType(x)) up = x;
                 if (up != null) { f.SetValue(c, up); continue; }
-                var go = Child(c.gameObject, f.Name);
-                f.SetValue(c, Own(go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType)));
+                var go = ChChild(c.gameObject, f.Name);
+                f.SetValue(c, ChOwn(go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType)));
             }
         return c;
     }
 
     // An icon sprite on the common atlas, as the prefab's (GOHelper.SetIcon reads the atlas's name).
-    static void Icon(UISprite s) { if (s.atlas == null) s.atlas = Resources.Load<UIAtlas>("Atlas/uicommon"); }
+    static void ChIcon(UISprite s) { if (s.atlas == null) s.atlas = Resources.Load<UIAtlas>("Atlas/uicommon"); }
 
     // Labels the prefab has looking their text up in the string table (the code gives them keys).
-    static T Keys<T>(T c, params string[] labels) where T : Component
+    static T ChKeys<T>(T c, params string[] labels) where T : Component
     {
         foreach (string l in labels) ((BTLabel)c.GetType().GetField(l).GetValue(c)).usingStrTable = true;
         return c;
     }
 
-    static GameObject Child(GameObject parent, string name)
+    static GameObject ChChild(GameObject parent, string name)
     {
         var t = parent.transform.Find(name);
         return t != null ? t.gameObject : UnityHost.Blank(name, parent.transform);

@@ -34,6 +34,14 @@ public static partial class Scenes
         }
     }
 
+    // Labels the prefab marks as showing string-table keys (BTLabel.usingStrTable), by field name.
+    static readonly HashSet<string> keyLabels = new HashSet<string> { "txt_EpisodeNum", "txt_EpisodeNumShadow", "txt_Tap", "txt_Desc", "txt_DisableTitle", "txt_CurrentTitle", "txt_EnableTitle" };
+    static void StrTable(Component c)
+    {
+        foreach (var f in c.GetType().GetFields())
+            if (keyLabels.Contains(f.Name) && f.GetValue(c) is BTLabel l) l.usingStrTable = true;
+    }
+
     static bool Under(Transform t, Transform p) { for (; t != null; t = t.parent) if (t == p) return true; return false; }
 
     // The top bar: the prefab PopupManager makes it from, and the one it holds (a blank PopupManager holds a blank top bar).
@@ -70,7 +78,7 @@ public static partial class Scenes
     {
         var go = Resources.Load<GameObject>(path);
         var c = go.GetComponent<T>();
-        if (setUp.Add(go)) { setup(c); OwnParts(c); }
+        if (setUp.Add(go)) { setup(c); OwnParts(c); StrTable(c); }
         return c;
     }
 
@@ -185,6 +193,8 @@ public static partial class Scenes
         shortcut.obj_Ta.gameObject.SetActive(false);
         shortcut.tb_ShortCut = EpC<UITableView>(sc + "/obj_Tp/tb_ShortCut");
         var card = EpC<ShortCutItem>(sc + "/obj_Tp/tb_ShortCut/cellPrefab");
+        OwnParts(card);
+        StrTable(card);
         EpBtn(sc + "/obj_Tp/tb_ShortCut/cellPrefab", card, "Clicked_ShortCutItem");
         shortcut.tb_ShortCut.cellPrefab = card.gameObject;
 

@@ -17,6 +17,9 @@ public static partial class Scenes
         UnityHost.RegisterScene("Challenge", Challenge);
         UnityHost.RegisterScene("Character", Character);
         UnityHost.RegisterScene(TestSceneName, TestScene);
+        ShopPrefabs();
+        MailPrefabs();
+        SettingsPrefabs();
     }
 
     static readonly List<GameObject> roots = new List<GameObject>();

@@ -51,7 +51,6 @@ public class PopupManager : Singleton< PopupManager >
 		Application.logMessageReceived += HandleLog;
 
 		NetworkManager.instance.onRequestError += onRequestError;
-		Logger.initLogger();
 
 		boxCollider = transform.Find("BoxCollider").GetComponent< BoxCollider >();
 		boxCollider.gameObject.SetActive(false);

@@ -17,6 +17,12 @@ namespace GameServer
 			u.freeCoin = StartInt("start_coin", 0); u.freeRuby = StartInt("start_ruby", 0);
 			foreach (var it in ItemCodes()) u.items[it] = StartInt("start_item", 0);
 			users.Add(u);
+			// For trying the lobby by hand: GAME_SERVER_CLEARED=n gives new users the prologue done and the first n stages of
+			// episode 1 cleared (1 star).
+			int cleared = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_CLEARED"), out int n) ? Math.Min(n, StagesPerEpisode) : 0;
+			for (int s = 1; s <= cleared; s++) u.stages[s] = new[] { 0, 1 };
+			u.maxStage = Math.Min(cleared + 1, StagesPerEpisode);
+			if (cleared > 0) h_prologend(u, null);
 			foreach (var m in data.Rows("Server.db", "SELECT * FROM welcome_mail"))
 				Mail(u, 1, Int(m, "attachtype"), S(m, "attachcode"), Int(m, "attachcount"), S(m, "messagekey"));
 			return u;

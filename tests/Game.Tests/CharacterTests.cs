@@ -87,6 +87,7 @@ public class CharacterTests
 		Ok();
 		Assert.Equal("C_SK01_001", GlobalDataManager.UserData.userCharCode);
 		Assert.Contains("C_SK01_001", List.spine_MyCha.name);
+		Assert.Equal("Shooky", Text(List.txt_Name));
 		Assert.Equal(GoodsBadgeType.INUSE, Cell("C_SK01_001").obj_BadgeEvent.type);
 		Assert.Equal(GoodsBadgeType.NONE, Cell("C_CH01_001").obj_BadgeEvent.type);
 
@@ -136,6 +137,7 @@ public class CharacterTests
 	{
 		var u = OpenCharacters(FullSet);
 		int coins = u.Coin;
+		Assert.Equal(GoodsBadgeType.NEW, List.obj_BadgeSetEffect.type);
 		Tap(Panel + "/btn_TabBuddyList");
 		var card = Find(Panel + "/tb_Collection/Col_Item_1").GetComponent<CollectionItem>();
 		Assert.Equal("Night owls", Text(card.txt_Name));
@@ -144,6 +146,7 @@ public class CharacterTests
 		Tap(Panel + "/tb_Collection/Col_Item_1/btn_EffectBtn");
 		Assert.True(Until(() => GameHarness.Open<PopupGiftBox>() != null), "gift");
 		Assert.Equal(coins + 10, u.Coin);
+		Assert.Equal(GoodsBadgeType.NONE, List.obj_BadgeSetEffect.type);
 		Assert.False(card.btn_EffectBtn.isEnabled);
 		Assert.True(card.txt_EffectTime.gameObject.activeSelf);
 		Tap("PopupGiftBox(Clone)/btn_Ok");
@@ -160,7 +163,7 @@ public class CharacterTests
 	[Fact]
 	public void SetRewardUnlocksWhenItsTimeHasComeNotBefore()
 	{
-		var u = OpenCharacters(x => { FullSet(x); x.setRewardAt["SET_02"] = GameServer.Game.Now - 86400 + 10; });
+		var u = OpenCharacters(x => { FullSet(x); x.setRewardAt["SET_02"] = GameServer.Game.Now - 86400 + 10; });   // claimed a set_reward_interval less 10 s ago
 		var set = List.list_Collection["SET_02"];
 		Assert.Equal(2, set.rwdState);
 		Assert.True(set.rmnTime >= 4, "the list came too late to test");

@@ -309,6 +309,7 @@ public class SettingsErrorTests : IDisposable
 	{
 		string dir = GameHarness.NewDevice();
 		var pm = Popups();
+		Logger.initLogger();    // as the first stage's GameManager.Start does
 
 		var error = PopupManager.instance.Open<PopupError>();
 		bool closed = false;

@@ -96,7 +96,8 @@ public class TitleTests
 	[Fact]
 	public void FailedDownloadRestartsTitleAndTheRetryCleansTheDataFolder()
 	{
-		string dir = GameHarness.NewDevice();
+		GameHarness.NewDevice();
+		string dir = Application.persistentDataPath;
 		PlayerPrefs.SetInt("langSelect", 1);
 		Directory.CreateDirectory(Path.Combine(dir, "old"));
 		File.WriteAllText(Path.Combine(dir, "old", "stale.ab"), "x");

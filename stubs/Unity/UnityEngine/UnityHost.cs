@@ -647,7 +647,8 @@ namespace UnityEngine
 				if (go.m_blankDepth >= MaxFillDepth || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) continue;
 				bool rect = ft == typeof(RectTransform);
 				if (ft.IsAbstract || typeof(Transform).IsAssignableFrom(ft) && ft != typeof(Transform) && !rect) continue;
-				if (typeof(MonoBehaviour).IsAssignableFrom(ft) && !StandIn(ft))
+				// Several fields of one type (labels, buttons) are several objects: each gets its own child.
+				if (typeof(MonoBehaviour).IsAssignableFrom(ft) && !StandIn(ft) && Array.FindAll(SerializedFields(c.GetType()), x => x.FieldType == ft).Length == 1)
 				{
 					// A game component the scene or prefab already holds is the one referred to: first up the parents (a child's link
 					// to its owner), then anywhere in the same tree, then anywhere in the scene. This also ends cycles.
