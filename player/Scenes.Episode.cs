@@ -1,6 +1,5 @@
 // The Episode scene (the lobby): what EpisodeManager, PanelEpisode and the panels find in it.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -15,41 +14,12 @@ public static partial class Scenes
         return b.gameObject;
     }
 
-    // Each field typed as a game component (BTLabel, BTButton, BadgeEvent, ...) that is empty, or shares its widget with an
-    // earlier field, or points out of the object, gets its own blank child carrying it, as the prefab holds one widget per field.
-    static void OwnParts(Component c, int depth = 0)
-    {
-        var game = typeof(PanelEpisode).Assembly;
-        var seen = new HashSet<Object>();
-        var parents = c.GetComponentsInParent<Component>(true);
-        foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-        {
-            var t = f.FieldType;
-            if (f.IsPrivate && !f.IsDefined(typeof(SerializeField)) || t.Assembly != game || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) continue;
-            var v = f.GetValue(c) as Component;
-            if (v != null ? System.Array.IndexOf(parents, v) >= 0 : System.Array.Exists(parents, t.IsInstanceOfType)) continue;
-            if (v == null || !seen.Add(v) || !Under(v.transform, c.transform))
-                f.SetValue(c, v = UnityHost.Blank(f.Name, c.transform).AddComponent(t));
-            if (depth < 2) OwnParts(v, depth + 1);
-        }
-    }
-
     // Labels the prefab marks as showing string-table keys (BTLabel.usingStrTable), by field name.
     static readonly HashSet<string> keyLabels = new HashSet<string> { "txt_EpisodeNum", "txt_EpisodeNumShadow", "txt_Tap", "txt_Desc", "txt_DisableTitle", "txt_CurrentTitle", "txt_EnableTitle" };
     static void StrTable(Component c)
     {
         foreach (var f in c.GetType().GetFields())
-            if (keyLabels.Contains(f.Name) && f.GetValue(c) is BTLabel l) l.usingStrTable = true;
-    }
-
-    static bool Under(Transform t, Transform p) { for (; t != null; t = t.parent) if (t == p) return true; return false; }
-
-    // The top bar: the prefab PopupManager makes it from, and the one it holds (a blank PopupManager holds a blank top bar).
-    public static void TopBar(PopupManager pm = null)
-    {
-        Template<PanelUITop>("Prefabs/Popup/Panel_UITop", t => { });
-        pm = pm ?? Object.FindObjectOfType<PopupManager>();
-        if (pm != null && pm.panelUITop != null && setUp.Add(pm.panelUITop)) OwnParts(pm.panelUITop);
+            if (keyLabels.Contains(f.Name)) Field<BTLabel>(c, f.Name).usingStrTable = true;
     }
 
     // A button named name under parent whose onClick calls target.method.
@@ -78,7 +48,7 @@ public static partial class Scenes
     {
         var go = Resources.Load<GameObject>(path);
         var c = go.GetComponent<T>();
-        if (setUp.Add(go)) { setup(c); OwnParts(c); StrTable(c); }
+        if (setUp.Add(go)) { setup(c); StrTable(c); }
         return c;
     }
 
@@ -124,7 +94,6 @@ public static partial class Scenes
             EpBtn(b.transform, "btn_Close", b, "Clicked_Close");
         });
         PrologueTemplate();
-        TopBar();
     }
 
     // The prologue's pages: Type0..Type11 (one per Type1Step), each with a page "0".."2" per text TUTORIAL_TYPE1_{step}_{page}
@@ -193,7 +162,6 @@ public static partial class Scenes
         shortcut.obj_Ta.gameObject.SetActive(false);
         shortcut.tb_ShortCut = EpC<UITableView>(sc + "/obj_Tp/tb_ShortCut");
         var card = EpC<ShortCutItem>(sc + "/obj_Tp/tb_ShortCut/cellPrefab");
-        OwnParts(card);
         StrTable(card);
         EpBtn(sc + "/obj_Tp/tb_ShortCut/cellPrefab", card, "Clicked_ShortCutItem");
         shortcut.tb_ShortCut.cellPrefab = card.gameObject;
@@ -226,8 +194,6 @@ public static partial class Scenes
         Obj(left + "/parent/0"); Obj(left + "/parent/1");
 
         Obj(cam + "/Panel_Guard");
-        foreach (var c in Obj(cam).GetComponentsInChildren<MonoBehaviour>(true))
-            if (c.GetType().Assembly == typeof(PanelEpisode).Assembly) OwnParts(c);
         Activate();
     }
 }

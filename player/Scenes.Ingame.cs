@@ -107,6 +107,7 @@ public static partial class Scenes
 
         PauseUIPrefab();
         GameStartPrefab();
+        BuyItemPrefab();
 
         gameRoot.AddComponent<GameManager>();
         gameRoot.AddComponent<GameInput>();
@@ -135,6 +136,7 @@ public static partial class Scenes
     // The stage-start popup (a prefab): four booster slots under its inventory, the start and close buttons, once, on the cached template.
     public static void GameStartPrefab()
     {
+        BuyItemPrefab();
         var popup = Resources.Load<GameObject>("Prefabs/Popup/PopupGameStart");
         var gs = popup.GetComponent<PopupGameStart>();
         if (HasChild(popup, "Btn_Close")) return;
@@ -148,6 +150,33 @@ public static partial class Scenes
         gs.startBtn = gs.startBtn ?? UnityHost.Blank("startBtn", popup.transform);
         Button(gs.startBtn, gs, "Clicked_Start");
         Button(UnityHost.Blank("Btn_Close", popup.transform), gs, "Clicked_Close");
+    }
+
+    // The item purchase popup (a prefab): 2 offers, the confirm panel's buy and close buttons, once, on the cached template.
+    public static void BuyItemPrefab()
+    {
+        var popup = Resources.Load<GameObject>("Prefabs/Popup/PopupBuyItem");
+        var buy = popup.GetComponent<PopupBuyItem>();
+        if (HasChild(popup, "Btn_Close")) return;
+        var atlas = Resources.Load<UIAtlas>("atlas/uicommon");
+        buy.img_MainItemIcon = buy.img_MainItemIcon ?? C<UISprite>(UnityHost.Blank("img_MainItemIcon", popup.transform));
+        buy.img_MainItemIcon.atlas = atlas;
+        buy.list_BuyItemInfo = new List<BuyItemInfo>();
+        for (int i = 0; i < 2; i++)
+        {
+            var offer = C<BuyItemInfo>(UnityHost.Blank("Offer" + i, popup.transform));
+            offer.obj_Item = offer.obj_Item ?? UnityHost.Blank("obj_Item", offer.transform);
+            C<UIButton>(offer.obj_Item);
+            offer.img_Icon = offer.img_Icon ?? C<UISprite>(UnityHost.Blank("img_Icon", offer.transform));
+            offer.img_Icon.atlas = atlas;
+            buy.list_BuyItemInfo.Add(offer);
+        }
+        var select = buy.selectBuyItemUI = buy.selectBuyItemUI ?? C<SelectBuyItemUI>(UnityHost.Blank("selectBuyItemUI", popup.transform));
+        select.img_Icon = select.img_Icon ?? C<UISprite>(UnityHost.Blank("img_Icon", select.transform));
+        select.img_Icon.atlas = atlas;
+        Button(UnityHost.Blank("Btn_Buy", select.transform), select, "Clicked_BuyItem");
+        Button(UnityHost.Blank("Btn_Close", select.transform), select, "Clicked_Close");
+        Button(UnityHost.Blank("Btn_Close", popup.transform), buy, "Clicked_Close");
     }
 
     // The friends' strip under the fail and clear screens: a pool of 5 rank items.

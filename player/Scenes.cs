@@ -20,6 +20,7 @@ public static partial class Scenes
         ShopPrefabs();
         MailPrefabs();
         SettingsPrefabs();
+        EventPrefabs();
     }
 
     static readonly List<GameObject> roots = new List<GameObject>();

@@ -29,7 +29,8 @@ public class DataDownloaderTests : IDisposable
 	[Fact]
 	public void DownloadsEveryListedFileAndDropsFilesNoLongerListed()
 	{
-		string dir = GameHarness.NewDevice();
+		GameHarness.NewDevice();
+		string dir = Application.persistentDataPath;
 		File.WriteAllText(Path.Combine(dir, "old.db"), "stale");
 		var loader = Load();
 		Assert.Equal(LoadingStatus.done, loader.loadingStatus);
@@ -47,7 +48,8 @@ public class DataDownloaderTests : IDisposable
 	[Fact]
 	public void RefusesAFileWhoseShaDoesNotMatch()
 	{
-		string dir = GameHarness.NewDevice();
+		GameHarness.NewDevice();
+		string dir = Application.persistentDataPath;
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;

@@ -80,7 +80,7 @@ public class IngameTests
 
 	internal static GameManager WaitPlay()
 	{
-		Assert.True(GameHarness.RunUntil(() => GameManager.instance != null && GameManager.instance.gameState == GameState.GS_PLAY, 60f), "stage did not reach GS_PLAY: " + GameManager.instance?.gameState + " jobs clear " + SerialJobManager.IsJobClear() + " ended " + SerialJobManager.EndedJobCount() + " progress " + Singleton<SceneManager>.instance.progress + " async " + Singleton<ResourceManager>.instance.loadAsyncComplete + " board " + (GameManager.instance?.board != null) + " sm " + (GameManager.instance?.shapeManager != null));
+		Assert.True(GameHarness.RunUntil(() => GameManager.instance != null && GameManager.instance.gameState == GameState.GS_PLAY, 60f), "stage did not reach GS_PLAY: " + GameManager.instance?.gameState);
 		return GameManager.instance;
 	}
 
@@ -175,11 +175,10 @@ public class IngameTests
 		// A player past the prologue (which hands out the first character).
 		GlobalDataManager.UserData.userCharCode = Send<ToC_prologend>(new ToS_prologend()).myBuddy.charCode;
 		TutorialManager.type1Step = TutorialManager.Type1Step.noNeed;
-		Scenes.GameStartPrefab();
-		Assert.True(GameHarness.RunUntil(() => GameHarness.Find("Panel_Episode/obj_Stage/OBJ_Stage1") != null, 20f), Commands.Show(""));
+		Assert.True(GameHarness.RunUntil(() => GameHarness.Find("Panel_Episode/obj_Stage/OBJ_Stage1") != null, 20f), "map");
 		GameHarness.Tap("Panel_Episode/obj_Stage/OBJ_Stage1");
 		PopupGameStart popup = null;
-		Assert.True(GameHarness.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PopupGameStart>()) != null && popup.startBtn.GetComponent<UIButton>().enabled, 20f), "popup " + (popup != null) + " " + Commands.Show(""));
+		Assert.True(GameHarness.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PopupGameStart>()) != null && popup.startBtn.GetComponent<UIButton>().enabled, 20f), "start popup");
 		var slot = popup.obj_Inventory.GetComponentsInChildren<ItemSetting>().First(i => i.itemType == ITEM_CODE.BS_ADDTURN);
 		UICamera.Tap(slot.gameObject);
 		Assert.True(GlobalDataManager.plus3);
@@ -218,6 +217,19 @@ public class IngameTests
 		Assert.Equal(turns, gm.statistics.RemainTurnCount);
 		Assert.Equal(GameState.GS_PLAY, gm.gameState);
 		Assert.Equal(2, Amount("IT_MINIHAM"));
+		// With none left the button opens the purchase popup with the item's offers.
+		foreach (var cell in new[] { 1, 3 })
+		{
+			GameHarness.Tap("UI Root/BottomUI/Item1Btn");
+			Tap(cell, 0);
+			Settle(gm);
+		}
+		Assert.Equal(0, Amount("IT_MINIHAM"));
+		GameHarness.Tap("UI Root/BottomUI/Item1Btn");
+		UnityHost.Run(1f);
+		var buy = GameHarness.Open<PopupBuyItem>();
+		Assert.True(buy != null, "no purchase popup");
+		Assert.Equal("x 1", buy.list_BuyItemInfo[0].txt_Count.text + "");
 	}
 
 	[Fact]

@@ -14,14 +14,14 @@ public class LobbyTests
 
 	const string Cam = "UI Root/UICam/";
 
-	/// <summary>Frames paced to the real clock (the game's request timeouts count real seconds) until done() or the limit.</summary>
+	/// <summary>Frames until done() or the limit (real seconds).</summary>
 	static bool Until(Func<bool> done, float seconds = 30f)
 	{
 		var watch = System.Diagnostics.Stopwatch.StartNew();
 		while (!done())
 		{
 			if (watch.Elapsed.TotalSeconds > seconds) return false;
-			UnityHost.RunRealtime(0.05f);
+			UnityHost.Run(0.05f);
 		}
 		return true;
 	}
@@ -40,7 +40,7 @@ public class LobbyTests
 		GameHarness.NewDevice();
 		// The Title scene holds PopupManager ready-made; the loader reaches it.
 		Scenes.Obj("UI Root");
-		Scenes.TopBar(Scenes.Obj("PopupManager", "PopupManager").GetComponent<PopupManager>());
+		Scenes.Obj("PopupManager", "PopupManager");
 		Scenes.Activate();
 		if (!MasterData.instance.isLoaded)
 		{
@@ -74,7 +74,7 @@ public class LobbyTests
 	{
 		GameHarness.Load("Episode");
 		Assert.True(Until(() => EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17, 30), "lounge");
-		UnityHost.RunRealtime(2f);
+		UnityHost.Run(2f);
 		return EpisodeManager.episode;
 	}
 
@@ -88,7 +88,7 @@ public class LobbyTests
 	{
 		Assert.True(go != null && go.activeInHierarchy, "not active: " + (go == null ? "null" : go.name));
 		UICamera.Tap(go);
-		UnityHost.RunRealtime(0.1f);
+		UnityHost.Run(0.1f);
 	}
 
 	// The open popup of type T (FindPopup looks it up by type; FindOpenPopup would ask every open blank popup for a T).
@@ -99,23 +99,42 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void EnterLobbyShowsTheUserAndTheFirstEpisode()
+	public void AfterTheTitleTheLobbyShowsTheUserAndTheFirstEpisode()
+	{
+		GameHarness.StartToLobby();
+		Assert.True(Until(() => EpisodeManager.episode.list_StageIcon.Count == 17));
+		UnityHost.Run(2f);
+		var u = GameHarness.Server.Game.users.First(x => x.userId == GlobalDataManager.UserData.userID);
+		output.WriteLine(Commands.Show(""));
+		var top = PopupManager.instance.panelUITop;
+		Assert.True(top.gameObject.activeSelf);
+		Assert.Equal(StringHelper.toMonetaryString(u.Coin), top.txt_Coin.text);
+		Assert.Equal(u.Ruby.ToString(), top.txt_Ruby.text);
+		Assert.Equal("5", top.txt_Heart.text);
+		var icons = EpisodeManager.episode.list_StageIcon.OrderBy(i => i.index).ToList();
+		Assert.Equal(Enumerable.Range(0, 17), icons.Select(i => i.index));
+		Assert.True(icons[0].img_BG_On.activeSelf);
+		Assert.True(icons.Skip(1).All(i => i.img_BG_Off.activeSelf && i.txt_StageNum.text == (i.index + 1).ToString()));
+		Assert.Equal("stage_finale_clear", icons[16].img_BG_Off.GetComponent<UISprite>().spriteName);
+		Assert.NotNull(Open<PrologueUI>());     // a new user: the prologue's first page
+	}
+
+	[Fact]
+	public void ThePlayersStarsAndCurrenciesShowInTheLobby()
 	{
 		var u = Player();
 		u.freeCoin = 1234; u.freeRuby = 56;
 		Clear(u, 2);
 		Lobby();
-		string screen = Commands.Show("");
-		output.WriteLine(screen);
 		var top = PopupManager.instance.panelUITop;
-		Assert.True(top.gameObject.activeSelf);
 		Assert.Equal("1,234", top.txt_Coin.text);
 		Assert.Equal("56", top.txt_Ruby.text);
 		var icons = EpisodeManager.episode.list_StageIcon.OrderBy(i => i.index).ToList();
-		Assert.Equal(Enumerable.Range(0, 17), icons.Select(i => i.index));
 		Assert.Equal(3, icons[0].list_Star.Count(x => x.gameObject.activeSelf));
+		Assert.True(icons[1].img_BG_AlreadyOn.activeSelf);
+		Assert.True(icons[2].img_BG_On.activeSelf);
 		Assert.Equal(2, GlobalDataManager.UserData.userMaxStage);
-		Assert.Contains("OBJ_Stage17", screen);
+		Assert.Null(Open<PrologueUI>());
 	}
 
 	[Fact]
@@ -137,7 +156,7 @@ public class LobbyTests
 		Assert.True(Until(() => GlobalDataManager.UserData.userRuby == rubies + 3, 10));
 		Assert.Equal(rubies + 3, u.Ruby);
 		Assert.Equal("1 / 3", list.txt_questProgress.text);
-		UnityHost.RunRealtime(2f);
+		UnityHost.Run(2f);
 		Assert.Equal(PopupManager.instance.panelUITop.txt_Ruby.text, (rubies + 3).ToString());
 		TapGo(list.transform.Find("btn_Close").gameObject);
 		Assert.True(Until(() => Open<PopupQuestList>() == null));
@@ -151,7 +170,7 @@ public class LobbyTests
 		Lobby();
 		TapGo(GameObject.Find(Cam + "Panel_ShortCut/btn_ShortCut"));
 		Assert.True(Until(() => Singleton<UIManager>.instance.list_EpisodeData.Count > 0));
-		UnityHost.RunRealtime(1f);
+		UnityHost.Run(1f);
 		var cards = EpisodeManager.shortcut.tb_ShortCut.GetCellList().Where(c => c.activeSelf).Select(c => c.GetComponent<ShortCutItem>()).ToList();
 		output.WriteLine(Commands.Show(Cam + "Panel_ShortCut"));
 		Assert.Equal(Singleton<UIManager>.instance.list_EpisodeData.Count + 1, cards.Count);
@@ -185,7 +204,7 @@ public class LobbyTests
 		for (int i = 0; i < 20 && !until(); i++)
 		{
 			TapGo(p.bgBtn.gameObject);
-			UnityHost.RunRealtime(0.5f);
+			UnityHost.Run(0.5f);
 		}
 		Assert.True(until(), "prologue pages");
 	}
@@ -255,7 +274,7 @@ public class LobbyTests
 		// Back in the lobby later: neither the notices nor the prompt.
 		GameHarness.Load("Episode");
 		Assert.True(Until(() => EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17));
-		UnityHost.RunRealtime(2f);
+		UnityHost.Run(2f);
 		Assert.Null(Open<PopupNotice>());
 		Assert.Null(Open<PopupReview>());
 	}
@@ -270,7 +289,7 @@ public class LobbyTests
 		NetworkManager.instance.sendPacket(new ToS_episodeopen(), r => answered = true);
 		NetworkManager.instance.sendPacket(new ToS_episodequestreward { questId = 103 }, r => answered = true);
 		Assert.True(Until(() => Open<PopupSystem>() != null));
-		UnityHost.RunRealtime(1f);
+		UnityHost.Run(1f);
 		Assert.False(answered);
 		Assert.Equal(1, u.maxEpisode);
 		Assert.Empty(u.questsDone);

@@ -158,9 +158,9 @@ public class SettingsErrorTests : IDisposable
 		}
 	}
 
-	static PopupSystem WaitSystemPopup(float seconds = 10f)
+	static PopupSystem WaitSystemPopup()
 	{
-		Assert.True(Until(() => GameHarness.Open<PopupSystem>() != null, seconds), "no system popup");
+		Assert.True(Until(() => GameHarness.Open<PopupSystem>() != null, 10), "no system popup");
 		return GameHarness.Open<PopupSystem>();
 	}
 
@@ -278,7 +278,7 @@ public class SettingsErrorTests : IDisposable
 			NetworkManager.instance.onRequestError += (req, why, data, cb) => failed.Add((req, why));
 			UnityHost.Pause(true);
 			UnityHost.Pause(false);
-			var popup = WaitSystemPopup(40f);
+			var popup = WaitSystemPopup();
 			Assert.IsType<ToS_heartbeat>(failed[0].Item1);
 			Assert.Equal(NetworkManager.ErrorReason.timeout, failed[0].Item2);
 			Assert.Equal("ERROR_NETWORK", popup.txt_SystemDesc.labelKey);
@@ -301,7 +301,7 @@ public class SettingsErrorTests : IDisposable
 		}
 	}
 
-	static string Log(string dir, string file) => File.Exists(Path.Combine(dir, file)) ? File.ReadAllText(Path.Combine(dir, file)) : "";
+	static string Log(string dir, string file) => File.Exists(Path.Combine(Application.persistentDataPath, file)) ? File.ReadAllText(Path.Combine(Application.persistentDataPath, file)) : "";
 
 	// J29: Logger's files, the device build's fatal popup, and the error popup's copy button.
 	[Fact]
@@ -361,6 +361,8 @@ public class SettingsErrorTests : IDisposable
 		Assert.Equal(-300f, view.GetComponent<UIPanel>().clipOffset.y, 3);
 		Assert.Equal(manager.maxSize - 0.3f, top.transform.localScale.x, 3);
 		Assert.Equal(manager.maxSize - 0.1f, third.transform.localScale.x, 3);
+		Assert.Equal(-300f, manager.texture.drawCall.dynamicMaterial.floats["_ScrollFactor"], 3);
+		Assert.Equal(1f - 300f * 0.2f / 912f, manager.texture.transform.localScale.x, 4);
 		UnityHost.SetMouse(new Vector3(360, 700), false);
 		UnityHost.Run(0.2f);
 		Assert.False(view.GetComponent<UIScrollView>().isDragging);

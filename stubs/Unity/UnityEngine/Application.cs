@@ -14,7 +14,7 @@ namespace UnityEngine
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
-		public static string persistentDataPath => Dir(UnityHost.DataPath);
+		public static string persistentDataPath => Dir(Path.Combine(UnityHost.DataPath, "files"));
 		public static string streamingAssetsPath => Path.Combine(UnityHost.DataPath, "StreamingAssets");
 		static string Dir(string p) { Directory.CreateDirectory(p); return p; }
 		public static bool isPlaying => true;
@@ -94,7 +94,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static JObject data;
-		static string File => Path.Combine(Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "shared_prefs")).FullName, "PlayerPrefs.json");
+		static string File => Path.Combine(Directory.CreateDirectory(Path.Combine(UnityHost.DataPath, "shared_prefs")).FullName, "PlayerPrefs.json");
 		static JObject Data
 		{
 			get

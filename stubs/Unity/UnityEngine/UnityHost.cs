@@ -132,6 +132,8 @@ namespace UnityEngine
 		public static void RunRealtime(float seconds)
 		{
 			double end = Time.m_unscaledTime + seconds - 1e-6;
+			// Frames run unpaced before (tests) don't make the clock wait for the real time to catch up.
+			if ((Time.m_unscaledTime - anchorSim) - (clock.Elapsed.TotalSeconds - anchorReal) > 0.1) { anchorSim = Time.m_unscaledTime; anchorReal = clock.Elapsed.TotalSeconds; }
 			realtime = true;
 			try
 			{
