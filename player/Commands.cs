@@ -106,6 +106,7 @@ public static class Commands
         var skel = t.GetComponent<Spine.Unity.SkeletonAnimation>();
         var track = skel != null && skel.state != null ? skel.state.GetCurrent(0) : null;
         if (track != null) what += " animation=" + track.Animation.Name;
+        if (t.localScale != Vector3.one) what += string.Format(CultureInfo.InvariantCulture, " scale={0:0.##}", t.localScale.x);
         what = what.Trim();
         sb.Append(' ', depth * 2).Append(t.name);
         if (what.Length > 0) sb.Append("  ").Append(what);

@@ -233,7 +233,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J10_PauseStopsPlayAndContinueResumes()
+	public void J10_PauseResumesRestartsAndQuitsToTheMap()
 	{
 		var gm = StartStage();
 		GameHarness.Tap("UI Root/PauseBtn");
@@ -248,10 +248,33 @@ public class IngameTests
 		Assert.False(gm.pause);
 		PlaceHint(gm);
 		Assert.Equal(gm.levelData.turnCount - 1, gm.statistics.RemainTurnCount);
+		// The sound toggle, then restart: confirm, ToS_stageresult (stopFlag 1), the start popup again, a new start.
+		GameHarness.Tap("UI Root/PauseBtn");
+		UnityHost.Run(1f);
+		bool bgm = Singleton<SoundManager>.instance.bgmEnable;
+		Press(GameHarness.Open<PauseUI>().soundButton.gameObject);
+		Assert.NotEqual(bgm, Singleton<SoundManager>.instance.bgmEnable);
+		Press(GameHarness.Find("PauseUI(Clone)/Btn_Restart"));
+		UnityHost.Run(1f);
+		Press(GameHarness.Open<PopupSystem>().btn_SystemOK.gameObject);
+		PopupGameStart popup = null;
+		Assert.True(GameHarness.RunUntil(() => (popup = GameHarness.Open<PopupGameStart>()) != null && popup.startBtn.GetComponent<UIButton>().enabled, 20f), "start popup");
+		Press(popup.startBtn);
+		var first = gm;
+		Assert.True(GameHarness.RunUntil(() => first == null, 20f), "the scene again");
+		gm = WaitPlay();
+		Assert.Equal(gm.levelData.turnCount, gm.statistics.RemainTurnCount);
+		// Quit to the map: confirm, ToS_stageresult (stopFlag 1), the Episode scene.
+		GameHarness.Tap("UI Root/PauseBtn");
+		UnityHost.Run(1f);
+		Press(GameHarness.Find("PauseUI(Clone)/Btn_Main"));
+		UnityHost.Run(1f);
+		Press(GameHarness.Open<PopupSystem>().btn_SystemOK.gameObject);
+		Assert.True(GameHarness.RunUntil(() => UnityHost.ActiveScene == "Episode", 20f), "map");
 	}
 
 	[Fact]
-	public void J11_TurnsUsedUpFailContinueOnceForFiveTurnsThenTryAgain()
+	public void J11_TurnsUsedUpFailContinueOnceForFiveTurnsThenLeave()
 	{
 		var gm = StartStage();
 		gm.statistics.RemainTurnCount = 1;
@@ -273,6 +296,33 @@ public class IngameTests
 		Press(gm.CFScreen.Btn_Next);
 		Assert.True(GameHarness.RunUntil(() => gm.failUI.tryagainPopup.activeInHierarchy, 10f), "try-again popup");
 		Assert.False(gm.failUI.continuePopup.activeSelf);
+		Press(gm.failUI.tryagainPopup.transform.Find("Btn_Close").gameObject);
+		Assert.True(GameHarness.RunUntil(() => UnityHost.ActiveScene == "Episode", 20f), "map");
+	}
+
+	[Fact]
+	public void J11_NoRoomFailContinuesWithTheKingHammerOnAThreeRowBand()
+	{
+		var gm = StartStage();
+		// Every other cell settled: no two empty cells touch, so the current I3 fits nowhere.
+		gm.shapeManager.InsertCnstToWindow(0, EN_CNST.I3, true);
+		gm.shapeManager.ApplyCnstWindows();
+		for (int y = 0; y < IngameDefines.ySize; y++)
+			for (int x = 0; x < IngameDefines.xSize; x++)
+				if ((x + y) % 2 == 0) gm.board.cells[x, y].setBlock(gm.board.createBlock(EN_DOL.I2, 0, 0, 0, 0, false), 700 + y * 8 + x, EN_DOL.I2, true);
+				else gm.board.cells[x, y].makeEmptyBlock();
+		Assert.True(GameHarness.RunUntil(() => gm.CFScreen.Btn_Next.activeInHierarchy, 20f), "fail screen");
+		Assert.Equal(EndReason.NoRoom, gm.endReason);
+		Press(gm.CFScreen.Btn_Next);
+		Assert.True(GameHarness.RunUntil(() => gm.failUI.continuePopup.activeInHierarchy, 10f), "continue popup");
+		Press(gm.failUI.continuePopup.transform.Find("Btn_Continue").gameObject);
+		Assert.True(GameHarness.RunUntil(() => gm.gameState == GameState.GS_BIGKINGHAMMER, 10f), "king hammer");
+		int Blocks() { int n = 0; foreach (var c in gm.board.cells) if (c != null && c.block != null) n++; return n; }
+		int before = Blocks();
+		Press(gm.hammerUI.transform.Find("Btn_Ok").gameObject);
+		Assert.True(GameHarness.RunUntil(() => gm.gameState == GameState.GS_PLAY, 20f), "play after the hammer");
+		Assert.Equal(before - 3 * IngameDefines.xSize / 2, Blocks());
+		Assert.False(gm.CheckNoRoom());
 	}
 
 	[Fact]
@@ -305,6 +355,8 @@ public class IngameTests
 			PlaceHint(gm);
 		Assert.True(gm.statistics.MissionCurCount > 0, Dump(gm));
 		Assert.True(gm.statistics.lastScore > 0);
-		Assert.True(gm.statistics.RemainTurnCount < turns);
+		// A turn per shape, a bonus turn per cleared row.
+		Assert.Equal(turns - gm.statistics.UsedTurnCount + gm.statistics.BurstCount, gm.statistics.RemainTurnCount);
+		Assert.Equal(gm.statistics.MissionCurCount.ToString(), gm.missionUI.txt_Current.text);
 	}
 }

@@ -84,7 +84,6 @@ public class SettingsErrorTests : IDisposable
 	public void SettingsMusicStaysOffAfterRestartAndLanguageChangesLobbyLabels()
 	{
 		string dir = Lobby();
-		Scenes.SettingsPrefabs();
 		var spin = EpisodeManager.uiRight.rouletteRemainLabel;
 		Assert.Equal("Spin!", spin.text);
 		GameHarness.Tap("UI Root/UICam/Panel_UIRight/btn_Setting");
@@ -104,7 +103,6 @@ public class SettingsErrorTests : IDisposable
 		Assert.Null(GameHarness.Open<PopupSetting>());
 
 		Lobby(dir);
-		Scenes.SettingsPrefabs();
 		Assert.False(Singleton<SoundManager>.instance.bgmEnable);
 		Assert.Equal("[KR] Spin!", EpisodeManager.uiRight.rouletteRemainLabel.text);
 		GameHarness.Tap("UI Root/UICam/Panel_UIRight/btn_Setting");
@@ -301,13 +299,13 @@ public class SettingsErrorTests : IDisposable
 		}
 	}
 
-	static string Log(string dir, string file) => File.Exists(Path.Combine(Application.persistentDataPath, file)) ? File.ReadAllText(Path.Combine(Application.persistentDataPath, file)) : "";
+	static string Log(string file) => File.Exists(Path.Combine(Application.persistentDataPath, file)) ? File.ReadAllText(Path.Combine(Application.persistentDataPath, file)) : "";
 
 	// J29: Logger's files, the device build's fatal popup, and the error popup's copy button.
 	[Fact]
 	public void ErrorsGoToLogFilesAndTheErrorPopupCopiesItsText()
 	{
-		string dir = GameHarness.NewDevice();
+		GameHarness.NewDevice();
 		var pm = Popups();
 		Logger.initLogger();    // as the first stage's GameManager.Start does
 
@@ -321,13 +319,13 @@ public class SettingsErrorTests : IDisposable
 
 		BTBuildHelper.gameServerUrl = "http://127.0.0.1:" + FreePort() + "/";
 		NetworkManager.instance.sendPacket(new ToS_heartbeat());
-		Assert.True(Until(() => Log(dir, "ErrorLog.txt").Contains("ToS_heartbeat"), 10));
-		Assert.Contains("error reason : wwwError", Log(dir, "ErrorLog.txt"));
+		Assert.True(Until(() => Log("ErrorLog.txt").Contains("ToS_heartbeat"), 10));
+		Assert.Contains("error reason : wwwError", Log("ErrorLog.txt"));
 
 		Logger.LogError("no such table: sell_data");
-		Assert.Contains("no such table: sell_data", Log(dir, "ErrorLog.txt"));
+		Assert.Contains("no such table: sell_data", Log("ErrorLog.txt"));
 		Debug.LogException(new InvalidOperationException("broken stage file"));
-		Assert.Contains("broken stage file", Log(dir, "ExceptionLog.txt"));
+		Assert.Contains("broken stage file", Log("ExceptionLog.txt"));
 		Assert.Contains("broken stage file", pm.transform.Find("FrontPanel/DebugLabel").GetComponent<UILabel>().text);
 
 		// Device build: an error or exception opens the fatal popup, whose OK quits.
