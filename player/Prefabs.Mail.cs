@@ -20,22 +20,18 @@ public static partial class Scenes
             new GameObject("MailSetUp").AddComponent<MailSetUp>();
             return;
         }
-        // Each claim answers with a PopupSystem: a closed one must stay cached for the next (see Solid).
-        Solid(Tmpl<PopupSystem>("PopupSystem"));
-
         var mail = Tmpl<PopupMailBoxList>("PopupMailBoxList");
         mail.obj_GiftTable.onUpdateCell = "OnUpdateTableViewForGift";
-        var row = Unshare(mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>());
+        var row = mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>();
         Wire(row, "btn_Accept", row, "Clicked_Accept");
         Keys(row.txt_Desc, row.txt_Message);
         MailAtlas(row.img_Item, row.img_Cha);
         Wire(mail.btn_AllAccept, mail, "Clicked_AllAccept");
         Wire(mail, "btn_Close", mail, "Clicked_Close");
-        Solid(mail);
 
         var rank = Tmpl<PopupFriendRank>("PopupFriendRank");
         rank.tb_FriendList.onUpdateCell = "OnUpdateCellItemAtIndex";
-        foreach (var item in new[] { Unshare(rank.tb_FriendList.cellPrefab.GetComponent<FriendRankItem>()), rank.obj_MyRank })
+        foreach (var item in new[] { rank.tb_FriendList.cellPrefab.GetComponent<FriendRankItem>(), rank.obj_MyRank })
         {
             Wire(item.btn_HeartSend, item, "Clicked_SendHeart");
             Wire(item.btn_HeartMessage, item, "Clicked_ReqeustHeart");
@@ -48,7 +44,6 @@ public static partial class Scenes
         Wire(rank.img_StarBG.gameObject, rank, "Clicked_Star");
         Wire(rank, "btn_Share", rank, "Clicked_ShareInvite");
         Wire(rank, "btn_Close", rank, "Clicked_Close");
-        Solid(rank);
 
         var acc = Tmpl<PopupUserAccount>("PopupUserAccount");
         Keys(acc.txt_curEpisode, acc.txt_curStage, acc.txt_befEpisode, acc.txt_befStage);
@@ -56,6 +51,5 @@ public static partial class Scenes
         Wire(acc.obj_befBgNormal, acc, "Clicked_Before");
         Wire(acc, "btn_OK", acc, "Clicked_OK");
         Wire(acc, "btn_Close", acc, "Clicked_Close");
-        Solid(acc);
     }
 }

@@ -1,41 +1,10 @@
 // The shop, package and gacha prefabs (cached Resources.Load templates): buttons wired as the prefabs wire them,
 // table cell callbacks named, array fields given the lengths the code reads. Set up outside scene builders (Scenes.Register).
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    static T Tmpl<T>(string name) where T : Component => Unshare(Resources.Load<GameObject>("Prefabs/Popup/" + name).GetComponent<T>());
-
-    // A prefab's root holds just its own components: type checks on it (PopupManager.doClose's GetComponent<PopupLoading>,
-    // FindOpenPopup<T>) must not find a blank one made on the spot. Its children stay blank.
-    static void Solid(Component root, params System.Type[] own)
-    {
-        foreach (var t in own) if (root.GetComponent(t) == null) root.gameObject.AddComponent(t);
-        typeof(GameObject).GetField("m_blank", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(root.gameObject, false);
-    }
-
-    // The blank fill gives every field of one game widget type (BTLabel, BTButton, BadgeEvent) the same object; a prefab has
-    // one per field: each such field that is not the object's own link up gets its own child named after it (and so on below).
-    public static T Unshare<T>(T c) where T : Component
-    {
-        for (var t = c.GetType(); t != null && t.Assembly.GetName().Name == "Game"; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.Assembly.GetName().Name != "Game") continue;
-                var v = f.GetValue(c) as Component;
-                if (v == null || Above(c.transform, f.FieldType)) continue;
-                if (v.name != f.Name) f.SetValue(c, v = UnityHost.Blank(f.Name, c.transform).AddComponent(f.FieldType));
-                if (v.transform.parent == c.transform) Unshare(v);
-            }
-        return c;
-    }
-    static bool Above(Transform t, System.Type type)
-    {
-        for (; t != null; t = t.parent)
-            foreach (var x in t.GetComponents<Component>()) if (type.IsInstanceOfType(x)) return true;
-        return false;
-    }
+    static T Tmpl<T>(string name) where T : Component => Resources.Load<GameObject>("Prefabs/Popup/" + name).GetComponent<T>();
 
     // A UIButton on go (made under parent when go is a name) whose onClick calls target.method; once per object.
     static GameObject Wire(GameObject go, MonoBehaviour target, string method)
@@ -54,7 +23,6 @@ public static partial class Scenes
         foreach (var b in new[] { sys.btn_SystemClose, sys.btn_SystemCancel }) Wire(b.gameObject, sys, "Clicked_Close");
         Wire(sys.btn_BuyCashShop.gameObject, sys, "Clicked_Ok");
         Wire(sys.btn_BuyCashFriend.gameObject, sys, "Clicked_Friend");
-        Solid(sys);
 
         ShopTopBar(Resources.Load<GameObject>("Prefabs/Popup/Panel_UITop").GetComponent<PanelUITop>());
 
@@ -67,7 +35,7 @@ public static partial class Scenes
         goods.obj_CoinTable.onUpdateCell = "OnUpdateTableForCoin";
         foreach (var t in new[] { goods.obj_RubyTable, goods.obj_CoinTable })
         {
-            var item = Unshare(t.cellPrefab.GetComponent<GoodsItem>());
+            var item = t.cellPrefab.GetComponent<GoodsItem>();
             Wire(item, "btn_Buy", item, "Clicked_Buy");
         }
         Wire(goods, "btn_TabRuby", goods, "Clicked_TabRuby");
@@ -77,12 +45,10 @@ public static partial class Scenes
         Wire(goods.obj_HeartContent.transform, "btn_BuyHeart", goods, "Clicked_BuyHeart");
         Wire(goods.btn_HeartCoin, goods, "Clicked_BuyCoinHeart");
         Wire(goods.btn_HeartCoinDisable, goods, "Clicked_BuyCoinHeartDisable");
-        Solid(goods);
 
         var first = Tmpl<PopupFirstPackage>("PopupFirstPackage");
         Wire(first, "btn_Purchase", first, "onPurchaseBtn");
         Wire(first, "btn_Close", first, "onCloseBtn");
-        Solid(first);
 
         var chars = Tmpl<PopupCharPackage>("PopupCharPackage");
         if (chars.characterPanels.Length == 0)
@@ -98,7 +64,6 @@ public static partial class Scenes
         }
         Wire(chars.enablePriceBtn, chars, "onPurchaseBtn");
         Wire(chars, "btn_Close", chars, "onCloseBtn");
-        Solid(chars, typeof(UIPanel));
 
         var g = Tmpl<PopupGacha>("PopupGacha");
         foreach (var b in new[] { g.obj_BtnCoin, g.obj_BtnCTicket }) Wire(b, g, "Clicked_Normal");
@@ -119,13 +84,11 @@ public static partial class Scenes
             if (g.obj_ResultStar.transform.Find(t + "Star_anima") == null) UnityHost.Blank(t + "Star_anima", g.obj_ResultStar.transform);
         foreach (var n in new[] { "Gacha_step01_introNidle", "Gacha_step01_start", "Gacha_step02_idle" })
             if (g.transform.Find(n) == null) UnityHost.Blank(n, g.transform);
-        Solid(g);
     }
 
     // The top bar's currency buttons open the shop.
     public static void ShopTopBar(PanelUITop top)
     {
-        Unshare(top);
         Wire(top.obj_Coin, top, "Clicked_Coin");
         Wire(top.obj_Ruby, top, "Clicked_Ruby");
         Wire(top.obj_Heart, top, "Clicked_Heart");

@@ -49,21 +49,18 @@ public static partial class Scenes
         Wire(EvField<UIButton>(spin, "maxButton").gameObject, spin, "onProcBtn");
         Wire(spin, "btn_Close", spin, "onCloseBtn");
         OwnWidgets(spin);
-        Solid(spin, typeof(UIPanel));
 
         var gift = Tmpl<PopupGiftBox>("PopupGiftBox");
         EvAtlas(EvField<UISprite>(gift, "rewardIcon"));
         Wire(gift, "btn_Okay", gift, "onOkayBtn");
         Wire(gift, "btn_GiftBox", gift, "onGiftBoxBtn");
         OwnWidgets(gift);
-        Solid(gift, typeof(UIPanel));
 
         var inc = Tmpl<PopupBtBoxIncomplete>("PopupBtBoxIncomplete");
         Keys(EvField<BTLabel>(inc, "title"), EvField<BTLabel>(inc, "titleShadow"));
         Wire(inc, "btn_Okay", inc, "onOnKay");
         Boxes(inc);
         OwnWidgets(inc);
-        Solid(inc);
 
         var box = Tmpl<PopupReward>("PopupReward");
         Keys(EvField<BTLabel>(box, "rewardName"), EvField<BTLabel>(box, "itemName"));
@@ -71,12 +68,10 @@ public static partial class Scenes
         Wire(box, "btn_Okay", box, "onOkay");
         Boxes(box);
         OwnWidgets(box);
-        Solid(box);
 
         var done = Tmpl<PopupBtBoxComplete>("PopupBtBoxComplete");
         Wire(done, "btn_Okay", done, "onOnKay");
         OwnWidgets(done);
-        Solid(done);
 
         var list = Tmpl<PopupEventStageClearList>("PopupEventStageClearList");
         var table = EvField<UITableView>(list, "obj_TableView");
@@ -85,11 +80,9 @@ public static partial class Scenes
         var row = table.cellPrefab.GetComponent<StageClearEventItem>() ?? table.cellPrefab.AddComponent<StageClearEventItem>();
         Wire(EvField<GameObject>(row, "obj_Go"), row, "Clicked_Go");
         EvAtlas(EvField<UISprite>(row, "img_RewardIcon"));
-        Unshare(row);
         OwnWidgets(row);
         Wire(list, "btn_Close", list, "Clicked_Close");
         OwnWidgets(list);
-        Solid(list);
 
         GameStartPrefab();
         // The start popup the event list and the Challenge scene open: its labels apart, the booster icons' atlas, the challenge start button.
@@ -98,7 +91,6 @@ public static partial class Scenes
         EvAtlas(EvField<UISprite>(gs, "img_EventStageClearRewardIcon"));
         Keys(EvField<BTLabel>(gs, "txt_StageNum"), EvField<BTLabel>(gs, "txt_StageNumShadow"));
         Wire(EvField<GameObject>(gs, "startBtnChallenge"), gs, "Clicked_Start_Challenge");
-        Unshare(gs);
         OwnWidgets(gs);
     }
 

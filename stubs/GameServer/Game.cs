@@ -70,7 +70,7 @@ namespace GameServer
 		(int, string, string, int) Ok(string code, JObject reply) => (200, reply.ToString(Formatting.None), code, 0);
 
 		(int, string, string, int) Fail(string code, int err, string msg) =>
-			(500, JsonConvert.SerializeObject(new ToC_Error { errCode = err, errMsg = msg, errMsgEx = "" }), code, err);
+			(500, JsonConvert.SerializeObject(new ToC_Error { errCode = err, errMsg = "SERVER_ERROR_" + err, errMsgEx = "" }), code + " (" + msg + ")", err);
 
 		// ---- master data ----
 		string Start(string key, string dflt)

@@ -72,7 +72,7 @@ namespace GameServer
 			}
 			catch (Exception e)
 			{
-				status = 500; body = Encoding.UTF8.GetBytes("{\"errCode\":10000,\"errMsg\":" + Newtonsoft.Json.JsonConvert.ToString(e.Message) + "}");
+				status = 500; body = Encoding.UTF8.GetBytes("{\"errCode\":10000,\"errMsg\":\"SERVER_ERROR_10000\"}");
 				note = req.HttpMethod + " " + path + " exception " + e;
 			}
 			Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + note);

@@ -71,6 +71,7 @@ public class IngameTests
 		GlobalDataManager.episodeFilename = "Episode1";
 		GlobalDataManager.mapIndex = stage;
 		GlobalDataManager.plus3 = GlobalDataManager.boosterDoubleBlk = GlobalDataManager.superBomb = GlobalDataManager.swap = false;
+		GlobalDataManager.b_ForceFail = false;
 		beforeStart?.Invoke();
 		var start = Send<ToC_stagestart>(new ToS_stagestart { episode = 1, stage = stage, boosters = new List<ItemInfo>() });
 		GlobalDataManager.beforeGameStartMyCoin = start.chargedCoin + start.freeCoin;

@@ -240,7 +240,7 @@ public class NetworkManagerTests : IDisposable
 			RunUntil(() => OpenSystemPopup() != null, 10f);
 			var popup = OpenSystemPopup();
 			Assert.NotNull(popup);
-			Assert.Equal(kind == "token" ? "invalid access token" : "ERROR_NETWORK", popup.txt_SystemDesc.labelKey);
+			Assert.Equal(kind == "token" ? "SERVER_ERROR_20001" : "ERROR_NETWORK", popup.txt_SystemDesc.labelKey);
 			popup.onClickedOk.Invoke(popup.gameObject);
 			RunUntil(() => titleBuilt, 10f);
 			Assert.True(titleBuilt);

@@ -287,7 +287,7 @@ public class SettingsErrorTests : IDisposable
 			Assert.True(Until(() => failed.Count == 2, 10), "resent heartbeat");
 			Assert.IsType<ToS_heartbeat>(failed[1].Item1);
 			popup = WaitSystemPopup();
-			Assert.Equal("invalid access token", popup.txt_SystemDesc.labelKey);
+			Assert.Equal("SERVER_ERROR_20001", popup.txt_SystemDesc.labelKey);
 			UICamera.Tap(GameHarness.Find("PopupSystem(Clone)/btn_SystemOK"));
 			Assert.True(Until(() => UnityHost.ActiveScene == "Title", 10));
 			Assert.True(Until(() => b.Game.FindByToken(GlobalDataManager.UserData.accessToken) != null, 60), "logged in again");
