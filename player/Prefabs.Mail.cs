@@ -5,8 +5,6 @@ using UnityEngine;
 public static partial class Scenes
 {
     static void Keys(params BTLabel[] labels) { foreach (var l in labels) l.usingStrTable = true; }
-    // Icons hold an atlas in the prefab (GOHelper.SetIcon reads its name).
-    static void MailAtlas(params UISprite[] icons) { foreach (var i in icons) if (i.atlas == null) i.atlas = Resources.Load<UIAtlas>("Atlas/uicommon"); }
 
     // Inside a scene builder the blank fill of loaded templates waits until the builder returns: the set-up then runs from this
     // object's Awake, which comes after the fill.
@@ -22,21 +20,21 @@ public static partial class Scenes
         }
         var mail = Tmpl<PopupMailBoxList>("PopupMailBoxList");
         mail.obj_GiftTable.onUpdateCell = "OnUpdateTableViewForGift";
-        var row = mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>();
+        var row = Unshare(mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>());
         Wire(row, "btn_Accept", row, "Clicked_Accept");
         Keys(row.txt_Desc, row.txt_Message);
-        MailAtlas(row.img_Item, row.img_Cha);
+        EvAtlas(row.img_Item, row.img_Cha);
         Wire(mail.btn_AllAccept, mail, "Clicked_AllAccept");
         Wire(mail, "btn_Close", mail, "Clicked_Close");
 
         var rank = Tmpl<PopupFriendRank>("PopupFriendRank");
         rank.tb_FriendList.onUpdateCell = "OnUpdateCellItemAtIndex";
-        foreach (var item in new[] { rank.tb_FriendList.cellPrefab.GetComponent<FriendRankItem>(), rank.obj_MyRank })
+        foreach (var item in new[] { Unshare(rank.tb_FriendList.cellPrefab.GetComponent<FriendRankItem>()), rank.obj_MyRank })
         {
             Wire(item.btn_HeartSend, item, "Clicked_SendHeart");
             Wire(item.btn_HeartMessage, item, "Clicked_ReqeustHeart");
             Keys(item.txt_ScoreTitle);
-            MailAtlas(item.img_CHA);
+            EvAtlas(item.img_CHA);
         }
         Wire(rank.btn_Invite, rank, "Clicked_Invite");
         Wire(rank.btn_FaceBookLogin, rank, "Clicked_FaceBookLogin");

@@ -1,10 +1,34 @@
 // The shop, package and gacha prefabs (cached Resources.Load templates): buttons wired as the prefabs wire them,
 // table cell callbacks named, array fields given the lengths the code reads. Set up outside scene builders (Scenes.Register).
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    static T Tmpl<T>(string name) where T : Component => Resources.Load<GameObject>("Prefabs/Popup/" + name).GetComponent<T>();
+    static T Tmpl<T>(string name) where T : Component => Unshare(Resources.Load<GameObject>("Prefabs/Popup/" + name).GetComponent<T>());
+
+    // The blank fill links a game widget held in a single field (BadgeEvent.txt_Badge, a BTLabel) to another of that type in the
+    // tree (PanelUITop.txt_Heart); a prefab has one per field: each such field that is not the object's own link up gets its own
+    // child named after it (and so on below).
+    public static T Unshare<T>(T c) where T : Component
+    {
+        for (var t = c.GetType(); t != null && t.Assembly.GetName().Name == "Game"; t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.Assembly.GetName().Name != "Game") continue;
+                var v = f.GetValue(c) as Component;
+                if (v == null || Above(c.transform, f.FieldType)) continue;
+                if (v.name != f.Name) f.SetValue(c, v = UnityHost.Blank(f.Name, c.transform).AddComponent(f.FieldType));
+                if (v.transform.parent == c.transform) Unshare(v);
+            }
+        return c;
+    }
+    static bool Above(Transform t, System.Type type)
+    {
+        for (; t != null; t = t.parent)
+            foreach (var x in t.GetComponents<Component>()) if (type.IsInstanceOfType(x)) return true;
+        return false;
+    }
 
     // A UIButton on go (made under parent when go is a name) whose onClick calls target.method; once per object.
     static GameObject Wire(GameObject go, MonoBehaviour target, string method)
@@ -16,13 +40,19 @@ public static partial class Scenes
     static GameObject Wire(Component parent, string child, MonoBehaviour target, string method) =>
         Wire((parent.transform.Find(child) ?? UnityHost.Blank(child, parent.transform).transform).gameObject, target, method);
 
-    public static void ShopPrefabs()
+    // PopupSystem's buttons as the prefab wires them (the title, shop, mail and character paths open it).
+    static PopupSystem SystemPrefab()
     {
         var sys = Tmpl<PopupSystem>("PopupSystem");
-        foreach (var b in new[] { sys.btn_SystemOK, sys.btn_SystemConfirm, sys.btn_BuyCashOK }) Wire(b.gameObject, sys, "Clicked_Ok");
+        foreach (var b in new[] { sys.btn_SystemOK, sys.btn_SystemConfirm, sys.btn_BuyCashOK, sys.btn_BuyCashShop }) Wire(b.gameObject, sys, "Clicked_Ok");
         foreach (var b in new[] { sys.btn_SystemClose, sys.btn_SystemCancel }) Wire(b.gameObject, sys, "Clicked_Close");
-        Wire(sys.btn_BuyCashShop.gameObject, sys, "Clicked_Ok");
         Wire(sys.btn_BuyCashFriend.gameObject, sys, "Clicked_Friend");
+        return sys;
+    }
+
+    public static void ShopPrefabs()
+    {
+        SystemPrefab();
 
         ShopTopBar(Resources.Load<GameObject>("Prefabs/Popup/Panel_UITop").GetComponent<PanelUITop>());
 
@@ -35,7 +65,7 @@ public static partial class Scenes
         goods.obj_CoinTable.onUpdateCell = "OnUpdateTableForCoin";
         foreach (var t in new[] { goods.obj_RubyTable, goods.obj_CoinTable })
         {
-            var item = t.cellPrefab.GetComponent<GoodsItem>();
+            var item = Unshare(t.cellPrefab.GetComponent<GoodsItem>());
             Wire(item, "btn_Buy", item, "Clicked_Buy");
         }
         Wire(goods, "btn_TabRuby", goods, "Clicked_TabRuby");
@@ -89,6 +119,7 @@ public static partial class Scenes
     // The top bar's currency buttons open the shop.
     public static void ShopTopBar(PanelUITop top)
     {
+        Unshare(top);
         Wire(top.obj_Coin, top, "Clicked_Coin");
         Wire(top.obj_Ruby, top, "Clicked_Ruby");
         Wire(top.obj_Heart, top, "Clicked_Heart");

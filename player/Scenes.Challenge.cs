@@ -80,6 +80,7 @@ public static partial class Scenes
         var row = table.cellPrefab.GetComponent<StageClearEventItem>() ?? table.cellPrefab.AddComponent<StageClearEventItem>();
         Wire(EvField<GameObject>(row, "obj_Go"), row, "Clicked_Go");
         EvAtlas(EvField<UISprite>(row, "img_RewardIcon"));
+        Unshare(row);
         OwnWidgets(row);
         Wire(list, "btn_Close", list, "Clicked_Close");
         OwnWidgets(list);
@@ -91,6 +92,7 @@ public static partial class Scenes
         EvAtlas(EvField<UISprite>(gs, "img_EventStageClearRewardIcon"));
         Keys(EvField<BTLabel>(gs, "txt_StageNum"), EvField<BTLabel>(gs, "txt_StageNumShadow"));
         Wire(EvField<GameObject>(gs, "startBtnChallenge"), gs, "Clicked_Start_Challenge");
+        Unshare(gs);
         OwnWidgets(gs);
     }
 

@@ -8,13 +8,6 @@ public static partial class Scenes
 
     static T ChComp<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
 
-    // A button on go whose onClick calls target.method, unless a button there is wired already (shared popups).
-    static void ChTap(GameObject go, MonoBehaviour target, string method)
-    {
-        var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
-        if (b.onClick.Count == 0) b.onClick.Add(new EventDelegate(target, method));
-    }
-
     static void Character()
     {
         Obj("UI Root/UICam", "Camera");
@@ -24,7 +17,7 @@ public static partial class Scenes
             "obj_OnceLook/btn_AllCollection:Clicked_AllCollection", "btn_Cha:Clicked_Cha", "bg_Unselect:Clicked_UnselectedCharacter",
             "obj_MyChaInfo/obj_LevelLook:Clicked_LookLv", "obj_SortList/btn_Sort:Clicked_SortStart" };
         foreach (string t in taps)
-            ChTap(Obj(CharPanel + "/" + t.Split(':')[0]), panel, t.Split(':')[1]);
+            Wire(Obj(CharPanel + "/" + t.Split(':')[0]), panel, t.Split(':')[1]);
         panel.obj_MyChaInfo = Obj(CharPanel + "/obj_MyChaInfo");
         panel.obj_LevelLook = Obj(CharPanel + "/obj_MyChaInfo/obj_LevelLook");
         panel.obj_OnceLook = Obj(CharPanel + "/obj_OnceLook");
@@ -41,14 +34,14 @@ public static partial class Scenes
             var b = Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i]);
             panel.list_SortTypeBtn[i] = ChComp<BoxCollider>(b);
             panel.list_SortTypeTxt[i] = ChComp<BTLabel>(Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i] + "/txt"));
-            ChTap(b, panel, "Clicked_Sort" + sorts[i]);
+            Wire(b, panel, "Clicked_Sort" + sorts[i]);
         }
 
         // The character grid: one cell per character, tapped to select it.
         panel.tb_Buddy = ChComp<UITableView>(Obj(CharPanel + "/tb_Buddy"));
         panel.tb_Buddy.onUpdateCell = "UpdateCellForBuddy";
         var cha = Obj(CharPanel + "/tb_Buddy/CHA_Item");
-        ChTap(cha, ChOwn(ChComp<CharacterItem>(cha)), "Clicked_CHAItem");
+        Wire(cha, ChOwn(ChComp<CharacterItem>(cha)), "Clicked_CHAItem");
         panel.tb_Buddy.cellPrefab = cha;
 
         // The card over the selected cell: use it, or open its detail.
@@ -59,8 +52,8 @@ public static partial class Scenes
         selItem.obj_SelectNoOwn = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectNoOwn");
         selItem.btn_OwnUse = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn/btn_OwnUse");
         selItem.btn_OwnUseDisable = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn/btn_OwnUseDisable");
-        ChTap(selItem.btn_OwnUse, selItem, "Clicked_Use");
-        ChTap(Obj(CharPanel + "/obj_BuddySelectItem/btn_Detail"), selItem, "Clicked_Detail");
+        Wire(selItem.btn_OwnUse, selItem, "Clicked_Use");
+        Wire(Obj(CharPanel + "/obj_BuddySelectItem/btn_Detail"), selItem, "Clicked_Detail");
 
         // The set cards: each holds slots for the set's characters and the reward button.
         panel.tb_Collection = ChComp<UITableView>(Obj(CharPanel + "/tb_Collection"));
@@ -71,13 +64,13 @@ public static partial class Scenes
         for (int i = 0; i < 5; i++)
         {
             var slot = Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList/Cha_Item_" + (i + 1));
-            ChTap(slot, ChKeys(ChOwn(ChComp<CollectionChaData>(slot)), "txt_Cha"), "Clicked_Cha");
+            Wire(slot, ChKeys(ChOwn(ChComp<CollectionChaData>(slot)), "txt_Cha"), "Clicked_Cha");
         }
         colItem.btn_EffectBtn = ChComp<BTButton>(Obj(CharPanel + "/tb_Collection/Col_Item/btn_EffectBtn"));
-        ChTap(colItem.btn_EffectBtn.gameObject, colItem, "Clicked_Reward");
+        Wire(colItem.btn_EffectBtn.gameObject, colItem, "Clicked_Reward");
         panel.tb_Collection.cellPrefab = col;
         ChKeys(ChOwn(colItem), "txt_Name", "txt_EffectTitle", "txt_EffectDesc");
-        ChIcon(colItem.img_EffectIcon = ChComp<UISprite>(Obj(CharPanel + "/tb_Collection/Col_Item/img_EffectIcon")));
+        EvAtlas(colItem.img_EffectIcon = ChComp<UISprite>(Obj(CharPanel + "/tb_Collection/Col_Item/img_EffectIcon")));
         ChOwn(selItem);
         ChKeys(ChOwn(panel), "txt_Lv", "txt_SortList", "txt_Name");
 
@@ -93,44 +86,38 @@ public static partial class Scenes
     {
         var dgo = Resources.Load<GameObject>("Prefabs/Popup/PopupCharacterDetail");
         var detail = ChKeys(ChOwn(dgo.GetComponent<PopupCharacterDetail>()), "txt_Level", "txt_Use", "txt_Name");
-        ChTap(ChF(ref detail.btn_Use, dgo, "btn_Use").gameObject, detail, "Clicked_Use");
-        ChTap(ChF(ref detail.btn_PrevEnable, dgo, "btn_PrevEnable").gameObject, detail, "Clicked_PrevChar");
-        ChTap(ChF(ref detail.btn_NextEnable, dgo, "btn_NextEnable").gameObject, detail, "Clicked_NextChar");
-        ChTap(ChG(ref detail.obj_LevelLock, dgo, "obj_LevelLock"), detail, "Clicked_LockLv");
-        ChTap(ChG(ref detail.screen, dgo, "screen"), detail, "Clicked_Cha");
-        ChTap(ChChild(dgo, "btn_Close"), detail, "Clicked_Close");
+        Wire(ChF(ref detail.btn_Use, dgo, "btn_Use").gameObject, detail, "Clicked_Use");
+        Wire(ChF(ref detail.btn_PrevEnable, dgo, "btn_PrevEnable").gameObject, detail, "Clicked_PrevChar");
+        Wire(ChF(ref detail.btn_NextEnable, dgo, "btn_NextEnable").gameObject, detail, "Clicked_NextChar");
+        Wire(ChG(ref detail.obj_LevelLock, dgo, "obj_LevelLock"), detail, "Clicked_LockLv");
+        Wire(ChG(ref detail.screen, dgo, "screen"), detail, "Clicked_Cha");
+        Wire(ChChild(dgo, "btn_Close"), detail, "Clicked_Close");
 
         var ago = Resources.Load<GameObject>("Prefabs/Popup/PopupAllCollection");
         var all = ChOwn(ago.GetComponent<PopupAllCollection>());
-        ChTap(ChF(ref all.btn_AcceptAllEnable, ago, "btn_AcceptAllEnable").gameObject, all, "Clicked_AllReward");
-        ChTap(ChChild(ago, "btn_Close"), all, "Clicked_Close");
+        Wire(ChF(ref all.btn_AcceptAllEnable, ago, "btn_AcceptAllEnable").gameObject, all, "Clicked_AllReward");
+        Wire(ChChild(ago, "btn_Close"), all, "Clicked_Close");
         var tb = ChF(ref all.tb_AllCollection, ago, "tb_AllCollection");
         if (tb.cellPrefab == null)
         {
             tb.onUpdateCell = "UpdateCellForAllCollection";
             var cell = ChChild(tb.gameObject, "AllCol_Item");
             var item = ChKeys(ChOwn(ChComp<AllCollectionItem>(cell)), "txt_Name", "txt_Desc");
-            ChTap(ChF(ref item.btn_Reward, cell, "btn_Reward").gameObject, item, "Clicked_Reward");
-            ChIcon(ChF(ref item.img_Icon, cell, "img_Icon"));
+            Wire(ChF(ref item.btn_Reward, cell, "btn_Reward").gameObject, item, "Clicked_Reward");
+            EvAtlas(ChF(ref item.img_Icon, cell, "img_Icon"));
             tb.cellPrefab = cell;
         }
 
-        var sgo = Resources.Load<GameObject>("Prefabs/Popup/PopupSystem");
-        var sys = ChOwn(sgo.GetComponent<PopupSystem>());
-        foreach (string b in new[] { "btn_SystemOK", "btn_SystemConfirm", "btn_BuyCashOK", "btn_BuyCashShop", "btn_SystemClose", "btn_SystemCancel" })
-        {
-            var f = typeof(PopupSystem).GetField(b);
-            if (f.GetValue(sys) as BTButton == null) f.SetValue(sys, ChComp<BTButton>(ChChild(sgo, b)));
-            ChTap(((BTButton)f.GetValue(sys)).gameObject, sys, b.EndsWith("Close") || b.EndsWith("Cancel") ? "Clicked_Close" : "Clicked_Ok");
-        }
+        var sys = SystemPrefab();
+        var sgo = sys.gameObject;
         var brk = ChG(ref sys.obj_CharacterBreak, sgo, "obj_CharacterBreak");
-        ChTap(ChChild(brk, "btn_BreakOK"), sys, "Clicked_Ok");
-        ChTap(ChChild(brk, "btn_BreakClose"), sys, "Clicked_Close");
+        Wire(ChChild(brk, "btn_BreakOK"), sys, "Clicked_Ok");
+        Wire(ChChild(brk, "btn_BreakClose"), sys, "Clicked_Close");
 
         var ggo = Resources.Load<GameObject>("Prefabs/Popup/PopupGiftBox");
         var gift = ChOwn(ggo.GetComponent<PopupGiftBox>());
-        ChTap(ChChild(ggo, "btn_Ok"), gift, "onOkayBtn");
-        ChIcon(ChF(ref gift.rewardIcon, ggo, "rewardIcon"));
+        Wire(ChChild(ggo, "btn_Ok"), gift, "onOkayBtn");
+        EvAtlas(ChF(ref gift.rewardIcon, ggo, "rewardIcon"));
     }
 
     static T ChF<T>(ref T field, GameObject owner, string name) where T : Component
@@ -165,9 +152,6 @@ public static partial class Scenes
             }
         return c;
     }
-
-    // An icon sprite on the common atlas, as the prefab's (GOHelper.SetIcon reads the atlas's name).
-    static void ChIcon(UISprite s) { if (s.atlas == null) s.atlas = Resources.Load<UIAtlas>("Atlas/uicommon"); }
 
     // Labels the prefab has looking their text up in the string table (the code gives them keys).
     static T ChKeys<T>(T c, params string[] labels) where T : Component

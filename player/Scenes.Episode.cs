@@ -19,26 +19,7 @@ public static partial class Scenes
     static void StrTable(Component c)
     {
         foreach (var f in c.GetType().GetFields())
-            if (keyLabels.Contains(f.Name)) Field<BTLabel>(c, f.Name).usingStrTable = true;
-    }
-
-    // A button named name under parent whose onClick calls target.method.
-    static GameObject EpBtn(Transform parent, string name, MonoBehaviour target, string method)
-    {
-        var t = parent.Find(name);
-        var go = t != null ? t.gameObject : UnityHost.Blank(name, parent);
-        var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
-        b.onClick.Add(new EventDelegate(target, method));
-        return go;
-    }
-
-    // The stand-in widget the field names, made now (templates are set up while the blank fill still waits).
-    static T Field<T>(Component owner, string field) where T : Component
-    {
-        var f = owner.GetType().GetField(field);
-        var w = f.GetValue(owner) as T;
-        if (w == null) { w = UnityHost.Blank(field, owner.transform).AddComponent<T>(); f.SetValue(owner, w); }
-        return w;
+            if (keyLabels.Contains(f.Name)) EvField<BTLabel>(c, f.Name).usingStrTable = true;
     }
 
     static readonly HashSet<Object> setUp = new HashSet<Object>();
@@ -56,11 +37,11 @@ public static partial class Scenes
     {
         Template<PopupQuestList>("Prefabs/Popup/PopupQuestList", q =>
         {
-            Field<UIProgressBar>(q, "progressBar").foregroundWidget = q.progressBar.gameObject.AddComponent<UISprite>();
-            EpBtn(q.transform, "btn_Close", q, "Clicked_Close");
-            Field<UIButton>(q, "leftBtn").onClick.Add(new EventDelegate(q, "Clicked_Left"));
-            Field<UIButton>(q, "rightBtn").onClick.Add(new EventDelegate(q, "Clicked_Right"));
-            Field<UIButton>(q, "allQuestDoneBtn").onClick.Add(new EventDelegate(q, "onAllQuestRewardBtn"));
+            EvField<UIProgressBar>(q, "progressBar").foregroundWidget = q.progressBar.gameObject.AddComponent<UISprite>();
+            Wire(q, "btn_Close", q, "Clicked_Close");
+            EvField<UIButton>(q, "leftBtn").onClick.Add(new EventDelegate(q, "Clicked_Left"));
+            EvField<UIButton>(q, "rightBtn").onClick.Add(new EventDelegate(q, "Clicked_Right"));
+            EvField<UIButton>(q, "allQuestDoneBtn").onClick.Add(new EventDelegate(q, "onAllQuestRewardBtn"));
         });
         // The claim button sits three levels under the row (PopupQuestList.onReceiveBtn goes three parents up).
         Template<QuestItem>("Prefabs/Item/OBJ_QuestItem", qi =>
@@ -70,28 +51,28 @@ public static partial class Scenes
         });
         Template<PopupNotice>("Prefabs/Popup/PopupNotice", n =>
         {
-            EpBtn(n.transform, "btn_Close", n, "Clicked_Close");
-            EpBtn(n.transform, "btn_Today", n, "Clicked_Today");
-            Field<BTButton>(n, "btn_Back").onClick.Add(new EventDelegate(n, "Clicked_Back"));
-            var cell = UnityHost.Blank("cellPrefab", Field<UITableView>(n, "obj_TableView").transform).AddComponent<NoticeItem>();
-            EpBtn(cell.transform.parent, "cellPrefab", cell, "Clicked_Detail");
+            Wire(n, "btn_Close", n, "Clicked_Close");
+            Wire(n, "btn_Today", n, "Clicked_Today");
+            EvField<BTButton>(n, "btn_Back").onClick.Add(new EventDelegate(n, "Clicked_Back"));
+            var cell = UnityHost.Blank("cellPrefab", EvField<UITableView>(n, "obj_TableView").transform).AddComponent<NoticeItem>();
+            Wire(cell.gameObject, cell, "Clicked_Detail");
             n.obj_TableView.cellPrefab = cell.gameObject;
         });
         Template<PopupReview>("Prefabs/Popup/PopupReview", r =>
         {
-            EpBtn(r.transform, "btn_NotNow", r, "Clicked_NotNow");
-            EpBtn(r.transform, "btn_Ok", r, "Clicked_Ok");
+            Wire(r, "btn_NotNow", r, "Clicked_NotNow");
+            Wire(r, "btn_Ok", r, "Clicked_Ok");
         });
         Template<PopupUnlockEpisode>("Prefabs/Popup/PopupUnlockEpisode", u =>
         {
-            EpBtn(u.transform, "btn_Star", u, "Clicked_OpenTypeStar");
-            EpBtn(u.transform, "btn_Ruby", u, "Clicked_OpenTypeRuby");
-            EpBtn(u.transform, "btn_Close", u, "Clicked_Close");
+            Wire(u, "btn_Star", u, "Clicked_OpenTypeStar");
+            Wire(u, "btn_Ruby", u, "Clicked_OpenTypeRuby");
+            Wire(u, "btn_Close", u, "Clicked_Close");
         });
         Template<PushBoard>("Prefabs/Popup/PushBoard", b =>
         {
-            EpBtn(b.transform, "btn_Push", b, "onClick");
-            EpBtn(b.transform, "btn_Close", b, "Clicked_Close");
+            Wire(b, "btn_Push", b, "onClick");
+            Wire(b, "btn_Close", b, "Clicked_Close");
         });
         PrologueTemplate();
     }
@@ -111,8 +92,8 @@ public static partial class Scenes
             }
             if (i == 10) UnityHost.Blank("Characters", type);
         }
-        Field<UIButton>(p, "bgBtn").onClick.Add(new EventDelegate(p, "onClick"));
-        Field<UIButton>(p, "okayBtn").onClick.Add(new EventDelegate(p, "onCharSelOkay"));
+        EvField<UIButton>(p, "bgBtn").onClick.Add(new EventDelegate(p, "onClick"));
+        EvField<UIButton>(p, "okayBtn").onClick.Add(new EventDelegate(p, "onCharSelOkay"));
         p.nextIndicator = UnityHost.Blank("nextIndicator", p.transform).transform;
         p.nextIndicator.gameObject.AddComponent<TweenAlpha>();
     });

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +68,47 @@ static class GameHarness
 			UnityHost.Run(0.1f);
 		}
 		return true;
+	}
+
+	/// <summary>Frames of 0.05 s (paced to the real clock when realtime) until done() or the real-time limit.</summary>
+	public static bool Until(Func<bool> done, float seconds = 30f, bool realtime = false)
+	{
+		var watch = Stopwatch.StartNew();
+		while (!done())
+		{
+			if (watch.Elapsed.TotalSeconds > seconds) return false;
+			if (realtime) UnityHost.RunRealtime(0.05f); else UnityHost.Run(0.05f);
+		}
+		return true;
+	}
+
+	/// <summary>Sends packet through NetworkManager and waits for its answer (at most 20 s).</summary>
+	public static T Send<T>(ToS_Base packet, bool realtime = false) where T : ToC_Base
+	{
+		ToC_Base got = null;
+		NetworkManager.instance.sendPacket(packet, r => got = r);
+		Assert.True(Until(() => got != null, 20, realtime), "no answer to " + packet.GetType().Name);
+		return (T)got;
+	}
+
+	class Loader : MonoBehaviour { }
+
+	/// <summary>Master data as the Title scene loads it: MasterData.loadMasterdata from the data server stand-in.</summary>
+	public static void LoadMasterData(bool realtime = false)
+	{
+		bool done = false;
+		new GameObject("loader").AddComponent<Loader>().StartCoroutine(MasterData.instance.loadMasterdata(ok => done = true));
+		Assert.True(Until(() => done, 60, realtime), "master data");
+	}
+
+	/// <summary>A loopback port nothing listens on.</summary>
+	public static int FreePort()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
 	}
 
 	public static GameObject Find(string path) => Commands.FindObject(path);

@@ -10,29 +10,11 @@ public class LobbyTests
 	readonly ITestOutputHelper output;
 	public LobbyTests(ITestOutputHelper output) { this.output = output; }
 
-	class Host : MonoBehaviour { }
-
 	const string Cam = "UI Root/UICam/";
 
 	/// <summary>Frames until done() or the limit (real seconds).</summary>
-	static bool Until(Func<bool> done, float seconds = 30f)
-	{
-		var watch = System.Diagnostics.Stopwatch.StartNew();
-		while (!done())
-		{
-			if (watch.Elapsed.TotalSeconds > seconds) return false;
-			UnityHost.Run(0.05f);
-		}
-		return true;
-	}
-
-	static T Send<T>(ToS_Base packet) where T : ToC_Base
-	{
-		ToC_Base got = null;
-		NetworkManager.instance.sendPacket(packet, r => got = r);
-		Assert.True(Until(() => got != null, 20), "no answer to " + packet.GetType().Name);
-		return (T)got;
-	}
+	static bool Until(Func<bool> done, float seconds = 30f) => GameHarness.Until(done, seconds);
+	static T Send<T>(ToS_Base packet) where T : ToC_Base => GameHarness.Send<T>(packet);
 
 	/// <summary>A new device as the Title scene leaves it: master data loaded, a guest logged in (PopupTitle.RequestGuestLogin).</summary>
 	static GameServer.User NewGuest()
@@ -42,13 +24,7 @@ public class LobbyTests
 		Scenes.Obj("UI Root");
 		Scenes.Obj("PopupManager", "PopupManager");
 		Scenes.Activate();
-		if (!MasterData.instance.isLoaded)
-		{
-			bool done = false;
-			var host = new GameObject("loader").AddComponent<Host>();
-			host.StartCoroutine(MasterData.instance.loadMasterdata(ok => done = true));
-			Assert.True(Until(() => done, 60), "master data");
-		}
+		if (!MasterData.instance.isLoaded) GameHarness.LoadMasterData();
 		var res = Send<ToC_guestlogin>(new ToS_guestlogin { osType = PopupTitle.getOsCode(), region = "US", language = "EN" });
 		TutorialManager.type1Step = (TutorialManager.Type1Step)(res.prologFlag == 0 ? 0 : -1);
 		GlobalDataManager.UserData.userID = res.userId;

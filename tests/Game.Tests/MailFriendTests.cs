@@ -27,8 +27,6 @@ public class MailFriendTests
 		return Open<PopupMailBoxList>();
 	}
 
-	class Host : MonoBehaviour { }
-
 	// A guest logged in as the title leaves one (PopupTitle's guest login), past the prologue, in the lobby: quicker than the title's run.
 	static GameServer.User QuickLobby()
 	{
@@ -39,12 +37,7 @@ public class MailFriendTests
 		Scenes.Obj("PopupManager", "PopupManager");
 		Scenes.Activate();
 		Scenes.ShopTopBar(PopupManager.instance.panelUITop);
-		if (!MasterData.instance.isLoaded)
-		{
-			bool done = false;
-			new GameObject("loader").AddComponent<Host>().StartCoroutine(MasterData.instance.loadMasterdata(ok => done = true));
-			Assert.True(Until(() => done, 60), "master data");
-		}
+		if (!MasterData.instance.isLoaded) GameHarness.LoadMasterData();
 		ToC_guestlogin res = null;
 		NetworkManager.instance.sendPacket(new ToS_guestlogin { osType = PopupTitle.getOsCode(), region = "US", language = "EN" }, r => res = (ToC_guestlogin)r);
 		Assert.True(Until(() => res != null), "guestlogin");

@@ -30,20 +30,11 @@ public class NetworkManagerTests : IDisposable
 		GlobalDataManager.ClearUserData();
 	}
 
-	static int FreePort()
-	{
-		var l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
-	}
-
 	/// <summary>Starts the server stand-in (stubs/GameServer) in this process once for these tests.</summary>
 	static string Server()
 	{
 		lock (serverGate)
-			return serverUrl ?? (serverUrl = GameServer.Server.Start(FreePort(), DataFolder.Path).Url);
+			return serverUrl ?? (serverUrl = GameServer.Server.Start(GameHarness.FreePort(), DataFolder.Path).Url);
 	}
 
 	/// <summary>Runs frames paced to the real clock until done() or the limit.</summary>
@@ -160,7 +151,7 @@ public class NetworkManagerTests : IDisposable
 	[Fact]
 	public void RefusedConnectionIsWwwError()
 	{
-		BTBuildHelper.gameServerUrl = "http://127.0.0.1:" + FreePort() + "/";
+		BTBuildHelper.gameServerUrl = "http://127.0.0.1:" + GameHarness.FreePort() + "/";
 		var r = Send(new ToS_heartbeat());
 		Assert.Equal(NetworkManager.ErrorReason.wwwError, r.reason);
 	}
@@ -233,7 +224,7 @@ public class NetworkManagerTests : IDisposable
 		using (var stop = new CancellationTokenSource())
 		{
 			BTBuildHelper.gameServerUrl = kind == "parse" ? FakeServer("HTTP/1.1 200 OK\r\nContent-Length: 3\r\nConnection: close\r\n\r\n{{{", stop.Token)
-				: kind == "www" ? "http://127.0.0.1:" + FreePort() + "/" : Server();
+				: kind == "www" ? "http://127.0.0.1:" + GameHarness.FreePort() + "/" : Server();
 			GlobalDataManager.UserData.accessToken = "expired";
 			GlobalDataManager.UserData.userCoin = 5;
 			NetworkManager.instance.sendPacket(new ToS_lounge { episode = 1 }, res => Assert.Fail("no reply expected"));

@@ -29,32 +29,14 @@ public class SettingsErrorTests : IDisposable
 		return pm;
 	}
 
-	class Host : MonoBehaviour { }
-
 	static void UseHarnessServer()
 	{
 		BTBuildHelper.gameServerUrl = GameHarness.Server.Url;
 		BTBuildHelper.dataLoaderUrl = GameHarness.Server.Url + "data/";
 	}
 
-	static bool Until(Func<bool> done, float seconds = 30f)
-	{
-		var watch = System.Diagnostics.Stopwatch.StartNew();
-		while (!done())
-		{
-			if (watch.Elapsed.TotalSeconds > seconds) return false;
-			UnityHost.RunRealtime(0.05f);
-		}
-		return true;
-	}
-
-	static T Send<T>(ToS_Base packet) where T : ToC_Base
-	{
-		ToC_Base got = null;
-		NetworkManager.instance.sendPacket(packet, r => got = r);
-		Assert.True(Until(() => got != null, 20), "no answer to " + packet.GetType().Name);
-		return (T)got;
-	}
+	static bool Until(Func<bool> done, float seconds = 30f) => GameHarness.Until(done, seconds, true);
+	static T Send<T>(ToS_Base packet) where T : ToC_Base => GameHarness.Send<T>(packet, true);
 
 	/// <summary>A device as the Title scene leaves it (PopupManager, master data, a guest logged in past the prologue), in the lobby.</summary>
 	static string Lobby(string dir = null)
@@ -62,9 +44,7 @@ public class SettingsErrorTests : IDisposable
 		dir = dir == null ? GameHarness.NewDevice() : GameHarness.SameDevice(dir);
 		UseHarnessServer();
 		Popups();
-		bool loaded = false;
-		new GameObject("loader").AddComponent<Host>().StartCoroutine(MasterData.instance.loadMasterdata(ok => loaded = true));
-		Assert.True(Until(() => loaded, 60), "master data");
+		GameHarness.LoadMasterData(true);
 		var res = Send<ToC_guestlogin>(new ToS_guestlogin { osType = PopupTitle.getOsCode(), region = "US", language = "EN" });
 		GlobalDataManager.UserData.userID = res.userId;
 		GlobalDataManager.UserData.accessToken = res.accessToken;
@@ -108,15 +88,6 @@ public class SettingsErrorTests : IDisposable
 		GameHarness.Tap("UI Root/UICam/Panel_UIRight/btn_Setting");
 		Assert.Contains("btn_BGM  button, sprite toggle_off", Commands.Show("PopupSetting(Clone)"));
 		Assert.Contains("btn_Effect  button, sprite toggle_on", Commands.Show("PopupSetting(Clone)"));
-	}
-
-	static int FreePort()
-	{
-		var l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
 	}
 
 	/// <summary>A socket on port (0: any) that takes each request and answers it with a ToC_Error text, or (null) never answers; Dispose closes it and its connections.</summary>
@@ -317,7 +288,7 @@ public class SettingsErrorTests : IDisposable
 		error.onCloseBtn();
 		Assert.True(closed);
 
-		BTBuildHelper.gameServerUrl = "http://127.0.0.1:" + FreePort() + "/";
+		BTBuildHelper.gameServerUrl = "http://127.0.0.1:" + GameHarness.FreePort() + "/";
 		NetworkManager.instance.sendPacket(new ToS_heartbeat());
 		Assert.True(Until(() => Log("ErrorLog.txt").Contains("ToS_heartbeat"), 10));
 		Assert.Contains("error reason : wwwError", Log("ErrorLog.txt"));
