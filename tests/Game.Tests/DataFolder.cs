@@ -33,6 +33,18 @@ static class DataFolder
 		}
 	}
 
+	/// <summary>Each data/*.sql built into its .db in a new folder; the .db paths.</summary>
+	public static string[] BuildDbs()
+	{
+		string dir = NewDir();
+		return Array.ConvertAll(Directory.GetFiles(Path, "*.sql"), sql =>
+		{
+			string db = System.IO.Path.Combine(dir, System.IO.Path.GetFileNameWithoutExtension(sql) + ".db");
+			BuildDb(sql, db);
+			return db;
+		});
+	}
+
 	public static string NewDir()
 	{
 		string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));

@@ -12,11 +12,9 @@ public class MasterDataTests
 		UnityHost.Reset();
 		UnityHost.DataPath = DataFolder.NewDir();
 		var files = new List<ServerFileList.ServerFile>();
-		foreach (string sql in Directory.GetFiles(DataFolder.Path, "*.sql"))
+		foreach (string plain in DataFolder.BuildDbs())
 		{
-			string name = Path.GetFileNameWithoutExtension(sql) + ".db";
-			string plain = Path.Combine(DataFolder.NewDir(), name);
-			DataFolder.BuildDb(sql, plain);
+			string name = Path.GetFileName(plain);
 			byte[] bytes = File.ReadAllBytes(plain);
 			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, name), AES.AESEncrypt256(bytes, bytes.Length, Const.pk));
 			files.Add(new ServerFileList.ServerFile { basename = name });

@@ -14,12 +14,9 @@ public class ShopTests
 		GameHarness.NewDevice();
 		if (!MasterData.instance.isLoaded)
 		{
-			string dir = DataFolder.NewDir();
 			var dbs = new Dictionary<string, Sqlite>();
-			foreach (string sql in Directory.GetFiles(DataFolder.Path, "*.sql"))
+			foreach (string db in DataFolder.BuildDbs())
 			{
-				string db = Path.Combine(dir, Path.GetFileNameWithoutExtension(sql) + ".db");
-				DataFolder.BuildDb(sql, db);
 				var s = new Sqlite();
 				s.OpenSqlite("URI=file:" + db);
 				dbs[Path.GetFileName(db)] = s;
