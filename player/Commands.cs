@@ -106,6 +106,8 @@ public static class Commands
         var skel = t.GetComponent<Spine.Unity.SkeletonAnimation>();
         var track = skel != null && skel.state != null ? skel.state.GetCurrent(0) : null;
         if (track != null) what += " animation=" + track.Animation.Name;
+        var animator = t.GetComponent<Animator>();
+        if (animator != null && animator.currentState != null) what += " animator=" + animator.currentState;
         if (t.localScale != Vector3.one) what += string.Format(CultureInfo.InvariantCulture, " scale={0:0.##}", t.localScale.x);
         what = what.Trim();
         sb.Append(' ', depth * 2).Append(t.name);

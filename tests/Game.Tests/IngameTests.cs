@@ -46,6 +46,7 @@ public class IngameTests
 		GlobalDataManager.UserData.userID = login.userId;
 		GlobalDataManager.UserData.accessToken = login.accessToken;
 		GlobalDataManager.UserData.mid = login.mid;
+		Singleton<UIManager>.instance.b_TitleLogin = true; // as PopupTitle leaves it: the map then keeps this user
 		Send<ToC_prologend>(new ToS_prologend());
 		TutorialManager.type1Step = TutorialManager.Type1Step.noNeed;
 		if (stage > 1) Send<ToC_openallstage>(new ToS_openallstage { star = 1 });
@@ -205,7 +206,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J9_MiniHammerBurstsTheTappedBlockAndReportsTheItem()
+	public void J9_MiniHammerBurstsTheTappedBlockAndIsBoughtWhenOut()
 	{
 		var gm = StartStage();
 		Assert.Equal(EN_DSTAT.FIRM, gm.board.cells[0, 0].dolStat);
@@ -231,6 +232,23 @@ public class IngameTests
 		var buy = GameHarness.Open<PopupBuyItem>();
 		Assert.True(buy != null, "no purchase popup");
 		Assert.Equal("x 1", buy.list_BuyItemInfo[0].txt_Count.text + "");
+		// A guest's 1,000 coins don't buy the 1,200-coin offer: the server gives this user 2,000 more, then the offer is bought.
+		GameHarness.Server.Game.users.Find(u => u.userId == GlobalDataManager.UserData.userID).freeCoin += 2000;
+		int coins = Send<ToC_stageinfo>(new ToS_stageinfo { episode = 1, stage = 1 }).userCoin;
+		Assert.Equal(coins, GlobalDataManager.UserData.userCoin);
+		Press(buy.list_BuyItemInfo[0].obj_Item);
+		Press(buy.selectBuyItemUI.transform.Find("Btn_Buy").gameObject);
+		Assert.True(GameHarness.RunUntil(() => GameHarness.Open<PopupSystem>() != null, 10f), "purchase done");
+		Assert.Equal(coins - 1200, GlobalDataManager.UserData.userCoin);
+		Assert.Equal(1, Singleton<UIManager>.instance.list_Item.Find(i => i.itemCode == "IT_MINIHAM").itemAmount);
+		// Confirmed: the bought hammer is in hand; on a block it bursts it and the count is back to 0.
+		Press(GameHarness.Open<PopupSystem>().btn_SystemOK.gameObject);
+		UnityHost.Run(1f);
+		Assert.Equal(EN_DSTAT.FIRM, gm.board.cells[5, 0].dolStat);
+		Tap(5, 0);
+		Settle(gm);
+		Assert.Equal(EN_DSTAT.NONE, gm.board.cells[5, 0].dolStat);
+		Assert.Equal(0, Amount("IT_MINIHAM"));
 	}
 
 	[Fact]
@@ -343,8 +361,18 @@ public class IngameTests
 		Assert.Equal("x" + (lounge.chargedCoin + lounge.freeCoin - GlobalDataManager.beforeGameStartMyCoin), gm.clearUI.txt_RewardNum.text);
 		// Back on the map: stage 1 in its cleared look, stage 2 open.
 		Press(gm.clearUI.btns.transform.Find("Btn_Close").gameObject);
-		Assert.True(GameHarness.RunUntil(() => UnityHost.ActiveScene == "Episode" && GameHarness.Find("OBJ_Stage2/img_BG_On") != null, 30f), "map");
+		Assert.True(GameHarness.RunUntil(() => UnityHost.ActiveScene == "Episode" && GameHarness.Find("OBJ_Stage1/img_BG_AlreadyOn") != null, 30f), "map");
 		Assert.Equal("stage_clear", GameHarness.Find("OBJ_Stage1/img_BG_AlreadyOn").GetComponent<UISprite>().spriteName);
+		// The lobby's notice (and any other popup) closed as the player does; then the new stars play on the icon and stage 2 opens.
+		var icon = GameHarness.Find("OBJ_Stage1").GetComponent<StageIcon>();
+		Assert.True(GameHarness.RunUntil(() =>
+		{
+			if (GameHarness.Find("PopupNotice(Clone)/btn_Close") is GameObject close) Press(close);
+			if (GameHarness.Open<PopupSystem>() is PopupSystem sys) Press(sys.btn_SystemOK.gameObject);
+			return GameHarness.Find("OBJ_Stage2/img_BG_On") != null;
+		}, 20f), "star animation and stage 2: " + icon.animator.currentState);
+		Assert.Equal("StageStar_" + lounge.stages[0].star, icon.animator.currentState);
+		Assert.Equal("OBJ_Stage_on", GameHarness.Find("OBJ_Stage2").GetComponent<StageIcon>().animator.currentState);
 	}
 
 	[Fact]

@@ -653,14 +653,14 @@ namespace UnityEngine
 				if (typeof(MonoBehaviour).IsAssignableFrom(ft) && !StandIn(ft) && Array.FindAll(SerializedFields(c.GetType()), x => x.FieldType == ft).Length == 1)
 				{
 					// A game component the scene or prefab already holds is the one referred to: first up the parents (a child's link
-					// to its owner), then anywhere in the same tree, then anywhere in the scene. This also ends cycles.
+					// to its owner), then an object named after the field in the same tree, then in the scene. This also ends cycles.
 					Component up = null;
 					for (var t = go.m_transform; t != null && up == null; t = t.m_parent) up = t.m_go.m_comps.Find(x => x != c && ft.IsInstanceOfType(x));
 					var root = Root(go);
 					var inTree = new List<Component>();
 					root.Collect(ft, true, inTree);
-					if (up == null) up = inTree.Find(x => x != c);
-					if (up == null && root.m_inScene) up = (Component)FindAll(ft, true).Find(x => x != c);
+					if (up == null) up = inTree.Find(x => x != c && x.m_go.m_name == f.Name);
+					if (up == null && root.m_inScene) up = (Component)FindAll(ft, true).Find(x => x != c && ((Component)x).m_go.m_name == f.Name);
 					if (up != null) { f.SetValue(c, up); continue; }
 				}
 				var child = new GameObject(f.Name, true, rect) { m_blank = true, m_blankDepth = go.m_blankDepth + 1 };
