@@ -333,7 +333,7 @@ public class PopupManager : Singleton< PopupManager >
 	System.Collections.IEnumerator Cor_Close( GameObject _go, float _delay = 0.0f, Action callback = null, bool ignoreCloseMsg = false)
 	{
 		if( _delay != 0.0f )
-			yield return new WaitForSeconds( _delay );
+			yield return new WaitForSecondsRealtime( _delay );
 		
 		doClose( _go, callback, ignoreCloseMsg );
 	}

@@ -87,6 +87,26 @@ public class TitleTests
 		Assert.Equal(Localizer.Locale.JP, Singleton<Localizer>.instance.getCurrentLocale());
 	}
 
+	[Fact]
+	public void RefusedPermissionStopsTimeAndItsOkQuits()
+	{
+		GameHarness.NewDevice();
+		System.Environment.SetEnvironmentVariable("UNI_PERMISSION_DENY", "READ_PHONE_STATE");
+		try
+		{
+			GameHarness.Load("Title");
+			Assert.Equal(0f, Time.timeScale);
+			Frames(() => GameHarness.Open<PopupSystem>() != null);
+			Assert.Equal("NO_PERM", GameHarness.Open<PopupSystem>().txt_SystemDesc.labelKey);
+			GameHarness.Tap("PopupSystem(Clone)/btn_SystemOK");
+			Frames(() => UnityHost.QuitRequested);
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("UNI_PERMISSION_DENY", null);
+		}
+	}
+
 	static void Frames(System.Func<bool> done)
 	{
 		for (int i = 0; i < 3000 && !done(); i++) UnityHost.Frame();

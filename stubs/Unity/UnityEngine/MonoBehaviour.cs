@@ -33,6 +33,12 @@ namespace UnityEngine
 		public bool MoveNext() => keepWaiting;
 		public virtual void Reset() { }
 	}
+	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		readonly float end;
+		public WaitForSecondsRealtime(float time) { end = Time.realtimeSinceStartup + time; }
+		public override bool keepWaiting => Time.realtimeSinceStartup < end;
+	}
 	public sealed class WaitUntil : CustomYieldInstruction
 	{
 		readonly Func<bool> m_p;
