@@ -160,6 +160,7 @@ namespace UnityEngine
 			foreach (var g in objects) { g.m_destroyed = true; foreach (var c in g.m_comps) c.m_destroyed = true; }
 			objects.Clear(); pendingFill.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); nextFrameOps.Clear(); resources.Clear();
 			pendingScene = null; pendingOp = null; ActiveScene = null; suspend = 0; anchorSim = 0; anchorReal = clock.Elapsed.TotalSeconds;
+			lock (requests) requests.Clear();
 			Time.m_time = Time.m_unscaledTime = Time.m_real = 0; Time.m_delta = Time.m_unscaledDelta = 0; Time.m_frame = 0; Time.timeScale = 1;
 			Application.targetFrameRate = -1;
 			mouseQueue.Clear(); pendingKeys.Clear(); KeysHeld.Clear(); KeysUp.Clear();
