@@ -84,5 +84,5 @@ INSERT INTO skill_data VALUES ('PLAY_LINECLEAR_PER_COINBOX', 'Coin box', 'Coin b
 INSERT INTO skill_data VALUES ('PLAY_3COMBO_PER_CTPWR', 'Combo power', 'Combo power');
 INSERT INTO skill_data VALUES ('NONE_SKILL', '-', '-');
 CREATE TABLE set_effect_data (setid TEXT, setname TEXT, active INTEGER, stringkey TEXT, skillcode TEXT, seteffectvalue_1 INTEGER, seteffectvalue_2 INTEGER, tier INTEGER, seteffectcode TEXT);
-INSERT INTO set_effect_data VALUES ('SET_01', 'Best friends', 1, 'SET_01_NM', 'SE_bonus_star', 10, 0, 1, 'SE_bonus_star');
-INSERT INTO set_effect_data VALUES ('SET_02', 'Night owls', 1, 'SET_02_NM', 'SE_bonus_coin', 10, 0, 1, 'SE_bonus_coin');
+INSERT INTO set_effect_data VALUES ('SET_01', 'Best friends', 1, 'SET_01_NM', 'SE_star_RUBY', 10, 0, 1, 'SE_bonus_star');
+INSERT INTO set_effect_data VALUES ('SET_02', 'Night owls', 1, 'SET_02_NM', 'SE_coin_COIN', 10, 0, 1, 'SE_bonus_coin');

@@ -24,6 +24,7 @@ namespace GameServer
 		long nextId = 1000;
 		static readonly string[] noToken = { "guestlogin", "login" };
 
+		public string dataUrl = "";   // the data server's address, for the notice images it serves
 		public Game(DataFiles data) { this.data = data; }
 
 		public static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();

@@ -128,7 +128,8 @@ namespace GameServer
 				maxEpOfGame = EpisodeCount, mapType = (ep - 1) % 4 + 1,   // the map layout (StagePosition 1-4) of this episode
 				stages = Enumerable.Range(first, StagesPerEpisode).Select(s => new StageData { stage = s, star = Stars(u, s), friends = FriendsAt(u, o => o.maxStage == s) }).ToList(),
 				quest = Quests(u, ep).Where(x => x.completeFlag == 1).ToList(),
-				sysBannerEvents = new List<int>(), bannerEvents = new List<int>(), eventList = Events(u),
+				sysBannerEvents = Notices().Where(n => Int(n, "popup") == 1).Select(n => Int(n, "eventid")).ToList(),
+				bannerEvents = Notices().Select(n => Int(n, "eventid")).ToList(), eventList = Events(u),
 				epQuestRwdCount = Enumerable.Range(1, u.maxEpisode).Sum(e => Quests(u, e).Count(x => x.completeFlag == 1)),
 				newCharCount = u.chars.Values.Count(c => c.newFlag == 1),
 				setCompRwdConut = Sets(u).Count(s => s.rwdState == 1),
@@ -139,7 +140,7 @@ namespace GameServer
 				specialGachaEvent = GachaPrice("G_RUBY_02") > 0 ? new EventSpecialGacha { rmnTime = DayLeft } : null,
 				sellInfo = SellCool(u),
 				mysteryBoxEvent = Box(u),
-				massMessage = new List<MassMessage>(),
+				massMessage = MassMessages(u),
 				packageInfo = Packages(u),
 			};
 			var next = Sets(u).Where(s => s.rwdState == 2).OrderBy(s => s.rmnTime).FirstOrDefault();

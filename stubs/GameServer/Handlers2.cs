@@ -74,8 +74,9 @@ namespace GameServer
 				var c = CharData(u, b); c.action = "Get"; return c;
 			}
 			var d = CharData(u, b);
-			if (b.breakCount < Grade(b.tier, "limitcount", 0)) { b.breakCount++; d = CharData(u, b); d.newBreakFlag = 1; d.action = "Break"; }
-			else if (LevelOf(b.exp, b.tier) <= MaxLv(b)) { int before = b.exp; AddExp(b, Grade(b.tier, "getexp", 10)); d = CharData(u, b); d.prevExp = before; d.action = "Exp"; }
+			int before = b.exp;
+			if (b.breakCount < Grade(b.tier, "limitcount", 0)) { b.breakCount++; AddExp(b, Grade(b.tier, "getexp", 10)); d = CharData(u, b); d.prevExp = before; d.newBreakFlag = 1; d.action = "Break"; }   // the break view goes on to the exp view (PopupGacha.Clicked_BreakOk)
+			else if (LevelOf(b.exp, b.tier) <= MaxLv(b)) { AddExp(b, Grade(b.tier, "getexp", 10)); d = CharData(u, b); d.prevExp = before; d.action = "Exp"; }
 			else { int coin = Grade(b.tier, "getcoin", 100); u.freeCoin += coin; d.newCoin = coin; d.action = "Coin"; }
 			d.newFlag = 0;
 			return d;
@@ -296,7 +297,7 @@ namespace GameServer
 				long left = u.setRewardAt.TryGetValue(id, out long t) ? Math.Max(0, t + interval - Now) : 0;
 				list.Add(new CollectionData   // rwdState: 0 set not complete, 1 reward ready, 2 claimed, next one in rmnTime
 				{
-					setId = id, tierNo = Int(s, "tier"), characters = members, rwdState = !full ? 0 : left > 0 ? 2 : 1, rwdInterval = interval, rwdCount = Math.Max(1, Math.Max(Int(s, "seteffectvalue_1"), Int(s, "seteffectvalue_2"))),
+					setId = id, tierNo = Int(s, "tier"), characters = members.Where(u.chars.ContainsKey).ToList(), rwdState = !full ? 0 : left > 0 ? 2 : 1, rwdInterval = interval, rwdCount = Math.Max(1, Math.Max(Int(s, "seteffectvalue_1"), Int(s, "seteffectvalue_2"))),
 					skillCode = S(s, "skillcode"), rmnTime = (int)left, updTime = Now,
 				});
 			}
@@ -336,7 +337,7 @@ namespace GameServer
 			{
 				if (s.rwdState != 1) throw new Refuse(30023, "set reward not ready");
 				string sc = s.skillCode ?? "";
-				Grant(u, null, sc.Substring(sc.LastIndexOf('_') + 1), s.rwdCount);
+				Grant(u, null, sc.Length > 8 ? sc.Substring(8) : "", s.rwdCount);   // the reward code follows eight characters (CollectionItem)
 				u.setRewardAt[s.setId] = Now;
 				s.rwdState = 2; s.rmnTime = s.rwdInterval;
 				r.sets.Add(s);
@@ -454,6 +455,22 @@ namespace GameServer
 		{
 			var list = new List<EventInfoData>();
 			if (ClearEvents(u).Count > 0) list.Add(new EventInfoData { eventId = 1, eventType = "EV_STAGE_CLEAR", rmnTime = WeekLeft, imgUrl = "", imgUrl2 = "" });
+			foreach (var n in Notices())
+				list.Add(new EventInfoData { eventId = Int(n, "eventid"), eventType = S(n, "eventtype"), rmnTime = DayLeft, imgUrl = dataUrl + S(n, "imgurl"), imgUrl2 = dataUrl + S(n, "imgurl2") });
+			return list;
+		}
+
+		List<Dictionary<string, object>> Notices() => data.Rows("Server.db", "SELECT * FROM notice ORDER BY rowid");
+
+		/// <summary>The mass messages the user has not had: sent once (the client sends nothing back), their rewards granted with them.</summary>
+		List<MassMessage> MassMessages(User u)
+		{
+			var list = new List<MassMessage>();
+			foreach (var m in data.Rows("Server.db", "SELECT * FROM mass_message ORDER BY msgid").Where(m => u.massMessagesSent.Add(Int(m, "msgid"))))
+			{
+				if (Int(m, "rewardcount") > 0) Grant(u, S(m, "rewardtype"), S(m, "rewardcode"), Int(m, "rewardcount"));
+				list.Add(new MassMessage { msgType = S(m, "msgtype"), msgKey = S(m, "msgkey"), msgInput = S(m, "msginput"), rewardType = S(m, "rewardtype") ?? "", rewardCode = S(m, "rewardcode") ?? "", rewardCount = Int(m, "rewardcount") });
+			}
 			return list;
 		}
 

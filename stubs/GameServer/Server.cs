@@ -21,7 +21,7 @@ namespace GameServer
 			if (port == 0) { var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0); l.Start(); port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); }
 			var s = new Server { Port = port };
 			s.Data = new DataFiles(dataDir ?? DataFiles.FindDataDir());
-			s.Game = new Game(s.Data);
+			s.Game = new Game(s.Data) { dataUrl = s.Url + "data/" };
 			s.listener = new HttpListener();
 			s.listener.Prefixes.Add(s.Url);
 			s.listener.Start();

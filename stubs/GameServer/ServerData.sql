@@ -29,3 +29,11 @@ INSERT INTO reward_box VALUES ('ROULETTE', 'RUBY', 'RUBY', 1, 10, 'icon_ruby'), 
  ('ROULETTE', 'ITEM', 'IT_MINIHAM', 1, 10, 'icon_it_miniham'), ('ROULETTE', 'COIN', 'COIN', 300, 10, 'icon_coin'),
  ('G_BTBOX_01', 'COIN', 'COIN', 100, 1, ''), ('G_BTBOX_02', 'BOOST', 'BS_ADDTURN', 1, 1, ''), ('G_BTBOX_03', 'ITEM', 'IT_MINIHAM', 2, 1, ''),
  ('G_BTBOX_04', 'TICKET', 'TICKET_RG', 1, 1, ''), ('G_BTBOX_05', 'CHAR', 'C_TT01_001', 1, 1, ''), ('G_BTBOX_05', 'HEART', 'HEART', 5, 1, '');
+-- the day's notices (lounge eventList): banners the notice popup lists (bannerEvents); popup 1 also opens alone first
+-- (sysBannerEvents). imgurl/imgurl2 (banner, detail image) are paths on the data server.
+CREATE TABLE notice (eventid INTEGER, eventtype TEXT, imgurl TEXT, imgurl2 TEXT, popup INTEGER);
+INSERT INTO notice VALUES (101, 'EV_NOTICE', 'notice/banner_101.png', 'notice/detail_101.png', 1), (102, 'EV_NOTICE', 'notice/banner_102.png', 'notice/detail_102.png', 0);
+-- mass messages: each is sent once to every user on entering the lobby (msgtype STR_KEY: msgkey from the string table,
+-- else msginput as it is) and its reward is granted with it
+CREATE TABLE mass_message (msgid INTEGER, msgtype TEXT, msgkey TEXT, msginput TEXT, rewardtype TEXT, rewardcode TEXT, rewardcount INTEGER);
+INSERT INTO mass_message VALUES (1, 'STR_KEY', 'MASS_MSG_01', '', '', '', 0);

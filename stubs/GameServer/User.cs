@@ -31,7 +31,7 @@ namespace GameServer
 		public HashSet<string> payloads = new HashSet<string>();
 		public long rouletteNext; public int rouletteCount, rouletteRewarded;
 		public int boxGrade, boxKeys; public long boxUntil;
-		public HashSet<int> clearEventsDone = new HashSet<int>();
+		public HashSet<int> clearEventsDone = new HashSet<int>(), massMessagesSent = new HashSet<int>();
 		public Dictionary<int, int> challengeBest = new Dictionary<int, int>();
 		public Dictionary<string, long> setRewardAt = new Dictionary<string, long>();
 		public Dictionary<string, long> sellCoolUntil = new Dictionary<string, long>();

@@ -135,16 +135,22 @@ public class CharacterTests
 	[Fact]
 	public void CollectionTabClaimsAReadySetReward()
 	{
-		var u = OpenCharacters(FullSet);
+		var u = OpenCharacters(x => { FullSet(x); Give(x, "C_RJ01_001"); });   // one of the other set's three
 		int coins = u.Coin;
 		Assert.Equal(GoodsBadgeType.NEW, List.obj_BadgeSetEffect.type);
 		Tap(Panel + "/btn_TabBuddyList");
+		var other = Find(Panel + "/tb_Collection/Col_Item_2").GetComponent<CollectionItem>();
+		Assert.Equal("Best friends", Text(other.txt_Name));
+		Assert.Equal("[FCDB3D]1[-]  /  3", Text(other.txt_EffectCollect));
+		Assert.Single(other.obj_ChaList.GetComponentsInChildren<CollectionChaData>(), c => c.img_Cha.color.Equals(Color.white));
 		var card = Find(Panel + "/tb_Collection/Col_Item_1").GetComponent<CollectionItem>();
 		Assert.Equal("Night owls", Text(card.txt_Name));
 		Assert.Equal("[FCDB3D]4[-]  /  4", Text(card.txt_EffectCollect));
+		Assert.Equal("icon_COIN", card.img_EffectIcon.spriteName);
 		Assert.True(card.btn_EffectBtn.isEnabled);
 		Tap(Panel + "/tb_Collection/Col_Item_1/btn_EffectBtn");
 		Assert.True(Until(() => GameHarness.Open<PopupGiftBox>() != null), "gift");
+		Assert.Equal("Coins x10", Text(GameHarness.Open<PopupGiftBox>().rewardName));
 		Assert.Equal(coins + 10, u.Coin);
 		Assert.Equal(GoodsBadgeType.NONE, List.obj_BadgeSetEffect.type);
 		Assert.False(card.btn_EffectBtn.isEnabled);

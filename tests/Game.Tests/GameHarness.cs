@@ -46,7 +46,6 @@ static class GameHarness
 		GlobalDataManager.ClearUserData();
 		SocialFacebook.b_Logined = false;
 		SocialFacebook.UserFB_Id = SocialFacebook.UserFB_AccessToken = null;
-		Facebook.Unity.FB.LogOut();
 		Scenes.Register();
 		return dir;
 	}
@@ -132,6 +131,7 @@ static class GameHarness
 		if (dir == null) NewDevice(); else SameDevice(dir);
 		GlobalDataManager.maxEpisodeCount = 0;
 		Answered.Clear();
+		MassMessagesRead.Clear();
 		var errors = new List<string>();
 		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + trace); };
 		Application.logMessageReceived += log;
@@ -149,7 +149,7 @@ static class GameHarness
 				var sys = Open<PopupSystem>();
 				var terms = Open<PopupTermsOfUse>();
 				if (lang != null) TapNow(lang.btn_Ok.gameObject);
-				else if (sys != null)
+				else if (sys != null && !MassMessage(sys))
 				{
 					Assert.True(sys.txt_SystemDesc.text == Localization.Get("POP_GUESTLOGIN_ING"), "popup: " + sys.txt_SystemDesc.text);
 					TapNow(sys.btn_SystemOK.gameObject);
@@ -179,12 +179,34 @@ static class GameHarness
 		UICamera.Tap(go);
 	}
 
-	// The Episode scene is loaded and its PanelEpisode (once the scene holds one) has the lounge reply.
+	// The Episode scene is loaded and its PanelEpisode (once the scene holds one) has the lounge reply and its mass messages are read.
 	static bool InLobby()
 	{
 		if (UnityHost.ActiveScene != "Episode") return false;
 		var panel = UnityEngine.Object.FindObjectOfType<PanelEpisode>();
 		if (panel == null) return Find("UI Root") != null;
-		return GlobalDataManager.maxEpisodeCount > 0; // set from the lounge reply
+		return GlobalDataManager.maxEpisodeCount > 0 && PastMassMessages(); // set from the lounge reply
+	}
+
+	/// <summary>The mass messages shown since the last StartToLobby, in order (their text).</summary>
+	public static readonly List<string> MassMessagesRead = new List<string>();
+	static PopupSystem lastMassMessage;
+
+	static bool MassMessage(PopupSystem p) => p.type == SYSTEMPOPUP_TYPE.SYSTEM_GACHA_OK || p.type == SYSTEMPOPUP_TYPE.SYSTEM_GACHA_A_OK;
+
+	/// <summary>
+	/// After the lounge reply: taps OK on the mass message a user's first lobby shows (PanelEpisode.ShowMassMessage), as the player
+	/// does; true once none is left to show.
+	/// </summary>
+	public static bool PastMassMessages()
+	{
+		var sys = Open<PopupSystem>();
+		if (sys != null && MassMessage(sys) && sys != lastMassMessage)
+		{
+			lastMassMessage = sys;
+			MassMessagesRead.Add(sys.txt_GachaDesc.GetComponent<UILabel>().text);
+			UICamera.Tap(sys.btn_SystemOK.gameObject);
+		}
+		return Singleton<UIManager>.instance.list_MassMessage.Count == 0 && (sys == null || !MassMessage(sys));
 	}
 }

@@ -50,6 +50,7 @@ public class LobbyTests
 	{
 		GameHarness.Load("Episode");
 		Assert.True(Until(() => EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17, 30), "lounge");
+		Assert.True(Until(GameHarness.PastMassMessages), "mass message");
 		UnityHost.Run(2f);
 		return EpisodeManager.episode;
 	}
@@ -78,6 +79,7 @@ public class LobbyTests
 	public void AfterTheTitleTheLobbyShowsTheUserAndTheFirstEpisode()
 	{
 		GameHarness.StartToLobby();
+		Assert.Equal(new[] { "Welcome, and thank you for playing!" }, GameHarness.MassMessagesRead);   // the server's mass message
 		Assert.True(Until(() => EpisodeManager.episode.list_StageIcon.Count == 17));
 		UnityHost.Run(2f);
 		var u = GameHarness.Server.Game.users.First(x => x.userId == GlobalDataManager.UserData.userID);
@@ -93,6 +95,9 @@ public class LobbyTests
 		Assert.True(icons.Skip(1).All(i => i.img_BG_Off.activeSelf && i.txt_StageNum.text == (i.index + 1).ToString()));
 		Assert.Equal("stage_finale_clear", icons[16].img_BG_Off.GetComponent<UISprite>().spriteName);
 		Assert.NotNull(Open<PrologueUI>());     // a new user: the prologue's first page
+
+		GameHarness.StartToLobby(UnityHost.DataPath);
+		Assert.Empty(GameHarness.MassMessagesRead);   // once only
 	}
 
 	[Fact]
@@ -237,8 +242,17 @@ public class LobbyTests
 		Clear(u, 18);                           // userMaxStage 18 (0-based), in episode 2
 		u.maxEpisode = 2;
 		Lobby();
-		var notice = Open<PopupNotice>();       // the day's banner list comes first
+		// The day's notices come first: the one the server marks opens alone on its detail, then the list of banners.
+		var notice = Open<PopupNotice>();
 		Assert.NotNull(notice);
+		Assert.True(notice.obj_NoticeDetail.activeSelf && !notice.btn_Back.gameObject.activeSelf);
+		TapGo(notice.transform.Find("btn_Close").gameObject);
+		Assert.True(Until(() => Open<PopupNotice>() != null && Open<PopupNotice>().obj_NoticeList.activeSelf));
+		notice = Open<PopupNotice>();
+		var rows = notice.obj_TableView.GetCellList().Where(c => c.activeSelf).ToList();
+		Assert.Equal(2, rows.Count);
+		TapGo(rows[1]);                         // a banner opens its detail
+		Assert.True(notice.obj_NoticeDetail.activeSelf && !notice.obj_NoticeList.activeSelf);
 		Assert.Null(Open<PopupReview>());
 		TapGo(notice.transform.Find("btn_Close").gameObject);
 		Assert.True(Until(() => Open<PopupReview>() != null));

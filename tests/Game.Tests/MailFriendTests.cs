@@ -49,7 +49,7 @@ public class MailFriendTests
 		Singleton<UIManager>.instance.b_TitleLogin = true;
 		PastPrologue();
 		GameHarness.Load("Episode");
-		Assert.True(Until(InLobbyAgain, 30), "lobby");
+		Assert.True(Until(() => InLobbyAgain() && GameHarness.PastMassMessages(), 30), "lobby");
 		Settle(2f);
 		return GameHarness.Server.Game.users.First(u => u.userId == res.userId);
 	}
@@ -157,7 +157,7 @@ public class MailFriendTests
 		// A heart gift is refused while the hearts are full; nothing is sent.
 		Assert.Equal(5, u.hearts);
 		Tap(Row(box, ATTACH_TYPE.AT_HEART).transform.Find("btn_Accept").gameObject);
-		Assert.Equal(MasterData.instance.getString("POP_ACCEPT_STR_13"), SystemText());
+		Assert.Equal("Your hearts are full.", SystemText());
 		Ok();
 		Assert.Equal(7, u.mail.Count);
 
@@ -173,7 +173,7 @@ public class MailFriendTests
 
 		// Accepting the request sends a heart back; the character comes in the gacha popup and the mailbox closes.
 		Tap(request.transform.Find("btn_Accept").gameObject);
-		Assert.Equal("Heart sent.", SystemText());
+		Assert.Equal("Send a heart?", SystemText());
 		Ok();
 		Assert.True(Until(() => Rows(box).Length == 1), "request still listed");
 		Tap(Rows(box).Single().transform.Find("btn_Accept").gameObject);

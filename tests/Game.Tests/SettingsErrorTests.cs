@@ -54,6 +54,7 @@ public class SettingsErrorTests : IDisposable
 		TutorialManager.type1Step = TutorialManager.Type1Step.noNeed;
 		GameHarness.Load("Episode");
 		Assert.True(Until(() => EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17), "lounge");
+		Assert.True(Until(GameHarness.PastMassMessages), "mass message");
 		UnityHost.RunRealtime(1f);
 		return dir;
 	}

@@ -73,6 +73,7 @@ public class ShopTests
 		GameHarness.StartToLobby();
 		Scenes.ShopPrefabs();
 		Scenes.ShopTopBar(PopupManager.instance.panelUITop);
+		PopupManager.instance.panelUITop.SetTopUI();   // the lobby has shown the top bar already
 		NetworkManager.instance.timeout = 600f;
 		var u = GameHarness.Server.Game.users.Single(x => x.token == GlobalDataManager.UserData.accessToken);
 		var top = PopupManager.instance.panelUITop;
@@ -322,5 +323,11 @@ public class ShopTests
 		Assert.Equal("2/6", g.txt_SkillCntAfter.text);
 		Assert.Equal(0, u.gachaTicket);
 		Assert.Equal(10, u.Ruby);
+		// The break comes with the grade's experience: its OK plays the exp gauge to its end.
+		Tap(g.obj_Break.transform.Find("btn_BreakOk").gameObject);
+		Settle(3f);
+		Assert.Equal(10, b.exp);
+		Assert.Equal("+10", g.txt_GainExp.text);
+		Assert.True(g.btn_ExpOk.gameObject.activeInHierarchy);
 	}
 }

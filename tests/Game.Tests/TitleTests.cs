@@ -37,11 +37,16 @@ public class TitleTests
 		Assert.Contains("100000000000003", friends);
 		Assert.Equal("", PlayerPrefs.GetString("UserKey", ""));
 
+		// The token stays on the device: the later start compares it with the saved id and token and signs in with no
+		// new Facebook sign-in (one now would be cancelled).
 		int count = users.Count;
-		GameHarness.StartToLobby(UnityHost.DataPath);
+		System.Environment.SetEnvironmentVariable("FB_LOGIN_CANCEL", "1");
+		try { GameHarness.StartToLobby(UnityHost.DataPath); }
+		finally { System.Environment.SetEnvironmentVariable("FB_LOGIN_CANCEL", null); }
 		Assert.All(GameHarness.Answered, b => Assert.Equal("Skip", b));
 		Assert.Equal(count, users.Count);
 		Assert.Equal(me.userId, GlobalDataManager.UserData.userID);
+		Assert.Equal("token-100000000000001", SocialFacebook.UserFB_AccessToken);
 	}
 
 	[Fact]
@@ -83,7 +88,7 @@ public class TitleTests
 		Assert.Equal(1, PlayerPrefs.GetInt("langSelect", -1));
 		Assert.True(GameHarness.RunUntil(() => GameHarness.Find("TitleManager/btn_GSLogin") != null), "log-in buttons");
 		GameHarness.Tap("TitleManager/btn_GSLogin");
-		Assert.Equal("[JP] Logging in as a guest.", GameHarness.Open<PopupSystem>().txt_SystemDesc.text);
+		Assert.Equal("[JP] Log in as a guest?", GameHarness.Open<PopupSystem>().txt_SystemDesc.text);
 		Assert.Equal(Localizer.Locale.JP, Singleton<Localizer>.instance.getCurrentLocale());
 	}
 

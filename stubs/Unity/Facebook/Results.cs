@@ -42,7 +42,17 @@ namespace Facebook.Unity
 
 	public class AccessToken
 	{
-		public static AccessToken CurrentAccessToken { get; internal set; }
+		// The SDK keeps the token on the device between starts: a file in the device's data folder, removed by LogOut.
+		static string File => System.IO.Path.Combine(UnityEngine.UnityHost.DataPath, "shared_prefs", "facebook_access_token");
+		public static AccessToken CurrentAccessToken
+		{
+			get { string[] t = System.IO.File.Exists(File) ? System.IO.File.ReadAllLines(File) : new string[0]; return t.Length == 2 ? new AccessToken(t[0], t[1]) : null; }
+			internal set
+			{
+				if (value == null) { if (System.IO.File.Exists(File)) System.IO.File.Delete(File); }
+				else { System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(File)); System.IO.File.WriteAllLines(File, new[] { value.UserId, value.TokenString }); }
+			}
+		}
 		public string UserId { get; private set; }
 		public string TokenString { get; private set; }
 		internal AccessToken(string userId, string token) { UserId = userId; TokenString = token; }
