@@ -93,7 +93,7 @@ public static partial class Scenes
         var cfs = C<ClearFailScreen>(Obj("UI Root/ClearFailScreen"));
         cfs.Btn_Next = Obj("UI Root/ClearFailScreen/Btn_Next");
         Button(cfs.Btn_Next, cfs, "onClick");
-        C<MissionPopup>(Obj("UI Root/MissionPopup"));
+        Keys(C<MissionPopup>(Obj("UI Root/MissionPopup")).desc);
         C<ChallengeTryAgain>(Obj("UI Root/ChallengeTryAgain"));
         foreach (var n in new[] { "StarPoint", "LeftAnchor", "RightAnchor", "CharacterSkill_TextUI/Balloon/Label" }) Obj("UI Root/" + n);
         Button(Obj("UI Root/PauseBtn"), bottom, "onPauseBtn");

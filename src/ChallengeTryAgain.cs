@@ -43,6 +43,11 @@ public class ChallengeTryAgain : MonoBehaviour
 		if (b_Clicked)
 			return;
 		b_Clicked = true;
-		Singleton<SceneManager>.instance.ChangeScene("Challenge");
+		// The challenge screen is built from a fresh challengescene answer, so it holds this stage's score.
+		Singleton<NetworkManager>.instance.sendPacket(new ToS_challengescene(), (ToC_Base res) =>
+		{
+			GlobalDataManager.challengeResponse = res as ToC_challengescene;
+			Singleton<SceneManager>.instance.ChangeScene("Challenge");
+		});
 	}
 }

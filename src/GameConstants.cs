@@ -293,8 +293,9 @@ internal class EnumConverter
 
 	/// <summary>
 	/// Reads the stored byte as a MissionType. All five bomb-making missions collapse to one BOMB
-	/// condition, so the mission value no longer tells which bomb type was asked for. Unknown bytes
-	/// become a normal-block collection mission.
+	/// condition, so the mission value no longer tells which bomb type was asked for. A time-limited
+	/// mission is the TIME goal, which never clears. Unknown bytes become a normal-block collection
+	/// mission.
 	/// </summary>
 	public static EN_CND dataToMission(byte mission)
 	{
@@ -324,6 +325,8 @@ internal class EnumConverter
 			return EN_CND.LIGHT;
 		case MissionType.EliminateElecmon:
 			return EN_CND.ELECMON;
+		case MissionType.TimeLimited:
+			return EN_CND.TIME;
 		case MissionType.CollectingNormalBlock:
 		default:
 			return EN_CND.DOLS;

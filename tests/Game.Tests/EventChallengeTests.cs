@@ -218,13 +218,33 @@ public class EventChallengeTests : IDisposable
 		Tap(start.startBtnChallenge);
 		Assert.True(Until(() => UnityHost.ActiveScene == "Ingame" && GameManager.instance != null, 30), "no Ingame");
 		Assert.Equal("Challenge1", GlobalDataManager.episodeFilename);
-		var again = GameManager.instance.challengeTryAgain;
+		// A timed goal: no mission counter, and rows past the file's block count (30) clear nothing before the time ends.
+		var gm = GameManager.instance;
+		Assert.True(Until(() => gm.gameState == GameState.GS_PLAY), "no play");
+		Assert.Equal(EN_CND.TIME, gm.goal);
+		Assert.False(gm.missionUI.gameObject.activeInHierarchy);
+		while (gm.statistics.BurstCount * IngameDefines.xSize < 40 && gm.statistics.remainTime > 30)
+			IngameTests.PlaceHint(gm);
+		Assert.True(gm.statistics.BurstCount * IngameDefines.xSize >= 40, IngameTests.Dump(gm));
+		Assert.Equal(GameState.GS_PLAY, gm.gameState);
+		float made = gm.statistics.lastScore;
+		var again = gm.challengeTryAgain;
 		Assert.True(Until(() => again.gameObject.activeSelf, 200), "no try-again\n" + Commands.Show("UI Root"));
 		output.WriteLine(Commands.Show("UI Root/ChallengeTryAgain") + "score label: " + again.txt_Score.transform.parent.name + "/" + again.txt_Score.name);
 		int score = (int)GameManager.instance.statistics.lastScore;
+		Assert.Equal(made, score);
 		Assert.Equal(StringHelper.toMonetaryString(score), again.txt_Score.text);
 		Assert.Equal(score, u.challengeBest[1000]);
 		Tap(again.btn_Exit.gameObject);
 		Assert.True(Until(() => UnityHost.ActiveScene == "Challenge" && UnityEngine.Object.FindObjectOfType<ChallengeUI>() != null), "not back");
+		// The screen is the server's after the stage: stage 1 played with its best, my rank row with the score.
+		ui = UnityEngine.Object.FindObjectOfType<ChallengeUI>();
+		output.WriteLine(Commands.Show("ChallengeUI"));
+		var played = ui.stageRoot.Find("3/0");
+		Assert.False(played.Find("inactive").gameObject.activeSelf);
+		Assert.Equal(again.txt_Score.text, played.Find("active/Tooltip/Tooltip_body/Num_Label").GetComponent<BTLabel>().text);
+		var mine = ui.transform.Find("OBJ_MyRank/MyRank/User_list00");
+		Assert.False(mine.Find("NotYet").gameObject.activeSelf);
+		Assert.Equal(again.txt_Score.text, mine.Find("Score/Num_Label").GetComponent<BTLabel>().text);
 	}
 }
