@@ -54,14 +54,30 @@ public static class Commands
         return true;
     }
 
-    // A hierarchy path such as "UI Root/UICam/Panel_UIBottom/btn_Gacha", or a unique active object's name.
+    // A hierarchy path such as "UI Root/UICam/Panel_UIBottom/btn_Gacha", or a unique active object's name. A part "name[n]"
+    // is the n-th active one of the same-named siblings (a table's rows: "obj_CoinTable/cellPrefab[2]/btn_Buy").
     public static GameObject FindObject(string path)
     {
+        if (path.Contains('[')) return All().FirstOrDefault(g => g.activeInHierarchy && Ends(g.transform, path.Split('/')));
         var go = GameObject.Find(path);
         if (go != null) return go;
         var found = All().Where(g => g.activeInHierarchy && (g.name == path || PathOf(g).EndsWith("/" + path))).ToList();
         return found.Count >= 1 ? found[0] : null;
     }
+
+    static bool Ends(Transform t, string[] parts)
+    {
+        for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+        {
+            string[] p = parts[i].TrimEnd(']').Split('[');
+            if (t == null || t.name != p[0]) return false;
+            if (p.Length > 1 && (t.parent == null || Siblings(t.parent).TakeWhile(c => c != t).Count(c => c.name == p[0] && c.gameObject.activeSelf) + 1 != int.Parse(p[1])))
+                return false;
+        }
+        return true;
+    }
+
+    static IEnumerable<Transform> Siblings(Transform parent) { for (int i = 0; i < parent.childCount; i++) yield return parent.GetChild(i); }
 
     static IEnumerable<GameObject> All()
     {

@@ -5,6 +5,10 @@ using UnityEngine;
 public static partial class Scenes
 {
     static void Keys(params BTLabel[] labels) { foreach (var l in labels) l.usingStrTable = true; }
+    // The labels (by field) that the prefab marks as showing string-table keys: the code gives them keys.
+    static void Keys(Component c, params string[] fields) { foreach (string f in fields) EvField<BTLabel>(c, f).usingStrTable = true; }
+    // Parts that the prefab holds inside a group object, shown or hidden with it.
+    static void Under(GameObject group, params Component[] parts) { foreach (var p in parts) p.transform.SetParent(group.transform, false); }
 
     // Inside a scene builder the blank fill of loaded templates waits until the builder returns: the set-up then runs from this
     // object's Awake, which comes after the fill.
@@ -23,6 +27,9 @@ public static partial class Scenes
         var row = Unshare(mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>());
         Wire(row, "btn_Accept", row, "Clicked_Accept");
         Keys(row.txt_Desc, row.txt_Message);
+        // A gift's parts sit in its gift box, a heart request's in its message box (only one of them is shown).
+        Under(row.obj_GiftBox, row.img_Item, row.img_Cha, row.txt_Desc, row.txt_Amount, row.txt_RemainTime);
+        Under(row.obj_MessageBox, row.img_Guest, row.img_FBThumbnail, row.txt_Message, row.txt_Time);
         EvAtlas(row.img_Item, row.img_Cha);
         Wire(mail.btn_AllAccept, mail, "Clicked_AllAccept");
         Wire(mail, "btn_Close", mail, "Clicked_Close");

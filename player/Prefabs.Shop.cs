@@ -1,5 +1,6 @@
 // The shop, package and gacha prefabs (cached Resources.Load templates): buttons wired as the prefabs wire them,
 // table cell callbacks named, array fields given the lengths the code reads. Set up outside scene builders (Scenes.Register).
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -18,7 +19,8 @@ public static partial class Scenes
                 if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.Assembly.GetName().Name != "Game") continue;
                 var v = f.GetValue(c) as Component;
                 if (v == null || Above(c.transform, f.FieldType)) continue;
-                if (v.name != f.Name) f.SetValue(c, v = UnityHost.Blank(f.Name, c.transform).AddComponent(f.FieldType));
+                if (v.name != f.Name || v.transform.parent != c.transform && v.transform.parent.GetComponents<Component>().Any(x => x.GetType() == c.GetType()))
+                    f.SetValue(c, v = UnityHost.Blank(f.Name, c.transform).AddComponent(f.FieldType));
                 if (v.transform.parent == c.transform) Unshare(v);
             }
         return c;
@@ -47,6 +49,10 @@ public static partial class Scenes
         foreach (var b in new[] { sys.btn_SystemOK, sys.btn_SystemConfirm, sys.btn_BuyCashOK, sys.btn_BuyCashShop }) Wire(b.gameObject, sys, "Clicked_Ok");
         foreach (var b in new[] { sys.btn_SystemClose, sys.btn_SystemCancel }) Wire(b.gameObject, sys, "Clicked_Close");
         Wire(sys.btn_BuyCashFriend.gameObject, sys, "Clicked_Friend");
+        EvAtlas(sys.img_GachaIcon);
+        Keys(sys, "txt_BuyCashDesc", "txt_CharacterBreakPrevLv");
+        Under(sys.obj_BuyNoCash, sys.txt_BuyCashDesc);
+        Under(sys.obj_CharacterBreak, sys.txt_CharacterBreakPrevLv);
         return sys;
     }
 
@@ -67,6 +73,8 @@ public static partial class Scenes
         {
             var item = Unshare(t.cellPrefab.GetComponent<GoodsItem>());
             Wire(item, "btn_Buy", item, "Clicked_Buy");
+            Keys(item, "txt_Badge");
+            Under(item.obj_Badge, item.img_BadgeShadow, item.img_BadgeInner, item.img_BadgeOutline, item.img_BadgeArrowInner, item.img_BadgeArrowOutline, item.txt_Badge);
         }
         Wire(goods, "btn_TabRuby", goods, "Clicked_TabRuby");
         Wire(goods, "btn_TabCoin", goods, "Clicked_TabCoin");
@@ -93,6 +101,7 @@ public static partial class Scenes
             for (int i = 0; i < 5; i++) chars.stars[i] = UnityHost.Blank("Star" + i, chars.transform).transform;
         }
         Wire(chars.enablePriceBtn, chars, "onPurchaseBtn");
+        Keys(chars, "titleDesc", "product2NameLabel", "disableProduct2NameLabel");
         Wire(chars, "btn_Close", chars, "onCloseBtn");
 
         var g = Tmpl<PopupGacha>("PopupGacha");
@@ -110,10 +119,15 @@ public static partial class Scenes
         Wire(g.obj_BtnGiftBox, g, "Clicked_GiftBox");
         Wire(g.obj_Break.transform, "btn_BreakOk", g, "Clicked_BreakOk");
         Wire(g.btn_ExpOk.gameObject, g, "Clicked_ExpOk");
+        Keys(g, "txt_ResultName", "txt_ResultSkill", "txt_BreakChaName", "txt_BreakDesc", "txt_Lv", "txt_LvBefore", "txt_LvAfter", "txt_SkillBefore", "txt_SkillAfter");
         for (int t = 1; t <= 5; t++)
             if (g.obj_ResultStar.transform.Find(t + "Star_anima") == null) UnityHost.Blank(t + "Star_anima", g.obj_ResultStar.transform);
         foreach (var n in new[] { "Gacha_step01_introNidle", "Gacha_step01_start", "Gacha_step02_idle" })
             if (g.transform.Find(n) == null) UnityHost.Blank(n, g.transform);
+
+        // The first visit's tutorial pages (gacha, characters): a tap turns the page, the last closes it.
+        var pages = Resources.Load<GameObject>("Prefabs/Popup/TextureScroller");
+        Wire(pages, pages.GetComponent<TextureScroller>(), "onClick");
     }
 
     // The top bar's currency buttons open the shop.

@@ -90,7 +90,7 @@ public static partial class Scenes
         var gs = Resources.Load<GameObject>("Prefabs/Popup/PopupGameStart").GetComponent<PopupGameStart>();
         foreach (var slot in gs.obj_Inventory.GetComponentsInChildren<ItemSetting>(true)) EvAtlas(EvField<UISprite>(slot, "img_Icon"));
         EvAtlas(EvField<UISprite>(gs, "img_EventStageClearRewardIcon"));
-        Keys(EvField<BTLabel>(gs, "txt_StageNum"), EvField<BTLabel>(gs, "txt_StageNumShadow"));
+        Keys(gs, "txt_StageNum", "txt_StageNumShadow", "boostDesc", "txt_CHASkillValue", "txt_MissionComment", "txt_skillText");
         Wire(EvField<GameObject>(gs, "startBtnChallenge"), gs, "Clicked_Start_Challenge");
         Unshare(gs);
         OwnWidgets(gs);

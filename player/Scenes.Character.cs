@@ -72,7 +72,7 @@ public static partial class Scenes
         ChKeys(ChOwn(colItem), "txt_Name", "txt_EffectTitle", "txt_EffectDesc");
         EvAtlas(colItem.img_EffectIcon = ChComp<UISprite>(Obj(CharPanel + "/tb_Collection/Col_Item/img_EffectIcon")));
         ChOwn(selItem);
-        ChKeys(ChOwn(panel), "txt_Lv", "txt_SortList", "txt_Name");
+        ChKeys(ChOwn(panel), "txt_Lv", "txt_SortList", "txt_Name", "txt_Skill");
 
         // Started straight from the editor the scene holds its own PopupManager; after Title the kept one is used.
         if (Object.FindObjectOfType<PopupManager>() == null) Obj("PopupManager", "PopupManager");
@@ -85,7 +85,7 @@ public static partial class Scenes
     static void CharacterPopups()
     {
         var dgo = Resources.Load<GameObject>("Prefabs/Popup/PopupCharacterDetail");
-        var detail = ChKeys(ChOwn(dgo.GetComponent<PopupCharacterDetail>()), "txt_Level", "txt_Use", "txt_Name");
+        var detail = ChKeys(ChOwn(dgo.GetComponent<PopupCharacterDetail>()), "txt_Level", "txt_Use", "txt_Name", "txt_Skill");
         Wire(ChF(ref detail.btn_Use, dgo, "btn_Use").gameObject, detail, "Clicked_Use");
         Wire(ChF(ref detail.btn_PrevEnable, dgo, "btn_PrevEnable").gameObject, detail, "Clicked_PrevChar");
         Wire(ChF(ref detail.btn_NextEnable, dgo, "btn_NextEnable").gameObject, detail, "Clicked_NextChar");

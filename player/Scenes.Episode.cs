@@ -98,6 +98,21 @@ public static partial class Scenes
         p.nextIndicator.gameObject.AddComponent<TweenAlpha>();
     });
 
+    // A stage's friend-profile node: the avatars it stacks and fans out, as many as one node shows.
+    static FriendProfile Profiles(string path)
+    {
+        var fp = EpC<FriendProfile>(path);
+        fp.list_Profile = new ProfileItem[5];
+        for (int k = 0; k < fp.list_Profile.Length; k++) fp.list_Profile[k] = EpC<ProfileItem>(path + "/Profile" + k);
+        return fp;
+    }
+
+    // The panel's badges, each with its own label and sprites.
+    static void Badges(Component panel, string path, params string[] fields)
+    {
+        foreach (string f in fields) Set(panel, f, C<BadgeEvent>(Obj(path + "/" + f)));
+    }
+
     static void Episode()
     {
         LobbyPrefabs();
@@ -123,8 +138,10 @@ public static partial class Scenes
                 icon.list_StarAnimation.Add(Obj(s + "/StarAni" + k));
             }
             EpBtn(s, icon, "Clicked_StageIcon");
-            EpC<FriendProfile>(map + "/obj_FriendProfile/Profile" + i);
+            Profiles(map + "/obj_FriendProfile/Profile" + i);
         }
+        ep.obj_MyProfile = EpC<MyProfile>(map + "/obj_MyProfile");
+        ep.obj_MyProfile.obj_FriendProfile = Profiles(map + "/obj_MyProfile/obj_FriendProfile");
         ep.obj_MyCha = EpC<MyCha>(map + "/obj_MyCha");
         EpBtn(map + "/obj_MyCha", ep.obj_MyCha, "Clicked_Cha");
         ep.obj_EpisodeLock = EpC<EpisodeLock>(map + "/obj_EpisodeLock");
@@ -142,7 +159,13 @@ public static partial class Scenes
         shortcut.obj_Ta.enabled = false;
         shortcut.obj_Ta.gameObject.SetActive(false);
         shortcut.tb_ShortCut = EpC<UITableView>(sc + "/obj_Tp/tb_ShortCut");
-        var card = EpC<ShortCutItem>(sc + "/obj_Tp/tb_ShortCut/cellPrefab");
+        string cell = sc + "/obj_Tp/tb_ShortCut/cellPrefab";
+        var card = EpC<ShortCutItem>(cell);
+        // Each state of the card (locked, current, open) holds its own thumbnail, title, stars and stages.
+        foreach (string st in new[] { "Disable", "Current", "Enable" })
+            foreach (var f in typeof(ShortCutItem).GetFields())
+                if (f.Name.Contains(st)) f.SetValue(card, f.Name == "obj_" + st ? Obj(cell + "/" + f.Name) : Add(Obj(cell + "/obj_" + st + "/" + f.Name), f.FieldType.Name));
+        card.obj_FriendProfile = Profiles(cell + "/obj_FriendProfile");
         StrTable(card);
         EpBtn(sc + "/obj_Tp/tb_ShortCut/cellPrefab", card, "Clicked_ShortCutItem");
         shortcut.tb_ShortCut.cellPrefab = card.gameObject;
@@ -156,6 +179,7 @@ public static partial class Scenes
         EpBtn(bottom + "/OBJ_BTNs/BTN_Gacha", ub, "Clicked_Gacha");
         EpBtn(bottom + "/OBJ_BTNs/BTN_GiftBox", ub, "Clicked_GiftBox");
         EpBtn(bottom + "/OBJ_BTNs/BTN_Facebook", ub, "Clicked_FacebookLogin");
+        Badges(ub, bottom, "obj_CharacterNew", "obj_FriendsNew", "obj_GachaNew", "obj_MailBoxNew");
 
         string right = cam + "/Panel_UIRight";
         var ur = EpC<PanelUIRight>(right);
@@ -165,6 +189,7 @@ public static partial class Scenes
         ur.rouletteBtn = EpBtn(right + "/obj_Btns/SpinEventBtn", ur, "onRouletteBtn");
         ur.stageClearBtn = EpBtn(right + "/obj_Btns/StageClearEventtBtn", ur, "onStageClearEventBtn");
         EpBtn(right + "/btn_Setting", ur, "onSettingClick");
+        Badges(ur, right, "obj_TodayBTNew");
 
         string left = cam + "/Panel_UILeft";
         var ul = EpC<PanelUILeft>(left);
@@ -172,6 +197,7 @@ public static partial class Scenes
         ul.packageFirst = EpBtn(left + "/packageFirst", ul, "onFirstPackageClick");
         ul.packageCharacter = EpBtn(left + "/packageCharacter", ul, "onCharacterPackageClick");
         ul.parent = Obj(left + "/parent").transform;
+        Badges(ul, left, "obj_QuestNew");
         Obj(left + "/parent/0"); Obj(left + "/parent/1");
 
         Obj(cam + "/Panel_Guard");

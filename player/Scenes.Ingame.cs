@@ -64,6 +64,7 @@ public static partial class Scenes
         C<TimeUI>(Obj("UI Root/TimeUI"));
         var fail = C<FailUI>(Obj("UI Root/FailUI"));
         fail.BottomFriendRank = RankStrip("UI Root/FailUI/BottomFriendRank");
+        Keys(fail, "txt_StageNum", "txt_shadow", "txt_HelpItemName", "txt_HelpItemDesc", "txt_MotionSpeech");
         Button(Obj("UI Root/FailUI/continuePopup/Btn_Continue"), fail, "Clicked_Continue");
         Button(Obj("UI Root/FailUI/continuePopup/Btn_Close"), fail, "Clicked_ContinuePopupClose");
         Button(Obj("UI Root/FailUI/tryagainPopup/Btn_TryAgain"), fail, "Clicked_TryAgain");
@@ -73,6 +74,7 @@ public static partial class Scenes
         var clear = C<ClearUI>(Obj("UI Root/ClearUI"));
         clear.list_Star = new List<GameObject> { Obj("UI Root/ClearUI/Star0"), Obj("UI Root/ClearUI/Star1"), Obj("UI Root/ClearUI/Star2") };
         clear.BottomFriendRank = RankStrip("UI Root/ClearUI/BottomFriendRank");
+        Keys(clear, "txt_StageNum", "txt_shadow", "txt_ChaBonusScoreNum", "txt_SkillBonusRewardNum", "txt_NextBtn");
         clear.btns = Obj("UI Root/ClearUI/btns");
         Button(Obj("UI Root/ClearUI/btns/Btn_Next"), clear, "Clicked_NextStage");
         Button(Obj("UI Root/ClearUI/btns/Btn_TryAgain"), clear, "Clicked_TryAgain");
@@ -88,17 +90,32 @@ public static partial class Scenes
         Button(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI/Btn_Ok"), hammer, "onOkayBtn");
         var tip = C<BottomItemTipUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI"));
         Button(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/Btn_Close"), tip, "Clicked_Close");
+        // The block change's picker: its slots Block0..6, each a button picking its shape.
+        tip.changeTipUI = C<BlockChangeUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/changeTipUI"));
+        for (int i = 0; i < 7; i++)
+        {
+            var slot = Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/changeTipUI/Block" + i, "UISprite", "BlockChangeItem");
+            Button(slot, tip.changeTipUI, "onBlockSelect");
+        }
         var pocket = C<PocketUI>(Obj("UI Root/PocketUI"));
         Button(Obj("UI Root/PocketUI/Btn"), pocket, "onCloseBtn");
         var cfs = C<ClearFailScreen>(Obj("UI Root/ClearFailScreen"));
         cfs.Btn_Next = Obj("UI Root/ClearFailScreen/Btn_Next");
         Button(cfs.Btn_Next, cfs, "onClick");
-        C<MissionPopup>(Obj("UI Root/MissionPopup"));
+        Keys(cfs, "txt_Level", "txt_CharName");
+        Keys(C<MissionPopup>(Obj("UI Root/MissionPopup")), "desc");
         C<ChallengeTryAgain>(Obj("UI Root/ChallengeTryAgain"));
-        foreach (var n in new[] { "StarPoint", "LeftAnchor", "RightAnchor", "CharacterSkill_TextUI/Balloon/Label" }) Obj("UI Root/" + n);
+        foreach (var n in new[] { "StarPoint", "LeftAnchor", "RightAnchor" }) Obj("UI Root/" + n);
+        Keys(C<BTLabel>(Obj("UI Root/CharacterSkill_TextUI/Balloon/Label")));
         Button(Obj("UI Root/PauseBtn"), bottom, "onPauseBtn");
+        // The swap button shows only with the swap booster; its tween's end lets it swap again.
         blockUI.obj_Swap = Obj("UI Root/NextBlockUI/obj_Swap");
         Button(blockUI.obj_Swap, blockUI, "Clicked_Swap");
+        blockUI.ts_Swap = C<TweenScale>(Obj("UI Root/NextBlockUI/obj_Swap/ts_Swap"));
+        blockUI.ts_Swap.enabled = false;
+        blockUI.ts_Swap.onFinished.Add(new EventDelegate(blockUI, "TSSwapOnFinished"));
+        Under(blockUI.obj_Swap, blockUI.txt_SwapCount);
+        blockUI.obj_Swap.SetActive(false);
         var uicam = Obj("UI Root/UICam", "Camera");
         C<UnityStandardAssets.ImageEffects.BlurOptimized>(uicam);
         var ch = Obj("UI Root/BtnCharacter");
@@ -131,6 +148,7 @@ public static partial class Scenes
         ui.effectButton = ui.effectButton ?? C<UIButton>(UnityHost.Blank("effectButton", pause.transform));
         Button(ui.soundButton.gameObject, ui, "onSoundToggle");
         Button(ui.effectButton.gameObject, ui, "onEffectToggle");
+        Keys(ui, "txt_StageNum", "txt_shadow", "txt_Help", "txt_HintDesc");
     }
 
     // The stage-start popup (a prefab): four booster slots under its inventory, the start and close buttons, once, on the cached template.
@@ -161,6 +179,7 @@ public static partial class Scenes
         var atlas = Resources.Load<UIAtlas>("atlas/uicommon");
         buy.img_MainItemIcon = buy.img_MainItemIcon ?? C<UISprite>(UnityHost.Blank("img_MainItemIcon", popup.transform));
         buy.img_MainItemIcon.atlas = atlas;
+        Keys(buy, "txt_MainItemName", "txt_MainItemDesc");
         buy.list_BuyItemInfo = new List<BuyItemInfo>();
         for (int i = 0; i < 2; i++)
         {
@@ -174,6 +193,7 @@ public static partial class Scenes
         var select = buy.selectBuyItemUI = buy.selectBuyItemUI ?? C<SelectBuyItemUI>(UnityHost.Blank("selectBuyItemUI", popup.transform));
         select.img_Icon = select.img_Icon ?? C<UISprite>(UnityHost.Blank("img_Icon", select.transform));
         select.img_Icon.atlas = atlas;
+        Keys(select, "txt_Name", "txt_Desc");
         Button(UnityHost.Blank("Btn_Buy", select.transform), select, "Clicked_BuyItem");
         Button(UnityHost.Blank("Btn_Close", select.transform), select, "Clicked_Close");
         Button(UnityHost.Blank("Btn_Close", popup.transform), buy, "Clicked_Close");
@@ -185,6 +205,8 @@ public static partial class Scenes
         var strip = C<BottomFriendRank>(Obj(path));
         strip.list_FrinedRank = new List<BottomRankItem>();
         for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Obj(path + "/Rank" + i)));
+        strip.obj_NoFriend = Obj(path + "/obj_NoFriend");
+        Keys(C<BTLabel>(Obj(path + "/obj_NoFriend/TXT_NoFriend")));
         return strip;
     }
 }

@@ -184,6 +184,17 @@ public class EventChallengeTests : IDisposable
 		Assert.Equal(2, GlobalDataManager.UserData.userCurStage);
 		Assert.Equal(string.Format(MasterData.instance.getString("COM_STAGENUM"), 3), start.txt_StageNum.text);
 		Assert.Null(GameHarness.Open<PopupEventStageClearList>());
+		// Cleared, the stage's event reward comes before the clear screen.
+		Tap(start.startBtn);
+		var gm = IngameTests.WaitPlay();
+		for (int i = 0; i < 40 && gm.gameState == GameState.GS_PLAY; i++) IngameTests.PlaceHint(gm);
+		Assert.True(Until(() => gm.CFScreen.Btn_Next.activeInHierarchy, 60f), "clear screen: " + gm.gameState);
+		Tap(gm.CFScreen.Btn_Next);
+		var reward = Wait<PopupSystem>();
+		Assert.Equal(string.Format(MasterData.instance.getString("EVENT_SC_ALERT01"), 3), reward.txt_GachaDesc.text);
+		Assert.Equal("x300", reward.txt_GachaCash.text);
+		Tap(reward.btn_SystemOK.gameObject);
+		Assert.True(Until(() => gm.clearUI.btns.activeInHierarchy, 30f), "clear UI");
 	}
 
 	[Fact]

@@ -199,8 +199,11 @@ public class IngameTests
 		var (first, next) = (gm.shapeManager.cnst0, gm.shapeManager.cnst1);
 		int swaps = GlobalDataManager.swap_Count;
 		UICamera.Tap(gm.blockUI.obj_Swap);
-		UnityHost.Run(1f);
+		UnityHost.Run(1.5f);
 		Assert.Equal((next, first), (gm.shapeManager.cnst0, gm.shapeManager.cnst1));
+		UICamera.Tap(gm.blockUI.obj_Swap);     // once the swap's tween is over it swaps again
+		UnityHost.Run(1f);
+		Assert.Equal((first, next), (gm.shapeManager.cnst0, gm.shapeManager.cnst1));
 		PlaceHint(gm);
 		Assert.Equal(swaps - 1, GlobalDataManager.swap_Count);
 	}
@@ -249,6 +252,14 @@ public class IngameTests
 		Settle(gm);
 		Assert.Equal(EN_DSTAT.NONE, gm.board.cells[5, 0].dolStat);
 		Assert.Equal(0, Amount("IT_MINIHAM"));
+		// The block change (no swap booster chosen: no swap button): its picker offers the other shapes; the picked one is drawn next.
+		Assert.False(gm.blockUI.obj_Swap.activeSelf);
+		GameHarness.Tap("UI Root/BottomUI/Item3Btn");
+		var pick = GameHarness.Find("BottomItemTipUI/changeTipUI").GetComponentsInChildren<BlockChangeItem>().First(b => b.getBlockType() != gm.shapeManager.cnst0);
+		Press(pick.gameObject);
+		UnityHost.Run(1f);
+		Assert.Equal(pick.getBlockType(), gm.shapeManager.cnst0);
+		Assert.Equal(BlockUI.getBlockSpriteName(pick.getBlockType()), gm.blockUI.img_NextBlock.spriteName);
 	}
 
 	[Fact]

@@ -92,6 +92,9 @@ public class LobbyTests
 		Assert.True(icons[0].img_BG_On.activeSelf);
 		Assert.True(icons.Skip(1).All(i => i.img_BG_Off.activeSelf && i.txt_StageNum.text == (i.index + 1).ToString()));
 		Assert.Equal("stage_finale_clear", icons[16].img_BG_Off.GetComponent<UISprite>().spriteName);
+		// Each badge its own caption: the welcome mail's NEW, the gacha's EVENT.
+		Assert.Equal(MasterData.instance.getString("SHOP_NEW"), EpisodeManager.uiBottom.obj_MailBoxNew.txt_Badge.text);
+		Assert.Equal(MasterData.instance.getString("SHOP_EVENT"), EpisodeManager.uiBottom.obj_GachaNew.txt_Badge.text);
 		Assert.NotNull(Open<PrologueUI>());     // a new user: the prologue's first page
 	}
 
@@ -212,7 +215,7 @@ public class LobbyTests
 		Assert.NotNull(u.curChar);
 		var gacha = Open<PopupGacha>();
 		Assert.True(Until(() => gacha.aniType == GachaAnimationType.END, 20));
-		Assert.Equal(u.curChar, gacha.txt_ResultName.text);
+		Assert.Equal(MasterData.instance.getString(u.curChar), gacha.txt_ResultName.text);
 		TapGo(gacha.obj_BtnGiftBox);
 		Assert.True(Until(() => UnityHost.ActiveScene == "Episode" && EpisodeManager.episode != null && EpisodeManager.episode.list_StageIcon.Count == 17));
 

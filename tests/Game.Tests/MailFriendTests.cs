@@ -194,11 +194,19 @@ public class MailFriendTests
 			var guest = QuickLobby();
 			var fb = new GameServer.User { userId = 800000 + guest.userId, gameId = 900000 + guest.userId, mid = "fb" + fbId, snsId = fbId, userType = 2, name = "Test User", maxStage = 9, hearts = 5, heartAt = GameServer.Game.Now };
 			GameHarness.Server.Game.users.Add(fb);
+			// A friend at stage 3 of the episode the map shows.
+			var pal = new GameServer.User { userId = 810000 + guest.userId, snsId = "5" + fbId, userType = 2, name = "Pal", maxEpisode = 1, maxStage = 3, curChar = "C_RJ01_001" };
+			GameHarness.Server.Game.users.Add(pal);
+			fb.friends.Add(pal.userId); pal.friends.Add(fb.userId);
 			GameHarness.Tap(Bottom + "BTN_Facebook");
 			Assert.True(Until(() => GlobalDataManager.UserData.userID == fb.userId && InLobbyAgain(), 30), "not in the lobby as the Facebook account");
 			Assert.Equal(fbId, AES.AESDecrypt256(PlayerPrefs.GetString("UserSnsID"), Const.pk));
 			Assert.Null(guest.snsId);
 			Assert.Equal(8, GlobalDataManager.UserData.userMaxStage);
+			Settle(2f);
+			var node = GameHarness.Find("Panel_Episode/obj_FriendProfile").GetComponentsInChildren<FriendProfile>().Single();
+			Assert.Equal(2, node.index);
+			Assert.True(node.list_Profile[0].obj_FrameFriend.activeSelf);
 		}
 		finally { Environment.SetEnvironmentVariable("FB_TEST_USER_ID", null); Facebook.Unity.FB.LogOut(); }
 	}

@@ -91,6 +91,9 @@ public class ShopTests
 		Assert.Equal(coin + 1000, u.Coin);
 		Assert.Equal((ruby - 10).ToString(), top.txt_Ruby.text);
 		Assert.Equal((coin + 1000).ToString("N0", System.Globalization.CultureInfo.InvariantCulture), top.txt_Coin.text);
+		// The second pack, by its row's path: its 50 rubies are more than the player has.
+		GameHarness.Tap("obj_CoinTable/cellPrefab[2]/btn_Buy");
+		Assert.Equal(MasterData.instance.getString("POP_RBREQ_STR_01"), Open<PopupSystem>().txt_BuyCashDesc.text);
 	}
 
 	static GoodsItem Cell(UITableView table, int i) => table.GetCellList()[i].GetComponent<GoodsItem>();
@@ -254,14 +257,23 @@ public class ShopTests
 		Assert.Empty(u.chars);
 	}
 
-	// As the lobby's gacha button opens it (PanelUIBottom.Clicked_Gacha), after the intro.
-	static PopupGacha Gacha()
+	// As the lobby's gacha button opens it (PanelUIBottom.Clicked_Gacha), after the intro; the first visit's tutorial pages
+	// (blank art) open over it and a tap on the last one closes them.
+	static PopupGacha Gacha(bool firstVisit = false)
 	{
-		PlayerPrefs.SetInt("t3gacha", 1);     // the first visit's tutorial pages (art) were seen
+		if (!firstVisit) PlayerPrefs.SetInt("t3gacha", 1);
 		var g = PopupManager.instance.Open<PopupGacha>();
 		g.SetGachaInfo(null);
 		g.SetAnimationType(GachaAnimationType.IDLE);
 		Settle(2f);
+		if (firstVisit)
+		{
+			Assert.NotNull(GameHarness.Find("PopupManager/TextureScroller(Clone)/0"));
+			Tap(GameHarness.Find("PopupManager/TextureScroller(Clone)"));
+			Settle();
+			Assert.Null(GameHarness.Find("TextureScroller(Clone)"));
+		}
+		Assert.True(g.obj_IdleUI.activeInHierarchy);
 		return g;
 	}
 
@@ -269,7 +281,7 @@ public class ShopTests
 	public void CoinGachaShowsTheDrawnCharacterAndOwnsIt()
 	{
 		var u = Lobby();
-		var g = Gacha();
+		var g = Gacha(firstVisit: true);
 		Assert.Equal("1,000", g.txt_NormalPrice.text);
 		Assert.Equal("30", g.txt_PremiumPrice.text);
 		Tap(g.obj_BtnCoin);
@@ -281,7 +293,7 @@ public class ShopTests
 		Assert.Contains(code, GameHarness.Server.Data.Rows("GachaData.db", "SELECT resultcode FROM random_box_data WHERE gachacode = $1", "G_COIN_01").Select(r => (string)r["resultcode"]));
 		Assert.Equal(GachaAnimationType.END, g.aniType);
 		Assert.True(g.ani_Result.gameObject.activeSelf);
-		Assert.Equal(code, g.txt_ResultName.text);
+		Assert.Equal(MasterData.instance.getString(code), g.txt_ResultName.text);
 		Assert.True(g.obj_ResultNew.activeSelf);
 		Assert.StartsWith(code, g.spine_ResultChar.name);
 		Assert.True(g.obj_BtnOnceMore.activeSelf);
@@ -291,7 +303,7 @@ public class ShopTests
 		// One more with too few coins: the shop opens on its coin tab.
 		Tap(g.obj_BtnOnceMore);
 		var p = Open<PopupSystem>();
-		Assert.Equal("POP_COREQ_STR_01", p.txt_BuyCashDesc.labelKey);
+		Assert.Equal(MasterData.instance.getString("POP_COREQ_STR_01"), p.txt_BuyCashDesc.text);
 		Tap(p.btn_BuyCashOK.gameObject);
 		Settle();
 		var shop = Open<PopupGoods>();
@@ -317,7 +329,7 @@ public class ShopTests
 		var b = u.chars.Values.Single(c => c.breakCount == 1);
 		Assert.Equal(GachaAnimationType.BREAK, g.aniType);
 		Assert.True(g.obj_Break.activeInHierarchy);
-		Assert.Equal(b.code, g.txt_BreakChaName.text);
+		Assert.Equal(MasterData.instance.getString(b.code), g.txt_BreakChaName.text);
 		Assert.Equal("POP_GACHADOUBLE_STR", g.txt_BreakDesc.labelKey);
 		Assert.Equal("2/6", g.txt_SkillCntAfter.text);
 		Assert.Equal(0, u.gachaTicket);

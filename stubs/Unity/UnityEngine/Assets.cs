@@ -71,8 +71,10 @@ namespace UnityEngine
 	{
 		public static Object Load(string path) => UnityHost.LoadBlankAsset(path, null);
 		public static T Load<T>(string path) where T : Object => UnityHost.LoadBlankAsset(path, typeof(T)) as T;
-		// Folders of the missing art are unknown: nothing is listed.
-		public static T[] LoadAll<T>(string path) where T : Object => new T[0];
+		// Folders of the missing art are unknown: a folder of prefabs (pages read by their names "0", "1", ...) lists one blank
+		// page "0"; other folders list nothing.
+		public static T[] LoadAll<T>(string path) where T : Object =>
+			typeof(T) == typeof(GameObject) ? new[] { Load<T>(path.TrimEnd('/') + "/0") } : new T[0];
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
