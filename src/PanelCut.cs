@@ -25,7 +25,6 @@ public class PanelCut : MonoBehaviour
         this.onCloseAction = onClose;
 
         gameObject.SetActive(true);
-        showImage();
 		waitTime = 2f;
         StartCoroutine(tweenAlpha());
     }
