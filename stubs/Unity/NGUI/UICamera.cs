@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UICamera: the event sequence of a touch (press, release, click, drag) sent to an object by the host; nothing is ray-cast.
+// Stand-in for NGUI's UICamera: the event sequence of a touch (press, release, click, drag), a tap sent to an object by the host, the mouse to the drag handler under it.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -65,21 +65,59 @@ public class UICamera : MonoBehaviour
 		currentTouch = null;
 	}
 
-	// A press on go, a drag by delta (UI units) and the release; a scroll view above go follows the drag.
-	public static void Drag(GameObject go, Vector2 delta)
+	// The mouse (the host's touch) as UICamera handles it: a press on the object under it, past the drag threshold
+	// OnDragStart and OnDrag(delta) to that object each frame it moves, then OnDragEnd and the release.
+	const float DragThreshold = 4f;
+	MouseOrTouch mTouch;
+	Vector3 mLast;
+
+	void Update()
 	{
-		MouseOrTouch t = Begin(go);
-		if (t == null) return;
-		UIScrollView sv = NGUITools.FindInParents<UIScrollView>(go);
-		if (sv != null) sv.Press(true);
-		t.dragStarted = true;
-		t.delta = delta;
-		t.totalDelta = delta;
-		Send(go, "OnDragStart", null);
-		Send(go, "OnDrag", delta);
-		if (sv != null) sv.Drag(delta);
-		Send(go, "OnDragEnd", null);
-		if (sv != null) sv.Press(false);
-		End(go);
+		if (Input.GetMouseButtonDown(0) && (currentTouch == null || currentTouch.pressed == null))
+		{
+			mLast = Input.mousePosition;
+			mTouch = Begin(Raycast(mLast));
+		}
+		if (mTouch == null) return;
+		currentTouch = mTouch;
+		Vector2 delta = Input.mousePosition - mLast;
+		mLast = Input.mousePosition;
+		if (delta != Vector2.zero)
+		{
+			mTouch.delta = delta;
+			mTouch.totalDelta += delta;
+			if (!mTouch.dragStarted && mTouch.totalDelta.magnitude > DragThreshold)
+			{
+				mTouch.dragStarted = true;
+				mTouch.delta = mTouch.totalDelta;
+				Send(mTouch.pressed, "OnDragStart", null);
+			}
+			if (mTouch.dragStarted) Send(mTouch.pressed, "OnDrag", mTouch.delta);
+		}
+		if (!Input.GetMouseButtonUp(0)) return;
+		if (mTouch.dragStarted) Send(mTouch.pressed, "OnDragEnd", null);
+		End(mTouch.pressed);
+		mTouch = null;
+	}
+
+	// The object under a screen point. Widgets have no size here (no layout), so what a touch can hit is a drag handler:
+	// the UIDragScrollView of the topmost panel whose clipping region holds the point (the UI root's units, as NGUI lays them).
+	static GameObject Raycast(Vector3 pos)
+	{
+		GameObject hit = null;
+		int depth = int.MinValue;
+		foreach (UIDragScrollView d in UnityHost.FindAll(typeof(UIDragScrollView), false))
+		{
+			UIPanel p = NGUITools.FindInParents<UIPanel>(d.gameObject);
+			UIRoot root = NGUITools.FindInParents<UIRoot>(d.gameObject);
+			if (p == null || root == null || p.depth < depth) continue;
+			float s = (float)root.manualHeight / Screen.height;
+			Vector3 at = p.transform.InverseTransformPoint(root.transform.TransformPoint(new Vector3((pos.x - Screen.width * 0.5f) * s, (pos.y - Screen.height * 0.5f) * s)));
+			Vector4 r = p.finalClipRegion;
+			if (Mathf.Abs(at.x - r.x) > r.z * 0.5f || Mathf.Abs(at.y - r.y) > r.w * 0.5f) continue;
+			hit = d.gameObject;
+			depth = p.depth;
+		}
+		return hit;
 	}
 }
