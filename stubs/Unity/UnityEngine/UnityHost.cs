@@ -150,7 +150,7 @@ namespace UnityEngine
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 		static double anchorSim, anchorReal;
 
-		/// <summary>Destroys every object and clears the clock, input, loads and caches; registered scenes stay.</summary>
+		/// <summary>Destroys every object and clears the clock, input, loads and caches, and starts Random's sequence again; registered scenes stay.</summary>
 		public static void Reset()
 		{
 			suspend = 0;
@@ -166,6 +166,8 @@ namespace UnityEngine
 			mouseQueue.Clear(); pendingKeys.Clear(); KeysHeld.Clear(); KeysUp.Clear();
 			MousePos = Vector3.zero; MouseHeld = MouseDown = MouseUp = TouchActive = false;
 			QuitRequested = quitSent = false; LastOpenedURL = null;
+			// Random's sequence went on from start to start, so each start's rolls (a 1% skill turn at a stage start) hung on all the runs before it.
+			Random.InitState(0);
 			PlayerPrefs.Unload();
 			AssetBundle.ResetAll();
 		}
