@@ -24,7 +24,7 @@ public static partial class Scenes
         }
         var mail = Tmpl<PopupMailBoxList>("PopupMailBoxList");
         mail.obj_GiftTable.onUpdateCell = "OnUpdateTableViewForGift";
-        var row = Unshare(mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>());
+        var row = mail.obj_GiftTable.cellPrefab.GetComponent<GiftBoxItem>();
         Wire(row, "btn_Accept", row, "Clicked_Accept");
         Keys(row.txt_Desc, row.txt_Message);
         // A gift's parts sit in its gift box, a heart request's in its message box (only one of them is shown).
@@ -36,7 +36,7 @@ public static partial class Scenes
 
         var rank = Tmpl<PopupFriendRank>("PopupFriendRank");
         rank.tb_FriendList.onUpdateCell = "OnUpdateCellItemAtIndex";
-        foreach (var item in new[] { Unshare(rank.tb_FriendList.cellPrefab.GetComponent<FriendRankItem>()), rank.obj_MyRank })
+        foreach (var item in new[] { rank.tb_FriendList.cellPrefab.GetComponent<FriendRankItem>(), rank.obj_MyRank })
         {
             Wire(item.btn_HeartSend, item, "Clicked_SendHeart");
             Wire(item.btn_HeartMessage, item, "Clicked_ReqeustHeart");

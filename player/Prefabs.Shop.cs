@@ -1,36 +1,10 @@
 // The shop, package and gacha prefabs (cached Resources.Load templates): buttons wired as the prefabs wire them,
 // table cell callbacks named, array fields given the lengths the code reads. Set up outside scene builders (Scenes.Register).
-using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    static T Tmpl<T>(string name) where T : Component => Unshare(Resources.Load<GameObject>("Prefabs/Popup/" + name).GetComponent<T>());
-
-    // The blank fill links a game widget held in a single field (BadgeEvent.txt_Badge, a BTLabel) to another of that type in the
-    // tree (PanelUITop.txt_Heart); a prefab has one per field: each such field that is not the object's own link up gets its own
-    // child named after it (and so on below).
-    public static T Unshare<T>(T c) where T : Component
-    {
-        for (var t = c.GetType(); t != null && t.Assembly.GetName().Name == "Game"; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.Assembly.GetName().Name != "Game") continue;
-                var v = f.GetValue(c) as Component;
-                if (v == null || Above(c.transform, f.FieldType)) continue;
-                if (v.name != f.Name || v.transform.parent != c.transform && v.transform.parent.GetComponents<Component>().Any(x => x.GetType() == c.GetType()))
-                    f.SetValue(c, v = UnityHost.Blank(f.Name, c.transform).AddComponent(f.FieldType));
-                if (v.transform.parent == c.transform) Unshare(v);
-            }
-        return c;
-    }
-    static bool Above(Transform t, System.Type type)
-    {
-        for (; t != null; t = t.parent)
-            foreach (var x in t.GetComponents<Component>()) if (type.IsInstanceOfType(x)) return true;
-        return false;
-    }
+    static T Tmpl<T>(string name) where T : Component => Resources.Load<GameObject>("Prefabs/Popup/" + name).GetComponent<T>();
 
     // A UIButton on go (made under parent when go is a name) whose onClick calls target.method; once per object.
     static GameObject Wire(GameObject go, MonoBehaviour target, string method)
@@ -39,8 +13,8 @@ public static partial class Scenes
         if (b.onClick.Count == 0) b.onClick.Add(new EventDelegate(target, method));
         return go;
     }
-    static GameObject Wire(Component parent, string child, MonoBehaviour target, string method) =>
-        Wire((parent.transform.Find(child) ?? UnityHost.Blank(child, parent.transform).transform).gameObject, target, method);
+    static GameObject Wire(Component parent, string child, MonoBehaviour target, string method) => Wire(Child(parent, child), target, method);
+    static GameObject Child(Component parent, string name) => (parent.transform.Find(name) ?? UnityHost.Blank(name, parent.transform).transform).gameObject;
 
     // PopupSystem's buttons as the prefab wires them (the title, shop, mail and character paths open it).
     static PopupSystem SystemPrefab()
@@ -71,7 +45,7 @@ public static partial class Scenes
         goods.obj_CoinTable.onUpdateCell = "OnUpdateTableForCoin";
         foreach (var t in new[] { goods.obj_RubyTable, goods.obj_CoinTable })
         {
-            var item = Unshare(t.cellPrefab.GetComponent<GoodsItem>());
+            var item = t.cellPrefab.GetComponent<GoodsItem>();
             Wire(item, "btn_Buy", item, "Clicked_Buy");
             Keys(item, "txt_Badge");
             Under(item.obj_Badge, item.img_BadgeShadow, item.img_BadgeInner, item.img_BadgeOutline, item.img_BadgeArrowInner, item.img_BadgeArrowOutline, item.txt_Badge);
@@ -133,7 +107,6 @@ public static partial class Scenes
     // The top bar's currency buttons open the shop.
     public static void ShopTopBar(PanelUITop top)
     {
-        Unshare(top);
         Wire(top.obj_Coin, top, "Clicked_Coin");
         Wire(top.obj_Ruby, top, "Clicked_Ruby");
         Wire(top.obj_Heart, top, "Clicked_Heart");

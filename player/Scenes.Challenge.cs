@@ -11,24 +11,24 @@ public static partial class Scenes
         const string cam = "UI Root/UICam";
         Obj(cam, "Camera");
         string root = cam + "/ChallengeUI";
-        var ui = EpC<ChallengeUI>(root);
-        ui.remainTimeLabel = EpC<BTLabel>(root + "/remainTimeLabel");
+        var ui = C<ChallengeUI>(Obj(root));
+        ui.remainTimeLabel = C<BTLabel>(Obj(root + "/remainTimeLabel"));
         // One stage layout per stage count, each holding its stages named by index.
         ui.stageRoot = Obj(root + "/stageRoot").transform;
         for (int n = 1; n <= 6; n++)
             for (int i = 0; i < n; i++)
             {
                 string s = root + "/stageRoot/" + n + "/" + i;
-                EpC<BTButton>(s);
+                C<BTButton>(Obj(s));
                 Obj(s + "/active/Tooltip/Tooltip_body", "UISprite");
                 Obj(s + "/inactive");
             }
-        ui.scrollParent = EpC<UIGrid>(root + "/scrollParent").transform;
-        ui.dragCam = EpC<UIDraggableCamera>(root + "/dragCam");
+        ui.scrollParent = C<UIGrid>(Obj(root + "/scrollParent")).transform;
+        ui.dragCam = C<UIDraggableCamera>(Obj(root + "/dragCam"));
         ui.rewardPopup = Obj(root + "/rewardPopup");
-        EpBtn(root + "/rewardPopup/btn_Close", ui, "onRewardClose");
-        EpBtn(root + "/btn_Reward", ui, "onRewardBtn");
-        EpBtn(root + "/btn_Close", ui, "onCloseBtn");
+        Wire(Obj(root + "/rewardPopup/btn_Close"), ui, "onRewardClose");
+        Wire(Obj(root + "/btn_Reward"), ui, "onRewardBtn");
+        Wire(Obj(root + "/btn_Close"), ui, "onCloseBtn");
         Obj(root + "/OBJ_MyRank/MyRank/User_list00");
         Obj(root + "/OBJ_MyRank/Bg/NoRanker");
         Activate();
@@ -48,42 +48,34 @@ public static partial class Scenes
         Wire(EvField<GameObject>(spin, "btnGo"), spin, "onGoBtn");
         Wire(EvField<UIButton>(spin, "maxButton").gameObject, spin, "onProcBtn");
         Wire(spin, "btn_Close", spin, "onCloseBtn");
-        OwnWidgets(spin);
 
         var gift = Tmpl<PopupGiftBox>("PopupGiftBox");
         EvAtlas(EvField<UISprite>(gift, "rewardIcon"));
         Wire(gift, "btn_Okay", gift, "onOkayBtn");
         Wire(gift, "btn_GiftBox", gift, "onGiftBoxBtn");
-        OwnWidgets(gift);
 
         var inc = Tmpl<PopupBtBoxIncomplete>("PopupBtBoxIncomplete");
-        Keys(EvField<BTLabel>(inc, "title"), EvField<BTLabel>(inc, "titleShadow"));
+        Keys(inc, "title", "titleShadow");
         Wire(inc, "btn_Okay", inc, "onOnKay");
         Boxes(inc);
-        OwnWidgets(inc);
 
         var box = Tmpl<PopupReward>("PopupReward");
-        Keys(EvField<BTLabel>(box, "rewardName"), EvField<BTLabel>(box, "itemName"));
+        Keys(box, "rewardName", "itemName");
         EvAtlas(EvField<UISprite>(box, "rewardIcon"), EvField<UISprite>(box, "itemIcon"), EvField<UISprite>(box, "characterSprite"));
         Wire(box, "btn_Okay", box, "onOkay");
         Boxes(box);
-        OwnWidgets(box);
 
         var done = Tmpl<PopupBtBoxComplete>("PopupBtBoxComplete");
         Wire(done, "btn_Okay", done, "onOnKay");
-        OwnWidgets(done);
 
         var list = Tmpl<PopupEventStageClearList>("PopupEventStageClearList");
         var table = EvField<UITableView>(list, "obj_TableView");
         table.onUpdateCell = "OnUpdateTable";
         if (table.cellPrefab == null) table.cellPrefab = UnityHost.Blank("cellPrefab", table.transform);
-        var row = table.cellPrefab.GetComponent<StageClearEventItem>() ?? table.cellPrefab.AddComponent<StageClearEventItem>();
+        var row = C<StageClearEventItem>(table.cellPrefab);
         Wire(EvField<GameObject>(row, "obj_Go"), row, "Clicked_Go");
         EvAtlas(EvField<UISprite>(row, "img_RewardIcon"));
-        Unshare(row);
-        OwnWidgets(row);
         Wire(list, "btn_Close", list, "Clicked_Close");
-        OwnWidgets(list);
 
         GameStartPrefab();
         // The start popup the event list and the Challenge scene open: its labels apart, the booster icons' atlas, the challenge start button.
@@ -92,8 +84,6 @@ public static partial class Scenes
         EvAtlas(EvField<UISprite>(gs, "img_EventStageClearRewardIcon"));
         Keys(gs, "txt_StageNum", "txt_StageNumShadow", "boostDesc", "txt_CHASkillValue", "txt_MissionComment", "txt_skillText");
         Wire(EvField<GameObject>(gs, "startBtnChallenge"), gs, "Clicked_Start_Challenge");
-        Unshare(gs);
-        OwnWidgets(gs);
     }
 
     // The object a prefab holds in the field (made now when the blank fill has not run yet).
@@ -101,8 +91,8 @@ public static partial class Scenes
     {
         var f = owner.GetType().GetField(field);
         if (f.GetValue(owner) is T v && v != null) return v;
-        var go = UnityHost.Blank(field, owner.transform);
-        v = typeof(T) == typeof(GameObject) ? go as T : go.AddComponent(typeof(T)) as T;
+        var go = Child(owner, field);
+        v = typeof(T) == typeof(GameObject) ? go as T : (go.GetComponent(typeof(T)) ?? go.AddComponent(typeof(T))) as T;
         f.SetValue(owner, v);
         return v;
     }

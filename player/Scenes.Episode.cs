@@ -4,16 +4,6 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    static T EpC<T>(string path) where T : Component { var go = Obj(path); return go.GetComponent<T>() ?? go.AddComponent<T>(); }
-
-    // A UIButton on the object at path whose onClick calls target.method, as the prefab wires it.
-    static GameObject EpBtn(string path, MonoBehaviour target, string method)
-    {
-        var b = EpC<UIButton>(path);
-        b.onClick.Add(new EventDelegate(target, method));
-        return b.gameObject;
-    }
-
     // Labels the prefab marks as showing string-table keys (BTLabel.usingStrTable), by field name.
     static readonly HashSet<string> keyLabels = new HashSet<string> { "txt_EpisodeNum", "txt_EpisodeNumShadow", "txt_Tap", "txt_Desc", "txt_DisableTitle", "txt_CurrentTitle", "txt_EnableTitle" };
     static void StrTable(Component c)
@@ -101,9 +91,9 @@ public static partial class Scenes
     // A stage's friend-profile node: the avatars it stacks and fans out, as many as one node shows.
     static FriendProfile Profiles(string path)
     {
-        var fp = EpC<FriendProfile>(path);
+        var fp = C<FriendProfile>(Obj(path));
         fp.list_Profile = new ProfileItem[5];
-        for (int k = 0; k < fp.list_Profile.Length; k++) fp.list_Profile[k] = EpC<ProfileItem>(path + "/Profile" + k);
+        for (int k = 0; k < fp.list_Profile.Length; k++) fp.list_Profile[k] = C<ProfileItem>(Obj(path + "/Profile" + k));
         return fp;
     }
 
@@ -123,79 +113,79 @@ public static partial class Scenes
 
         // The episode map: a pool of 17 stage icons and 17 friend-profile nodes.
         string map = cam + "/Panel_Episode";
-        var ep = EpC<PanelEpisode>(map);
+        var ep = C<PanelEpisode>(Obj(map));
         ep.obj_Stage = Obj(map + "/obj_Stage");
         ep.obj_FriendProfile = Obj(map + "/obj_FriendProfile");
         for (int i = 0; i < 17; i++)
         {
             string s = map + "/obj_Stage/Stage" + i;
-            var icon = EpC<StageIcon>(s);
+            var icon = C<StageIcon>(Obj(s));
             icon.list_Star = new List<UISprite>();
             icon.list_StarAnimation = new List<GameObject>();
             for (int k = 0; k < 3; k++)
             {
-                icon.list_Star.Add(EpC<UISprite>(s + "/Star" + k));
+                icon.list_Star.Add(C<UISprite>(Obj(s + "/Star" + k)));
                 icon.list_StarAnimation.Add(Obj(s + "/StarAni" + k));
             }
-            EpBtn(s, icon, "Clicked_StageIcon");
+            Wire(Obj(s), icon, "Clicked_StageIcon");
             Profiles(map + "/obj_FriendProfile/Profile" + i);
         }
-        ep.obj_MyProfile = EpC<MyProfile>(map + "/obj_MyProfile");
+        ep.obj_MyProfile = C<MyProfile>(Obj(map + "/obj_MyProfile"));
         ep.obj_MyProfile.obj_FriendProfile = Profiles(map + "/obj_MyProfile/obj_FriendProfile");
-        ep.obj_MyCha = EpC<MyCha>(map + "/obj_MyCha");
-        EpBtn(map + "/obj_MyCha", ep.obj_MyCha, "Clicked_Cha");
-        ep.obj_EpisodeLock = EpC<EpisodeLock>(map + "/obj_EpisodeLock");
-        EpBtn(map + "/obj_EpisodeLock", ep.obj_EpisodeLock, "Clicked_EpisodeLock");
+        ep.obj_MyCha = C<MyCha>(Obj(map + "/obj_MyCha"));
+        Wire(Obj(map + "/obj_MyCha"), ep.obj_MyCha, "Clicked_Cha");
+        ep.obj_EpisodeLock = C<EpisodeLock>(Obj(map + "/obj_EpisodeLock"));
+        Wire(Obj(map + "/obj_EpisodeLock"), ep.obj_EpisodeLock, "Clicked_EpisodeLock");
 
         // The world-map shortcut: its button and the table of episode cards.
         string sc = cam + "/Panel_ShortCut";
-        var shortcut = EpC<PanelShortCut>(sc);
-        shortcut.bc_ShortCutBtn = EpC<BoxCollider>(sc + "/btn_ShortCut");
-        EpBtn(sc + "/btn_ShortCut", shortcut, "Clicked_ShortCut");
-        shortcut.obj_Tp = EpC<TweenPosition>(sc + "/obj_Tp");
+        var shortcut = C<PanelShortCut>(Obj(sc));
+        shortcut.bc_ShortCutBtn = C<BoxCollider>(Obj(sc + "/btn_ShortCut"));
+        Wire(Obj(sc + "/btn_ShortCut"), shortcut, "Clicked_ShortCut");
+        shortcut.obj_Tp = C<TweenPosition>(Obj(sc + "/obj_Tp"));
         shortcut.obj_Tp.onFinished.Add(new EventDelegate(shortcut, "FinishedCallBack"));
         shortcut.obj_Tp.enabled = false;
-        shortcut.obj_Ta = EpC<TweenAlpha>(sc + "/obj_Ta");
+        shortcut.obj_Ta = C<TweenAlpha>(Obj(sc + "/obj_Ta"));
         shortcut.obj_Ta.enabled = false;
         shortcut.obj_Ta.gameObject.SetActive(false);
-        shortcut.tb_ShortCut = EpC<UITableView>(sc + "/obj_Tp/tb_ShortCut");
+        shortcut.tb_ShortCut = C<UITableView>(Obj(sc + "/obj_Tp/tb_ShortCut"));
         string cell = sc + "/obj_Tp/tb_ShortCut/cellPrefab";
-        var card = EpC<ShortCutItem>(cell);
+        var card = C<ShortCutItem>(Obj(cell));
         // Each state of the card (locked, current, open) holds its own thumbnail, title, stars and stages.
         foreach (string st in new[] { "Disable", "Current", "Enable" })
             foreach (var f in typeof(ShortCutItem).GetFields())
                 if (f.Name.Contains(st)) f.SetValue(card, f.Name == "obj_" + st ? Obj(cell + "/" + f.Name) : Add(Obj(cell + "/obj_" + st + "/" + f.Name), f.FieldType.Name));
         card.obj_FriendProfile = Profiles(cell + "/obj_FriendProfile");
         StrTable(card);
-        EpBtn(sc + "/obj_Tp/tb_ShortCut/cellPrefab", card, "Clicked_ShortCutItem");
+        Wire(Obj(sc + "/obj_Tp/tb_ShortCut/cellPrefab"), card, "Clicked_ShortCutItem");
         shortcut.tb_ShortCut.cellPrefab = card.gameObject;
 
         Obj(cam + "/Panel_Cut", "PanelCut");
 
         string bottom = cam + "/Panel_UIBottom";
-        var ub = EpC<PanelUIBottom>(bottom);
-        EpBtn(bottom + "/OBJ_BTNs/BTN_Character", ub, "Clicked_Character");
-        EpBtn(bottom + "/OBJ_BTNs/BTN_Friends", ub, "Clicked_Friends");
-        EpBtn(bottom + "/OBJ_BTNs/BTN_Gacha", ub, "Clicked_Gacha");
-        EpBtn(bottom + "/OBJ_BTNs/BTN_GiftBox", ub, "Clicked_GiftBox");
-        EpBtn(bottom + "/OBJ_BTNs/BTN_Facebook", ub, "Clicked_FacebookLogin");
+        var ub = C<PanelUIBottom>(Obj(bottom));
+        Wire(Obj(bottom + "/OBJ_BTNs/BTN_Character"), ub, "Clicked_Character");
+        Wire(Obj(bottom + "/OBJ_BTNs/BTN_Friends"), ub, "Clicked_Friends");
+        Wire(Obj(bottom + "/OBJ_BTNs/BTN_Gacha"), ub, "Clicked_Gacha");
+        Wire(Obj(bottom + "/OBJ_BTNs/BTN_GiftBox"), ub, "Clicked_GiftBox");
+        Wire(Obj(bottom + "/OBJ_BTNs/BTN_Facebook"), ub, "Clicked_FacebookLogin");
         Badges(ub, bottom, "obj_CharacterNew", "obj_FriendsNew", "obj_GachaNew", "obj_MailBoxNew");
 
         string right = cam + "/Panel_UIRight";
-        var ur = EpC<PanelUIRight>(right);
+        var ur = C<PanelUIRight>(Obj(right));
         ur.obj_Btns = Obj(right + "/obj_Btns");
-        ur.btBtn = EpBtn(right + "/obj_Btns/TodayBTBtn", ur, "onBtBoxClick").transform;
-        ur.challengeBtn = EpBtn(right + "/obj_Btns/ChallengeBtn", ur, "onChallengeBtn").transform;
-        ur.rouletteBtn = EpBtn(right + "/obj_Btns/SpinEventBtn", ur, "onRouletteBtn");
-        ur.stageClearBtn = EpBtn(right + "/obj_Btns/StageClearEventtBtn", ur, "onStageClearEventBtn");
-        EpBtn(right + "/btn_Setting", ur, "onSettingClick");
+        ur.btBtn = Wire(Obj(right + "/obj_Btns/TodayBTBtn"), ur, "onBtBoxClick").transform;
+        ur.challengeBtn = Wire(Obj(right + "/obj_Btns/ChallengeBtn"), ur, "onChallengeBtn").transform;
+        ur.rouletteBtn = Wire(Obj(right + "/obj_Btns/SpinEventBtn"), ur, "onRouletteBtn");
+        ur.stageClearBtn = Wire(Obj(right + "/obj_Btns/StageClearEventtBtn"), ur, "onStageClearEventBtn");
+        Wire(Obj(right + "/btn_Setting"), ur, "onSettingClick");
         Badges(ur, right, "obj_TodayBTNew");
 
         string left = cam + "/Panel_UILeft";
-        var ul = EpC<PanelUILeft>(left);
-        ul.questBtn = EpBtn(left + "/questBtn", ul, "onQuestBtnClick");
-        ul.packageFirst = EpBtn(left + "/packageFirst", ul, "onFirstPackageClick");
-        ul.packageCharacter = EpBtn(left + "/packageCharacter", ul, "onCharacterPackageClick");
+        var ul = C<PanelUILeft>(Obj(left));
+        ul.questBtn = Wire(Obj(left + "/questBtn"), ul, "onQuestBtnClick");
+        ul.packageFirst = Wire(Obj(left + "/packageFirst"), ul, "onFirstPackageClick");
+        ul.packageCharacter = Wire(Obj(left + "/packageCharacter"), ul, "onCharacterPackageClick");
         ul.parent = Obj(left + "/parent").transform;
         Badges(ul, left, "obj_QuestNew");
         Obj(left + "/parent/0"); Obj(left + "/parent/1");

@@ -1,34 +1,10 @@
 // The Ingame scene: what GameManager, GameInput and the in-game UI find in it.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
 {
-    static T C<T>(GameObject go) where T : Component
-    {
-        var c = go.GetComponent<T>() ?? go.AddComponent<T>();
-        OwnWidgets(c);
-        return c;
-    }
-
-    // A game widget field (e.g. a BTLabel) gets its own blank child: left empty, the blank filling would link it to any
-    // other widget of that type in the tree, and the score, coin and name labels would all be one label.
-    static void OwnWidgets(Component c)
-    {
-        if (c.GetType().Assembly != typeof(GameManager).Assembly) return;
-        foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
-            if (typeof(UIWidget).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(GameManager).Assembly && f.GetValue(c) == null
-                && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-                f.SetValue(c, UnityHost.Blank(f.Name, c.transform).AddComponent(f.FieldType));
-    }
-
-    // A UIButton on go whose onClick calls target.method.
-    static void Button(GameObject go, MonoBehaviour target, string method)
-    {
-        var b = C<UIButton>(go);
-        b.onClick.Add(new EventDelegate(target, method));
-    }
-
     static void Ingame()
     {
         // GameRoot is a plain object: every null field of GameManager is set by the game's own code.
@@ -65,10 +41,10 @@ public static partial class Scenes
         var fail = C<FailUI>(Obj("UI Root/FailUI"));
         fail.BottomFriendRank = RankStrip("UI Root/FailUI/BottomFriendRank");
         Keys(fail, "txt_StageNum", "txt_shadow", "txt_HelpItemName", "txt_HelpItemDesc", "txt_MotionSpeech");
-        Button(Obj("UI Root/FailUI/continuePopup/Btn_Continue"), fail, "Clicked_Continue");
-        Button(Obj("UI Root/FailUI/continuePopup/Btn_Close"), fail, "Clicked_ContinuePopupClose");
-        Button(Obj("UI Root/FailUI/tryagainPopup/Btn_TryAgain"), fail, "Clicked_TryAgain");
-        Button(Obj("UI Root/FailUI/tryagainPopup/Btn_Close"), fail, "Clicked_TryAgainPopupClose");
+        Wire(Obj("UI Root/FailUI/continuePopup/Btn_Continue"), fail, "Clicked_Continue");
+        Wire(Obj("UI Root/FailUI/continuePopup/Btn_Close"), fail, "Clicked_ContinuePopupClose");
+        Wire(Obj("UI Root/FailUI/tryagainPopup/Btn_TryAgain"), fail, "Clicked_TryAgain");
+        Wire(Obj("UI Root/FailUI/tryagainPopup/Btn_Close"), fail, "Clicked_TryAgainPopupClose");
         fail.continuePopup = Obj("UI Root/FailUI/continuePopup");
         fail.tryagainPopup = Obj("UI Root/FailUI/tryagainPopup");
         var clear = C<ClearUI>(Obj("UI Root/ClearUI"));
@@ -76,50 +52,53 @@ public static partial class Scenes
         clear.BottomFriendRank = RankStrip("UI Root/ClearUI/BottomFriendRank");
         Keys(clear, "txt_StageNum", "txt_shadow", "txt_ChaBonusScoreNum", "txt_SkillBonusRewardNum", "txt_NextBtn");
         clear.btns = Obj("UI Root/ClearUI/btns");
-        Button(Obj("UI Root/ClearUI/btns/Btn_Next"), clear, "Clicked_NextStage");
-        Button(Obj("UI Root/ClearUI/btns/Btn_TryAgain"), clear, "Clicked_TryAgain");
-        Button(Obj("UI Root/ClearUI/btns/Btn_Close"), clear, "Clicked_Close");
+        Wire(Obj("UI Root/ClearUI/btns/Btn_Next"), clear, "Clicked_NextStage");
+        Wire(Obj("UI Root/ClearUI/btns/Btn_TryAgain"), clear, "Clicked_TryAgain");
+        Wire(Obj("UI Root/ClearUI/btns/Btn_Close"), clear, "Clicked_Close");
         var rankUp = Obj("UI Root/RankUpUI");
-        Button(Obj("UI Root/RankUpUI/Btn_Ok"), C<RankUpUI>(rankUp), "Clicked_Okay");
+        Wire(Obj("UI Root/RankUpUI/Btn_Ok"), C<RankUpUI>(rankUp), "Clicked_Okay");
         rankUp.SetActive(false);
         C<UISprite>(Obj("UI Root/TopUI"));
         var bottom = C<BottomUI>(Obj("UI Root/BottomUI"));
-        for (int i = 0; i < 4; i++) Button(Obj("UI Root/BottomUI/Item" + i + "Btn"), bottom, "onItem" + i + "Btn");
+        for (int i = 0; i < 4; i++) Wire(Obj("UI Root/BottomUI/Item" + i + "Btn"), bottom, "onItem" + i + "Btn");
         C<UIPanel>(Obj("UI Root/ForDimmedUIPanel"));
         var hammer = C<HammerUI>(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI"));
-        Button(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI/Btn_Ok"), hammer, "onOkayBtn");
+        Wire(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI/Btn_Ok"), hammer, "onOkayBtn");
         var tip = C<BottomItemTipUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI"));
-        Button(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/Btn_Close"), tip, "Clicked_Close");
+        Wire(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/Btn_Close"), tip, "Clicked_Close");
         // The block change's picker: its slots Block0..6, each a button picking its shape.
         tip.changeTipUI = C<BlockChangeUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/changeTipUI"));
         for (int i = 0; i < 7; i++)
         {
             var slot = Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/changeTipUI/Block" + i, "UISprite", "BlockChangeItem");
-            Button(slot, tip.changeTipUI, "onBlockSelect");
+            Wire(slot, tip.changeTipUI, "onBlockSelect");
         }
         var pocket = C<PocketUI>(Obj("UI Root/PocketUI"));
-        Button(Obj("UI Root/PocketUI/Btn"), pocket, "onCloseBtn");
+        Wire(Obj("UI Root/PocketUI/Btn"), pocket, "onCloseBtn");
         var cfs = C<ClearFailScreen>(Obj("UI Root/ClearFailScreen"));
         cfs.Btn_Next = Obj("UI Root/ClearFailScreen/Btn_Next");
-        Button(cfs.Btn_Next, cfs, "onClick");
+        Wire(cfs.Btn_Next, cfs, "onClick");
         Keys(cfs, "txt_Level", "txt_CharName");
+        // The character's level and exp are the clear screen's (hidden until a clear shows it).
+        Under(EvField<GameObject>(cfs, "clearScreen"), new[] { "txt_Level", "txt_Tier", "txt_ExpValue", "txt_ExpUpAmount", "txt_CharName", "txt_Before", "txt_After", "txt_LevelUpDesc" }
+            .Select(f => EvField<BTLabel>(cfs, f)).ToArray());
         Keys(C<MissionPopup>(Obj("UI Root/MissionPopup")), "desc");
         C<ChallengeTryAgain>(Obj("UI Root/ChallengeTryAgain"));
         foreach (var n in new[] { "StarPoint", "LeftAnchor", "RightAnchor" }) Obj("UI Root/" + n);
         Keys(C<BTLabel>(Obj("UI Root/CharacterSkill_TextUI/Balloon/Label")));
-        Button(Obj("UI Root/PauseBtn"), bottom, "onPauseBtn");
+        Wire(Obj("UI Root/PauseBtn"), bottom, "onPauseBtn");
         // The swap button shows only with the swap booster; its tween's end lets it swap again.
         blockUI.obj_Swap = Obj("UI Root/NextBlockUI/obj_Swap");
-        Button(blockUI.obj_Swap, blockUI, "Clicked_Swap");
+        Wire(blockUI.obj_Swap, blockUI, "Clicked_Swap");
         blockUI.ts_Swap = C<TweenScale>(Obj("UI Root/NextBlockUI/obj_Swap/ts_Swap"));
         blockUI.ts_Swap.enabled = false;
         blockUI.ts_Swap.onFinished.Add(new EventDelegate(blockUI, "TSSwapOnFinished"));
-        Under(blockUI.obj_Swap, blockUI.txt_SwapCount);
+        Under(blockUI.obj_Swap, EvField<BTLabel>(blockUI, "txt_SwapCount"));
         blockUI.obj_Swap.SetActive(false);
         var uicam = Obj("UI Root/UICam", "Camera");
         C<UnityStandardAssets.ImageEffects.BlurOptimized>(uicam);
         var ch = Obj("UI Root/BtnCharacter");
-        Button(ch, C<TouchCharacter>(ch), "Clicked_Character");
+        Wire(ch, C<TouchCharacter>(ch), "Clicked_Character");
         Obj("UI Root/DimmedLayer/Sprite").transform.parent.gameObject.SetActive(false);
 
         PauseUIPrefab();
@@ -143,11 +122,9 @@ public static partial class Scenes
         var pause = Resources.Load<GameObject>("Prefabs/Popup/PauseUI");
         var ui = pause.GetComponent<PauseUI>();
         if (HasChild(pause, "Btn_Continue")) return;
-        foreach (var b in new[] { "Continue", "Restart", "Main", "Close" }) Button(UnityHost.Blank("Btn_" + b, pause.transform), ui, "Clicked_" + b);
-        ui.soundButton = ui.soundButton ?? C<UIButton>(UnityHost.Blank("soundButton", pause.transform));
-        ui.effectButton = ui.effectButton ?? C<UIButton>(UnityHost.Blank("effectButton", pause.transform));
-        Button(ui.soundButton.gameObject, ui, "onSoundToggle");
-        Button(ui.effectButton.gameObject, ui, "onEffectToggle");
+        foreach (var b in new[] { "Continue", "Restart", "Main", "Close" }) Wire(UnityHost.Blank("Btn_" + b, pause.transform), ui, "Clicked_" + b);
+        Wire(EvField<UIButton>(ui, "soundButton").gameObject, ui, "onSoundToggle");
+        Wire(EvField<UIButton>(ui, "effectButton").gameObject, ui, "onEffectToggle");
         Keys(ui, "txt_StageNum", "txt_shadow", "txt_Help", "txt_HintDesc");
     }
 
@@ -158,16 +135,10 @@ public static partial class Scenes
         var popup = Resources.Load<GameObject>("Prefabs/Popup/PopupGameStart");
         var gs = popup.GetComponent<PopupGameStart>();
         if (HasChild(popup, "Btn_Close")) return;
-        gs.obj_Inventory = gs.obj_Inventory ?? UnityHost.Blank("obj_Inventory", popup.transform);
         for (int i = 0; i < 4; i++)
-        {
-            var slot = C<ItemSetting>(UnityHost.Blank("Booster" + i, gs.obj_Inventory.transform));
-            slot.img_Icon = slot.img_Icon ?? C<UISprite>(UnityHost.Blank("img_Icon", slot.transform));
-            slot.img_Icon.atlas = Resources.Load<UIAtlas>("atlas/uicommon");
-        }
-        gs.startBtn = gs.startBtn ?? UnityHost.Blank("startBtn", popup.transform);
-        Button(gs.startBtn, gs, "Clicked_Start");
-        Button(UnityHost.Blank("Btn_Close", popup.transform), gs, "Clicked_Close");
+            EvField<UISprite>(C<ItemSetting>(UnityHost.Blank("Booster" + i, EvField<GameObject>(gs, "obj_Inventory").transform)), "img_Icon").atlas = Resources.Load<UIAtlas>("atlas/uicommon");
+        Wire(EvField<GameObject>(gs, "startBtn"), gs, "Clicked_Start");
+        Wire(UnityHost.Blank("Btn_Close", popup.transform), gs, "Clicked_Close");
     }
 
     // The item purchase popup (a prefab): 2 offers, the confirm panel's buy and close buttons, once, on the cached template.
@@ -177,26 +148,22 @@ public static partial class Scenes
         var buy = popup.GetComponent<PopupBuyItem>();
         if (HasChild(popup, "Btn_Close")) return;
         var atlas = Resources.Load<UIAtlas>("atlas/uicommon");
-        buy.img_MainItemIcon = buy.img_MainItemIcon ?? C<UISprite>(UnityHost.Blank("img_MainItemIcon", popup.transform));
-        buy.img_MainItemIcon.atlas = atlas;
+        EvField<UISprite>(buy, "img_MainItemIcon").atlas = atlas;
         Keys(buy, "txt_MainItemName", "txt_MainItemDesc");
         buy.list_BuyItemInfo = new List<BuyItemInfo>();
         for (int i = 0; i < 2; i++)
         {
             var offer = C<BuyItemInfo>(UnityHost.Blank("Offer" + i, popup.transform));
-            offer.obj_Item = offer.obj_Item ?? UnityHost.Blank("obj_Item", offer.transform);
-            C<UIButton>(offer.obj_Item);
-            offer.img_Icon = offer.img_Icon ?? C<UISprite>(UnityHost.Blank("img_Icon", offer.transform));
-            offer.img_Icon.atlas = atlas;
+            C<UIButton>(EvField<GameObject>(offer, "obj_Item"));
+            EvField<UISprite>(offer, "img_Icon").atlas = atlas;
             buy.list_BuyItemInfo.Add(offer);
         }
-        var select = buy.selectBuyItemUI = buy.selectBuyItemUI ?? C<SelectBuyItemUI>(UnityHost.Blank("selectBuyItemUI", popup.transform));
-        select.img_Icon = select.img_Icon ?? C<UISprite>(UnityHost.Blank("img_Icon", select.transform));
-        select.img_Icon.atlas = atlas;
+        var select = EvField<SelectBuyItemUI>(buy, "selectBuyItemUI");
+        EvField<UISprite>(select, "img_Icon").atlas = atlas;
         Keys(select, "txt_Name", "txt_Desc");
-        Button(UnityHost.Blank("Btn_Buy", select.transform), select, "Clicked_BuyItem");
-        Button(UnityHost.Blank("Btn_Close", select.transform), select, "Clicked_Close");
-        Button(UnityHost.Blank("Btn_Close", popup.transform), buy, "Clicked_Close");
+        Wire(UnityHost.Blank("Btn_Buy", select.transform), select, "Clicked_BuyItem");
+        Wire(UnityHost.Blank("Btn_Close", select.transform), select, "Clicked_Close");
+        Wire(UnityHost.Blank("Btn_Close", popup.transform), buy, "Clicked_Close");
     }
 
     // The friends' strip under the fail and clear screens: a pool of 5 rank items.

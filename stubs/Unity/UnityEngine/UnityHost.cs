@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -655,13 +656,16 @@ namespace UnityEngine
 				{
 					// A game component the scene or prefab already holds is the one referred to: first up the parents (a child's link
 					// to its owner), then an object named after the field in the same tree, then in the scene. This also ends cycles.
+					// An object named after the field that is another component's own part (a sibling badge's label) is not it.
 					Component up = null;
 					for (var t = go.m_transform; t != null && up == null; t = t.m_parent) up = t.m_go.m_comps.Find(x => x != c && ft.IsInstanceOfType(x));
 					var root = Root(go);
 					var inTree = new List<Component>();
 					root.Collect(ft, true, inTree);
-					if (up == null) up = inTree.Find(x => x != c && x.m_go.m_name == f.Name);
-					if (up == null && root.m_inScene) up = (Component)FindAll(ft, true).Find(x => x != c && ((Component)x).m_go.m_name == f.Name);
+					Predicate<Component> named = x => x != c && x.m_go.m_name == f.Name && (x.m_go.m_transform.m_parent is not Transform p
+						|| !p.m_go.m_comps.Exists(o => o != c && !StandIn(o.GetType()) && SerializedFields(o.GetType()).Any(g => g.Name == f.Name)));
+					if (up == null) up = inTree.Find(named);
+					if (up == null && root.m_inScene) up = (Component)FindAll(ft, true).Find(x => named((Component)x));
 					if (up != null) { f.SetValue(c, up); continue; }
 				}
 				var child = new GameObject(f.Name, true, rect) { m_blank = true, m_blankDepth = go.m_blankDepth + 1 };
