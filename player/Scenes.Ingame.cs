@@ -102,6 +102,7 @@ public static partial class Scenes
         Obj("UI Root/DimmedLayer/Sprite").transform.parent.gameObject.SetActive(false);
 
         PauseUIPrefab();
+        Keys(Resources.Load<GameObject>("Prefabs/Popup/TutorType2").GetComponent<TutorType2>(), "txt_Desc");
         GameStartPrefab();
         BuyItemPrefab();
 
