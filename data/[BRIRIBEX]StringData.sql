@@ -15,6 +15,9 @@ INSERT INTO messagekey VALUES ('BUDDY_INUSE', '[KR] In use', 'In use', '[JP] In 
 INSERT INTO messagekey VALUES ('BUDDY_INUSE_DONE', '[KR] Your buddy has been changed.', 'Your buddy has been changed.', '[JP] Your buddy has been changed.', '[TW] Your buddy has been changed.');
 INSERT INTO messagekey VALUES ('BUDDY_INUSE_ING', '[KR] Use this buddy?', 'Use this buddy?', '[JP] Use this buddy?', '[TW] Use this buddy?');
 INSERT INTO messagekey VALUES ('BUDDY_LEVEL_MAX2', '[KR] MAX', 'MAX', '[JP] MAX', '[TW] MAX');
+INSERT INTO messagekey VALUES ('BUDDY_SORT_LATEST', '[KR] Latest', 'Latest', '[JP] Latest', '[TW] Latest');
+INSERT INTO messagekey VALUES ('BUDDY_SORT_GRADE', '[KR] Grade', 'Grade', '[JP] Grade', '[TW] Grade');
+INSERT INTO messagekey VALUES ('BUDDY_SORT_LEVEL', '[KR] Level', 'Level', '[JP] Level', '[TW] Level');
 INSERT INTO messagekey VALUES ('BUDDY_USE', '[KR] Use', 'Use', '[JP] Use', '[TW] Use');
 INSERT INTO messagekey VALUES ('CHAR_BTN_GACHA', '[KR] Get', 'Get', '[JP] Get', '[TW] Get');
 INSERT INTO messagekey VALUES ('CHAR_BTN_NOGACHA_TAP', '[KR] This character cannot be drawn yet.', 'This character cannot be drawn yet.', '[JP] This character cannot be drawn yet.', '[TW] This character cannot be drawn yet.');
