@@ -9,7 +9,7 @@ public class TestSceneManager : MonoBehaviour
 
 	void Start()
 	{
-		TestStage[] stages = GameObject.Find("UI Root/Camera/Scroll View").GetComponentsInChildren<TestStage>();
+		TestStage[] stages = GetComponentsInChildren<TestStage>();
 		for (int i = 0; i < stages.Length; i++)
 			stages[i].InitStage(i, new Vector3(0f, -i * gap, 0f));
 	}

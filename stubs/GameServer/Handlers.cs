@@ -121,6 +121,7 @@ namespace GameServer
 			var q = d.ToObject<ToS_lounge>();
 			int ep = q.episode <= 0 ? u.maxEpisode : Math.Min(q.episode, EpisodeCount);   // a locked episode is shown too (ShortCutItem), with no stars
 			int first = (ep - 1) * StagesPerEpisode + 1;
+			var notices = Notices();
 			var r = new ToC_lounge
 			{
 				maxStage = u.maxStage, maxEpisode = u.maxEpisode, curCharCode = u.curChar,
@@ -128,8 +129,8 @@ namespace GameServer
 				maxEpOfGame = EpisodeCount, mapType = (ep - 1) % 4 + 1,   // the map layout (StagePosition 1-4) of this episode
 				stages = Enumerable.Range(first, StagesPerEpisode).Select(s => new StageData { stage = s, star = Stars(u, s), friends = FriendsAt(u, o => o.maxStage == s) }).ToList(),
 				quest = Quests(u, ep).Where(x => x.completeFlag == 1).ToList(),
-				sysBannerEvents = Notices().Where(n => Int(n, "popup") == 1).Select(n => Int(n, "eventid")).ToList(),
-				bannerEvents = Notices().Select(n => Int(n, "eventid")).ToList(), eventList = Events(u),
+				sysBannerEvents = notices.Where(n => Int(n, "popup") == 1).Select(n => Int(n, "eventid")).ToList(),
+				bannerEvents = notices.Select(n => Int(n, "eventid")).ToList(), eventList = Events(u),
 				epQuestRwdCount = Enumerable.Range(1, u.maxEpisode).Sum(e => Quests(u, e).Count(x => x.completeFlag == 1)),
 				newCharCount = u.chars.Values.Count(c => c.newFlag == 1),
 				setCompRwdConut = Sets(u).Count(s => s.rwdState == 1),
