@@ -28,7 +28,7 @@ public static partial class Scenes
         Wire(row, "btn_Accept", row, "Clicked_Accept");
         Keys(row.txt_Desc, row.txt_Message);
         // A gift's parts sit in its gift box, a heart request's in its message box (only one of them is shown).
-        Under(row.obj_GiftBox, row.img_Item, row.img_Cha, row.txt_Desc, row.txt_Amount, row.txt_RemainTime);
+        Under(row.obj_GiftBox, row.img_Item, row.img_Cha, row.txt_Desc, row.txt_Amount, row.txt_RemainTime, row.obj_Heart.transform, row.obj_Ruby.transform, row.obj_Coin.transform);
         Under(row.obj_MessageBox, row.img_Guest, row.img_FBThumbnail, row.txt_Message, row.txt_Time);
         EvAtlas(row.img_Item, row.img_Cha);
         Wire(mail.btn_AllAccept, mail, "Clicked_AllAccept");

@@ -94,6 +94,13 @@ public static partial class Scenes
         Wire(g.obj_Break.transform, "btn_BreakOk", g, "Clicked_BreakOk");
         Wire(g.btn_ExpOk.gameObject, g, "Clicked_ExpOk");
         Keys(g, "txt_ResultName", "txt_ResultSkill", "txt_BreakChaName", "txt_BreakDesc", "txt_Lv", "txt_LvBefore", "txt_LvAfter", "txt_SkillBefore", "txt_SkillAfter");
+        // The break and exp views are parts of obj_ChaMax, which the code hides outside them.
+        Under(g.obj_ChaMax, g.obj_Break.transform, g.obj_Exp.transform);
+        Under(g.obj_Break, g.txt_BreakChaName, g.txt_BreakDesc, g.txt_LvBefore, g.txt_LvAfter, g.txt_SkillCntBefore, g.txt_SkillCntAfter, g.txt_SkillBefore, g.txt_SkillAfter,
+            g.obj_BreakMax.transform, g.obj_BreakEffectBadge.transform, g.obj_BreakMaxEffect.transform);
+        Under(g.obj_Exp, g.txt_GainExp, g.txt_Lv, g.txt_Exp, g.pb_ExpGauge, g.obj_LvUpScore.transform, g.obj_LvUpEffect.transform, g.obj_LvMaxEffect.transform,
+            g.obj_ExpGaugeMoveEffect.transform, g.obj_ExpGaugeEndEffect.transform, g.btn_ExpOk, g.btn_ExpOKDisable);
+        Under(g.obj_LvUpScore, g.txt_LvUpScoreBefore, g.txt_LvUpScoreAfter);
         for (int t = 1; t <= 5; t++)
             if (g.obj_ResultStar.transform.Find(t + "Star_anima") == null) UnityHost.Blank(t + "Star_anima", g.obj_ResultStar.transform);
         foreach (var n in new[] { "Gacha_step01_introNidle", "Gacha_step01_start", "Gacha_step02_idle" })

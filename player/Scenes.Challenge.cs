@@ -61,6 +61,11 @@ public static partial class Scenes
 
         var box = Tmpl<PopupReward>("PopupReward");
         Keys(box, "rewardName", "itemName");
+        // setReward shows one result group; each holds its own parts.
+        Under(EvField<GameObject>(box, "rewardResource"), EvField<UISprite>(box, "rewardIcon"), box.rewardName, EvField<BTLabel>(box, "rewardCount"));
+        Under(EvField<GameObject>(box, "rewardItemType"), EvField<UISprite>(box, "itemIcon"), box.itemName, EvField<BTLabel>(box, "itemCount"));
+        Under(EvField<GameObject>(box, "rewardCharacter"), EvField<UISprite>(box, "characterSprite"), EvField<BTLabel>(box, "charName"),
+            EvField<BTLabel>(box, "charCount"), EvField<BTLabel>(box, "starCount"));
         EvAtlas(EvField<UISprite>(box, "rewardIcon"), EvField<UISprite>(box, "itemIcon"), EvField<UISprite>(box, "characterSprite"));
         Wire(box, "btn_Okay", box, "onOkay");
         Boxes(box);

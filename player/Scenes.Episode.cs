@@ -47,6 +47,8 @@ public static partial class Scenes
             var cell = UnityHost.Blank("cellPrefab", EvField<UITableView>(n, "obj_TableView").transform).AddComponent<NoticeItem>();
             Wire(cell.gameObject, cell, "Clicked_Detail");
             n.obj_TableView.cellPrefab = cell.gameObject;
+            Under(EvField<GameObject>(n, "obj_NoticeList"), n.obj_TableView, EvField<GameObject>(n, "obj_TableViewShadow").transform);
+            Under(EvField<GameObject>(n, "obj_NoticeDetail"), EvField<UI2DSprite>(n, "img_Detail"), EvField<BTLabel>(n, "txt_Timer"));
         });
         Template<PopupReview>("Prefabs/Popup/PopupReview", r =>
         {

@@ -41,6 +41,7 @@ public static partial class Scenes
         var fail = C<FailUI>(Obj("UI Root/FailUI"));
         fail.BottomFriendRank = RankStrip("UI Root/FailUI/BottomFriendRank");
         Keys(fail, "txt_StageNum", "txt_shadow", "txt_HelpItemName", "txt_HelpItemDesc", "txt_MotionSpeech");
+        Under(EvField<Transform>(fail, "motionSpeech").gameObject, fail.txt_MotionSpeech);
         Wire(Obj("UI Root/FailUI/continuePopup/Btn_Continue"), fail, "Clicked_Continue");
         Wire(Obj("UI Root/FailUI/continuePopup/Btn_Close"), fail, "Clicked_ContinuePopupClose");
         Wire(Obj("UI Root/FailUI/tryagainPopup/Btn_TryAgain"), fail, "Clicked_TryAgain");

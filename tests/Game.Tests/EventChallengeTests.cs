@@ -140,6 +140,7 @@ public class EventChallengeTests : IDisposable
 		Assert.Equal((1, 0), (u.boxGrade, u.boxKeys));
 		Assert.Equal(coins + 100, u.freeCoin);
 		Assert.True(box.rewardResource.activeSelf);
+		Assert.False(box.itemName.gameObject.activeInHierarchy || box.charName.gameObject.activeInHierarchy);
 		Assert.Equal("X 100", box.rewardCount.text);
 		Assert.True(box.transform.Find("Today_popup_box_pivot/Today_popup_box/Today_box/Today_box01").gameObject.activeSelf);
 		Tap(box.transform.Find("btn_Okay").gameObject);

@@ -313,6 +313,9 @@ public class IngameTests
 		Assert.Equal(GameState.GS_END, gm.gameState);
 		Press(gm.CFScreen.Btn_Next);
 		Assert.True(GameHarness.RunUntil(() => gm.failUI.continuePopup.activeInHierarchy, 10f), "continue popup");
+		// No key box gained: the speech bubble is hidden with its label.
+		Assert.Equal(0, gm.statistics.GainKeyBoxCount);
+		Assert.False(gm.failUI.txt_MotionSpeech.gameObject.activeInHierarchy);
 		int rubies = GlobalDataManager.UserData.userRuby;
 		Press(gm.failUI.continuePopup.transform.Find("Btn_Continue").gameObject);
 		Assert.True(GameHarness.RunUntil(() => gm.gameState == GameState.GS_PLAY, 20f), "play after continue");

@@ -248,10 +248,11 @@ public class LobbyTests
 		// The day's notices come first: the one the server marks opens alone on its detail, then the list of banners.
 		var notice = Open<PopupNotice>();
 		Assert.NotNull(notice);
-		Assert.True(notice.obj_NoticeDetail.activeSelf && !notice.btn_Back.gameObject.activeSelf);
+		Assert.True(notice.obj_NoticeDetail.activeSelf && !notice.btn_Back.gameObject.activeSelf && !notice.obj_TableView.gameObject.activeInHierarchy);
 		TapGo(notice.transform.Find("btn_Close").gameObject);
 		Assert.True(Until(() => Open<PopupNotice>() != null && Open<PopupNotice>().obj_NoticeList.activeSelf));
 		notice = Open<PopupNotice>();
+		Assert.False(notice.txt_Timer.gameObject.activeInHierarchy);
 		var rows = notice.obj_TableView.GetCellList().Where(c => c.activeSelf).ToList();
 		Assert.Equal(2, rows.Count);
 		TapGo(rows[1]);                         // a banner opens its detail

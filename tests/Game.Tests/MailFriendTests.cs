@@ -152,6 +152,7 @@ public class MailFriendTests
 		Assert.Equal(7, Rows(box).Length);
 		var request = Rows(box).Single(r => r.mailData.mailType == 6);
 		Assert.True(request.obj_MessageBox.activeSelf);
+		Assert.False(request.obj_Heart.activeInHierarchy || request.obj_Ruby.activeInHierarchy || request.obj_Coin.activeInHierarchy);
 		Assert.Equal("Test Fri.. asks for a heart.", Text(request.txt_Message));
 
 		// A heart gift is refused while the hearts are full; nothing is sent.

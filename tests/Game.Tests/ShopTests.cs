@@ -296,6 +296,7 @@ public class ShopTests
 		Assert.True(g.ani_Result.gameObject.activeSelf);
 		Assert.Equal(MasterData.instance.getString(code), g.txt_ResultName.text);
 		Assert.True(g.obj_ResultNew.activeSelf);
+		Assert.False(g.txt_BreakChaName.gameObject.activeInHierarchy);
 		Assert.StartsWith(code, g.spine_ResultChar.name);
 		Assert.True(g.obj_BtnOnceMore.activeSelf);
 		Assert.Equal("1,000", g.txt_OneMoreCnt.text);
@@ -333,6 +334,7 @@ public class ShopTests
 		Assert.Equal(MasterData.instance.getString(b.code), g.txt_BreakChaName.text);
 		Assert.Equal("POP_GACHADOUBLE_STR", g.txt_BreakDesc.labelKey);
 		Assert.Equal("2/6", g.txt_SkillCntAfter.text);
+		Assert.False(g.txt_Lv.gameObject.activeInHierarchy);
 		Assert.Equal(0, u.gachaTicket);
 		Assert.Equal(10, u.Ruby);
 		// The break comes with the grade's experience: its OK plays the exp gauge to its end.
