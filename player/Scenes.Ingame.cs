@@ -41,13 +41,17 @@ public static partial class Scenes
         var fail = C<FailUI>(Obj("UI Root/FailUI"));
         fail.BottomFriendRank = RankStrip("UI Root/FailUI/BottomFriendRank");
         Keys(fail, "txt_StageNum", "txt_shadow", "txt_HelpItemName", "txt_HelpItemDesc", "txt_MotionSpeech");
-        Under(EvField<Transform>(fail, "motionSpeech").gameObject, fail.txt_MotionSpeech);
         Wire(Obj("UI Root/FailUI/continuePopup/Btn_Continue"), fail, "Clicked_Continue");
         Wire(Obj("UI Root/FailUI/continuePopup/Btn_Close"), fail, "Clicked_ContinuePopupClose");
         Wire(Obj("UI Root/FailUI/tryagainPopup/Btn_TryAgain"), fail, "Clicked_TryAgain");
         Wire(Obj("UI Root/FailUI/tryagainPopup/Btn_Close"), fail, "Clicked_TryAgainPopupClose");
         fail.continuePopup = Obj("UI Root/FailUI/continuePopup");
         fail.tryagainPopup = Obj("UI Root/FailUI/tryagainPopup");
+        // Each popup's parts sit in it (the code shows one of the two), the key box speech in its bubble.
+        Under(EvField<Transform>(fail, "motionSpeech").gameObject, fail.txt_MotionSpeech);
+        Under(fail.continuePopup, fail.motionSpeech, EvField<Transform>(fail, "characterPos"), EvField<Transform>(fail, "speech"), EvField<UISprite>(fail, "img_MissionIcon"),
+            EvField<BTLabel>(fail, "txt_MissionCurrent"), EvField<BTLabel>(fail, "txt_MissionGoal"), EvField<UISprite>(fail, "img_HelpItemIcon"), fail.txt_HelpItemName, fail.txt_HelpItemDesc);
+        Under(fail.tryagainPopup, fail.txt_StageNum, fail.txt_shadow, fail.BottomFriendRank);
         var clear = C<ClearUI>(Obj("UI Root/ClearUI"));
         clear.list_Star = new List<GameObject> { Obj("UI Root/ClearUI/Star0"), Obj("UI Root/ClearUI/Star1"), Obj("UI Root/ClearUI/Star2") };
         clear.BottomFriendRank = RankStrip("UI Root/ClearUI/BottomFriendRank");

@@ -313,9 +313,9 @@ public class IngameTests
 		Assert.Equal(GameState.GS_END, gm.gameState);
 		Press(gm.CFScreen.Btn_Next);
 		Assert.True(GameHarness.RunUntil(() => gm.failUI.continuePopup.activeInHierarchy, 10f), "continue popup");
-		// No key box gained: the speech bubble is hidden with its label.
+		// No key box gained: the speech bubble is hidden with its label; the try-again popup's stage and ranking are hidden with it.
 		Assert.Equal(0, gm.statistics.GainKeyBoxCount);
-		Assert.False(gm.failUI.txt_MotionSpeech.gameObject.activeInHierarchy);
+		Assert.False(gm.failUI.txt_MotionSpeech.gameObject.activeInHierarchy || gm.failUI.txt_StageNum.gameObject.activeInHierarchy || gm.failUI.BottomFriendRank.gameObject.activeInHierarchy);
 		int rubies = GlobalDataManager.UserData.userRuby;
 		Press(gm.failUI.continuePopup.transform.Find("Btn_Continue").gameObject);
 		Assert.True(GameHarness.RunUntil(() => gm.gameState == GameState.GS_PLAY, 20f), "play after continue");
@@ -328,7 +328,7 @@ public class IngameTests
 		Assert.True(GameHarness.RunUntil(() => gm.CFScreen.Btn_Next.activeInHierarchy, 20f), "second fail screen");
 		Press(gm.CFScreen.Btn_Next);
 		Assert.True(GameHarness.RunUntil(() => gm.failUI.tryagainPopup.activeInHierarchy, 10f), "try-again popup");
-		Assert.False(gm.failUI.continuePopup.activeSelf);
+		Assert.False(gm.failUI.continuePopup.activeSelf || gm.failUI.txt_HelpItemName.gameObject.activeInHierarchy);
 		Press(gm.failUI.tryagainPopup.transform.Find("Btn_Close").gameObject);
 		Assert.True(GameHarness.RunUntil(() => UnityHost.ActiveScene == "Episode", 20f), "map");
 	}
