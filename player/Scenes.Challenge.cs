@@ -66,7 +66,7 @@ public static partial class Scenes
         Under(EvField<GameObject>(box, "rewardItemType"), EvField<UISprite>(box, "itemIcon"), box.itemName, EvField<BTLabel>(box, "itemCount"));
         Under(EvField<GameObject>(box, "rewardCharacter"), EvField<UISprite>(box, "characterSprite"), EvField<BTLabel>(box, "charName"),
             EvField<BTLabel>(box, "charCount"), EvField<BTLabel>(box, "starCount"));
-        EvAtlas(EvField<UISprite>(box, "rewardIcon"), EvField<UISprite>(box, "itemIcon"), EvField<UISprite>(box, "characterSprite"));
+        EvAtlas(box.rewardIcon, box.itemIcon, box.characterSprite);
         Wire(box, "btn_Okay", box, "onOkay");
         Boxes(box);
 

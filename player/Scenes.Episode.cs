@@ -159,7 +159,7 @@ public static partial class Scenes
                 if (f.Name.Contains(st)) f.SetValue(card, f.Name == "obj_" + st ? Obj(cell + "/" + f.Name) : Add(Obj(cell + "/obj_" + st + "/" + f.Name), f.FieldType.Name));
         card.obj_FriendProfile = Profiles(cell + "/obj_FriendProfile");
         StrTable(card);
-        Wire(Obj(sc + "/obj_Tp/tb_ShortCut/cellPrefab"), card, "Clicked_ShortCutItem");
+        Wire(card.gameObject, card, "Clicked_ShortCutItem");
         shortcut.tb_ShortCut.cellPrefab = card.gameObject;
 
         Obj(cam + "/Panel_Cut", "PanelCut");
