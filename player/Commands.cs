@@ -71,13 +71,11 @@ public static class Commands
         {
             string[] p = parts[i].TrimEnd(']').Split('[');
             if (t == null || t.name != p[0]) return false;
-            if (p.Length > 1 && (t.parent == null || Siblings(t.parent).TakeWhile(c => c != t).Count(c => c.name == p[0] && c.gameObject.activeSelf) + 1 != int.Parse(p[1])))
+            if (p.Length > 1 && (t.parent == null || t.parent.Cast<Transform>().TakeWhile(c => c != t).Count(c => c.name == p[0] && c.gameObject.activeSelf) + 1 != int.Parse(p[1])))
                 return false;
         }
         return true;
     }
-
-    static IEnumerable<Transform> Siblings(Transform parent) { for (int i = 0; i < parent.childCount; i++) yield return parent.GetChild(i); }
 
     static IEnumerable<GameObject> All()
     {
