@@ -39,6 +39,7 @@ INSERT INTO messagekey VALUES ('COM_GACHA_NG', '[KR] Normal gacha', 'Normal gach
 INSERT INTO messagekey VALUES ('COM_GACHA_RG', '[KR] Ruby gacha', 'Ruby gacha', '[JP] Ruby gacha', '[TW] Ruby gacha');
 INSERT INTO messagekey VALUES ('COM_GHCHA_SG', '[KR] Special gacha', 'Special gacha', '[JP] Special gacha', '[TW] Special gacha');
 INSERT INTO messagekey VALUES ('COM_HEART', '[KR] Hearts', 'Hearts', '[JP] Hearts', '[TW] Hearts');
+INSERT INTO messagekey VALUES ('COM_HEART_30M', '[KR] Free hearts for 30 min', 'Free hearts for 30 min', '[JP] Free hearts for 30 min', '[TW] Free hearts for 30 min');
 INSERT INTO messagekey VALUES ('COM_KOYA', '[KR] Koya', 'Koya', '[JP] Koya', '[TW] Koya');
 INSERT INTO messagekey VALUES ('COM_LV', '[KR] Lv.{0}', 'Lv.{0}', '[JP] Lv.{0}', '[TW] Lv.{0}');
 INSERT INTO messagekey VALUES ('COM_MANG', '[KR] Mang', 'Mang', '[JP] Mang', '[TW] Mang');

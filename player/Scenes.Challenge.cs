@@ -80,6 +80,8 @@ public static partial class Scenes
         var row = C<StageClearEventItem>(table.cellPrefab);
         Wire(EvField<GameObject>(row, "obj_Go"), row, "Clicked_Go");
         EvAtlas(EvField<UISprite>(row, "img_RewardIcon"));
+        Under(EvField<GameObject>(row, "obj_StageClear"), EvField<BTLabel>(row, "txt_StageClearNum"), EvField<BTLabel>(row, "txt_StageClearNumShadow"));
+        Under(EvField<GameObject>(row, "obj_StageOn"), EvField<BTLabel>(row, "txt_stageOnNum"), EvField<BTLabel>(row, "txt_stageOnNumShadow"));
         Wire(list, "btn_Close", list, "Clicked_Close");
 
         GameStartPrefab();

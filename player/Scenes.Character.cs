@@ -39,7 +39,9 @@ public static partial class Scenes
         panel.tb_Buddy = C<UITableView>(Obj(CharPanel + "/tb_Buddy"));
         panel.tb_Buddy.onUpdateCell = "UpdateCellForBuddy";
         var cha = Obj(CharPanel + "/tb_Buddy/CHA_Item");
-        Wire(cha, C<CharacterItem>(cha), "Clicked_CHAItem");
+        var chaItem = C<CharacterItem>(cha);
+        Wire(cha, chaItem, "Clicked_CHAItem");
+        Under(EvField<GameObject>(chaItem, "obj_Frame"), EvField<UISprite>(chaItem, "img_Frame"));
         panel.tb_Buddy.cellPrefab = cha;
 
         // The card over the selected cell: use it, or open its detail.

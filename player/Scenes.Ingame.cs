@@ -172,12 +172,15 @@ public static partial class Scenes
         Wire(UnityHost.Blank("Btn_Close", popup.transform), buy, "Clicked_Close");
     }
 
-    // The friends' strip under the fail and clear screens: a pool of 5 rank items.
+    // The friends' strip under the fail and clear screens: a pool of 5 rank items in the scroll, the guest's row in its own group.
     static BottomFriendRank RankStrip(string path)
     {
         var strip = C<BottomFriendRank>(Obj(path));
         strip.list_FrinedRank = new List<BottomRankItem>();
-        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Obj(path + "/Rank" + i)));
+        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Obj(path + "/obj_Scroll/Rank" + i)));
+        strip.obj_Scroll = Obj(path + "/obj_Scroll");
+        strip.obj_Guest = Obj(path + "/obj_Guest");
+        Under(strip.obj_Guest, EvField<BTLabel>(strip, "txt_GuestMyScore"), EvField<BTLabel>(strip, "txt_GuestMyName"), EvField<BTLabel>(strip, "txt_GuestDesc"));
         strip.obj_NoFriend = Obj(path + "/obj_NoFriend");
         Keys(C<BTLabel>(Obj(path + "/obj_NoFriend/TXT_NoFriend")));
         return strip;

@@ -66,6 +66,7 @@ public class CharacterTests
 		Assert.Equal(new[] { 0, 1 }, new[] { IndexOf("C_SK01_001"), IndexOf("C_CH01_001") });
 		Assert.Equal("btn_character_box", Cell("C_SK01_001").img_Bg.spriteName);
 		Assert.Equal("btn_character_box_disable", Cell("C_RJ01_001").img_Bg.spriteName);
+		Assert.False(Cell("C_RJ01_001").img_Frame.gameObject.activeInHierarchy);
 		Assert.Equal(GoodsBadgeType.INUSE, Cell("C_CH01_001").obj_BadgeEvent.type);
 		Assert.Contains("C_CH01_001", List.spine_MyCha.name);
 		Assert.Equal("Lv.3", Text(List.txt_Lv));

@@ -76,6 +76,8 @@ public class EventChallengeTests : IDisposable
 		var spin = Wait<PopupSpinEvent>();
 		Assert.Equal("0/5", spin.procCountLabel.text);
 		Assert.Equal("icon_coin", spin.results[1].Find("Present/Present (1)").GetComponent<UISprite>().spriteName);
+		// Every prize on the wheel has a name for the gift popup (free hearts included).
+		Assert.DoesNotContain(GameHarness.Send<ToC_logineventscene>(new ToS_logineventscene()).roulette, r => string.IsNullOrEmpty(GOHelper.GetRewardText(r.resultCode)));
 		int before = u.mail.Count;
 		Tap(spin.btnGo);
 
@@ -179,6 +181,7 @@ public class EventChallengeTests : IDisposable
 		var rows = list.obj_TableView.GetCellList().Select(c => c.GetComponent<StageClearEventItem>()).ToList();
 		Assert.Equal(new[] { "3", "6", "10" }, rows.Select(r => r.txt_stageOnNum.text));
 		Assert.True(rows[0].obj_Go.activeSelf && rows[1].obj_Disable.activeSelf && !rows[1].obj_Go.activeSelf);
+		Assert.True(rows[0].txt_stageOnNum.gameObject.activeInHierarchy && !rows[0].txt_StageClearNum.gameObject.activeInHierarchy);
 		Assert.Equal("x 300", rows[0].txt_RewardCnt.text);
 		Tap(rows[0].obj_Go);
 		var start = Wait<PopupGameStart>();

@@ -47,6 +47,7 @@ public class IngameTests
 		GlobalDataManager.UserData.accessToken = login.accessToken;
 		GlobalDataManager.UserData.mid = login.mid;
 		Singleton<UIManager>.instance.b_TitleLogin = true; // as PopupTitle leaves it: the map then keeps this user
+		Singleton<UIManager>.instance.loginType = LOGINTYPE.GUEST;
 		Send<ToC_prologend>(new ToS_prologend());
 		TutorialManager.type1Step = TutorialManager.Type1Step.noNeed;
 		if (stage > 1) Send<ToC_openallstage>(new ToS_openallstage { star = 1 });
@@ -329,6 +330,10 @@ public class IngameTests
 		Press(gm.CFScreen.Btn_Next);
 		Assert.True(GameHarness.RunUntil(() => gm.failUI.tryagainPopup.activeInHierarchy, 10f), "try-again popup");
 		Assert.False(gm.failUI.continuePopup.activeSelf || gm.failUI.txt_HelpItemName.gameObject.activeInHierarchy);
+		// A guest's ranking is the guest's own row: no rank card of the friends' scroll.
+		var strip = gm.failUI.BottomFriendRank;
+		Assert.True(strip.obj_Guest.activeInHierarchy && strip.txt_GuestMyName.gameObject.activeInHierarchy);
+		Assert.DoesNotContain(strip.list_FrinedRank, r => r.gameObject.activeInHierarchy);
 		Press(gm.failUI.tryagainPopup.transform.Find("Btn_Close").gameObject);
 		Assert.True(GameHarness.RunUntil(() => UnityHost.ActiveScene == "Episode", 20f), "map");
 	}
