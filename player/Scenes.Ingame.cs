@@ -39,7 +39,7 @@ public static partial class Scenes
         C<MissionUI>(Obj("UI Root/MissionUI"));
         C<TimeUI>(Obj("UI Root/TimeUI"));
         var fail = C<FailUI>(Obj("UI Root/FailUI"));
-        fail.BottomFriendRank = RankStrip("UI Root/FailUI/BottomFriendRank");
+        fail.BottomFriendRank = RankStrip(Obj("UI Root/FailUI/BottomFriendRank"));
         Keys(fail, "txt_StageNum", "txt_shadow", "txt_HelpItemName", "txt_HelpItemDesc", "txt_MotionSpeech");
         Wire(Obj("UI Root/FailUI/continuePopup/Btn_Continue"), fail, "Clicked_Continue");
         Wire(Obj("UI Root/FailUI/continuePopup/Btn_Close"), fail, "Clicked_ContinuePopupClose");
@@ -54,7 +54,7 @@ public static partial class Scenes
         Under(fail.tryagainPopup, fail.txt_StageNum, fail.txt_shadow, fail.BottomFriendRank);
         var clear = C<ClearUI>(Obj("UI Root/ClearUI"));
         clear.list_Star = new List<GameObject> { Obj("UI Root/ClearUI/Star0"), Obj("UI Root/ClearUI/Star1"), Obj("UI Root/ClearUI/Star2") };
-        clear.BottomFriendRank = RankStrip("UI Root/ClearUI/BottomFriendRank");
+        clear.BottomFriendRank = RankStrip(Obj("UI Root/ClearUI/BottomFriendRank"));
         Keys(clear, "txt_StageNum", "txt_shadow", "txt_ChaBonusScoreNum", "txt_SkillBonusRewardNum", "txt_NextBtn");
         clear.btns = Obj("UI Root/ClearUI/btns");
         Wire(Obj("UI Root/ClearUI/btns/Btn_Next"), clear, "Clicked_NextStage");
@@ -134,7 +134,7 @@ public static partial class Scenes
         Keys(ui, "txt_StageNum", "txt_shadow", "txt_Help", "txt_HintDesc");
     }
 
-    // The stage-start popup (a prefab): four booster slots under its inventory, the start and close buttons, once, on the cached template.
+    // The stage-start popup (a prefab): four booster slots under its inventory, the start and close buttons, the friends' strip, once, on the cached template.
     public static void GameStartPrefab()
     {
         BuyItemPrefab();
@@ -145,6 +145,7 @@ public static partial class Scenes
             EvField<UISprite>(C<ItemSetting>(UnityHost.Blank("Booster" + i, EvField<GameObject>(gs, "obj_Inventory").transform)), "img_Icon").atlas = Resources.Load<UIAtlas>("atlas/uicommon");
         Wire(EvField<GameObject>(gs, "startBtn"), gs, "Clicked_Start");
         Wire(UnityHost.Blank("Btn_Close", popup.transform), gs, "Clicked_Close");
+        gs.BottomFriendRank = RankStrip(EvField<BottomFriendRank>(gs, "BottomFriendRank").gameObject);
     }
 
     // The item purchase popup (a prefab): 2 offers, the confirm panel's buy and close buttons, once, on the cached template.
@@ -172,17 +173,17 @@ public static partial class Scenes
         Wire(UnityHost.Blank("Btn_Close", popup.transform), buy, "Clicked_Close");
     }
 
-    // The friends' strip under the fail and clear screens: a pool of 5 rank items in the scroll, the guest's row in its own group.
-    static BottomFriendRank RankStrip(string path)
+    // The friends' strip under the start popup and the fail and clear screens: a pool of 5 rank items in the scroll, the guest's row in its own group.
+    static BottomFriendRank RankStrip(GameObject go)
     {
-        var strip = C<BottomFriendRank>(Obj(path));
+        var strip = C<BottomFriendRank>(go);
         strip.list_FrinedRank = new List<BottomRankItem>();
-        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Obj(path + "/obj_Scroll/Rank" + i)));
-        strip.obj_Scroll = Obj(path + "/obj_Scroll");
-        strip.obj_Guest = Obj(path + "/obj_Guest");
+        strip.obj_Scroll = Child(strip, "obj_Scroll");
+        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Child(strip.obj_Scroll.transform, "Rank" + i)));
+        strip.obj_Guest = Child(strip, "obj_Guest");
         Under(strip.obj_Guest, EvField<BTLabel>(strip, "txt_GuestMyScore"), EvField<BTLabel>(strip, "txt_GuestMyName"), EvField<BTLabel>(strip, "txt_GuestDesc"));
-        strip.obj_NoFriend = Obj(path + "/obj_NoFriend");
-        Keys(C<BTLabel>(Obj(path + "/obj_NoFriend/TXT_NoFriend")));
+        strip.obj_NoFriend = Child(strip, "obj_NoFriend");
+        Keys(C<BTLabel>(Child(strip.obj_NoFriend.transform, "TXT_NoFriend")));
         return strip;
     }
 }

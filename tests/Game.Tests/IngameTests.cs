@@ -173,7 +173,7 @@ public class IngameTests
 	[Fact]
 	public void J6_StageIconPopupWithBoosterStartsStageWithThreeMoreTurns()
 	{
-		GameHarness.StartToLobby();
+		GameHarness.StartToLobby(facebook: true);
 		Singleton<NetworkManager>.instance.timeout = 1e6f;
 		// A player past the prologue (which hands out the first character).
 		GlobalDataManager.UserData.userCharCode = Send<ToC_prologend>(new ToS_prologend()).myBuddy.charCode;
@@ -182,6 +182,12 @@ public class IngameTests
 		GameHarness.Tap("Panel_Episode/obj_Stage/OBJ_Stage1");
 		PopupGameStart popup = null;
 		Assert.True(GameHarness.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<PopupGameStart>()) != null && popup.startBtn.GetComponent<UIButton>().enabled, 20f), "start popup");
+		// A Facebook player's strip: a card for each ranking entry (the stand-in account's two friends and the player), no guest row.
+		var cards = popup.BottomFriendRank.list_FrinedRank.Where(r => r.gameObject.activeInHierarchy).Select(r => r.txt_Name.text).ToList();
+		Assert.Equal(3, cards.Count);
+		Assert.Contains("Test Friend 2", cards);
+		Assert.Contains("Test Friend 3", cards);
+		Assert.False(popup.BottomFriendRank.obj_Guest.activeSelf);
 		var slot = popup.obj_Inventory.GetComponentsInChildren<ItemSetting>().First(i => i.itemType == ITEM_CODE.BS_ADDTURN);
 		UICamera.Tap(slot.gameObject);
 		Assert.True(GlobalDataManager.plus3);
