@@ -178,12 +178,9 @@ public static partial class Scenes
     {
         var strip = C<BottomFriendRank>(go);
         strip.list_FrinedRank = new List<BottomRankItem>();
-        strip.obj_Scroll = Child(strip, "obj_Scroll");
-        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Child(strip.obj_Scroll.transform, "Rank" + i)));
-        strip.obj_Guest = Child(strip, "obj_Guest");
-        Under(strip.obj_Guest, EvField<BTLabel>(strip, "txt_GuestMyScore"), EvField<BTLabel>(strip, "txt_GuestMyName"), EvField<BTLabel>(strip, "txt_GuestDesc"));
-        strip.obj_NoFriend = Child(strip, "obj_NoFriend");
-        Keys(C<BTLabel>(Child(strip.obj_NoFriend.transform, "TXT_NoFriend")));
+        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Child(EvField<GameObject>(strip, "obj_Scroll").transform, "Rank" + i)));
+        Under(EvField<GameObject>(strip, "obj_Guest"), EvField<BTLabel>(strip, "txt_GuestMyScore"), EvField<BTLabel>(strip, "txt_GuestMyName"), EvField<BTLabel>(strip, "txt_GuestDesc"));
+        Keys(C<BTLabel>(Child(EvField<GameObject>(strip, "obj_NoFriend").transform, "TXT_NoFriend")));
         return strip;
     }
 }
