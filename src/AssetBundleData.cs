@@ -89,7 +89,7 @@ public class AssetBundleData
 		AssetBundle ab = null;
 		AssetBundleCreateRequest abcr = loadAssetBundleAsync(bundleName, out ab);
 
-		if(abcr == null)
+		if(abcr == null && ab == null)
 		{
 			if(onLoadError != null)
 				onLoadError();
