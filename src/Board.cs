@@ -535,9 +535,9 @@ public class Board
 		GenInfo[] currentSupply = GameManager.currentSupply;
 		int idxSupply = GameManager.instance.GetIdxSupply();
 		int sizeSupply = GameManager.instance.GetSizeSupply();
+		System.Array.Clear(currentSupply, 0, IngameDefines.xSize);
 		for (int i = 0; i < IngameDefines.xSize; i++)
 		{
-			currentSupply[i] = null;
 			GenInfo genInfo = mapSupply[i, idxSupply];
 			if (genInfo != null)
 			{
@@ -1390,10 +1390,14 @@ public class Board
 	/// <summary>
 	/// A falling cell counts as firm when the cell below is firm or the grid ends there. The test
 	/// also follows falling cells with the same id to the left, right and above, so a multi-cell
-	/// block is held up if any part rests. The recursion can revisit a cell already checked, since
-	/// nothing marks visited cells.
+	/// block is held up if any part rests. Each cell is checked at most once per test.
 	/// </summary>
 	public bool IsDolsFirm(int x, int y, int id)
+	{
+		return this.IsDolsFirm(x, y, id, new bool[IngameDefines.xSize, IngameDefines.ySize]);
+	}
+
+	private bool IsDolsFirm(int x, int y, int id, bool[,] visited)
 	{
 		if (!this.ValidIndex(x, y - 1))
 		{
@@ -1403,15 +1407,20 @@ public class Board
 		{
 			return true;
 		}
-		if (x > 0 && this.cells[x - 1, y].dolID == id && this.cells[x - 1, y].dolStat == EN_DSTAT.FALL && this.IsDolsFirm(x - 1, y, id))
+		if (visited[x, y])
+		{
+			return false;
+		}
+		visited[x, y] = true;
+		if (x > 0 && this.cells[x - 1, y].dolID == id && this.cells[x - 1, y].dolStat == EN_DSTAT.FALL && this.IsDolsFirm(x - 1, y, id, visited))
 		{
 			return true;
 		}
-		if (x < this.xMax && this.cells[x + 1, y].dolID == id && this.cells[x + 1, y].dolStat == EN_DSTAT.FALL && this.IsDolsFirm(x + 1, y, id))
+		if (x < this.xMax && this.cells[x + 1, y].dolID == id && this.cells[x + 1, y].dolStat == EN_DSTAT.FALL && this.IsDolsFirm(x + 1, y, id, visited))
 		{
 			return true;
 		}
-		if (y < this.yMax && this.cells[x, y + 1].dolID == id && this.cells[x, y + 1].dolStat == EN_DSTAT.FALL && this.IsDolsFirm(x, y + 1, id))
+		if (y < this.yMax && this.cells[x, y + 1].dolID == id && this.cells[x, y + 1].dolStat == EN_DSTAT.FALL && this.IsDolsFirm(x, y + 1, id, visited))
 		{
 			return true;
 		}
