@@ -41,11 +41,14 @@ public class BottomUI : MonoBehaviour
 
 		int nIndex = 0;
 
-		// Fills slots in list order, skipping "BS" codes and items with useFlag 0. There is no
-		// bound check, so more than four matching items would overflow the array. Unused slots
+		// Fills slots in list order, skipping "BS" codes and items with useFlag 0. Matching items
+		// beyond the four slots are ignored. Unused slots
 		// stay null and show as locked.
 		foreach (ItemInfoPopup items in Singleton<UIManager>.instance.list_Item)
 		{
+			if (nIndex >= itemCount)
+				break;
+
 			if (items.itemCode.StartsWith("BS"))
 				continue;
 
