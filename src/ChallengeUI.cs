@@ -93,7 +93,7 @@ public class ChallengeUI : MonoBehaviour
 
 
 		GameObject userListPf = Resources.Load("Prefabs/Challenge/User_list00") as GameObject;
-		for (int i = 0; i < res.challenge.ranking.Count; i++)
+		for (int i = 0; res.challenge.ranking != null && i < res.challenge.ranking.Count; i++)
 		{
 			GameObject newObj = Singleton<ResourceManager>.instance.Instantiate(userListPf, scrollParent, false);
 			newObj.GetComponent<UIDragCamera>().draggableCamera = dragCam;
@@ -103,8 +103,8 @@ public class ChallengeUI : MonoBehaviour
         }
 		scrollParent.GetComponent<UIGrid>().Reposition();
 
-		// Ranking is already dereferenced in the loop above, so a null list fails there before
-		// this null check is reached.
+		// The loop above adds no rows for a null or empty ranking list, and this check then
+		// shows the no-ranker marker.
 		if (res.challenge.ranking == null || res.challenge.ranking.Count == 0)
 		{
 			transform.Find("OBJ_MyRank/Bg/NoRanker").gameObject.SetActive(true);

@@ -78,7 +78,7 @@ public class PopupGameStart : MonoBehaviour
     /// </summary>
     public void initForChallenge(ToC_challengepopup res, bool dimmed) {
         int challengeMyRank = GlobalDataManager.challengeResponse.challenge.myRank.rank;
-        int challengeTotalRankerCount = GlobalDataManager.challengeResponse.challenge.ranking.Count;
+        int challengeTotalRankerCount = GlobalDataManager.challengeResponse.challenge.ranking == null ? 0 : GlobalDataManager.challengeResponse.challenge.ranking.Count;
 
         GlobalDataManager.b_ForceFail = false;
         this.challengeTempleteId = res.eventTplId;
