@@ -96,7 +96,7 @@ public class DataLoader
 
 		yield return DownloadFileListFromLocal();
 
-		if (loadingStatus == LoadingStatus.failDownloadFileList)
+		if (loadingStatus == LoadingStatus.failDownloadFileList || loadingStatus == LoadingStatus.timeOut)
 		{
 			yield break;
 		}
@@ -486,6 +486,10 @@ public class DataLoader
 			serverFileList = JsonFx.Json.JsonReader.Deserialize<ServerFileList>(resultText);
 		});
 
+		if (loadingStatus == LoadingStatus.failDownloadFileList || loadingStatus == LoadingStatus.timeOut)
+		{
+			yield break;
+		}
 
 		DirectoryInfo di = new DirectoryInfo(Application.persistentDataPath);
 
