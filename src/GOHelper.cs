@@ -119,13 +119,13 @@ public class GOHelper
 		toggleActiveTwice (obj.gameObject);
 	}
 	/// <summary>
-	/// The state is read from activeInHierarchy but restored with SetActive, which sets activeSelf.
-	/// Under an inactive parent this leaves the object active on its own, while the other path ends
-	/// with it inactive.
+	/// The state is read from activeSelf and restored with SetActive, which sets activeSelf.
+	/// Under an inactive parent the object keeps its own state, so it shows again when the parent
+	/// reactivates.
 	/// </summary>
 	public static void toggleActiveTwice(GameObject obj)
 	{
-		bool active = obj.activeInHierarchy;
+		bool active = obj.activeSelf;
 		obj.SetActive (!active);
 		obj.SetActive (active);
 	}
