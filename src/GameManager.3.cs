@@ -53,8 +53,12 @@ public partial class GameManager : MonoBehaviour
                 EN_CNST cnst = EnumConverter.FileDataToBlock(type, grade);
 
                 // Empty cells are skipped, so their mapSupply slot keeps whatever a previous stage
-                // left in the reused buffer.
-                if (cnst == default(EN_CNST)) continue;
+                // left in the reused buffer, so it is reset to the default first.
+                if (cnst == default(EN_CNST))
+                {
+                    mapSupply[x, y] = default(GenInfo);
+                    continue;
+                }
 
                 BlockOpt opt = (BlockOpt)levelData.extensionOption(x, srcY);
                 BlockCap cap = (BlockCap)levelData.extensionCapsule(x, srcY);
@@ -162,7 +166,7 @@ public partial class GameManager : MonoBehaviour
 
         // The row read here must be valid. If the board has only one valid row, validTop is -1 and
         // this index fails.
-        int supplyRow = (supplyType == EN_SUPPLY.FILL_BTM) ? board.validBtm : board.validTop;
+        int supplyRow = (supplyType == EN_SUPPLY.FILL_BTM || supplyType == EN_SUPPLY.ITEM_BTM || supplyType == EN_SUPPLY.TIME_BTM) ? board.validBtm : board.validTop;
         for (int x = 0; x < IngameDefines.xSize; x++)
             validSupplyCols[x] = board.cells[x, supplyRow].dolStat != EN_DSTAT.NA;
 
