@@ -846,8 +846,8 @@ public partial class GameManager : MonoBehaviour {
 
     /// <summary>
     /// Fills list_SkillChangeBombPos up to _count. (15, 15) is kept as the value for "not found",
-    /// but it is only tested for the first pick. For row or column bombs a pick that shares a row
-    /// or column with an earlier pick starts a recursive retry from the current count.
+    /// and it ends the search for any pick. For row or column bombs a pick that shares a row
+    /// or column with an earlier pick is retried, at most once per board cell in total.
     /// </summary>
     void SetSkillBombPosition(EN_DOL _dol, int _count)
     {
@@ -856,6 +856,7 @@ public partial class GameManager : MonoBehaviour {
             return;
         }
 
+        int retryCount = 0;
         for (int i = list_SkillChangeBombPos.Count; i < _count; i++)
         {
             Vector2 pos = new Vector2(15f, 15f);
@@ -871,6 +872,11 @@ public partial class GameManager : MonoBehaviour {
             }
             else
             {
+                if (pos.x == 15f)
+                {
+                    return;
+                }
+
                 bool b_similar = false;
 
                 if (_dol == EN_DOL.BOMB_HORZ)
@@ -896,7 +902,11 @@ public partial class GameManager : MonoBehaviour {
 
                 if (b_similar == true)
                 {
-                    SetSkillBombPosition(_dol, _count);
+                    if (++retryCount < IngameDefines.xSize * IngameDefines.ySize)
+                    {
+                        i--;
+                        continue;
+                    }
                     break;
                 }
                 else

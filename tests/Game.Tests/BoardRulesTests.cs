@@ -55,6 +55,9 @@ public class BoardRulesTests
 	public void BombsComeFromTheLineCountAndSplashTheirAreas()
 	{
 		var gm = IngameTests.StartStage();
+		// A skill's two row bombs while every block lies in the bottom row, as at stage 1's start: one bomb, as no other row has one.
+		gm.ProcessSkillBomb(EN_DOL.BOMB_HORZ, 2);
+		Assert.Single(gm.board.cells.Cast<CellInfo>(), c => c.dolKind == EN_DOL.BOMB_HORZ);
 		foreach (var (lines, bomb) in new[] { (2, EN_CNST.BOMB_CUBE), (3, EN_CNST.BOMB_SUPER), (4, EN_CNST.BOMB_THREEVERT) })
 		{
 			gm.StartCoroutine((IEnumerator)Call(gm, "processBombGen", lines, new ArrayList()));
