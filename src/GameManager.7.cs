@@ -315,7 +315,7 @@ public partial class GameManager : MonoBehaviour {
                                      // in range.
                                      if (prevMyRank == -1 || currMyRank < prevMyRank)
                                      {
-                                         if (currMyRank < _resStageResult.ranking.Count)
+                                         if (currMyRank > 0 && currMyRank < _resStageResult.ranking.Count)
                                          {
                                              rankUpUI.gameObject.SetActive(true);
                                              rankUpUI.ShowRankUpUI(_resStageResult.ranking[currMyRank - 1], _resStageResult.ranking[currMyRank],
@@ -429,6 +429,12 @@ public partial class GameManager : MonoBehaviour {
 			Vector3[] turnBombPos = new Vector3[1];
             // Targets are drawn in shuffled order without repeats. The list is reshuffled only
             // after every empty position has been used once.
+            if (result.Count == 0)
+            {
+                Destroy(lastBombBullet);
+            }
+            else
+            {
             if (resultIdx >= result.Count)
             {
                 board.shuffleList(result);
@@ -449,6 +455,7 @@ public partial class GameManager : MonoBehaviour {
 					scoreUI.particle_lastBonusScore.SetActive (true); 
 					refreshScoreUI();
 				};
+            }
             
             yield return new WaitForSeconds(0.2f);
             // The turn score is added 0.2 seconds after launch, before the bomb lands.
