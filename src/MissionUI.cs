@@ -23,6 +23,8 @@ public class MissionUI : MonoBehaviour
 	public GameObject neon_02;
 
 	int prevCount = 0;
+	Coroutine countRoutine;
+	float countOriginScale;
 
 	void Awake()
 	{
@@ -60,13 +62,18 @@ public class MissionUI : MonoBehaviour
 	public void setMissionCount(int _target, int _goal)
 	{
 		// If a new count arrives mid-animation, prevCount is still the older value, so the new
-		// animation starts from there and both coroutines write the text.
+		// animation starts from there; the running animation is stopped and its scale restored first.
 		if(prevCount != _target)
 		{
 			missionGetParticle.SetActive(false);
 			// Toggling the particle off then on restarts its effect.
 			missionGetParticle.SetActive(true);
-			StartCoroutine(AnimationMissionCount(prevCount, _target, 0.4f));
+			if (countRoutine != null)
+			{
+				StopCoroutine(countRoutine);
+				parentCurrent.transform.localScale = new Vector3(countOriginScale, countOriginScale, 1);
+			}
+			countRoutine = StartCoroutine(AnimationMissionCount(prevCount, _target, 0.4f));
 		}
 		setGoal(_goal);
 	}
@@ -115,6 +122,7 @@ public class MissionUI : MonoBehaviour
 	public IEnumerator AnimationMissionCount(int _count, int _target, float _duration)
 	{
 		float originScale = parentCurrent.transform.localScale.x;
+		countOriginScale = originScale;
 		float largeScale = originScale * 1.3f;
 		parentCurrent.transform.localScale = new Vector3(largeScale, largeScale, 1);
 		// A step of exactly one shows the new value halfway through the pop. Larger steps count
@@ -140,5 +148,6 @@ public class MissionUI : MonoBehaviour
 		txt_Current.text = _target.ToString();
 		parentCurrent.transform.localScale = new Vector3(originScale, originScale, 1);
 		prevCount = _target;
+		countRoutine = null;
 	}
 }
