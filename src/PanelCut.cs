@@ -25,6 +25,7 @@ public class PanelCut : MonoBehaviour
         this.onCloseAction = onClose;
 
         gameObject.SetActive(true);
+        showImage();
 		waitTime = 2f;
         StartCoroutine(tweenAlpha());
     }
