@@ -144,6 +144,9 @@ public class PanelShortCut : MonoBehaviour
         ToS_episodemap toserver = new ToS_episodemap();                      
         Singleton<NetworkManager>.instance.sendPacket(toserver, (res) =>
         {
+            // A reply to an earlier tap while the list is already opening or open is ignored.
+            if (b_Open || b_Moving)
+                return;
             ToC_episodemap toclient = res as ToC_episodemap;
             Singleton<UIManager>.instance.list_EpisodeData = toclient.episodes;
             b_Moving = true;
