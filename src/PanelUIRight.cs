@@ -232,7 +232,11 @@ public class PanelUIRight : MonoBehaviour
 
         Transform remain = challengeBtn.Find("Time/txt");
         BTLabel remainTime_ = remain.GetComponent<BTLabel>();
-        // A new countdown starts on each call; only showOffChallengeIcon stops it.
+        // A new countdown starts on each call and replaces any earlier one.
+        if (challengeTime != null)
+        {
+            StopCoroutine(challengeTime);
+        }
         challengeTime = StartCoroutine(timeCheck(GOHelper.GetUnixTimeAtNow(), remainTime, remainTime_, () =>
         {
             showOffChallengeIcon();
