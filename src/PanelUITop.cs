@@ -29,8 +29,6 @@ public class PanelUITop : MonoBehaviour
 	public FlyingIcon obj_FlyingIcon;
 	public PanelTopType type;
 
-	private Coroutine corCooltime;
-
 	private UIPanel panel;
 
 	private int minute;
@@ -78,6 +76,7 @@ public class PanelUITop : MonoBehaviour
 				yield return new WaitForSeconds(1f);
 			}
 			SetTopUI();
+			yield break;
 		}
 		else if (GlobalDataManager.UserData.userHeart < maxHeartCount)
 		{
@@ -106,15 +105,14 @@ public class PanelUITop : MonoBehaviour
 				GlobalDataManager.UserData.userHeartCoolTime = 0;
 			}
 			SetTopUI();
+			yield break;
 		}
 		else
 		{
-			txt_Heart.text = maxHeartCount.ToString();
+			txt_Heart.text = (GlobalDataManager.UserData.userHeart > 99) ? "99+" : StringHelper.toMonetaryString(GlobalDataManager.UserData.userHeart);
 			txt_HeartCoolTime.usingStrTable = true;
 			txt_HeartCoolTime.text = "HEART_MAX";
 		}
-		// Cleared so SetTopUI does not stop a coroutine that already ended.
-		corCooltime = null;
 		yield return null;
 	}
 
@@ -130,10 +128,9 @@ public class PanelUITop : MonoBehaviour
 	/// </summary>
 	public void SetTopUI()
 	{
-		if (corCooltime != null)
-		{
-			StopCoroutine(corCooltime);
-		}
+		// Stops every countdown, also one that a countdown due at once started from inside the
+		// StartCoroutine below.
+		StopAllCoroutines();
 		// Values above the cap show as a fixed "+" string to keep the label width bounded.
 		if (GlobalDataManager.UserData.userCoin > 99999999)
 		{
@@ -173,7 +170,7 @@ public class PanelUITop : MonoBehaviour
 		// is active.
 		if (base.gameObject.activeSelf)
 		{
-			corCooltime = StartCoroutine(CorCoolTime());
+			StartCoroutine(CorCoolTime());
 		}
 		SetBadge();
 	}

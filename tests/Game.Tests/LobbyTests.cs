@@ -107,12 +107,24 @@ public class LobbyTests
 	public void ThePlayersStarsAndCurrenciesShowInTheLobby()
 	{
 		var u = Player();
-		u.freeCoin = 1234; u.freeRuby = 56;
+		u.freeCoin = 1234; u.freeRuby = 56; u.hearts = 7;
 		Clear(u, 2);
 		Lobby();
 		var top = PopupManager.instance.panelUITop;
 		Assert.Equal("1,234", top.txt_Coin.text);
 		Assert.Equal("56", top.txt_Ruby.text);
+		Assert.Equal("7", top.txt_Heart.text);    // more hearts than the cap show as they are
+		// A refill already due when the bar is shown again is added at once, and each later one once.
+		var d = GlobalDataManager.UserData;
+		d.userHeart = 3; d.userHeartCoolTime = 5; d.packetUpdTime = GOHelper.GetUnixTimeAtNow() - 10;
+		top.SetTopUI();
+		Assert.Equal(4, d.userHeart);
+		UnityHost.Run(0.5f);
+		top.SetTopUI();
+		UnityHost.Run(0.7f);
+		d.packetUpdTime -= 1900;
+		UnityHost.Run(4f);
+		Assert.Equal(5, d.userHeart);
 		var icons = EpisodeManager.episode.list_StageIcon.OrderBy(i => i.index).ToList();
 		Assert.Equal(3, icons[0].list_Star.Count(x => x.gameObject.activeSelf));
 		Assert.True(icons[1].img_BG_AlreadyOn.activeSelf);
