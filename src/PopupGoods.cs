@@ -430,6 +430,7 @@ public class PopupGoods : MonoBehaviour {
 					if (packet.product.productCode.Equals ("HEART_COIN")) {
 						SellInfoCoolTime sellInfoCoolTime = Singleton<UIManager>.instance.list_SellCoolTime ["HEART_COIN"];
 						sellInfoCoolTime.limitCooltime = packet.product.limitCooltime;
+						sellInfoCoolTime.packetTime = GOHelper.GetUnixTimeAtNow ();
 						Set_HeartInfo ();
 					}
 				});

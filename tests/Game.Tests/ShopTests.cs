@@ -173,6 +173,20 @@ public class ShopTests
 		Assert.Equal("POP_BUYHEART_FAIL", Desc());
 		Assert.Equal(5, u.hearts);
 		Assert.Equal(10, u.Ruby);
+		// A heart short, an hour after the lobby's answer: the coin heart is bought, and its button then waits out the cool-down.
+		Ok();
+		shop.Clicked_Close();
+		Settle();
+		UIManager.instance.list_SellCoolTime["HEART_COIN"] = new SellInfoCoolTime { productCode = "HEART_COIN", packetTime = GOHelper.GetUnixTimeAtNow() - 3600 };
+		u.hearts = GlobalDataManager.UserData.userHeart = 4;
+		shop = Shop(PopupManager.instance.panelUITop.obj_Heart);
+		Tap(shop.btn_HeartCoin);
+		Ok();
+		Settle(3f);
+		Assert.Equal(5, u.hearts);
+		Assert.Equal(700, u.Coin);
+		shop = Shop(PopupManager.instance.panelUITop.obj_Heart);
+		Assert.True(shop.btn_HeartCoinDisable.activeSelf);
 	}
 
 	// The lobby's left panel as EpisodeManager and PanelEpisode set it up from the lounge answer.
