@@ -15,6 +15,7 @@ public class PopupLoading : MonoBehaviour {
 	public string currentCharName = null;
 
 	public string charcode = "Empty";
+	private GameObject tipObj = null;
 
 
 	public void Init() {
@@ -51,8 +52,12 @@ public class PopupLoading : MonoBehaviour {
 
 		// 팁 로딩
 		GameObject orgTipPrefab = Resources.Load<GameObject>(string.Format("ForLoadingPopup/{0}", tipData.tipcode));
-		// Each Init instantiates a further tip under tipParent; earlier tips are not removed here.
+		// Each Init instantiates a new tip under tipParent; the tip from the previous Init is removed first.
+		if (this.tipObj != null) {
+			Destroy (this.tipObj);
+		}
 		GameObject selectTip = Instantiate(orgTipPrefab, tipParent);
+		this.tipObj = selectTip;
 		selectTip.SetActive(true);
 		GOHelper.setLayerRecursive(selectTip, LayerMask.NameToLayer("PopupLayer"));
 
