@@ -302,6 +302,12 @@ public class PopupManager : Singleton< PopupManager >
 			Close( wait.gameObject, _delay, callback, ignoreCloseMsg );
 			return;
 		}
+		if( typeof( T ) == typeof( PopupLoading ) )
+		{
+			if( loading != null )
+				Close( loading.gameObject, _delay, callback, ignoreCloseMsg );
+			return;
+		}
 		//=====================================================================================
 		Close( typeof( T ).ToString(), _delay, callback, ignoreCloseMsg );
 	}
@@ -343,7 +349,7 @@ public class PopupManager : Singleton< PopupManager >
 	//=====================================================================================	
 	void doClose( GameObject _go, Action callback, bool ignoreCloseMsg = false)
 	{
-		openPopups.Remove(_go);
+		bool wasOpen = openPopups.Remove(_go);
 		
 		// popupclose로 일정 시간 후 다시 guard가 풀리는 팝업을 띄우는 경우가 존재함
 		if(!ignoreCloseMsg)
@@ -366,7 +372,7 @@ public class PopupManager : Singleton< PopupManager >
 			destroyed = true;
 		}
 
-		if(!destroyed)
+		if(!destroyed && wasOpen)
 		{
 			// Close하면서 다시 guard 가 필요한 상황이 있으므로 guard check는 push, pop 후에 하고, destroy된 경우는 return 시킨다.
 			enableGuard(false);

@@ -220,9 +220,16 @@ public class SettingsErrorTests : IDisposable
 		title = ErrorDevice("{\"errCode\":\"busy\"}");
 		popup = WaitSystemPopup();
 		Assert.Equal("ERROR_UNKNOWN", popup.txt_SystemDesc.labelKey);
-		Ok();
+		// OK, then the back button while the popup closes: the next popup still holds back the taps behind it.
+		GameHarness.Tap("PopupSystem(Clone)/btn_SystemOK");
+		UnityHost.PressKey(KeyCode.Escape);
+		UnityHost.RunRealtime(0.5f);
+		Assert.Null(GameHarness.Open<PopupSystem>());
 		Assert.False(title());
 		Assert.Equal("token", GlobalDataManager.UserData.accessToken);
+		NetworkManager.instance.sendPacket(new ToS_lounge { episode = 1 }, res => Assert.Fail("no reply expected"));
+		WaitSystemPopup();
+		Assert.True(PopupManager.instance.transform.Find("BoxCollider").gameObject.activeSelf);
 	}
 
 	// J28: coming back to the app sends the heartbeat; with the server hung the network error popup offers to resend; the
