@@ -248,9 +248,9 @@ public class PopupSystem : MonoBehaviour
 
 	public void SetBuyCash(string _type, Action<GameObject> _moveFriendCallBack = null)
 	{
-		// Only the close listeners are cleared here; move-friend listeners accumulate across
-		// calls.
-		onClickedClose.RemoveAllListeners();
+		// Only the move-friend listeners are cleared here; close listeners set in Init are kept
+		// across calls.
+		onClickedMoveFriend.RemoveAllListeners();
 		if (_moveFriendCallBack != null)
 		{
 			onClickedMoveFriend.AddListener(delegate
