@@ -9,11 +9,6 @@ public class PopupUnlockEpisode : MonoBehaviour
 	public void Init(EpisodeData _epData)
 	{
 		epData = _epData;
-		// The popup closes itself 1.5 s after opening whatever the player does.
-		Singleton<UIManager>.instance.DelayOperation(1.5f, delegate
-		{
-			Close();
-		});
 	}
 
 	/// <summary>
