@@ -17,6 +17,8 @@ public class BottomRankItem : MonoBehaviour
 
     public int          index;
 
+    private string      s_ProfileId;
+
 
     public void Set_Index(int _index)
     {
@@ -68,6 +70,7 @@ public class BottomRankItem : MonoBehaviour
 
         // A photo is used only when userType is 2 and an snsId exists. Whatever GetProfile returns
         // is shown now, and the callback replaces it when loaded.
+        s_ProfileId = _data.snsId;
         if ( _data.userType == 2 && _data.snsId.Length > 0 )
         {
             // 페이스북 유저
@@ -76,7 +79,7 @@ public class BottomRankItem : MonoBehaviour
             Sprite      from    = Singleton<UIManager>.instance.GetProfile ( _data.snsId , ( Sprite sprite ) =>
             {
                 // The cell may have been destroyed before the picture arrives.
-                if ( img_Profile != null)
+                if ( img_Profile != null && s_ProfileId == _data.snsId )
                 {
                     img_Profile.sprite2D = sprite;
                 }

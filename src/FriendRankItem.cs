@@ -30,6 +30,8 @@ public class FriendRankItem : MonoBehaviour
 
 	private CharInfoData characterData;
 
+	private string s_ProfileId;
+
 	/// <summary>
 	/// coolTime and showCoolTime are reset before the null check, so a null row still clears the
 	/// countdown state.
@@ -128,6 +130,7 @@ public class FriendRankItem : MonoBehaviour
 
 		// Only userType 2 with a non-empty snsId loads a photo. Everyone else gets the character
 		// image.
+		s_ProfileId = _data.snsId;
 		if(_data.userType == 2 && _data.snsId.Length > 0)
 		{	
 			img_Profile.gameObject.SetActive(true);
@@ -136,7 +139,7 @@ public class FriendRankItem : MonoBehaviour
 			// The callback may arrive after this item is destroyed, so it checks img_Profile
 			// first. The returned sprite is whatever is already on hand at this moment.
 			Sprite profileSprite = Singleton<UIManager>.instance.GetProfile (_data.snsId, (sprite) => {
-				if(img_Profile != null)
+				if(img_Profile != null && s_ProfileId == _data.snsId)
 					img_Profile.sprite2D = sprite as Sprite;
 			});
 

@@ -286,11 +286,12 @@ public class GiftBoxItem : MonoBehaviour {
 			
 			img_Guest.gameObject.SetActive(false);
 		
-			// GetProfile's callback may fire after this row is destroyed, so it checks the sprite
-			// for null. The return value is assigned straight away as well.
+			// GetProfile's callback may fire after this row is destroyed or shows another mail, so
+			// it checks the sprite for null and the picture's id. The return value is assigned
+			// straight away as well.
 			Sprite profile = UIManager.instance.GetProfile(mailData.snsId, (sprite) =>
 			{
-				if (null != img_FBThumbnail)
+				if (null != img_FBThumbnail && sprite.name == mailData.snsId)
 				{
 					img_FBThumbnail.sprite2D = sprite;
 				}

@@ -16,6 +16,8 @@ public class ProfileItem : MonoBehaviour
 
 	private bool b_Dummy;
 
+	private string s_ProfileId;
+
 	/// <summary>
 	/// The own profile always uses a fixed gold mask; _maskColor is used only for friends.
 	/// </summary>
@@ -33,6 +35,7 @@ public class ProfileItem : MonoBehaviour
 			obj_FrameFriend.SetActive(true);
 			img_Mask.color = _maskColor;
 		}
+		s_ProfileId = snsId;
 		if (!string.IsNullOrEmpty(snsId))
 		{
 			b_Dummy = false;
@@ -44,7 +47,7 @@ public class ProfileItem : MonoBehaviour
 			Sprite profile = Singleton<UIManager>.instance.GetProfile(snsId, delegate(Sprite sprite)
 			{
 				// The item may be destroyed before the download ends.
-				if (img_Profile != null)
+				if (img_Profile != null && s_ProfileId == snsId)
 				{
 					img_Profile.sprite2D = sprite;
 				}
