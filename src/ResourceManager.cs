@@ -77,7 +77,10 @@ public class ResourceManager : Singleton<ResourceManager>
 	{
 		GameObject result = UnityEngine.Object.Instantiate(_prefab, _transform, b_WorldPositionStays) as GameObject;
 
-		SetQualitySelectType.setQualityRecursive(result.transform);
+		if (!b_IgnoreSetQuality)
+		{
+			SetQualitySelectType.setQualityRecursive(result.transform);
+		}
 
 		return result;
 	}
@@ -457,7 +460,7 @@ public class ResourceManager : Singleton<ResourceManager>
 				request = AssetBundleData.instance.dic_AssetBundle[UIManager.instance.StringAdder(bundleName, ".ab")].LoadAllAssetsAsync<T>();
 				yield return request;
 
-				returnAssets = request.allAssets as T[];
+				returnAssets = Array.ConvertAll<UnityEngine.Object, T>(request.allAssets, asset => asset as T);
 			}
 		}
 
