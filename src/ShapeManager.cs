@@ -700,6 +700,9 @@ public class ShapeManager
 		if (idx > 2)
 		return;
 		
+		if (idx == 0)
+			rcdConditionChanged = true;
+
 		cnstWindowList [idx].cnstKind = cnst;
 		cnstWindowList [idx].subTurn = subTurn;
 	}
@@ -708,6 +711,7 @@ public class ShapeManager
 	{
 		// Swaps the first two entries, including their sub-turn flags.
 		cnstWindowList.Reverse (0, 2);
+		rcdConditionChanged = true;
 	}
 	
 	public bool IsCurrentCnstSubTurn ()
@@ -3014,6 +3018,7 @@ public class ShapeManager
 		cnst1 = cnst0;
 		cnst0 = pocketBlock;
 		pocketBlock = EN_CNST.NA;
+		rcdConditionChanged = true;
 	}
 	
 #region Best_Pos_Recommend
@@ -3070,7 +3075,8 @@ public class ShapeManager
 		bestSpaceDifficulty = 100;
 		
 		// Cleared before scanning so that RecommendPosition cycles the cache until
-		// ShiftCnstWindow, InsertCnstToWindow at 0 or FindRcdPositionAgain sets it again.
+		// the head shape changes (a shift, swap, insert or change at 0, or the pocket) or
+		// FindRcdPositionAgain sets it again.
 		rcdConditionChanged = false;
 		includeFloating = false;
 		int tryCount = 0;
@@ -3109,6 +3115,10 @@ public class ShapeManager
 		
 		// Each call returns the next candidate and wraps to the first after maxRcdCount. Repeated
 		// hints therefore rotate through the best few.
+		if (allRcdPositions.Count == 0) {
+			bestRcdPosition = new ArrayList ();
+			return;
+		}
 		bestRcdPosition = allRcdPositions[rcdIndex++];
 		
 		if(rcdIndex >= maxRcdCount) 

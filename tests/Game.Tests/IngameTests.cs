@@ -213,6 +213,16 @@ public class IngameTests
 		Assert.Equal((first, next), (gm.shapeManager.cnst0, gm.shapeManager.cnst1));
 		PlaceHint(gm);
 		Assert.Equal(swaps - 1, GlobalDataManager.swap_Count);
+		// The idle hint shown after a swap is for the shape now in front: traced, it is taken.
+		while (gm.shapeManager.cnst0 == gm.shapeManager.cnst1) PlaceHint(gm);
+		(first, next) = (gm.shapeManager.cnst0, gm.shapeManager.cnst1);
+		UnityHost.Run(6f);
+		UICamera.Tap(gm.blockUI.obj_Swap);
+		UnityHost.Run(7f);
+		Assert.Equal(next, gm.shapeManager.cnst0);
+		Trace(gm.shapeManager.bestRcdPosition.Cast<Vector2>().ToArray());
+		Settle(gm);
+		Assert.Equal(first, gm.shapeManager.cnst0);
 	}
 
 	[Fact]
