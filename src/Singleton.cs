@@ -53,11 +53,11 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
     {
         if (m_Instance != null)
         {
-            // Only clears the slot when this object is not the registered instance; the registered
-            // instance is never destroyed here.
-            if (Singleton<T>.instance != this)
+            // Destroys this object; the slot is cleared only when this object is the registered
+            // instance.
+            Destroy(this.gameObject);
+            if (Singleton<T>.instance == this)
             {
-                Destroy(this.gameObject);
                 m_Instance = null;
             }
 
