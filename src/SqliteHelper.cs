@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -86,9 +87,9 @@ public class SqliteHelper
 				}else{
 					
 
-					// Any other field type is assigned as read, so the column type must already
-					// match the field type exactly.
-					fieldInfo.SetValue (lhs, rhs);
+					// Any other field type is assigned as read, except that a double read into a
+					// float field is narrowed; otherwise the column type must match exactly.
+					fieldInfo.SetValue (lhs, (fieldInfo.FieldType == typeof(float) && rhs is double) ? (object)Convert.ToSingle(rhs) : rhs);
 				}
 			}catch (Exception ex){
 
@@ -434,9 +435,11 @@ public class SqliteHelper
 			}
 			else if (fieldType == typeof(long)) {
 				createTableCmd += "INTEGER";
+			}else if (fieldType == typeof(bool)) {
+				createTableCmd += "INTEGER";
 			}else
 			{
-				// Fields of other types, bool included, get no column, so the column count can
+				// Fields of other types get no column, so the column count can
 				// differ from the field count.
 				continue;
 			}
@@ -456,8 +459,8 @@ public class SqliteHelper
 		string tablename = type.Name;
 
 		// Values are listed in field order with no column names, so the table must have exactly
-		// these fields in this order. A class with a bool field therefore fails against a table
-		// built by CreateTable.
+		// these fields in this order. A class with a field of a type CreateTable skips therefore
+		// fails against a table built by CreateTable.
 		string insertCommand = "INSERT INTO " + tablename + " values(";
 		bool isFirst = true;
 		foreach(FieldInfo fieldInfo in type.GetFields()){
@@ -479,9 +482,8 @@ public class SqliteHelper
 			}
 			else
 			{
-				// Non-string values go in through ToString, which uses the current culture; a
-				// culture with a decimal comma would split one float into two values.
-				insertCommand += value.ToString();
+				// Non-string values go in with the invariant culture, and bool as 1 or 0.
+				insertCommand += value is bool ? ((bool)value ? "1" : "0") : Convert.ToString(value, CultureInfo.InvariantCulture);
 			}
 
 			isFirst = false;
@@ -521,7 +523,7 @@ public class SqliteHelper
 			}
 			else
 			{
-				insertCommand += value.ToString();
+				insertCommand += value is bool ? ((bool)value ? "1" : "0") : Convert.ToString(value, CultureInfo.InvariantCulture);
 			}
 
 			isFirst = false;
@@ -535,10 +537,14 @@ public class SqliteHelper
 	public static bool checkTableExist(Sqlite sqlite,string tablename){
 		string sqlquery = string.Format("SELECT count(name) FROM sqlite_master WHERE type = 'table' AND name = '{0}';",EscapeSqlValue(tablename));
 		QueryResult queryResult = sqlite.ExecuteQuery (sqlquery);
-		// count() always yields one row, so Read is not checked.
-		queryResult.reader.Read ();
-		long exist = (long) queryResult.reader [0]; 
-		return exist==0?false:true; 
+		try{
+			// count() always yields one row, so Read is not checked.
+			queryResult.reader.Read ();
+			long exist = (long) queryResult.reader [0]; 
+			return exist==0?false:true; 
+		}finally{
+			queryResult.Dispose();
+		}
 	}
 
 	public static void SaveData<T>(Sqlite sqlite,List<T> classList) where T : new
@@ -557,15 +563,18 @@ public class SqliteHelper
 		List<T> list = new List<T>();
 		QueryResult queryResult = sqlite.ExecuteQuery (string.Format("select * from {0}",typeof(T).Name));
 
-		// Unlike GetTableToList, this returns an empty list for an empty table, and the query
-		// result is not disposed here.
-		foreach(IDataReader reader in queryResult){
+		// Unlike GetTableToList, this returns an empty list for an empty table.
+		try{
+			foreach(IDataReader reader in queryResult){
 
-			T data = default(T);
+				T data = default(T);
 
-			data = SqliteHelper.BindRowToClass<T> (reader);
+				data = SqliteHelper.BindRowToClass<T> (reader);
 
-			list.Add (data);
+				list.Add (data);
+			}
+		}finally{
+			queryResult.Dispose();
 		}
 
 		return list;
