@@ -30,7 +30,7 @@ public class TimeMission {
 		public void initTimeMission(Level leveldata) {
 			// Stays inactive, with scenario null, unless the level has options and the stage type
 			// is "TIMELIMIT".
-			if(leveldata.optionset == null || Singleton<UIManager>.instance.stageType != "TIMELIMIT")
+			if(leveldata.optionset == null || leveldata.optionset.Length == 0 || Singleton<UIManager>.instance.stageType != "TIMELIMIT")
 				return;
 
 			Board board = GameManager.instance.board;
