@@ -11,20 +11,20 @@ public static partial class Scenes
         const string cam = "UI Root/UICam";
         Obj(cam, "Camera");
         string root = cam + "/ChallengeUI";
-        var ui = C<ChallengeUI>(Obj(root));
-        ui.remainTimeLabel = C<BTLabel>(Obj(root + "/remainTimeLabel"));
+        var ui = GetOrAdd<ChallengeUI>(Obj(root));
+        ui.remainTimeLabel = GetOrAdd<BTLabel>(Obj(root + "/remainTimeLabel"));
         // One stage layout per stage count, each holding its stages named by index.
         ui.stageRoot = Obj(root + "/stageRoot").transform;
         for (int n = 1; n <= 6; n++)
             for (int i = 0; i < n; i++)
             {
                 string s = root + "/stageRoot/" + n + "/" + i;
-                C<BTButton>(Obj(s));
+                GetOrAdd<BTButton>(Obj(s));
                 Obj(s + "/active/Tooltip/Tooltip_body", "UISprite");
                 Obj(s + "/inactive");
             }
-        ui.scrollParent = C<UIGrid>(Obj(root + "/scrollParent")).transform;
-        ui.dragCam = C<UIDraggableCamera>(Obj(root + "/dragCam"));
+        ui.scrollParent = GetOrAdd<UIGrid>(Obj(root + "/scrollParent")).transform;
+        ui.dragCam = GetOrAdd<UIDraggableCamera>(Obj(root + "/dragCam"));
         ui.rewardPopup = Obj(root + "/rewardPopup");
         Wire(Obj(root + "/rewardPopup/btn_Close"), ui, "onRewardClose");
         Wire(Obj(root + "/btn_Reward"), ui, "onRewardBtn");
@@ -77,7 +77,7 @@ public static partial class Scenes
         var table = EvField<UITableView>(list, "obj_TableView");
         table.onUpdateCell = "OnUpdateTable";
         if (table.cellPrefab == null) table.cellPrefab = UnityHost.Blank("cellPrefab", table.transform);
-        var row = C<StageClearEventItem>(table.cellPrefab);
+        var row = GetOrAdd<StageClearEventItem>(table.cellPrefab);
         Wire(EvField<GameObject>(row, "obj_Go"), row, "Clicked_Go");
         EvAtlas(EvField<UISprite>(row, "img_RewardIcon"));
         Under(EvField<GameObject>(row, "obj_StageClear"), EvField<BTLabel>(row, "txt_StageClearNum"), EvField<BTLabel>(row, "txt_StageClearNumShadow"));

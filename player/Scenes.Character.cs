@@ -9,7 +9,7 @@ public static partial class Scenes
     static void Character()
     {
         Obj("UI Root/UICam", "Camera");
-        var panel = C<PanelCharacterList>(Obj(CharPanel));
+        var panel = GetOrAdd<PanelCharacterList>(Obj(CharPanel));
         string[] taps = { "btn_Back:Clicked_Back", "btn_TabMyBuddy:Clicked_TabMyBuddy", "btn_TabBuddyList:Clicked_TabBuddyList",
             "btn_ToggleTotal:Clicked_ToggleTotal", "btn_ToggleOwn:Clicked_ToggleOwn", "btn_Gacha:Clicked_Gacha", "btn_Tutorial:Clicked_Tutorial",
             "obj_OnceLook/btn_AllCollection:Clicked_AllCollection", "btn_Cha:Clicked_Cha", "bg_Unselect:Clicked_UnselectedCharacter",
@@ -20,7 +20,7 @@ public static partial class Scenes
         panel.obj_LevelLook = Obj(CharPanel + "/obj_MyChaInfo/obj_LevelLook");
         panel.obj_OnceLook = Obj(CharPanel + "/obj_OnceLook");
         panel.obj_SortList = Obj(CharPanel + "/obj_SortList");
-        panel.tp_SortList = C<TweenPosition>(Obj(CharPanel + "/obj_SortList/tp_SortList"));
+        panel.tp_SortList = GetOrAdd<TweenPosition>(Obj(CharPanel + "/obj_SortList/tp_SortList"));
         panel.tp_SortList.enabled = false;
         panel.tp_SortList.duration = 0.3f;
         panel.tp_SortList.onFinished.Add(new EventDelegate(panel, "OnFinishedSortList"));
@@ -30,23 +30,23 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
         {
             var b = Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i]);
-            panel.list_SortTypeBtn[i] = C<BoxCollider>(b);
-            panel.list_SortTypeTxt[i] = C<BTLabel>(Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i] + "/txt"));
+            panel.list_SortTypeBtn[i] = GetOrAdd<BoxCollider>(b);
+            panel.list_SortTypeTxt[i] = GetOrAdd<BTLabel>(Obj(CharPanel + "/obj_SortList/tp_SortList/btn_Sort" + sorts[i] + "/txt"));
             Wire(b, panel, "Clicked_Sort" + sorts[i]);
         }
 
         // The character grid: one cell per character, tapped to select it.
-        panel.tb_Buddy = C<UITableView>(Obj(CharPanel + "/tb_Buddy"));
+        panel.tb_Buddy = GetOrAdd<UITableView>(Obj(CharPanel + "/tb_Buddy"));
         panel.tb_Buddy.onUpdateCell = "UpdateCellForBuddy";
         var cha = Obj(CharPanel + "/tb_Buddy/CHA_Item");
-        var chaItem = C<CharacterItem>(cha);
+        var chaItem = GetOrAdd<CharacterItem>(cha);
         Wire(cha, chaItem, "Clicked_CHAItem");
         Under(EvField<GameObject>(chaItem, "obj_Frame"), EvField<UISprite>(chaItem, "img_Frame"));
         panel.tb_Buddy.cellPrefab = cha;
 
         // The card over the selected cell: use it, or open its detail.
         var sel = Obj(CharPanel + "/obj_BuddySelectItem");
-        var selItem = C<CharacterSelectItem>(sel);
+        var selItem = GetOrAdd<CharacterSelectItem>(sel);
         panel.obj_BuddySelectItem = selItem;
         selItem.obj_SelectOwn = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectOwn");
         selItem.obj_SelectNoOwn = Obj(CharPanel + "/obj_BuddySelectItem/obj_SelectNoOwn");
@@ -56,23 +56,23 @@ public static partial class Scenes
         Wire(Obj(CharPanel + "/obj_BuddySelectItem/btn_Detail"), selItem, "Clicked_Detail");
 
         // The set cards: each holds slots for the set's characters and the reward button.
-        panel.tb_Collection = C<UITableView>(Obj(CharPanel + "/tb_Collection"));
+        panel.tb_Collection = GetOrAdd<UITableView>(Obj(CharPanel + "/tb_Collection"));
         panel.tb_Collection.onUpdateCell = "UpdateCellForCollection";
         var col = Obj(CharPanel + "/tb_Collection/Col_Item");
-        var colItem = C<CollectionItem>(col);
-        colItem.obj_ChaList = C<UIGrid>(Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList"));
+        var colItem = GetOrAdd<CollectionItem>(col);
+        colItem.obj_ChaList = GetOrAdd<UIGrid>(Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList"));
         for (int i = 0; i < 5; i++)
         {
             var slot = Obj(CharPanel + "/tb_Collection/Col_Item/obj_ChaList/Cha_Item_" + (i + 1));
-            var chaData = C<CollectionChaData>(slot);
+            var chaData = GetOrAdd<CollectionChaData>(slot);
             Keys(chaData, "txt_Cha");
             Wire(slot, chaData, "Clicked_Cha");
         }
-        colItem.btn_EffectBtn = C<BTButton>(Obj(CharPanel + "/tb_Collection/Col_Item/btn_EffectBtn"));
+        colItem.btn_EffectBtn = GetOrAdd<BTButton>(Obj(CharPanel + "/tb_Collection/Col_Item/btn_EffectBtn"));
         Wire(colItem.btn_EffectBtn.gameObject, colItem, "Clicked_Reward");
         panel.tb_Collection.cellPrefab = col;
         Keys(colItem, "txt_Name", "txt_EffectTitle", "txt_EffectDesc");
-        EvAtlas(colItem.img_EffectIcon = C<UISprite>(Obj(CharPanel + "/tb_Collection/Col_Item/img_EffectIcon")));
+        EvAtlas(colItem.img_EffectIcon = GetOrAdd<UISprite>(Obj(CharPanel + "/tb_Collection/Col_Item/img_EffectIcon")));
         Keys(panel, "txt_Lv", "txt_SortList", "txt_Name", "txt_Skill");
 
         // Started straight from the editor the scene holds its own PopupManager; after Title the kept one is used.
@@ -103,7 +103,7 @@ public static partial class Scenes
         if (tb.cellPrefab == null)
         {
             tb.onUpdateCell = "UpdateCellForAllCollection";
-            var item = C<AllCollectionItem>(Child(tb, "AllCol_Item"));
+            var item = GetOrAdd<AllCollectionItem>(Child(tb, "AllCol_Item"));
             Keys(item, "txt_Name", "txt_Desc");
             Wire(EvField<BTButton>(item, "btn_Reward").gameObject, item, "Clicked_Reward");
             EvAtlas(EvField<UISprite>(item, "img_Icon"));

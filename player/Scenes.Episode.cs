@@ -93,16 +93,16 @@ public static partial class Scenes
     // A stage's friend-profile node: the avatars it stacks and fans out, as many as one node shows.
     static FriendProfile Profiles(string path)
     {
-        var fp = C<FriendProfile>(Obj(path));
+        var fp = GetOrAdd<FriendProfile>(Obj(path));
         fp.list_Profile = new ProfileItem[5];
-        for (int k = 0; k < fp.list_Profile.Length; k++) fp.list_Profile[k] = C<ProfileItem>(Obj(path + "/Profile" + k));
+        for (int k = 0; k < fp.list_Profile.Length; k++) fp.list_Profile[k] = GetOrAdd<ProfileItem>(Obj(path + "/Profile" + k));
         return fp;
     }
 
     // The panel's badges, each with its own label and sprites.
     static void Badges(Component panel, string path, params string[] fields)
     {
-        foreach (string f in fields) Set(panel, f, C<BadgeEvent>(Obj(path + "/" + f)));
+        foreach (string f in fields) Set(panel, f, GetOrAdd<BadgeEvent>(Obj(path + "/" + f)));
     }
 
     static void Episode()
@@ -115,44 +115,44 @@ public static partial class Scenes
 
         // The episode map: a pool of 17 stage icons and 17 friend-profile nodes.
         string map = cam + "/Panel_Episode";
-        var ep = C<PanelEpisode>(Obj(map));
+        var ep = GetOrAdd<PanelEpisode>(Obj(map));
         ep.obj_Stage = Obj(map + "/obj_Stage");
         ep.obj_FriendProfile = Obj(map + "/obj_FriendProfile");
         for (int i = 0; i < 17; i++)
         {
             string s = map + "/obj_Stage/Stage" + i;
-            var icon = C<StageIcon>(Obj(s));
+            var icon = GetOrAdd<StageIcon>(Obj(s));
             icon.list_Star = new List<UISprite>();
             icon.list_StarAnimation = new List<GameObject>();
             for (int k = 0; k < 3; k++)
             {
-                icon.list_Star.Add(C<UISprite>(Obj(s + "/Star" + k)));
+                icon.list_Star.Add(GetOrAdd<UISprite>(Obj(s + "/Star" + k)));
                 icon.list_StarAnimation.Add(Obj(s + "/StarAni" + k));
             }
             Wire(Obj(s), icon, "Clicked_StageIcon");
             Profiles(map + "/obj_FriendProfile/Profile" + i);
         }
-        ep.obj_MyProfile = C<MyProfile>(Obj(map + "/obj_MyProfile"));
+        ep.obj_MyProfile = GetOrAdd<MyProfile>(Obj(map + "/obj_MyProfile"));
         ep.obj_MyProfile.obj_FriendProfile = Profiles(map + "/obj_MyProfile/obj_FriendProfile");
-        ep.obj_MyCha = C<MyCha>(Obj(map + "/obj_MyCha"));
+        ep.obj_MyCha = GetOrAdd<MyCha>(Obj(map + "/obj_MyCha"));
         Wire(Obj(map + "/obj_MyCha"), ep.obj_MyCha, "Clicked_Cha");
-        ep.obj_EpisodeLock = C<EpisodeLock>(Obj(map + "/obj_EpisodeLock"));
+        ep.obj_EpisodeLock = GetOrAdd<EpisodeLock>(Obj(map + "/obj_EpisodeLock"));
         Wire(Obj(map + "/obj_EpisodeLock"), ep.obj_EpisodeLock, "Clicked_EpisodeLock");
 
         // The world-map shortcut: its button and the table of episode cards.
         string sc = cam + "/Panel_ShortCut";
-        var shortcut = C<PanelShortCut>(Obj(sc));
-        shortcut.bc_ShortCutBtn = C<BoxCollider>(Obj(sc + "/btn_ShortCut"));
+        var shortcut = GetOrAdd<PanelShortCut>(Obj(sc));
+        shortcut.bc_ShortCutBtn = GetOrAdd<BoxCollider>(Obj(sc + "/btn_ShortCut"));
         Wire(Obj(sc + "/btn_ShortCut"), shortcut, "Clicked_ShortCut");
-        shortcut.obj_Tp = C<TweenPosition>(Obj(sc + "/obj_Tp"));
+        shortcut.obj_Tp = GetOrAdd<TweenPosition>(Obj(sc + "/obj_Tp"));
         shortcut.obj_Tp.onFinished.Add(new EventDelegate(shortcut, "FinishedCallBack"));
         shortcut.obj_Tp.enabled = false;
-        shortcut.obj_Ta = C<TweenAlpha>(Obj(sc + "/obj_Ta"));
+        shortcut.obj_Ta = GetOrAdd<TweenAlpha>(Obj(sc + "/obj_Ta"));
         shortcut.obj_Ta.enabled = false;
         shortcut.obj_Ta.gameObject.SetActive(false);
-        shortcut.tb_ShortCut = C<UITableView>(Obj(sc + "/obj_Tp/tb_ShortCut"));
+        shortcut.tb_ShortCut = GetOrAdd<UITableView>(Obj(sc + "/obj_Tp/tb_ShortCut"));
         string cell = sc + "/obj_Tp/tb_ShortCut/cellPrefab";
-        var card = C<ShortCutItem>(Obj(cell));
+        var card = GetOrAdd<ShortCutItem>(Obj(cell));
         // Each state of the card (locked, current, open) holds its own thumbnail, title, stars and stages.
         foreach (string st in new[] { "Disable", "Current", "Enable" })
             foreach (var f in typeof(ShortCutItem).GetFields())
@@ -165,7 +165,7 @@ public static partial class Scenes
         Obj(cam + "/Panel_Cut", "PanelCut");
 
         string bottom = cam + "/Panel_UIBottom";
-        var ub = C<PanelUIBottom>(Obj(bottom));
+        var ub = GetOrAdd<PanelUIBottom>(Obj(bottom));
         Wire(Obj(bottom + "/OBJ_BTNs/BTN_Character"), ub, "Clicked_Character");
         Wire(Obj(bottom + "/OBJ_BTNs/BTN_Friends"), ub, "Clicked_Friends");
         Wire(Obj(bottom + "/OBJ_BTNs/BTN_Gacha"), ub, "Clicked_Gacha");
@@ -174,7 +174,7 @@ public static partial class Scenes
         Badges(ub, bottom, "obj_CharacterNew", "obj_FriendsNew", "obj_GachaNew", "obj_MailBoxNew");
 
         string right = cam + "/Panel_UIRight";
-        var ur = C<PanelUIRight>(Obj(right));
+        var ur = GetOrAdd<PanelUIRight>(Obj(right));
         ur.obj_Btns = Obj(right + "/obj_Btns");
         ur.btBtn = Wire(Obj(right + "/obj_Btns/TodayBTBtn"), ur, "onBtBoxClick").transform;
         ur.challengeBtn = Wire(Obj(right + "/obj_Btns/ChallengeBtn"), ur, "onChallengeBtn").transform;
@@ -184,7 +184,7 @@ public static partial class Scenes
         Badges(ur, right, "obj_TodayBTNew");
 
         string left = cam + "/Panel_UILeft";
-        var ul = C<PanelUILeft>(Obj(left));
+        var ul = GetOrAdd<PanelUILeft>(Obj(left));
         ul.questBtn = Wire(Obj(left + "/questBtn"), ul, "onQuestBtnClick");
         ul.packageFirst = Wire(Obj(left + "/packageFirst"), ul, "onFirstPackageClick");
         ul.packageCharacter = Wire(Obj(left + "/packageCharacter"), ul, "onCharacterPackageClick");

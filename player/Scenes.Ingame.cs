@@ -11,7 +11,7 @@ public static partial class Scenes
         var gameRoot = new GameObject("GameRoot");
         gameRoot.SetActive(false);
         roots.Add(gameRoot);
-        C<Animator>(new GameObject("Blocks")).transform.SetParent(gameRoot.transform, false);
+        GetOrAdd<Animator>(new GameObject("Blocks")).transform.SetParent(gameRoot.transform, false);
         new GameObject("Tiles").transform.SetParent(gameRoot.transform, false);
         new GameObject("Borders").transform.SetParent(gameRoot.transform, false);
 
@@ -24,9 +24,9 @@ public static partial class Scenes
         Obj("FrontDepthUICam", "Camera");
 
         Obj("UI Root/EffectPresets");
-        var blockUI = C<BlockUI>(Obj("UI Root/NextBlockUI"));
-        var score = C<ScoreUI>(Obj("UI Root/ScoreUI"));
-        score.img_Bar = C<UISprite>(Obj("UI Root/ScoreUI/img_Bar"));
+        var blockUI = GetOrAdd<BlockUI>(Obj("UI Root/NextBlockUI"));
+        var score = GetOrAdd<ScoreUI>(Obj("UI Root/ScoreUI"));
+        score.img_Bar = GetOrAdd<UISprite>(Obj("UI Root/ScoreUI/img_Bar"));
         score.img_Bar.width = 300;
         score.list_Star = new List<UISprite>();
         for (int i = 0; i < 3; i++)
@@ -34,11 +34,11 @@ public static partial class Scenes
             var s = Obj("UI Root/ScoreUI/Star" + i + "/On");
             Obj("UI Root/ScoreUI/Star" + i + "/Bonus");
             s.transform.parent.localPosition = new Vector3(100 * (i + 1), 0, 0);
-            score.list_Star.Add(C<UISprite>(s.transform.parent.gameObject));
+            score.list_Star.Add(GetOrAdd<UISprite>(s.transform.parent.gameObject));
         }
-        C<MissionUI>(Obj("UI Root/MissionUI"));
-        C<TimeUI>(Obj("UI Root/TimeUI"));
-        var fail = C<FailUI>(Obj("UI Root/FailUI"));
+        GetOrAdd<MissionUI>(Obj("UI Root/MissionUI"));
+        GetOrAdd<TimeUI>(Obj("UI Root/TimeUI"));
+        var fail = GetOrAdd<FailUI>(Obj("UI Root/FailUI"));
         fail.BottomFriendRank = RankStrip(Obj("UI Root/FailUI/BottomFriendRank"));
         Keys(fail, "txt_StageNum", "txt_shadow", "txt_HelpItemName", "txt_HelpItemDesc", "txt_MotionSpeech");
         Wire(Obj("UI Root/FailUI/continuePopup/Btn_Continue"), fail, "Clicked_Continue");
@@ -52,7 +52,7 @@ public static partial class Scenes
         Under(fail.continuePopup, fail.motionSpeech, EvField<Transform>(fail, "characterPos"), EvField<Transform>(fail, "speech"), EvField<UISprite>(fail, "img_MissionIcon"),
             EvField<BTLabel>(fail, "txt_MissionCurrent"), EvField<BTLabel>(fail, "txt_MissionGoal"), EvField<UISprite>(fail, "img_HelpItemIcon"), fail.txt_HelpItemName, fail.txt_HelpItemDesc);
         Under(fail.tryagainPopup, fail.txt_StageNum, fail.txt_shadow, fail.BottomFriendRank);
-        var clear = C<ClearUI>(Obj("UI Root/ClearUI"));
+        var clear = GetOrAdd<ClearUI>(Obj("UI Root/ClearUI"));
         clear.list_Star = new List<GameObject> { Obj("UI Root/ClearUI/Star0"), Obj("UI Root/ClearUI/Star1"), Obj("UI Root/ClearUI/Star2") };
         clear.BottomFriendRank = RankStrip(Obj("UI Root/ClearUI/BottomFriendRank"));
         Keys(clear, "txt_StageNum", "txt_shadow", "txt_ChaBonusScoreNum", "txt_SkillBonusRewardNum", "txt_NextBtn");
@@ -61,49 +61,49 @@ public static partial class Scenes
         Wire(Obj("UI Root/ClearUI/btns/Btn_TryAgain"), clear, "Clicked_TryAgain");
         Wire(Obj("UI Root/ClearUI/btns/Btn_Close"), clear, "Clicked_Close");
         var rankUp = Obj("UI Root/RankUpUI");
-        Wire(Obj("UI Root/RankUpUI/Btn_Ok"), C<RankUpUI>(rankUp), "Clicked_Okay");
+        Wire(Obj("UI Root/RankUpUI/Btn_Ok"), GetOrAdd<RankUpUI>(rankUp), "Clicked_Okay");
         rankUp.SetActive(false);
-        C<UISprite>(Obj("UI Root/TopUI"));
-        var bottom = C<BottomUI>(Obj("UI Root/BottomUI"));
+        GetOrAdd<UISprite>(Obj("UI Root/TopUI"));
+        var bottom = GetOrAdd<BottomUI>(Obj("UI Root/BottomUI"));
         for (int i = 0; i < 4; i++) Wire(Obj("UI Root/BottomUI/Item" + i + "Btn"), bottom, "onItem" + i + "Btn");
-        C<UIPanel>(Obj("UI Root/ForDimmedUIPanel"));
-        var hammer = C<HammerUI>(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI"));
+        GetOrAdd<UIPanel>(Obj("UI Root/ForDimmedUIPanel"));
+        var hammer = GetOrAdd<HammerUI>(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI"));
         Wire(Obj("UI Root/ForDimmedUIPanel/SuperHammerUI/Btn_Ok"), hammer, "onOkayBtn");
-        var tip = C<BottomItemTipUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI"));
+        var tip = GetOrAdd<BottomItemTipUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI"));
         Wire(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/Btn_Close"), tip, "Clicked_Close");
         // The block change's picker: its slots Block0..6, each a button picking its shape.
-        tip.changeTipUI = C<BlockChangeUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/changeTipUI"));
+        tip.changeTipUI = GetOrAdd<BlockChangeUI>(Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/changeTipUI"));
         for (int i = 0; i < 7; i++)
         {
             var slot = Obj("UI Root/ForDimmedUIPanel/BottomItemTipUI/changeTipUI/Block" + i, "UISprite", "BlockChangeItem");
             Wire(slot, tip.changeTipUI, "onBlockSelect");
         }
-        var pocket = C<PocketUI>(Obj("UI Root/PocketUI"));
+        var pocket = GetOrAdd<PocketUI>(Obj("UI Root/PocketUI"));
         Wire(Obj("UI Root/PocketUI/Btn"), pocket, "onCloseBtn");
-        var cfs = C<ClearFailScreen>(Obj("UI Root/ClearFailScreen"));
+        var cfs = GetOrAdd<ClearFailScreen>(Obj("UI Root/ClearFailScreen"));
         cfs.Btn_Next = Obj("UI Root/ClearFailScreen/Btn_Next");
         Wire(cfs.Btn_Next, cfs, "onClick");
         Keys(cfs, "txt_Level", "txt_CharName");
         // The character's level and exp are the clear screen's (hidden until a clear shows it).
         Under(EvField<GameObject>(cfs, "clearScreen"), new[] { "txt_Level", "txt_Tier", "txt_ExpValue", "txt_ExpUpAmount", "txt_CharName", "txt_Before", "txt_After", "txt_LevelUpDesc" }
             .Select(f => EvField<BTLabel>(cfs, f)).ToArray());
-        Keys(C<MissionPopup>(Obj("UI Root/MissionPopup")), "desc");
-        C<ChallengeTryAgain>(Obj("UI Root/ChallengeTryAgain"));
+        Keys(GetOrAdd<MissionPopup>(Obj("UI Root/MissionPopup")), "desc");
+        GetOrAdd<ChallengeTryAgain>(Obj("UI Root/ChallengeTryAgain"));
         foreach (var n in new[] { "StarPoint", "LeftAnchor", "RightAnchor" }) Obj("UI Root/" + n);
-        Keys(C<BTLabel>(Obj("UI Root/CharacterSkill_TextUI/Balloon/Label")));
+        Keys(GetOrAdd<BTLabel>(Obj("UI Root/CharacterSkill_TextUI/Balloon/Label")));
         Wire(Obj("UI Root/PauseBtn"), bottom, "onPauseBtn");
         // The swap button shows only with the swap booster; its tween's end lets it swap again.
         blockUI.obj_Swap = Obj("UI Root/NextBlockUI/obj_Swap");
         Wire(blockUI.obj_Swap, blockUI, "Clicked_Swap");
-        blockUI.ts_Swap = C<TweenScale>(Obj("UI Root/NextBlockUI/obj_Swap/ts_Swap"));
+        blockUI.ts_Swap = GetOrAdd<TweenScale>(Obj("UI Root/NextBlockUI/obj_Swap/ts_Swap"));
         blockUI.ts_Swap.enabled = false;
         blockUI.ts_Swap.onFinished.Add(new EventDelegate(blockUI, "TSSwapOnFinished"));
         Under(blockUI.obj_Swap, EvField<BTLabel>(blockUI, "txt_SwapCount"));
         blockUI.obj_Swap.SetActive(false);
         var uicam = Obj("UI Root/UICam", "Camera");
-        C<UnityStandardAssets.ImageEffects.BlurOptimized>(uicam);
+        GetOrAdd<UnityStandardAssets.ImageEffects.BlurOptimized>(uicam);
         var ch = Obj("UI Root/BtnCharacter");
-        Wire(ch, C<TouchCharacter>(ch), "Clicked_Character");
+        Wire(ch, GetOrAdd<TouchCharacter>(ch), "Clicked_Character");
         Obj("UI Root/DimmedLayer/Sprite").transform.parent.gameObject.SetActive(false);
 
         PauseUIPrefab();
@@ -142,7 +142,7 @@ public static partial class Scenes
         var gs = popup.GetComponent<PopupGameStart>();
         if (HasChild(popup, "Btn_Close")) return;
         for (int i = 0; i < 4; i++)
-            EvField<UISprite>(C<ItemSetting>(UnityHost.Blank("Booster" + i, EvField<GameObject>(gs, "obj_Inventory").transform)), "img_Icon").atlas = Resources.Load<UIAtlas>("atlas/uicommon");
+            EvField<UISprite>(GetOrAdd<ItemSetting>(UnityHost.Blank("Booster" + i, EvField<GameObject>(gs, "obj_Inventory").transform)), "img_Icon").atlas = Resources.Load<UIAtlas>("atlas/uicommon");
         Wire(EvField<GameObject>(gs, "startBtn"), gs, "Clicked_Start");
         Wire(UnityHost.Blank("Btn_Close", popup.transform), gs, "Clicked_Close");
         gs.BottomFriendRank = RankStrip(EvField<BottomFriendRank>(gs, "BottomFriendRank").gameObject);
@@ -160,8 +160,8 @@ public static partial class Scenes
         buy.list_BuyItemInfo = new List<BuyItemInfo>();
         for (int i = 0; i < 2; i++)
         {
-            var offer = C<BuyItemInfo>(UnityHost.Blank("Offer" + i, popup.transform));
-            C<UIButton>(EvField<GameObject>(offer, "obj_Item"));
+            var offer = GetOrAdd<BuyItemInfo>(UnityHost.Blank("Offer" + i, popup.transform));
+            GetOrAdd<UIButton>(EvField<GameObject>(offer, "obj_Item"));
             EvField<UISprite>(offer, "img_Icon").atlas = atlas;
             buy.list_BuyItemInfo.Add(offer);
         }
@@ -176,11 +176,11 @@ public static partial class Scenes
     // The friends' strip under the start popup and the fail and clear screens: a pool of 5 rank items in the scroll, the guest's row in its own group.
     static BottomFriendRank RankStrip(GameObject go)
     {
-        var strip = C<BottomFriendRank>(go);
+        var strip = GetOrAdd<BottomFriendRank>(go);
         strip.list_FrinedRank = new List<BottomRankItem>();
-        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(C<BottomRankItem>(Child(EvField<GameObject>(strip, "obj_Scroll").transform, "Rank" + i)));
+        for (int i = 0; i < 5; i++) strip.list_FrinedRank.Add(GetOrAdd<BottomRankItem>(Child(EvField<GameObject>(strip, "obj_Scroll").transform, "Rank" + i)));
         Under(EvField<GameObject>(strip, "obj_Guest"), EvField<BTLabel>(strip, "txt_GuestMyScore"), EvField<BTLabel>(strip, "txt_GuestMyName"), EvField<BTLabel>(strip, "txt_GuestDesc"));
-        Keys(C<BTLabel>(Child(EvField<GameObject>(strip, "obj_NoFriend").transform, "TXT_NoFriend")));
+        Keys(GetOrAdd<BTLabel>(Child(EvField<GameObject>(strip, "obj_NoFriend").transform, "TXT_NoFriend")));
         return strip;
     }
 }

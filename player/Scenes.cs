@@ -55,7 +55,7 @@ public static partial class Scenes
     }
 
     // The T on go, added if it has none.
-    static T C<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
+    static T GetOrAdd<T>(GameObject go) where T : Component => go.GetComponent<T>() ?? go.AddComponent<T>();
 
     public static Type GameType(string name) =>
         Type.GetType(name + ", Game") ?? Type.GetType(name + ", UnityStandIn") ?? Type.GetType("UnityEngine." + name + ", UnityStandIn");

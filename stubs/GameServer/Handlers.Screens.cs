@@ -10,18 +10,18 @@ namespace GameServer
 	{
 		// ---- master-data helpers ----
 		static int Int(Dictionary<string, object> row, string col) => row.TryGetValue(col, out var v) && v != null && int.TryParse(Convert.ToString(v), out int n) ? n : 0;
-		static string S(Dictionary<string, object> row, string col) => row.TryGetValue(col, out var v) && v != null ? Convert.ToString(v) : null;
+		static string Text(Dictionary<string, object> row, string col) => row.TryGetValue(col, out var v) && v != null ? Convert.ToString(v) : null;
 		List<Dictionary<string, object>> Chars() => data.Rows("CharData.db", "SELECT * FROM char_info_data");
 		Dictionary<string, object> CharRow(string code) => data.Rows("CharData.db", "SELECT * FROM char_info_data WHERE charcode = $1", code).FirstOrDefault();
 		int Grade(int tier, string col, int dflt) { var r = data.Rows("CharData.db", "SELECT * FROM grade_data WHERE type = $1", tier).FirstOrDefault(); return r != null && r.ContainsKey(col) ? Int(r, col) : dflt; }
 		List<int> ExpSteps(int tier) => data.Rows("CharData.db", "SELECT * FROM exp_data ORDER BY lvl").Select(r => Int(r, "TIER" + tier)).ToList();
 		Dictionary<string, object> Sell(string code) => data.Rows("PlayData.db", "SELECT * FROM sell_data WHERE productcode = $1", code).FirstOrDefault();
 		int GachaPrice(string code) => data.Rows("GachaData.db", "SELECT sellcount FROM gacha_price_data WHERE gachacode = $1", code).Select(r => Int(r, "sellcount")).FirstOrDefault();
-		string GachaSellType(string code) => data.Rows("GachaData.db", "SELECT selltype FROM gacha_price_data WHERE gachacode = $1", code).Select(r => S(r, "selltype")).FirstOrDefault();
+		string GachaSellType(string code) => data.Rows("GachaData.db", "SELECT selltype FROM gacha_price_data WHERE gachacode = $1", code).Select(r => Text(r, "selltype")).FirstOrDefault();
 
 		List<string> ItemCodes()
 		{
-			var codes = data.Rows("PlayData.db", "SELECT DISTINCT producttype FROM sell_data").Select(r => S(r, "producttype"))
+			var codes = data.Rows("PlayData.db", "SELECT DISTINCT producttype FROM sell_data").Select(r => Text(r, "producttype"))
 				.Where(c => c != null && (c.StartsWith("IT_") || c.StartsWith("BS_"))).ToList();
 			return codes;
 		}
@@ -55,11 +55,11 @@ namespace GameServer
 		CharacterData CharData(User u, Buddy b)
 		{
 			var row = CharRow(b.code);
-			string set = row == null ? null : S(row, "setid");
+			string set = row == null ? null : Text(row, "setid");
 			return new CharacterData
 			{
 				charCode = b.code, tierNo = b.tier, exp = b.exp, prevExp = b.exp, level = Math.Min(LevelOf(b.exp, b.tier), MaxLv(b)), breakCount = b.breakCount, newFlag = b.newFlag, acqTime = b.acqTime,
-				setId = set, setQty = set == null ? 0 : u.chars.Keys.Count(c => S(CharRow(c) ?? new Dictionary<string, object>(), "setid") == set),
+				setId = set, setQty = set == null ? 0 : u.chars.Keys.Count(c => Text(CharRow(c) ?? new Dictionary<string, object>(), "setid") == set),
 			};
 		}
 
@@ -196,7 +196,7 @@ namespace GameServer
 		{
 			var q = d.ToObject<ToS_buyinggoods>();
 			var s = Sell(q.productCode) ?? throw new Refuse(30016, "no such product");
-			string type = S(s, "producttype"), priceType = S(s, "pricetype");
+			string type = Text(s, "producttype"), priceType = Text(s, "pricetype");
 			int count = Int(s, "chargecount") + Int(s, "freecount");
 			int cool = 0;
 			bool cash = !Is(priceType, "ruby") && !Is(priceType, "coin");
@@ -216,13 +216,13 @@ namespace GameServer
 		}
 
 		List<SellInfoCoolTime> SellCool(User u) => data.Rows("PlayData.db", "SELECT productcode FROM sell_data WHERE lower(producttype) = 'heart' AND lower(pricetype) = 'coin'")
-			.Select(r => new SellInfoCoolTime { productCode = S(r, "productcode"), limitCooltime = (int)Math.Max(0, (u.sellCoolUntil.TryGetValue(S(r, "productcode"), out long t) ? t : 0) - Now) }).ToList();
+			.Select(r => new SellInfoCoolTime { productCode = Text(r, "productcode"), limitCooltime = (int)Math.Max(0, (u.sellCoolUntil.TryGetValue(Text(r, "productcode"), out long t) ? t : 0) - Now) }).ToList();
 
 		// ---- packages ----
 		Dictionary<string, object> Package(string code) => data.Rows("PlayData.db", "SELECT * FROM package_data WHERE pg_code = $1", code).FirstOrDefault();
-		static bool First(Dictionary<string, object> p) => (S(p, "pg_group") ?? "").Contains("FIRST");
+		static bool First(Dictionary<string, object> p) => (Text(p, "pg_group") ?? "").Contains("FIRST");
 		List<Dictionary<string, object>> OpenPackages(User u) =>
-			data.Rows("PlayData.db", "SELECT * FROM package_data WHERE active = 1").Where(p => !u.packagesBought.Contains(S(p, "pg_code"))).ToList();
+			data.Rows("PlayData.db", "SELECT * FROM package_data WHERE active = 1").Where(p => !u.packagesBought.Contains(Text(p, "pg_code"))).ToList();
 		long PackageLeft(User u) => Math.Max(0, u.createdAt + StartInt("package_days", 7) * 86400 - Now);
 
 		List<PackageInfo> Packages(User u)
@@ -230,12 +230,12 @@ namespace GameServer
 			var list = new List<PackageInfo>();
 			if (OpenPackages(u).Any(First)) list.Add(new PackageInfo { packageType = "FIRST", rmnTime = PackageLeft(u) });
 			var chars = OpenPackages(u).Where(p => !First(p)).ToList();
-			if (chars.Count > 0) list.Add(new PackageInfo { packageType = "CHAR", characters = chars.Select(p => S(p, "producttype1")).ToArray(), rmnTime = PackageLeft(u) });
+			if (chars.Count > 0) list.Add(new PackageInfo { packageType = "CHAR", characters = chars.Select(p => Text(p, "producttype1")).ToArray(), rmnTime = PackageLeft(u) });
 			return list;
 		}
 
 		List<PackageSceneInfo> PackageScene(User u, bool first) => OpenPackages(u).Where(p => first == First(p))
-			.Select(p => new PackageSceneInfo { code = S(p, "pg_code"), group = S(p, "pg_group"), imgUrl = "", rmnTime = PackageLeft(u) }).ToList();
+			.Select(p => new PackageSceneInfo { code = Text(p, "pg_code"), group = Text(p, "pg_group"), imgUrl = "", rmnTime = PackageLeft(u) }).ToList();
 
 		object h_packagescene(User u, JObject d) => new ToC_packagescene { packageInfo = PackageScene(u, Is(d.ToObject<ToS_packagescene>().packageType, "FIRST")) };
 
@@ -249,7 +249,7 @@ namespace GameServer
 			var parts = new List<BT21Product>();
 			for (int i = 1; i <= 3; i++)
 			{
-				string t = S(p, "producttype" + i); int n = Int(p, "chargecount" + i);
+				string t = Text(p, "producttype" + i); int n = Int(p, "chargecount" + i);
 				if (string.IsNullOrEmpty(t)) continue;
 				if (Is(t, "RUBY")) u.chargedRuby += n; else Grant(u, t, t, n);
 				parts.Add(new BT21Product { productCode = code, productType = t, count = n });
@@ -274,14 +274,14 @@ namespace GameServer
 		string DrawChar(string code)
 		{
 			var info = data.Rows("GachaData.db", "SELECT * FROM gacha_info_data WHERE gachacode = $1", code);
-			string rtype = S(Pick(info, r => Int(r, "constant")) ?? new Dictionary<string, object>(), "resulttype");
+			string rtype = Text(Pick(info, r => Int(r, "constant")) ?? new Dictionary<string, object>(), "resulttype");
 			var box = data.Rows("GachaData.db", "SELECT * FROM random_box_data WHERE gachacode = $1 AND resulttype = $2", code, rtype ?? "");
 			var b = Pick(box, r => Int(r, "constant"));
-			if (b != null && CharRow(S(b, "resultcode")) != null) return S(b, "resultcode");
+			if (b != null && CharRow(Text(b, "resultcode")) != null) return Text(b, "resultcode");
 			string digits = new string((rtype ?? "").Where(char.IsDigit).ToArray());
 			var pool = Chars().Where(c => Int(c, "active") == 1 && Int(c, "gacha") == 1 && (digits == "" || Int(c, "tier").ToString() == digits)).ToList();
 			if (pool.Count == 0) pool = Chars().Where(c => Int(c, "active") == 1 && Int(c, "gacha") == 1).ToList();
-			return pool.Count == 0 ? null : S(pool[rnd.Next(pool.Count)], "charcode");
+			return pool.Count == 0 ? null : Text(pool[rnd.Next(pool.Count)], "charcode");
 		}
 
 		// ---- my characters and sets ----
@@ -290,15 +290,15 @@ namespace GameServer
 			var list = new List<CollectionData>();
 			foreach (var s in data.Rows("CharData.db", "SELECT * FROM set_effect_data WHERE active = 1"))
 			{
-				string id = S(s, "setid");
-				var members = Chars().Where(c => S(c, "setid") == id).Select(c => S(c, "charcode")).ToList();
+				string id = Text(s, "setid");
+				var members = Chars().Where(c => Text(c, "setid") == id).Select(c => Text(c, "charcode")).ToList();
 				bool full = members.Count > 0 && members.All(u.chars.ContainsKey);
 				int interval = StartInt("set_reward_interval", 86400);
 				long left = u.setRewardAt.TryGetValue(id, out long t) ? Math.Max(0, t + interval - Now) : 0;
 				list.Add(new CollectionData   // rwdState: 0 set not complete, 1 reward ready, 2 claimed, next one in rmnTime
 				{
 					setId = id, tierNo = Int(s, "tier"), characters = members.Where(u.chars.ContainsKey).ToList(), rwdState = !full ? 0 : left > 0 ? 2 : 1, rwdInterval = interval, rwdCount = Math.Max(1, Math.Max(Int(s, "seteffectvalue_1"), Int(s, "seteffectvalue_2"))),
-					skillCode = S(s, "skillcode"), rmnTime = (int)left, updTime = Now,
+					skillCode = Text(s, "skillcode"), rmnTime = (int)left, updTime = Now,
 				});
 			}
 			return list;
@@ -387,7 +387,7 @@ namespace GameServer
 
 		// ---- roulette ----
 		List<Dictionary<string, object>> Roulette() => data.Rows("Server.db", "SELECT * FROM reward_box WHERE gachacode = 'ROULETTE' ORDER BY rowid");
-		List<Roulette> RouletteList() => Roulette().Select(r => new Roulette { resultCode = S(r, "resultcode"), resultCount = Int(r, "resultcount"), icon = S(r, "icon") }).ToList();
+		List<Roulette> RouletteList() => Roulette().Select(r => new Roulette { resultCode = Text(r, "resultcode"), resultCount = Int(r, "resultcount"), icon = Text(r, "icon") }).ToList();
 		int RouletteMax => StartInt("roulette_max", 5);
 		// completeFlag: 1 = progress full, bonus to claim (the button's badge); 2 = bonus claimed (PopupSpinEvent.setupEventReward).
 		int RouletteFlag(User u) => u.rouletteRewarded == 1 ? 2 : u.rouletteCount >= RouletteMax ? 1 : 0;
@@ -403,7 +403,7 @@ namespace GameServer
 			if (RouletteCool(u) > 0) throw new Refuse(30018, "cool-down running");
 			var hit = Pick(rows, r => Int(r, "constant"));
 			// The prize goes to the mailbox (MT_EVENT): the client's gift popup offers to open it.
-			Mail(u, 7, Array.IndexOf(AttachNames, S(hit, "resulttype") switch { "TICKET" => "TICKET_RG", "BOOST" => "ITEM", var t => t }), S(hit, "resultcode"), Int(hit, "resultcount"), "SCE_GIFTBOX_TL_12");
+			Mail(u, 7, Array.IndexOf(AttachNames, Text(hit, "resulttype") switch { "TICKET" => "TICKET_RG", "BOOST" => "ITEM", var t => t }), Text(hit, "resultcode"), Int(hit, "resultcount"), "SCE_GIFTBOX_TL_12");
 			u.rouletteCount++; u.rouletteNext = Now + StartInt("roulette_cooltime", 3600);
 			return new ToC_logineventproc { cooltime = RouletteCool(u), rmnTime = DayLeft, resultOfRoulette = rows.IndexOf(hit), eventProc = RouletteProc(u) };
 		}
@@ -438,8 +438,8 @@ namespace GameServer
 			BTBoxReward reward = null;
 			if (hit != null)
 			{
-				Grant(u, S(hit, "resulttype"), S(hit, "resultcode"), Int(hit, "resultcount"));
-				reward = new BTBoxReward { gachaCode = code, resultType = S(hit, "resulttype"), resultCode = S(hit, "resultcode"), resultCount = Int(hit, "resultcount") };
+				Grant(u, Text(hit, "resulttype"), Text(hit, "resultcode"), Int(hit, "resultcount"));
+				reward = new BTBoxReward { gachaCode = code, resultType = Text(hit, "resulttype"), resultCode = Text(hit, "resultcode"), resultCount = Int(hit, "resultcount") };
 			}
 			return new ToC_btboxreward { box = Box(u), reward = reward };
 		}
@@ -448,7 +448,7 @@ namespace GameServer
 		List<EventStageClearData> ClearEvents(User u)
 		{
 			var rows = data.Rows("Server.db", "SELECT * FROM stage_clear_event ORDER BY stage");
-			return rows.Select(r => new EventStageClearData { stage = Int(r, "stage"), clearFlag = u.clearEventsDone.Contains(Int(r, "stage")) ? 1 : 0, rewardType = S(r, "rewardtype"), rewardCode = S(r, "rewardcode"), rewardCount = Int(r, "rewardcount") }).ToList();
+			return rows.Select(r => new EventStageClearData { stage = Int(r, "stage"), clearFlag = u.clearEventsDone.Contains(Int(r, "stage")) ? 1 : 0, rewardType = Text(r, "rewardtype"), rewardCode = Text(r, "rewardcode"), rewardCount = Int(r, "rewardcount") }).ToList();
 		}
 
 		List<EventInfoData> Events(User u)
@@ -456,7 +456,7 @@ namespace GameServer
 			var list = new List<EventInfoData>();
 			if (ClearEvents(u).Count > 0) list.Add(new EventInfoData { eventId = 1, eventType = "EV_STAGE_CLEAR", rmnTime = WeekLeft, imgUrl = "", imgUrl2 = "" });
 			foreach (var n in Notices())
-				list.Add(new EventInfoData { eventId = Int(n, "eventid"), eventType = S(n, "eventtype"), rmnTime = DayLeft, imgUrl = dataUrl + S(n, "imgurl"), imgUrl2 = dataUrl + S(n, "imgurl2") });
+				list.Add(new EventInfoData { eventId = Int(n, "eventid"), eventType = Text(n, "eventtype"), rmnTime = DayLeft, imgUrl = dataUrl + Text(n, "imgurl"), imgUrl2 = dataUrl + Text(n, "imgurl2") });
 			return list;
 		}
 
@@ -468,8 +468,8 @@ namespace GameServer
 			var list = new List<MassMessage>();
 			foreach (var m in data.Rows("Server.db", "SELECT * FROM mass_message ORDER BY msgid").Where(m => u.massMessagesSent.Add(Int(m, "msgid"))))
 			{
-				if (Int(m, "rewardcount") > 0) Grant(u, S(m, "rewardtype"), S(m, "rewardcode"), Int(m, "rewardcount"));
-				list.Add(new MassMessage { msgType = S(m, "msgtype"), msgKey = S(m, "msgkey"), msgInput = S(m, "msginput"), rewardType = S(m, "rewardtype") ?? "", rewardCode = S(m, "rewardcode") ?? "", rewardCount = Int(m, "rewardcount") });
+				if (Int(m, "rewardcount") > 0) Grant(u, Text(m, "rewardtype"), Text(m, "rewardcode"), Int(m, "rewardcount"));
+				list.Add(new MassMessage { msgType = Text(m, "msgtype"), msgKey = Text(m, "msgkey"), msgInput = Text(m, "msginput"), rewardType = Text(m, "rewardtype") ?? "", rewardCode = Text(m, "rewardcode") ?? "", rewardCount = Int(m, "rewardcount") });
 			}
 			return list;
 		}

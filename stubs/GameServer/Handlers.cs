@@ -24,7 +24,7 @@ namespace GameServer
 			u.maxStage = Math.Min(cleared + 1, StagesPerEpisode);
 			if (cleared > 0) h_prologend(u, null);
 			foreach (var m in data.Rows("Server.db", "SELECT * FROM welcome_mail"))
-				Mail(u, 1, Int(m, "attachtype"), S(m, "attachcode"), Int(m, "attachcount"), S(m, "messagekey"));
+				Mail(u, 1, Int(m, "attachtype"), Text(m, "attachcode"), Int(m, "attachcount"), Text(m, "messagekey"));
 			return u;
 		}
 
@@ -85,7 +85,7 @@ namespace GameServer
 		{
 			var r = data.Rows("Server.db", "SELECT * FROM sns_user WHERE snsid = $1", o.snsId).FirstOrDefault();
 			if (r == null) return;
-			o.name = S(r, "name"); o.maxStage = Int(r, "maxstage"); o.maxEpisode = (o.maxStage - 1) / StagesPerEpisode + 1; o.curChar = S(r, "charcode");
+			o.name = Text(r, "name"); o.maxStage = Int(r, "maxstage"); o.maxEpisode = (o.maxStage - 1) / StagesPerEpisode + 1; o.curChar = Text(r, "charcode");
 			for (int s = 1; s < o.maxStage; s++) o.stages[s] = new[] { 1000 * s, 1 + (s + Int(r, "maxstage")) % 3 };
 		}
 
@@ -181,7 +181,7 @@ namespace GameServer
 
 		List<ItemInfoPopup> ItemsPopup(User u)
 		{
-			var open = data.Rows("Server.db", "SELECT itemcode FROM item_unlock WHERE stage <= $1 ORDER BY rowid", u.maxStage).Select(r => S(r, "itemcode")).ToList();
+			var open = data.Rows("Server.db", "SELECT itemcode FROM item_unlock WHERE stage <= $1 ORDER BY rowid", u.maxStage).Select(r => Text(r, "itemcode")).ToList();
 			open = open.Where(c => !c.StartsWith("IT")).Concat(open.Where(c => c.StartsWith("IT")).Take(4)).ToList();
 			return ItemCodes().Select(c => new ItemInfoPopup { itemCode = c, itemAmount = u.items.TryGetValue(c, out int n) ? n : 0, useFlag = open.Contains(c) ? 1 : 0 }).ToList();
 		}
@@ -249,7 +249,7 @@ namespace GameServer
 			foreach (var t in q.tutorial ?? new List<int>())
 				if (u.tutorialsDone.Add(t))
 					foreach (var tr in data.Rows("TutorialData.db", "SELECT * FROM tutorials WHERE tutornumber = $1 AND rewardcount > 0", t))
-						Grant(u, S(tr, "rewardtype"), S(tr, "rewardcode"), Int(tr, "rewardcount"));
+						Grant(u, Text(tr, "rewardtype"), Text(tr, "rewardcode"), Int(tr, "rewardcount"));
 			if (q.acqCoin > 0) u.freeCoin += q.acqCoin;
 			if (q.acqHeart > 0) AddHearts(u, q.acqHeart);
 			if (q.missionFlag == 1 && q.stopFlag != 1 && q.stage >= 1 && q.stage <= u.maxStage)
@@ -300,7 +300,7 @@ namespace GameServer
 			foreach (var row in data.Rows("Server.db", "SELECT * FROM quest WHERE questid / 100 = $1 ORDER BY questid", ep))
 			{
 				int id = Int(row, "questid"), max = Math.Max(1, Int(row, "maxvalue"));
-				string type = S(row, "questtype");
+				string type = Text(row, "questtype");
 				int v2 = data.Rows("QuestData.db", "SELECT value2 FROM episode_quest WHERE questid = $1", id).Select(r => Int(r, "value2")).FirstOrDefault();
 				int first = (ep - 1) * StagesPerEpisode + 1;
 				var range = Enumerable.Range(first, StagesPerEpisode);
@@ -310,7 +310,7 @@ namespace GameServer
 				{
 					questId = id, questType = type, curValue = Math.Min(cur, max), maxValue = max,
 					completeFlag = u.questsDone.Contains(id) ? 3 : cur >= max ? 1 : 0,
-					rewardType = S(row, "rewardtype"), rewardCode = S(row, "rewardcode"), rewardCount = Int(row, "rewardcount"),
+					rewardType = Text(row, "rewardtype"), rewardCode = Text(row, "rewardcode"), rewardCount = Int(row, "rewardcount"),
 				});
 			}
 			return list;

@@ -31,7 +31,7 @@ namespace Facebook.Unity
 			return list;
 		}
 
-		static Dictionary<string, object> D(params object[] kv)
+		static Dictionary<string, object> Dict(params object[] kv)
 		{
 			var d = new Dictionary<string, object>();
 			for (int i = 0; i + 1 < kv.Length; i += 2) d[(string)kv[i]] = kv[i + 1];
@@ -41,7 +41,7 @@ namespace Facebook.Unity
 		static Dictionary<string, object> Picture()
 		{
 			string url = Setting("FB_TEST_PICTURE_URL", "");
-			return D("data", D("height", 50, "width", 50, "is_silhouette", url == "", "url", url));
+			return Dict("data", Dict("height", 50, "width", 50, "is_silhouette", url == "", "url", url));
 		}
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
@@ -56,12 +56,12 @@ namespace Facebook.Unity
 		{
 			Result r;
 			if (Environment.GetEnvironmentVariable("FB_LOGIN_CANCEL") == "1")
-				r = new Result(D("cancelled", true)) { Cancelled = true };
+				r = new Result(Dict("cancelled", true)) { Cancelled = true };
 			else
 			{
 				string token = Setting("FB_TEST_TOKEN", "token-" + UserId);
 				AccessToken.CurrentAccessToken = new AccessToken(UserId, token);
-				r = new Result(D("user_id", UserId, "access_token", token, "granted_permissions", new List<string>(permissions ?? new string[0])));
+				r = new Result(Dict("user_id", UserId, "access_token", token, "granted_permissions", new List<string>(permissions ?? new string[0])));
 			}
 			if (callback != null) callback(r);
 		}
@@ -75,29 +75,29 @@ namespace Facebook.Unity
 			string[] path = q[0].Split('/');
 			string id = path[0] == "me" ? UserId : path[0];
 			if (!IsLoggedIn)
-				r = new Result(D("error", D("message", "An active access token must be used")), "An active access token must be used");
+				r = new Result(Dict("error", Dict("message", "An active access token must be used")), "An active access token must be used");
 			else if (path.Length == 1)
 			{
 				string name = id == UserId ? Setting("FB_TEST_USER_NAME", "Test User") : null;
 				foreach (var f in Friends()) if (f.Key == id) name = f.Value;
-				r = name == null ? new Result(D("error", D("message", "Unknown object " + id)), "Unknown object " + id) : new Result(D("id", id, "name", name));
+				r = name == null ? new Result(Dict("error", Dict("message", "Unknown object " + id)), "Unknown object " + id) : new Result(Dict("id", id, "name", name));
 			}
 			else if (path.Length == 2 && path[1] == "friends" && id == UserId)
 			{
 				var data = new List<object>();
-				foreach (var f in Friends()) data.Add(D("id", f.Key, "name", f.Value, "picture", Picture()));
-				r = new Result(D("data", data, "paging", D(), "summary", D("total_count", data.Count)));
+				foreach (var f in Friends()) data.Add(Dict("id", f.Key, "name", f.Value, "picture", Picture()));
+				r = new Result(Dict("data", data, "paging", Dict(), "summary", Dict("total_count", data.Count)));
 			}
 			else if (path.Length == 2 && path[1] == "picture")
 				r = new Result(Picture());
 			else
-				r = new Result(D("error", D("message", "Unsupported query " + query)), "Unsupported query " + query);
+				r = new Result(Dict("error", Dict("message", "Unsupported query " + query)), "Unsupported query " + query);
 			if (callback != null) callback(r);
 		}
 
 		public static void FeedShare(string toId = "", Uri link = null, string linkName = "", string linkCaption = "", string linkDescription = "", Uri picture = null, string mediaSource = "", FacebookDelegate<IShareResult> callback = null)
 		{
-			if (callback != null) callback(new Result(D("postId", UserId + "_" + (++requestCount))));
+			if (callback != null) callback(new Result(Dict("postId", UserId + "_" + (++requestCount))));
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
@@ -105,20 +105,20 @@ namespace Facebook.Unity
 			var ids = new List<string>();
 			if (to != null) ids.AddRange(to);
 			else foreach (var f in Friends()) ids.Add(f.Key);
-			if (callback != null) callback(new Result(D("request", (++requestCount).ToString(), "to", ids)));
+			if (callback != null) callback(new Result(Dict("request", (++requestCount).ToString(), "to", ids)));
 		}
 
 		public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
 		{
 			string url = Setting("FB_TEST_APP_LINK", "");
-			if (callback != null) callback(new Result(D("url", url)) { Url = url });
+			if (callback != null) callback(new Result(Dict("url", url)) { Url = url });
 		}
 
 		public sealed class Mobile
 		{
 			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
 			{
-				if (callback != null) callback(new Result(D("didComplete", true)));
+				if (callback != null) callback(new Result(Dict("didComplete", true)));
 			}
 		}
 	}
