@@ -171,7 +171,7 @@ public class IngameTests
 	static int Amount(string itemCode) => Send<ToC_stageinfo>(new ToS_stageinfo { episode = 1, stage = 1 }).items.Find(i => i.itemCode == itemCode).itemAmount;
 
 	[Fact]
-	public void J6_StageIconPopupWithBoosterStartsStageWithThreeMoreTurns()
+	public void StageIconPopupWithBoosterStartsStageWithThreeMoreTurns()
 	{
 		GameHarness.StartToLobby(facebook: true);
 		Singleton<NetworkManager>.instance.timeout = 1e6f;
@@ -198,7 +198,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J8_SwapBoosterSwapsCurrentAndNextShape()
+	public void SwapBoosterSwapsCurrentAndNextShape()
 	{
 		var gm = StartStage(1, () => GlobalDataManager.swap = true);
 		Assert.True(gm.blockUI.obj_Swap.activeSelf);
@@ -226,7 +226,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J9_MiniHammerBurstsTheTappedBlockAndIsBoughtWhenOut()
+	public void MiniHammerBurstsTheTappedBlockAndIsBoughtWhenOut()
 	{
 		var gm = StartStage();
 		Assert.Equal(EN_DSTAT.FIRM, gm.board.cells[0, 0].dolStat);
@@ -280,7 +280,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J10_PauseResumesRestartsAndQuitsToTheMap()
+	public void PauseResumesRestartsAndQuitsToTheMap()
 	{
 		var gm = StartStage();
 		GameHarness.Tap("UI Root/PauseBtn");
@@ -321,7 +321,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J11_TurnsUsedUpFailContinueOnceForFiveTurnsThenLeave()
+	public void TurnsUsedUpFailContinueOnceForFiveTurnsThenLeave()
 	{
 		var gm = StartStage();
 		gm.statistics.RemainTurnCount = 1;
@@ -355,7 +355,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J11_NoRoomFailContinuesWithTheKingHammerOnAThreeRowBand()
+	public void NoRoomFailContinuesWithTheKingHammerOnAThreeRowBand()
 	{
 		var gm = StartStage();
 		// Every other cell settled: no two empty cells touch, so the current I3 fits nowhere.
@@ -380,7 +380,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J12_MissionMetClearsWithStarsAndCoinsAndOpensTheNextStage()
+	public void MissionMetClearsWithStarsAndCoinsAndOpensTheNextStage()
 	{
 		var gm = StartStage();
 		for (int i = 0; i < 25 && gm.gameState == GameState.GS_PLAY; i++)
@@ -411,7 +411,7 @@ public class IngameTests
 	}
 
 	[Fact]
-	public void J7_TracingShapesFillsAndClearsRows()
+	public void TracingShapesFillsAndClearsRows()
 	{
 		var gm = StartStage();
 		int turns = gm.statistics.RemainTurnCount;

@@ -60,7 +60,7 @@ public class SettingsErrorTests : IDisposable
 	}
 
 
-	// J27: the right panel's settings button; music off, battery saving, Korean; after a restart music stays off.
+	// The right panel's settings button; music off, battery saving, Korean; after a restart music stays off.
 	[Fact]
 	public void SettingsMusicStaysOffAfterRestartAndLanguageChangesLobbyLabels()
 	{
@@ -232,7 +232,7 @@ public class SettingsErrorTests : IDisposable
 		Assert.True(PopupManager.instance.transform.Find("BoxCollider").gameObject.activeSelf);
 	}
 
-	// J28: coming back to the app sends the heartbeat; with the server hung the network error popup offers to resend; the
+	// Coming back to the app sends the heartbeat; with the server hung the network error popup offers to resend; the
 	// server, restarted, no longer knows the token: the player goes back to Title and logs in again.
 	[Fact]
 	public void ResumeSendsHeartbeatAndARestartedServerSendsThePlayerBackToTitle()
@@ -280,7 +280,7 @@ public class SettingsErrorTests : IDisposable
 
 	static string Log(string file) => File.Exists(Path.Combine(Application.persistentDataPath, file)) ? File.ReadAllText(Path.Combine(Application.persistentDataPath, file)) : "";
 
-	// J29: Logger's files, the device build's fatal popup, and the error popup's copy button.
+	// Logger's files, the device build's fatal popup, and the error popup's copy button.
 	[Fact]
 	public void ErrorsGoToLogFilesAndTheErrorPopupCopiesItsText()
 	{
@@ -317,7 +317,7 @@ public class SettingsErrorTests : IDisposable
 		Assert.Null(GlobalDataManager.UserData.accessToken);
 	}
 
-	// J30: the scroll test screen; dragging it scales the stage nodes by their distance from the view.
+	// The scroll test screen; dragging it scales the stage nodes by their distance from the view.
 	[Fact]
 	public void ScrollTestScreenScalesStagesWhileDragged()
 	{
