@@ -109,7 +109,6 @@ public class PanelUITop : MonoBehaviour
 		}
 		else
 		{
-			txt_Heart.text = (GlobalDataManager.UserData.userHeart > 99) ? "99+" : StringHelper.toMonetaryString(GlobalDataManager.UserData.userHeart);
 			txt_HeartCoolTime.usingStrTable = true;
 			txt_HeartCoolTime.text = "HEART_MAX";
 		}
