@@ -906,7 +906,7 @@ public class PanelEpisode : MonoBehaviour
 			string[] split_CheckDate = todayNotice.Split('/');
 
 			System.DateTime now = System.DateTime.Now;
-			string[] split_Now = now.ToShortDateString().Split('/');
+			string[] split_Now = now.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture).Split('/');
 
 			if (!split_CheckDate[0].Equals(split_Now[0]) || !split_CheckDate[1].Equals(split_Now[1]) || !split_CheckDate[2].Equals(split_Now[2]))
 			{
@@ -923,7 +923,7 @@ public class PanelEpisode : MonoBehaviour
 				else
 				{
 					Singleton<UIManager>.instance.b_FirstNoticePopup = false;
-					PlayerPrefs.SetString("TodayNoticeDetail", now.ToShortDateString());
+					PlayerPrefs.SetString("TodayNoticeDetail", now.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 					StartCoroutine(ShowNoticePopup());
 				}
 			}
@@ -952,7 +952,7 @@ public class PanelEpisode : MonoBehaviour
 		string[] split_CheckDate = todayNotice.Split('/');
 
 		System.DateTime now = System.DateTime.Now;
-		string[] split_Now = now.ToShortDateString().Split('/');
+		string[] split_Now = now.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture).Split('/');
 
 		if (!split_CheckDate[0].Equals(split_Now[0]) || !split_CheckDate[1].Equals(split_Now[1]) || !split_CheckDate[2].Equals(split_Now[2]))
 		{

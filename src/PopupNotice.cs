@@ -67,11 +67,11 @@ public class PopupNotice : MonoBehaviour
 	{
 		Singleton<PopupManager>.instance.Close(gameObject,0f,()=>{},false);
 
-		// Only the date string is stored, so the key holds the short date of the day it was
-		// closed, in the device's local format.
+		// Only the date string is stored, so the key holds the date of the day it was closed,
+		// written month/day/year whatever the device's format.
 		if (b_TodayCheck) {
 			System.DateTime today = System.DateTime.Now;
-			PlayerPrefs.SetString("TodayNotice", today.ToShortDateString ());
+			PlayerPrefs.SetString("TodayNotice", today.ToString ("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		if( closeCallBack != null )

@@ -256,6 +256,10 @@ public class LobbyTests
 		var u = Player();
 		Clear(u, 18);                           // userMaxStage 18 (0-based), in episode 2
 		u.maxEpisode = 2;
+		// A device whose short dates are not written with slashes.
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
 		Lobby();
 		// The day's notices come first: the one the server marks opens alone on its detail, then the list of banners.
 		var notice = Open<PopupNotice>();
@@ -283,6 +287,14 @@ public class LobbyTests
 		UnityHost.Run(2f);
 		Assert.Null(Open<PopupNotice>());
 		Assert.Null(Open<PopupReview>());
+		// The next start the same day: the banners were seen today, so only the notice list opens, and closing it goes on to the friend ranking.
+		Singleton<UIManager>.instance.b_FirstNoticePopup = true;
+		Singleton<UIManager>.instance.showFriendPopup = true;
+		GameHarness.Load("Episode");
+		Assert.True(Until(() => Open<PopupNotice>() != null && Open<PopupNotice>().obj_NoticeList.activeSelf));
+		TapGo(Open<PopupNotice>().transform.Find("btn_Close").gameObject);
+		Assert.True(Until(() => Open<PopupFriendRank>() != null));
+		} finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
