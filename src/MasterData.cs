@@ -607,6 +607,7 @@ public class MasterData
 
         for (int i = 0; i < characterBoxGachaInfo.Count; ++i)
         {
+            if (exceptHeart && characterBoxGachaInfo[i].resulttype == "HEART") continue;
             totalConst += characterBoxGachaInfo[i].constant;
         }
 
@@ -618,14 +619,13 @@ public class MasterData
 
         for (int i = 0; i < characterBoxGachaInfo.Count; ++i)
         {
+            // A skipped HEART row adds no weight and never becomes reservedData, as in the sum
+            // above.
+            if (exceptHeart && characterBoxGachaInfo[i].resulttype == "HEART") continue;
+
             reservedData = characterBoxGachaInfo[i];
 
             totalConst += characterBoxGachaInfo[i].constant;
-
-            // A skipped HEART row still adds its weight and still becomes reservedData. If the
-            // roll falls in the HEART range, or if HEART is the last row, the loop can end on a
-            // HEART row anyway.
-            if (exceptHeart && characterBoxGachaInfo[i].resulttype == "HEART") continue;
 
             if (result < totalConst)
             {
@@ -633,7 +633,7 @@ public class MasterData
             }
         }
 
-        // This is null only when the gacha cache is empty.
+        // This is null only when no row is left to draw from.
         if (reservedData == null) return null;
 
         //filter by rarity.

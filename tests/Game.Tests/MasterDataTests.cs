@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -64,6 +65,11 @@ public class MasterDataTests
 		Assert.Equal(1000, data.getGachaPriceData("G_COIN_01").sellcount);
 		Assert.Equal(5, data.getGachaPriceData("G_BTBOX_05").sellcount);
 		Assert.NotNull(data.getRandomBoxType(false));
+		// Without hearts the other kinds keep their weights: coins are 20 of the 90 left.
+		Random.InitState(7);
+		var kinds = Enumerable.Range(0, 9000).Select(_ => data.getRandomBoxType(true).resulttype).ToList();
+		Assert.DoesNotContain("HEART", kinds);
+		Assert.InRange(kinds.Count(k => k == "COIN"), 1700, 2300);
 
 		Assert.Equal(6, data.questData.Count);
 		Assert.Equal(101, data.questData[101].questId);
