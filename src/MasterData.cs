@@ -28,7 +28,7 @@ public class MasterData
     public Dictionary<string, CharInfoData> charInfoData;
     public Dictionary<string, CharTierData > charTierData;
     private List<CharInfoData> list_CharInfoData = new List<CharInfoData>();
-    private List<CharTierData> list_CharTierData;
+    private List<CharTierData> list_CharTierData = new List<CharTierData>();
     public Dictionary<int, GradeData> charGradeData;
     public Dictionary<int, QuestMData> questData;
     public Dictionary<string, SkillData> charSkillData;
@@ -126,6 +126,7 @@ public class MasterData
         if (isLoaded) return;
 
         charInfoData = sqlite["[BRIRIBEX]CharData.db"].GetTableToDictionary<string, CharInfoData>("char_info_data", "charcode");
+        charTierData = sqlite["[BRIRIBEX]CharData.db"].GetTableToDictionary<string, CharTierData>("char_tier_data", "type");
         charGradeData = sqlite["[BRIRIBEX]CharData.db"].GetTableToDictionary<int, GradeData>("grade_data", "type");
         charExpData = sqlite["[BRIRIBEX]CharData.db"].GetTableToList<ExpData>("exp_data");
         charSkillData = sqlite["[BRIRIBEX]CharData.db"].GetTableToDictionary<string, SkillData>("skill_data", "skillcode");
@@ -204,16 +205,17 @@ public class MasterData
 
                     int fileLength = 0;
                     // Each encrypted file is read into a fixed 5 MiB buffer (5 × 1048576 = 5242880
-                    // bytes). A file of exactly that size, or larger, fills the buffer, and the
-                    // next Read call has a count of zero and returns 0, which ends the loop. Only
-                    // fileLength bytes are passed on for decryption.
+                    // bytes), each Read going on where the last one stopped. A file of exactly
+                    // that size, or larger, fills the buffer, and the next Read call has a count
+                    // of zero and returns 0, which ends the loop. Only fileLength bytes are passed
+                    // on for decryption.
                     byte[] data = new byte[maxFileSize];
 
                     using (FileStream fs = File.Open(fileString, FileMode.Open))
                     {
                         while (true)
                         {
-                            int reads = fs.Read(data, 0, data.Length);
+                            int reads = fs.Read(data, fileLength, data.Length - fileLength);
                             fileLength += reads;
 
                             if (reads <= 0)
@@ -395,11 +397,13 @@ public class MasterData
     #region < CharTierData >
     public List<CharTierData> GetCharTierDataList()
     {
-        // list_CharTierData and charTierData are never assigned in this class, and each call
-        // appends the values again without clearing first.
-        foreach (KeyValuePair<string, CharTierData> kv in charTierData)
+        // Like the character list, this is built once from charTierData.
+        if (list_CharTierData.Count <= 0)
         {
-            list_CharTierData.Add(kv.Value);
+            foreach (KeyValuePair<string, CharTierData> kv in charTierData)
+            {
+                list_CharTierData.Add(kv.Value);
+            }
         }
 
         return list_CharTierData;

@@ -44,6 +44,9 @@ public class MasterDataTests
 		Assert.Equal(7, data.charInfoData.Count);
 		Assert.Equal("KY", data.GetCharInfoData("C_KY01_001").chartype);
 		Assert.Equal(5, data.charGradeData.Count);
+		Assert.Equal(5, data.GetCharTierDataList().Count);
+		Assert.Equal(5, data.GetCharTierDataList().Count);
+		Assert.Equal(200, data.GetCharTierData("TIER2").ex_coin);
 		Assert.Equal(40, data.getMaxLv(2, 0));
 		Assert.Equal(60, data.charExpData.Count);
 		Assert.Equal(2, data.getLevel(150, 1));
