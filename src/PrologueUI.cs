@@ -402,7 +402,7 @@ public class PrologueUI : MonoBehaviour {
             break;
         case TutorialManager.Type1Step.ingameExplainBurstSecond:
             showBlockHighlight(false);
-            showDrawI2(false);
+            showDrawO4(false);
             enableClick(true);
 
             break;
