@@ -20,6 +20,7 @@ public class PopupUnlockEpisode : MonoBehaviour
 		{
 			b_Request = true;
 			ToS_episodeopen toS_episodeopen = new ToS_episodeopen();
+			toS_episodeopen.rubyOpenFlag = _rubyOpenFlag;
 			Singleton<NetworkManager>.instance.sendPacket(toS_episodeopen, delegate(ToC_Base res)
 			{
 				ToC_episodeopen toC_episodeopen = res as ToC_episodeopen;

@@ -161,8 +161,10 @@ namespace GameServer
 		object h_episodeopen(User u, JObject d)
 		{
 			int last = u.maxEpisode * StagesPerEpisode;
-			if (Stars(u, last) <= 0) throw new Refuse(30006, "the episode's last stage is not cleared");
+			bool ruby = d.ToObject<ToS_episodeopen>().rubyOpenFlag == 1;   // 10 rubies in place of the finale's star
+			if (!ruby && Stars(u, last) <= 0) throw new Refuse(30006, "the episode's last stage is not cleared");
 			if (u.maxEpisode >= EpisodeCount) throw new Refuse(30007, "no further episode");
+			if (ruby && !u.SpendRuby(10)) throw new Refuse(30010, "not enough rubies");
 			u.maxEpisode++; u.maxStage = last + 1;
 			return new ToC_episodeopen { maxEpisode = u.maxEpisode, maxStage = u.maxStage };
 		}
